@@ -1,0 +1,125 @@
+/*
+ * Compares the owner mesh's height-to-width ratio against a threshold, using the inverse ratio
+ * when reverse is set, and sends height or width accordingly. For a head, the measured box is
+ * widened to include the first child of a sibling named HAIR_CONTROL, and half the added height is
+ * stored in headDeltaSize. Any failure while finding the hair resets that delta to zero.
+ */
+using UnityEngine;
+using System;
+
+using HutongGames.PlayMaker;
+using UnityEngine.Serialization;
+
+namespace HutongGames.PlayMaker.Actions
+{
+    public class AN_COO_GetTExtureAspect : FsmStateAction
+    {
+
+        public FsmOwnerDefault owner;
+        public FsmGameObject destination;
+        public FsmFloat aspect;
+
+        public FsmFloat headDeltaSize;
+
+        private GameObject _go;
+        public FsmBool reverse;
+
+        public FsmBool isHead;
+
+        public FsmEvent height;
+        public FsmEvent width;
+        public override void OnEnter()
+        {
+            _go = Fsm.GetOwnerDefaultTarget(owner);
+
+
+            float hhh;
+
+
+                // Sizes come from the mesh's local bounds, so the object's scale does not change
+                // the ratio.
+                hhh = _go.GetComponent<MeshFilter>().mesh.bounds.size.y;
+
+            float www;
+
+
+                www = _go.GetComponent<MeshFilter>().mesh.bounds.size.x;
+         
+
+
+            if (isHead.Value)
+            {
+                try
+                {
+                    // Find returns null when HAIR_CONTROL is absent, and GetChild throws when it
+                    // has no children. Both cases land in the catch, which sets the delta to 0.
+                    if (_go.transform.parent.Find("HAIR_CONTROL").GetChild(0) != null)
+                    {
+                       Transform  hair = _go.transform.parent.Find("HAIR_CONTROL").GetChild(0);
+                        if (hair.GetComponent<Renderer>() != null)
+                        {
+
+
+                            // Height becomes the span from the bottom of the head renderer to the
+                            // top of the hair in world space. For example, a head of 2 and a span
+                            // of 3 give a delta of 0.5.
+                            hhh = hair.GetComponent<Renderer>().bounds.max.y - _go.GetComponent<Renderer>().bounds.min.y;
+                            headDeltaSize.Value = (hhh - _go.GetComponent<MeshFilter>().mesh.bounds.size.y) / 2;
+
+                            // Width is the larger of the hair and head mesh widths.
+                            if (hair.GetComponent<MeshFilter>().mesh.bounds.size.x > _go.GetComponent<MeshFilter>().mesh.bounds.size.x)
+                            {
+                                www = hair.GetComponent<MeshFilter>().mesh.bounds.size.x;
+                            }
+                            else
+                            {
+                                www = _go.GetComponent<MeshFilter>().mesh.bounds.size.x;
+                            }
+                        }
+                        else
+                        {
+                            headDeltaSize.Value = 0;
+                        }
+                    }
+                    else
+                    {
+                        headDeltaSize.Value = 0;
+                    }
+                }
+                catch (Exception)
+                {
+                    headDeltaSize.Value = 0;
+                    
+                }
+            }
+
+            float currAspect;
+            if (!reverse.Value)
+            {
+                // With hhh 4 and www 2 the ratio is 2, or 0.5 when reversed. A ratio at or above
+                // aspect sends height and zeroes the delta.
+                currAspect = (hhh / www);
+            }
+            else
+            {
+                currAspect = (www / hhh);
+            }
+            // The log reads the grandparent's name, so the owner needs two ancestors here.
+            Debug.Log(_go.transform.parent.parent.name + " " + currAspect + " " + _go.GetComponent<MeshFilter>().mesh.bounds.size.y + " " + hhh + " ");
+            if (currAspect >= aspect.Value)
+            {
+                headDeltaSize.Value = 0;
+                if (height == null)
+                    Finish();
+                Fsm.Event(height);
+
+            }
+            else
+            {
+                if (width == null)
+                    Finish();
+                Fsm.Event(width);
+            }
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	[ActionCategory("Velverel/FunnyFoods2+")]
+	public class AppareDissappareGO : FsmStateAction
+	{
+		public FsmOwnerDefault[] objs;
+		public FsmFloat timeToFinish;
+		public FsmBool appare;
+		public FsmBool dissappare;
+		public FsmBool recursive;
+		public FsmEvent finishEvent;
+		private float i;
+		private float currentI;
+		private int childCount;
+		private int updateCount;
+		private GameObject child;
+
+		public override void OnEnter()
+		{
+			this.i = 0f;
+			this.currentI = 0f;
+			bool flag = (this.appare.Value && this.dissappare.Value) || (!this.appare.Value && !this.dissappare.Value);
+			if (flag)
+			{
+				Debug.LogError("Ты уже как-то определись!");
+			}
+		}
+
+		public override void OnUpdate()
+		{
+			this.updateCount++;
+			for (int i = 0; i < this.objs.Length; i++)
+			{
+				bool value = this.recursive.Value;
+				if (value)
+				{
+					this.RecursiveSetAlpha(base.Fsm.GetOwnerDefaultTarget(this.objs[i]));
+				}
+				else
+				{
+					this.SetAlpha(base.Fsm.GetOwnerDefaultTarget(this.objs[i]));
+				}
+			}
+		}
+
+		public void RecursiveSetAlpha(GameObject gameObj)
+		{
+			this.SetAlpha(gameObj);
+			for (int i = 0; i < gameObj.transform.childCount; i++)
+			{
+				GameObject gameObjOfTransform = gameObj.transform.GetChild(i).gameObject;
+				this.SetAlpha(gameObjOfTransform);
+				this.RecursiveSetAlpha(gameObjOfTransform);
+			}
+		}
+
+		private void SetAlpha(GameObject GameObj)
+		{
+			Renderer component = GameObj.GetComponent<MeshRenderer>();
+			bool flag = component != null && component.material.HasProperty("_Color");
+			if (flag)
+			{
+				bool flag2 = this.updateCount == 1;
+				if (flag2)
+				{
+					this.childCount++;
+				}
+				else
+				{
+					Material material = GameObj.GetComponent<Renderer>().material;
+					bool value = this.dissappare.Value;
+					if (value)
+					{
+						this.i += Time.deltaTime;
+						this.currentI = 1f - this.i / (this.timeToFinish.Value * (float)this.childCount);
+						bool flag3 = this.currentI < 0f;
+						if (flag3)
+						{
+							this.currentI = 0f;
+						}
+						bool flag4 = this.currentI <= 0f;
+						if (flag4)
+						{
+							material.color = new Color(material.color.r, material.color.g, material.color.b, 0f);
+							base.Finish();
+							bool flag5 = this.finishEvent != null;
+							if (flag5)
+							{
+								base.Fsm.Event(this.finishEvent);
+							}
+						}
+						Color color = GameObj.GetComponent<Renderer>().material.color;
+						color.a = this.currentI;
+						GameObj.GetComponent<Renderer>().material.color = color;
+					}
+					bool value2 = this.appare.Value;
+					if (value2)
+					{
+						this.i += Time.deltaTime;
+						this.currentI = this.i / (this.timeToFinish.Value * (float)this.childCount);
+						bool flag6 = this.currentI >= 1f;
+						if (flag6)
+						{
+							material.color = new Color(material.color.r, material.color.g, material.color.b, 1f);
+							base.Finish();
+							bool flag7 = this.finishEvent != null;
+							if (flag7)
+							{
+								base.Fsm.Event(this.finishEvent);
+							}
+						}
+						Color color2 = GameObj.GetComponent<Renderer>().material.color;
+						color2.a = this.currentI;
+						GameObj.GetComponent<Renderer>().material.color = color2;
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,60 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions {
+    /// <summary>
+    /// This mirrors LorrysPos for the right-hand lorries, reading its own R-suffixed variables.
+    /// Unlike LorrysPos, it does not call Finish.
+    /// </summary>
+    public class LorrysPosRight : FsmStateAction {
+
+        public FsmInt LevelR;
+        public FsmInt IndexXR;
+        public FsmInt IndexYR;
+
+        public FsmVector3 LorryPosR;
+        public FsmVector3 StartLorryPosR;
+
+        public LorrysPosRight() {
+        }
+
+        public override void OnEnter () 
+        {
+            if (LevelR.Value == 3)
+            {
+                LorryPosR.Value = Vector3.zero;
+                StartLorryPosR.Value = Vector3.zero;
+                var height = Camera.main.orthographicSize;
+                var width = Camera.main.aspect;
+                var tempIndextx = IndexXR.Value + 1;
+                var tempIndexty = IndexYR.Value + 1;
+                var tresX = width * height * 2;
+                var cashY = height * 2;
+                // On level 3 this start position lies beyond the right edge, the opposite side
+                // from LorrysPos.
+                var xKoef = Camera.main.transform.position.x + (height * width) + height;
+                // On level 3 target x steps rightward by a quarter of the view width per column,
+                // from an eighth of the width past the left edge.
+                var x2Koef = Camera.main.transform.position.x - (height * width) + tresX / 8 + tresX / 4 * tempIndextx;
+                var yKoef = Camera.main.transform.position.y - height + cashY / 4 + cashY / 12 * tempIndexty;
+                LorryPosR.Value = new Vector3(x2Koef, yKoef, -300 + tempIndextx * -100);
+                StartLorryPosR.Value = new Vector3(xKoef, yKoef, -300 + tempIndextx * -100);
+            }
+            else
+            {
+                LorryPosR.Value = Vector3.zero;
+                StartLorryPosR.Value = Vector3.zero;
+                var height = Camera.main.orthographicSize;
+                var width = Camera.main.aspect;
+                var tempIndextx = IndexXR.Value + 1;
+                var tempIndexty = IndexYR.Value + 1;
+                var tresX = width * height * 2;
+                var cashY = height * 2;
+                var xKoef = Camera.main.transform.position.x + height * width + height;
+                var x2Koef = Camera.main.transform.position.x - (height * width) + tresX / 2.5f * tempIndextx;
+                var yKoef = Camera.main.transform.position.y - height + cashY / 4 + cashY / 12 * tempIndexty;
+                LorryPosR.Value = new Vector3(x2Koef, yKoef, -300 + tempIndextx * -100);
+                StartLorryPosR.Value = new Vector3(xKoef, yKoef, -300 + tempIndextx * -100);
+            }
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	[ActionCategory("Minies")]
+	public class Minies_MoveToWithCircle : FsmStateAction
+	{
+		public FsmOwnerDefault owner;
+		public FsmVector3 target;
+		public FsmFloat time;
+		public FsmFloat radius;
+		public FsmInt numOfHalfs;
+		private GameObject go;
+		private float alpha;
+		private float t;
+		private Vector2 direct;
+		private Vector3 startPos;
+		private Vector3 endPos;
+		private Vector3 deltaPos;
+		private Vector3 pos;
+
+		public override void OnEnter()
+		{
+			this.go = base.Fsm.GetOwnerDefaultTarget(this.owner);
+			this.startPos = this.go.transform.position;
+			this.endPos = this.target.Value;
+			this.deltaPos = this.endPos - this.startPos;
+			this.direct = this.deltaPos / this.deltaPos.magnitude;
+			this.t = 0f;
+			bool flag6 = this.numOfHalfs.Value % 2 == 1;
+			if (flag6)
+			{
+				Vector3 vector = -this.direct * this.radius.Value;
+				this.startPos += vector;
+				this.endPos -= vector;
+				this.deltaPos = this.endPos - this.startPos;
+			}
+			else
+			{
+				Vector3 vector2 = -this.direct * this.radius.Value;
+				this.startPos += vector2;
+				this.endPos += vector2;
+			}
+			this.alpha = this.alp(this.direct);
+		}
+
+		public override void OnUpdate()
+		{
+			this.t += Time.deltaTime;
+			bool flag = this.t < this.time.Value;
+			if (flag)
+			{
+				this.pos = this.startPos + this.deltaPos * this.t / this.time.Value;
+				this.alpha += Time.deltaTime / this.time.Value * (float)this.numOfHalfs.Value * 3.14159274f;
+				this.pos += new Vector3(this.radius.Value * Mathf.Cos(this.alpha), this.radius.Value * Mathf.Sin(this.alpha), 0f);
+				this.go.transform.position = this.pos;
+			}
+			else
+			{
+				this.go.transform.position = this.target.Value;
+				base.Finish();
+			}
+		}
+
+		public float alp(Vector2 dir)
+		{
+			float num = Mathf.Acos(dir.x);
+			bool flag = dir.y < 0f;
+			if (flag)
+			{
+				num = 6.28318548f - num;
+			}
+			return num;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+/*
+ * Horizontal direction: Left is 0, Right is 1.
+ */
+namespace HutongGames.PlayMaker.Actions
+{
+	public enum MoveDirection
+	{
+		Left,
+		Right
+	}
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	public class FsmStringEventPair
+	{
+		[RequiredField]
+		public FsmString StringVar;
+		[RequiredField]
+		public FsmEvent EventVar;
+	}
+
+	public class RM_ChooseRightString : FsmStateAction
+	{
+		public FsmString mainString;
+		[RequiredField]
+		public FsmStringEventPair[] pairs;
+
+		public RM_ChooseRightString()
+		{
+			FsmString expr_0D = new FsmString();
+			expr_0D.UseVariable = true;
+			this.mainString = expr_0D;
+		}
+
+		public override void OnEnter()
+		{
+			FsmStringEventPair[] array = this.pairs;
+			for (int i = 0; i < array.Length; i++)
+			{
+				FsmStringEventPair fsmStringEventPair = array[i];
+				bool flag = fsmStringEventPair.StringVar.Value == this.mainString.Value;
+				if (flag)
+				{
+					base.Fsm.Event(fsmStringEventPair.EventVar);
+				}
+			}
+		}
+	}
+}

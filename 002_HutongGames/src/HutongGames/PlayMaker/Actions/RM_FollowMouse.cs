@@ -1,0 +1,80 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	public class RM_FollowMouse : FsmStateAction
+	{
+		[RequiredField]
+		public FsmOwnerDefault movementGO;
+		public FsmFloat scaleMultiplier;
+		[RequiredField]
+		public FsmEvent onMouseUp;
+		public FsmFloat z;
+		public FsmBool resetZ;
+		public FsmVector3 calcDeltaAboutThisPos;
+		private float _startZ;
+		private Transform _transfGO;
+		private Vector3 _delta;
+
+		public RM_FollowMouse()
+		{
+			FsmFloat expr_0E = new FsmFloat();
+			expr_0E.UseVariable = true;
+			this.z = expr_0E;
+			FsmVector3 expr_1A = new FsmVector3();
+			expr_1A.UseVariable = true;
+			this.calcDeltaAboutThisPos = expr_1A;
+		}
+
+		public override void OnEnter()
+		{
+			this._transfGO = base.Fsm.GetOwnerDefaultTarget(this.movementGO).transform;
+			this._startZ = this._transfGO.position.z;
+			bool flag = this.scaleMultiplier.Value < 1f;
+			if (flag)
+			{
+				this.scaleMultiplier.Value = 1f;
+			}
+			bool flag2 = this.calcDeltaAboutThisPos.IsNone || this.calcDeltaAboutThisPos == null;
+			if (flag2)
+			{
+				this._delta = Camera.main.ScreenPointToRay(InputMT.mousePosition).origin - this._transfGO.position;
+			}
+			else
+			{
+				this._delta = Camera.main.ScreenPointToRay(InputMT.mousePosition).origin - this.calcDeltaAboutThisPos.Value;
+			}
+			this._delta.z = 0f;
+		}
+
+		public override void OnUpdate()
+		{
+			bool mouseButtonDown = InputMT.GetMouseButtonDown(0);
+			if (mouseButtonDown)
+			{
+				this._transfGO.localScale *= this.scaleMultiplier.Value;
+			}
+			bool mouseButton = InputMT.GetMouseButton(0);
+			if (mouseButton)
+			{
+				this._transfGO.position = Camera.main.ScreenPointToRay(InputMT.mousePosition).origin - this._delta;
+				this._transfGO.position = new Vector3(this._transfGO.position.x, this._transfGO.position.y, (!this.z.IsNone) ? (this.z.Value + this._startZ) : this._startZ);
+			}
+			bool mouseButtonUp = InputMT.GetMouseButtonUp(0);
+			if (mouseButtonUp)
+			{
+				bool value = this.resetZ.Value;
+				if (value)
+				{
+					this._transfGO.position = new Vector3(this._transfGO.position.x, this._transfGO.position.y, this._startZ);
+				}
+				base.Fsm.Event(this.onMouseUp);
+			}
+		}
+
+		public override void OnExit()
+		{
+			this._transfGO.localScale /= this.scaleMultiplier.Value;
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	public class RM_Train_CheckIsSame : FsmStateAction
+	{
+		public FsmBool isSame;
+
+		public RM_Train_CheckIsSame()
+		{
+			FsmBool expr_0E = new FsmBool();
+			expr_0E.UseVariable = true;
+			this.isSame = expr_0E;
+		}
+
+		public override void OnEnter()
+		{
+			bool value = true;
+			string name = base.Owner.transform.GetChild(0).name;
+			for (int i = 1; i < base.Owner.transform.childCount; i++)
+			{
+				bool flag = name != base.Owner.transform.GetChild(i).name;
+				if (flag)
+				{
+					value = false;
+					break;
+				}
+			}
+			this.isSame.Value = value;
+			base.Finish();
+		}
+	}
+}

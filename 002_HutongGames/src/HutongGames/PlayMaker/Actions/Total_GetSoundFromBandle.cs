@@ -1,0 +1,49 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+  public class Total_GetSoundFromBandle : FsmStateAction
+  {
+		public FsmString soundName;
+		[ObjectType(typeof(AudioClip))]
+		public FsmObject clip;
+
+		public override void OnEnter()
+		{
+			// Uses the bundle that Total_LoadSoundBandle stores. If it is missing, the action
+			// returns without Finish.
+			AssetBundle b = FsmVariables.GlobalVariables.GetFsmObject("Total/AssetBandleSound").Value as AssetBundle;
+			if (b == null)
+				return;
+
+			string[] assetNamesInBundle = b.GetAllAssetNames();
+			if (assetNamesInBundle == null || assetNamesInBundle.Length == 0)
+			{
+				Debug.LogError("Bandle is empty");
+				Finish();
+			}
+
+			// Keys use the lowercase bundle path for the current language, for example
+			// assets/resources/sounds/en/apple.wav.
+			string soundPath = "assets/resources/sounds/" + I2.Loc.LocalizationManager.CurrentLanguageCode + "/" + soundName.Value.ToLower() + ".wav";
+
+			if (assetNamesInBundle.Contains(soundPath))
+			{
+
+				Debug.Log("Try to play: " + soundPath);
+				clip.Value = b.LoadAsset<AudioClip>(soundPath);
+			}
+			else
+			{
+				Debug.Log("No clip: " + soundPath);
+				Finish();
+			}
+			if (clip == null)
+			{
+				Debug.Log(clip);
+				Finish();
+			}
+			Finish();
+		}
+  }
+}

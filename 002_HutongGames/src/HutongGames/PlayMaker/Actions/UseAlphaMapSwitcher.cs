@@ -1,0 +1,30 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	public class UseAlphaMapSwitcher : FsmStateAction
+	{
+		public FsmBool useAlphaMap;
+
+		public UseAlphaMapSwitcher()
+		{
+			FsmBool expr_0E = new FsmBool();
+			expr_0E.UseVariable = false;
+			this.useAlphaMap = expr_0E;
+		}
+
+		public override void OnEnter()
+		{
+			bool value = this.useAlphaMap.Value;
+			if (value)
+			{
+				Shader.EnableKeyword("USE_SEPARATE_ALPHA_MAP");
+			}
+			else
+			{
+				Shader.DisableKeyword("USE_SEPARATE_ALPHA_MAP");
+			}
+			base.Finish();
+		}
+	}
+}

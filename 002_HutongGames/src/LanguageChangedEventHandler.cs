@@ -1,0 +1,4 @@
+/// <summary>
+/// Signature for language-change callbacks, taking one LanguageChangedEventArgs.
+/// </summary>
+public delegate void LanguageChangedEventHandler(LanguageChangedEventArgs args);

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// The parent's RequireComponent names Material, which is not a component type; the code below
+/// still copes with no Renderer.
+/// </summary>
+[RequireComponent(typeof(Material))]
+[DisallowMultipleComponent]
+public class ParentalGateBackScreen : MonoBehaviour {
+	private void Awake() {
+		Renderer renderer = GetComponent<Renderer>();
+		// Only materials with a "_Color" property are tinted; accessing .material gives this
+		// renderer its own material instance.
+		if (renderer != null && renderer.material.HasProperty("_Color")) {
+			renderer.material.color = AppSettings.instance.effect.parentalGateBackScreen.color;
+		}
+
+	}
+}

@@ -1,0 +1,15 @@
+/*
+ * GET is 0, so an unset Method means GET.
+ */
+namespace RESTClient
+{
+	public enum Method
+	{
+		GET,
+		POST,
+		PATCH,
+		DELETE,
+		PUT
+	}
+
+}

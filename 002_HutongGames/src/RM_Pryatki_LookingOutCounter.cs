@@ -1,0 +1,4 @@
+public class RM_Pryatki_LookingOutCounter : UnityEngine.MonoBehaviour
+{
+	public int counterOfLookingObjects;
+}

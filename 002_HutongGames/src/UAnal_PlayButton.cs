@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UAnal_PlayButton : MonoBehaviour {
+
+	/// <summary>
+	/// Empty handler; clicking does nothing.
+	/// </summary>
+	void OnMouseDown()
+    {
+    }
+}
