@@ -1,4 +1,3 @@
-using Beldero.ToolKit.AnalyticsPackage.Scripts;
 using System;
 
 namespace Beldero.ToolKit.AdMob

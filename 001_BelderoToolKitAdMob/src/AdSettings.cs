@@ -74,6 +74,7 @@ namespace Beldero.ToolKit.AdMob
             CheckDate();
             SetVariablesFromRemote();
             IncreaseCountStarts();
+            UnityEngine.RemoteSettings.Updated += ResetSettings;
         }
 
         internal static void ResetSettings()

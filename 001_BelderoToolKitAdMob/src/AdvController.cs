@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Beldero.ToolKit.AdMob;
-using Beldero.ToolKit.AnalyticsPackage.Scripts;
 using GoogleMobileAds.Api;
 using UnityEngine;
 

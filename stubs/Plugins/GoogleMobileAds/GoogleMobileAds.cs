@@ -1,0 +1,159 @@
+// Stand-in for the Google Mobile Ads SDK (the old API that AdvController calls): loads succeed a few frames later unless
+// Application.internetReachability says there is no network, Show raises the SDK's events in order a frame or more apart,
+// and nothing is displayed.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        /// <summary>The App ID the SDK was started with; null until Initialize.</summary>
+        public static string AppId { get; private set; }
+
+        static MobileAds()
+        {
+            EngineHost.Resetting += () => AppId = null;
+        }
+
+        public static void Initialize(string appId)
+        {
+            AppId = appId;
+            Debug.Log("MobileAds.Initialize " + appId);
+        }
+
+        internal const int LoadFrames = 3;
+
+        internal static void Load(string unitId, Action loaded, Action<string> failed)
+        {
+            EngineHost.After(LoadFrames, () =>
+            {
+                if (AppId == null) failed("The SDK is not initialized.");
+                else if (string.IsNullOrEmpty(unitId) || unitId == "unknown") failed("Invalid ad unit ID: " + unitId);
+                else if (Application.internetReachability == NetworkReachability.NotReachable) failed("Network Error");
+                else loaded();
+            });
+        }
+
+        /// <summary>Raises each event one frame after the one before it.</summary>
+        internal static void Raise(params Action[] events)
+        {
+            for (var i = 0; i < events.Length; i++) EngineHost.After(i + 1, events[i]);
+        }
+    }
+
+    public class AdRequest
+    {
+        public bool? TagForChildDirectedTreatment { get; private set; }
+        public Dictionary<string, string> Extras { get; } = new Dictionary<string, string>();
+
+        public class Builder
+        {
+            private readonly AdRequest request = new AdRequest();
+
+            public Builder TagForChildDirectedTreatment(bool tagForChildDirectedTreatment)
+            {
+                request.TagForChildDirectedTreatment = tagForChildDirectedTreatment;
+                return this;
+            }
+
+            public Builder AddExtra(string key, string value)
+            {
+                request.Extras[key] = value;
+                return this;
+            }
+
+            public AdRequest Build() { return request; }
+        }
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+    }
+
+    public class Reward : EventArgs
+    {
+        public string Type { get; set; }
+        public double Amount { get; set; }
+    }
+
+    public class InterstitialAd
+    {
+        private readonly string adUnitId;
+        private bool loaded;
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+
+        /// <summary>The last request this ad was loaded with.</summary>
+        public AdRequest LastRequest { get; private set; }
+
+        public void LoadAd(AdRequest request)
+        {
+            LastRequest = request;
+            MobileAds.Load(adUnitId,
+                () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
+                message => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = message }));
+        }
+
+        public bool IsLoaded() { return loaded; }
+
+        public void Show()
+        {
+            if (!loaded) return;
+            loaded = false;
+            MobileAds.Raise(
+                () => OnAdOpening?.Invoke(this, EventArgs.Empty),
+                () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+        }
+    }
+
+    public class RewardBasedVideoAd
+    {
+        private static RewardBasedVideoAd instance;
+        private bool loaded;
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdStarted;
+        public event EventHandler<Reward> OnAdRewarded;
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        static RewardBasedVideoAd()
+        {
+            EngineHost.Resetting += () => instance = null;
+        }
+
+        public static RewardBasedVideoAd Instance { get { return instance ?? (instance = new RewardBasedVideoAd()); } }
+
+        public AdRequest LastRequest { get; private set; }
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            LastRequest = request;
+            MobileAds.Load(adUnitId,
+                () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
+                message => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = message }));
+        }
+
+        public bool IsLoaded() { return loaded; }
+
+        public void Show()
+        {
+            if (!loaded) return;
+            loaded = false;
+            MobileAds.Raise(
+                () => OnAdOpening?.Invoke(this, EventArgs.Empty),
+                () => OnAdStarted?.Invoke(this, EventArgs.Empty),
+                () => OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 }),
+                () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+        }
+    }
+}

@@ -1,0 +1,105 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: components on a GameObject, enabled state, coroutines and Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public partial class Component : Object
+    {
+        internal bool awoken;
+
+        public GameObject gameObject { get; internal set; }
+        public Transform transform { get { return gameObject.transform; } }
+        public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
+        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+
+        public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
+        public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
+        public bool TryGetComponent<T>(out T component) { return gameObject.TryGetComponent(out component); }
+        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
+        public void GetComponents<T>(List<T> results) { gameObject.GetComponents(results); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return gameObject.GetComponentInChildren(type, includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObject.GetComponentsInChildren(type, includeInactive); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { gameObject.GetComponentsInChildren(includeInactive, results); }
+        public T GetComponentInParent<T>(bool includeInactive = false) { return gameObject.GetComponentInParent<T>(includeInactive); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return gameObject.GetComponentsInParent<T>(includeInactive); }
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, value, options); }
+        public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, null, options); }
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessageUpwards(methodName, value, options); }
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(methodName, parameter, options); }
+    }
+
+    public partial class Behaviour : Component
+    {
+        private bool _enabled = true;
+
+        public bool enabled
+        {
+            get { return _enabled; }
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                if (awoken && gameObject.activeInHierarchy) EngineHost.Send(this, value ? "OnEnable" : "OnDisable");
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return !destroyed && _enabled && gameObject.activeInHierarchy; } }
+    }
+
+    public partial class MonoBehaviour : Behaviour
+    {
+        internal bool started;
+        internal readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal readonly List<EngineHost.Invocation> invocations = new List<EngineHost.Invocation>();
+
+        public bool useGUILayout { get; set; } = true;
+
+        public static void print(object message) { Debug.Log(message); }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            var c = new Coroutine(this, routine);
+            coroutines.Add(c);
+            EngineHost.Step(c);
+            return c;
+        }
+
+        public Coroutine StartCoroutine(string methodName, object value = null)
+        {
+            var routine = EngineHost.Call(this, methodName, value) as IEnumerator;
+            var c = routine == null ? null : StartCoroutine(routine);
+            if (c != null) c.methodName = methodName;
+            return c;
+        }
+
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
+        public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.ToArray()) if (c.routine == routine) c.Stop(); }
+        public void StopCoroutine(string methodName) { foreach (var c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop(); }
+        public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
+
+        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            invocations.Add(new EngineHost.Invocation { methodName = methodName, due = Time.time + time, rate = repeatRate });
+        }
+
+        public void CancelInvoke() { invocations.Clear(); }
+        public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.methodName == methodName); }
+        public bool IsInvoking() { return invocations.Count > 0; }
+        public bool IsInvoking(string methodName) { return invocations.Exists(i => i.methodName == methodName); }
+    }
+}

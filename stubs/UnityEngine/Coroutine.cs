@@ -1,0 +1,74 @@
+// Stand-in for Unity's coroutine types: Coroutine and the yield instructions that the player loop waits on.
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class YieldInstruction { }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour owner;
+        internal readonly IEnumerator routine;
+        internal string methodName;
+        internal object wait;
+        internal double due;
+        internal int lastFrame = -1;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; }
+
+        internal void Stop()
+        {
+            done = true;
+            owner.coroutines.Remove(this);
+        }
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public void Reset() { }
+    }
+
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private readonly double end;
+        public WaitForSecondsRealtime(float time) { end = Time.unscaledTimeAsDouble + time; }
+        public override bool keepWaiting { get { return Time.unscaledTimeAsDouble + 1e-6 < end; } }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly System.Func<bool> predicate;
+        public WaitUntil(System.Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting { get { return !predicate(); } }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly System.Func<bool> predicate;
+        public WaitWhile(System.Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting { get { return predicate(); } }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        private bool _isDone;
+        public bool isDone { get { return _isDone; } internal set { _isDone = value; if (value) completed?.Invoke(this); } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+        public event System.Action<AsyncOperation> completed;
+    }
+}

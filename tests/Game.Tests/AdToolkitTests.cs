@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Beldero.ToolKit.AdMob;
+using Beldero.ToolKit.AdMob.Examples;
+using GoogleMobileAds.Api;
+using UnityEngine;
+using Xunit;
+
+public class AdToolkitTests
+{
+    private class Analytics : IAnalyticsSender
+    {
+        public readonly List<string> sent = new List<string>();
+        public void SendPackage(string state, string adType) { sent.Add(state + "/" + adType); }
+    }
+
+    private class Products : IInAppProductStatus { public bool IsPurchased { get; set; } }
+    private class Country : ICountryAnalyzer { public string UserCountry { get { return "DE"; } } }
+
+    private const string Enabled = "\"rennovia_goo_ad_androidAppID\": \"ca-app-pub-1~2\", \"rennovia_goo_ad_adsEnable\": true, " +
+                                   "\"rennovia_goo_ad_interstitialEnable\": true, \"rennovia_goo_ad_rewardEnable\": true";
+
+    private readonly Analytics analytics = new Analytics();
+    private readonly Products products = new Products();
+
+    /// <summary>Resets the engine, writes the remote settings file and configures the toolkit as the game does at boot.</summary>
+    private IAdMobClient Boot(string remote, Action<string> prefs = null)
+    {
+        AdControllerSingleton<AdvController>.DestroyInstance();
+        EngineHost.Reset();
+        var file = Path.Combine(Application.persistentDataPath, "remote.json");
+        File.WriteAllText(file, "{" + remote + "}");
+        RemoteSettings.settingsFile = file;
+        prefs?.Invoke(file);
+        AdMobServiceLocator.Configure(analytics, products, new Country());
+        AdSettings.InAppMode = false;
+        RemoteSettings.ForceUpdate();
+        return AdControllerSingleton<AdvController>.instance;
+    }
+
+    [Fact]
+    public void ClientStartsTheSdkAndLoadsBothAds()
+    {
+        var ads = Boot(Enabled);
+        EngineHost.RunFrames(10);
+        Assert.Equal("ca-app-pub-1~2", MobileAds.AppId);
+        Assert.True(ads.InterstitialAdIsLoaded());
+        Assert.True(ads.RewardAdIsLoaded());
+        Assert.Contains("InterstitialAd/AdLoaded", analytics.sent);
+        Assert.Contains("RewardBasedVideo/AdLoaded", analytics.sent);
+    }
+
+    [Fact]
+    public void ClientWithoutAppIdRetriesUntilTheRemoteSettingsHoldOne()
+    {
+        var ads = Boot("\"rennovia_goo_ad_adsEnable\": true, \"rennovia_goo_ad_interstitialEnable\": true");
+        EngineHost.RunSeconds(25);
+        Assert.Null(MobileAds.AppId);
+        Assert.False(ads.InterstitialAdIsLoaded());
+
+        File.WriteAllText(RemoteSettings.settingsFile, "{" + Enabled + "}");
+        RemoteSettings.ForceUpdate();
+        EngineHost.RunSeconds(10.5f);
+        Assert.Equal("ca-app-pub-1~2", MobileAds.AppId);
+        Assert.True(ads.InterstitialAdIsLoaded());
+    }
+
+    [Fact]
+    public void InterstitialShowsAndRaisesItsEventsOnTheMainThread()
+    {
+        var ads = Boot(Enabled);
+        var events = new List<string>();
+        ads.OnInterstitialAdOpened += (s, e) => events.Add("opened");
+        ads.OnInterstitialAdClosed += (s, e) => events.Add("closed " + PlayerPrefs.GetInt("ad/ShowsThisDay"));
+        EngineHost.RunFrames(10);
+
+        ads.ShowInterstitialAd();
+        Assert.False(ads.InterstitialAdIsLoaded());
+        Assert.Empty(events);
+        EngineHost.RunFrames(10);
+
+        Assert.Equal(new[] { "opened", "closed 1" }, events);
+        Assert.Equal(1, PlayerPrefs.GetInt("ad/ShowsThisHour"));
+        Assert.True(PlayerPrefs.HasKey("ad/SaveLastTimeInstShow"));
+        Assert.Equal(new[] { "InterstitialAd/AdLoaded", "InterstitialAd/AdOpened", "InterstitialAd/AdClosed", "InterstitialAd/AdLoaded" },
+            analytics.sent.FindAll(s => s.StartsWith("Interstitial")));
+    }
+
+    [Fact]
+    public void InterstitialIsNotShownOncePurchased()
+    {
+        var ads = Boot(Enabled);
+        var opened = false;
+        ads.OnInterstitialAdOpened += (s, e) => opened = true;
+        EngineHost.RunFrames(10);
+        products.IsPurchased = true;
+        ads.ShowInterstitialAd();
+        EngineHost.RunFrames(10);
+        Assert.False(opened);
+        Assert.True(ads.InterstitialAdIsLoaded());
+    }
+
+    [Fact]
+    public void InterstitialLoadingWaitsForTheLimits()
+    {
+        // Fewer starts than asked for, then the day's shows used up, then the delay since the last show.
+        var ads = Boot(Enabled + ", \"rennovia_goo_ad_countStart\": 5");
+        EngineHost.RunFrames(10);
+        Assert.False(ads.InterstitialAdIsLoaded());
+
+        ads = Boot(Enabled + ", \"rennovia_goo_ad_interstitialLimitDay\": 3", f =>
+        {
+            PlayerPrefs.SetInt("ad/ThisDay", DateTime.Now.Day);
+            PlayerPrefs.SetInt("ad/ThisHour", DateTime.Now.Hour);
+            PlayerPrefs.SetInt("ad/ShowsThisDay", 2);
+        });
+        EngineHost.RunFrames(10);
+        Assert.False(ads.InterstitialAdIsLoaded());
+
+        ads = Boot(Enabled + ", \"rennovia_goo_ad_interstitialAdDelay\": 3600");
+        EngineHost.RunFrames(10);
+        ads.ShowInterstitialAd();
+        EngineHost.RunFrames(20);
+        Assert.False(ads.InterstitialAdIsLoaded());
+        Assert.Equal(1, PlayerPrefs.GetInt("ad/ShowsThisDay"));
+    }
+
+    [Fact]
+    public void RewardedVideoRewardsThenLoadsTheNextOne()
+    {
+        var ads = Boot(Enabled);
+        var events = new List<string>();
+        ads.OnRewardAdStarted += (s, e) => events.Add("started");
+        ads.OnRewardAdTakeReward += (s, e) => events.Add("reward");
+        ads.OnRewardAdClosed += (s, e) => events.Add("closed");
+        EngineHost.RunFrames(10);
+
+        ads.ShowRewardVideo();
+        EngineHost.RunFrames(8);
+        Assert.Equal(new[] { "started", "reward", "closed" }, events);
+        Assert.True(PlayerPrefs.HasKey("ad/LastTimeRewardShow"));
+        EngineHost.RunFrames(10);
+        Assert.True(ads.RewardAdIsLoaded());
+    }
+
+    [Fact]
+    public void PlayingTimeAndStartsGateTheFirstAd()
+    {
+        var ads = Boot(Enabled + ", \"rennovia_goo_ad_minutesToShowFirstInterstitialAd\": 2, \"rennovia_goo_ad_countStart\": 1",
+            f => PlayerPrefs.SetInt("ad/CountOfStartGame", 1));
+        EngineHost.RunSeconds(61);
+        Assert.Equal(1, PlayerPrefs.GetInt("ad/PlayingTime"));
+        Assert.False(ads.DelayToStartAdIsOver());
+        EngineHost.RunSeconds(60);
+        Assert.Equal(2, PlayerPrefs.GetInt("ad/PlayingTime"));
+        Assert.True(ads.DelayToStartAdIsOver());
+        EngineHost.RunSeconds(60);
+        Assert.Equal(2, PlayerPrefs.GetInt("ad/PlayingTime"));
+    }
+
+    [Fact]
+    public void ExampleComponentsShowAnInterstitialOnEnable()
+    {
+        var ads = Boot(Enabled);
+        var shows = 0;
+        ads.OnInterstitialAdOpened += (s, e) => shows++;
+        EngineHost.RunFrames(10);
+
+        var onEnable = new GameObject("onEnable").AddComponent<ShowAdOnEnable>();
+        EngineHost.RunFrames(10);
+        Assert.Equal(1, shows);
+
+        var afterNumber = new GameObject("afterNumber").AddComponent<ShowAdAfterNumber>();
+        EngineHost.RunFrames(10);
+        Assert.Equal(1, shows);
+        afterNumber.gameObject.SetActive(false);
+        afterNumber.gameObject.SetActive(true);
+        EngineHost.RunFrames(10);
+        Assert.Equal(2, shows);
+    }
+
+    [Fact]
+    public void GlobalSingletonIsFoundCreatedAndReleased()
+    {
+        EngineHost.Reset();
+        var created = UnityDispatcher.instance;
+        Assert.Equal("_autoGlobal_Singleton", created.transform.parent.name);
+
+        var second = new GameObject("second").AddComponent<UnityDispatcher>();
+        EngineHost.RunFrame();
+        Assert.True(second == null);
+        Assert.Same(created, UnityDispatcher.instance);
+
+        UnityDispatcher.Release();
+        EngineHost.RunFrame();
+        Assert.True(created == null);
+
+        var placed = new GameObject("placed").AddComponent<UnityDispatcher>();
+        Assert.Same(placed, UnityDispatcher.instance);
+    }
+}
