@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public static class EngineHost
+    public static partial class EngineHost
     {
         internal class Invocation { public string methodName; public double due; public float rate; }
 
@@ -45,6 +45,7 @@ namespace UnityEngine
             QuitRequested = false;
             quitSent = false;
             DeltaTime = 1f / 60f;
+            Random.InitState(0);
             Resetting?.Invoke();
         }
 

@@ -73,7 +73,7 @@ namespace UnityEngine
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; hasChanged = true; } }
+        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = Quaternion.Normalized(value); hasChanged = true; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
         public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 

@@ -68,7 +68,7 @@ namespace UnityEngine
             return d;
         }
 
-        private static Quaternion Normalized(Quaternion q)
+        internal static Quaternion Normalized(Quaternion q)
         {
             float mag = (float)Math.Sqrt(Dot(q, q));
             if (mag < Mathf.Epsilon) return identity;
