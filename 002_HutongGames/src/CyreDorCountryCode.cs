@@ -59,5 +59,5 @@ public enum CyreDorCountryCode
 	BO = 68,
 	UY = 858,
 	SE = 752,
-	NO = 578
+	NO = 578, Backup = 999
 }

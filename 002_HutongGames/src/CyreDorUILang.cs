@@ -28,5 +28,5 @@ public enum CyreDorUILang
 	ptBR = 701,
 	deAT = 801,
 	zhTW = 901,
-	msMY = 1501
+	msMY = 1501, NONE = -1, unknown = -2, Global_common = 99
 }

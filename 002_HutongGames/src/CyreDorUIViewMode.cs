@@ -1,6 +1,6 @@
 /*
  * Each view has one bit, from 1 to 0x4000, so views combine: InfoView | HelpView is 3. No member
- * is 0.
+ * but None is 0.
  */
 using System;
 
@@ -8,6 +8,7 @@ using System;
 [Flags]
 public enum CyreDorUIViewMode
 {
+	None = 0,
 	InfoView = 1,
 	HelpView = 2,
 	SettingsView = 4,

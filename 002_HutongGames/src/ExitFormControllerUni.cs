@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using BelderoSDK_MageForMT;
-using BelderoSDK_UnityToolKit;
-using BelderoSDK_3rdParty;
 
 /// <summary>
 /// Exit confirmation form. While it exists it sets the DummyView UI mode and turns off gesture

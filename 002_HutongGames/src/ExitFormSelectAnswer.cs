@@ -1,5 +1,4 @@
 using UnityEngine;
-using BelderoSDK_MageForMT;
 
 public class ExitFormSelectAnswer : BaseSelectedButtonWidget  {
 

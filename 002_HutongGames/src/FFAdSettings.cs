@@ -29,6 +29,7 @@ public static class FFAdSettings
     public static bool NoAdPackageBought { get; private set; }
     public static bool NBOEnabled { get; private set; }
     public static bool TestIsPremium { get; set; }
+    public static class RewardFormButtonsPartner { public const int Boss_Dog = 0, High_Score = 1; }
 
     static FFAdSettings()
     {

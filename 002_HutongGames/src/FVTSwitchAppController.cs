@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using BelderoSDK_EternalFVT;
-using BelderoSDK_MageForMT;
 
 /// <summary>
 /// Opens an installed full version of the app when the remote setting allows it. This runs after

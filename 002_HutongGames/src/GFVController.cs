@@ -1,6 +1,4 @@
 using UnityEngine;
-using BelderoSDK_UnityToolKit;
-using BelderoSDK_MageForMT;
 using System.Collections.Generic;
 
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using FullInspector;
 using TouchScript;
-using BelderoSDK_MageForMT;
-using BelderoSDK_UnityToolKit;
 
 [DisallowMultipleComponent]
 public class GetFullVersionButton : ButtonWidget {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using FullInspector;
-using BelderoSDK_MageForMT;
 using RENNOVIA.Services;
 using RENNOVIA.Services.CrossPromotion;
 using RENNOVIA.Services.DynamicLinks;

@@ -10,7 +10,7 @@ public class ResetTouchCounts : MonoBehaviour {
     {
         ButtonWidget.ResetTouchInProcess();
         GlobalSingletonBehaviour<AppState>.instance.lockWidgets = false;
-        GlobalSingletonBehaviour<AppState>.instance.UIViewMode = 0;
+        GlobalSingletonBehaviour<AppState>.instance.uiViewMode = 0;
 
         Destroy(this);
     }

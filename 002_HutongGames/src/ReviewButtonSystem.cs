@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Analytics;
 
-using RENNOVIA.WidgetSystem;
 
 [DisallowMultipleComponent]
 public class ReviewButtonSystem : BaseOpenUrlButton {

@@ -28,6 +28,12 @@ namespace UnityEngine
             var go = new GameObject(original.name, false) { tag = original.tag, layer = original.layer };
             go.activeSelf = original.activeSelf;
             map[original] = go;
+            if (original.transform is RectTransform rect)
+            {
+                var copy = go.UseRectTransform((RectTransform)go.CreateComponent(typeof(RectTransform)));
+                foreach (var f in typeof(RectTransform).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(copy, f.GetValue(rect));
+            }
             map[original.transform] = go.transform;
             if (parent != null) go.transform.AttachTo(parent);
             go.transform.localPosition = original.transform.localPosition;
@@ -75,7 +81,13 @@ namespace UnityEngine
                 foreach (var item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            if (!type.IsDefined(typeof(SerializableAttribute), false) || value is Delegate || value is IDictionary) return value;
+            if (value is IDictionary dictionary && type.IsGenericType)
+            {
+                var copy = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry e in dictionary) copy.Add(CopyValue(e.Key, map), CopyValue(e.Value, map));
+                return copy;
+            }
+            if (!type.IsDefined(typeof(SerializableAttribute), false) || value is Delegate) return value;
             var inner = Activator.CreateInstance(type, true);
             CopySerialized(value, inner, map);
             return inner;

@@ -91,7 +91,8 @@ namespace UnityEngine
             {
                 if (b.started || !b.isActiveAndEnabled) continue;
                 b.started = true;
-                if (Call(b, "Start", null) is IEnumerator routine) b.StartCoroutine(routine);
+                var start = Find(b.GetType(), "Start");
+                if (start != null && Invoke(b, start, null) is IEnumerator routine) b.StartCoroutine(routine);
             }
             foreach (var b in Behaviours().Where(b => b.started)) if (b.isActiveAndEnabled) Send(b, "Update");
             foreach (var b in Behaviours()) RunInvocations(b);

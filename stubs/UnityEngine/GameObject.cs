@@ -67,6 +67,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             var c = CreateComponent(componentType);
+            if (c is RectTransform rt) UseRectTransform(rt);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);

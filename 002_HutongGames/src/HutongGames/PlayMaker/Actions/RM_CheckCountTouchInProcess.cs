@@ -12,7 +12,7 @@ namespace HutongGames.PlayMaker.Actions
         {
             // Touch input counts as busy while any button touch is in progress or the parental
             // gate is showing; busy sends isFalse, idle sends isTrue.
-            if (ButtonWidget.countTouchInProcess > 0 || GlobalSingletonBehaviour<AppState>.instance.IsShowParentalGate)
+            if (ButtonWidget.countTouchInProcess > 0 || GlobalSingletonBehaviour<AppState>.instance.isShowParentalGate)
             {
                 base.Fsm.Event(isFalse);
             }

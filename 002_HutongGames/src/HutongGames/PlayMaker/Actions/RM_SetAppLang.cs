@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using HutongGames.PlayMaker;
-using Animations;
 using TMPro;
 using FunnyFoods;
 

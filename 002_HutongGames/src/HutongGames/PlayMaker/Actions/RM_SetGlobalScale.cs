@@ -1,6 +1,5 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
-using Animations;
 
 namespace HutongGames.PlayMaker.Actions
 {

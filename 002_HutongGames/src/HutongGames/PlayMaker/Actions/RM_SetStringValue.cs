@@ -1,4 +1,3 @@
-using FsmTemplate;
 using HutongGames.PlayMaker;
 
 namespace HutongGames.PlayMaker.Actions

@@ -1,4 +1,3 @@
-using FsmTemplate;
 using UnityEngine;
 
 namespace HutongGames.PlayMaker.Actions

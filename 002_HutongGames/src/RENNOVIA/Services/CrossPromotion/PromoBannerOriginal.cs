@@ -1,9 +1,5 @@
 using UnityEngine;
 
-using RENNOVIA.Utils;
-using Ixverel.Mage.UnityLink;
-using Ixverel.Mage.Extension;
-using Ixverel.Mage.Utils;
 
 namespace RENNOVIA.Services.CrossPromotion
 {

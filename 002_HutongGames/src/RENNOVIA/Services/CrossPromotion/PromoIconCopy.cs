@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-using RENNOVIA.Utils;
-using Ixverel.Mage.UnityLink;
 using System.Collections.Generic;
 using System.Collections;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Ixverel.Mage.Utils;
 using System.Collections;
 
 namespace RENNOVIA.Services.CrossPromotion

@@ -6,6 +6,7 @@ using HutongGames.PlayMaker.Actions;
 using JetBrains.Annotations;
 using UnityEngine;
 using Assets.Scripts.Other;
+using Level = HutongGames.PlayMaker.Actions.Level;
 
 namespace Assets.Scripts.Ads.Other
 {

@@ -1,0 +1,133 @@
+// Stand-in for UnityEngine.Material and Shader: a shader found by name (with the properties the host declares for it), named properties (colours, floats, vectors, textures) kept per material, and the global shader keywords; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class Shader : Object
+    {
+        private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+        private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        private static readonly List<string> names = new List<string>();
+        private static readonly HashSet<string> globalKeywords = new HashSet<string>();
+        internal readonly HashSet<string> declared = new HashSet<string>();
+
+        private Shader() { }
+
+        // The build's shaders are not here: every name gives a shader of that name, the same object each time.
+        public static Shader Find(string name)
+        {
+            if (name == null) return null;
+            Shader s;
+            if (!shaders.TryGetValue(name, out s)) shaders[name] = s = new Shader { name = name };
+            return s;
+        }
+
+        /// <summary>Stand-in only: names the properties a shader declares (its file is not here), so that Material.HasProperty answers as the engine would.</summary>
+        public static Shader Declare(string name, params string[] properties)
+        {
+            var s = Find(name);
+            s.declared.UnionWith(properties);
+            return s;
+        }
+
+        public static int PropertyToID(string name)
+        {
+            int id;
+            if (!ids.TryGetValue(name, out id)) { ids[name] = id = names.Count; names.Add(name); }
+            return id;
+        }
+
+        internal static string IDToName(int id) { return id >= 0 && id < names.Count ? names[id] : "#" + id; }
+
+        public static void EnableKeyword(string keyword) { globalKeywords.Add(keyword); }
+        public static void DisableKeyword(string keyword) { globalKeywords.Remove(keyword); }
+        public static bool IsKeywordEnabled(string keyword) { return globalKeywords.Contains(keyword); }
+    }
+
+    public class Material : Object
+    {
+        [Serializable]
+        internal class Property
+        {
+            public string name;
+            public Color color;
+            public float number;
+            public Vector4 vector;
+            public Texture texture;
+            public Vector2 offset;
+            public Property Copy() { return (Property)MemberwiseClone(); }
+        }
+
+        [SerializeField] private Shader _shader;
+        [SerializeField] private List<Property> _properties = new List<Property>();
+
+        public Material(Shader shader)
+        {
+            if (shader == null) throw new ArgumentNullException("shader");
+            _shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            if (source == null) throw new ArgumentNullException("source");
+            _shader = source._shader;
+            name = source.name;
+            CopyPropertiesFromMaterial(source);
+        }
+
+        public Shader shader { get { return _shader; } set { if (value != null) _shader = value; } }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+
+        // Shaders here have one pass; SetPass only checks the index.
+        public int passCount { get { return 1; } }
+        public bool SetPass(int pass) { return pass >= 0 && pass < passCount; }
+
+        public bool HasProperty(string name) { return _shader.declared.Contains(name) || Find(name) != null; }
+
+        public void SetColor(string name, Color value) { Get(name).color = value; }
+        public Color GetColor(string name) { var p = Read(name, "color"); return p != null ? p.color : _shader.declared.Contains(name) ? Color.white : Color.clear; }
+
+        public void SetFloat(string name, float value) { Get(name).number = value; }
+        public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
+        public float GetFloat(string name) { var p = Read(name, "float"); return p == null ? 0f : p.number; }
+        public float GetFloat(int nameID) { return GetFloat(Shader.IDToName(nameID)); }
+
+        public void SetVector(string name, Vector4 value) { Get(name).vector = value; }
+        public Vector4 GetVector(string name) { var p = Read(name, "vector"); return p == null ? Vector4.zero : p.vector; }
+
+        public void SetTexture(string name, Texture value) { Get(name).texture = value; }
+        public Texture GetTexture(string name) { var p = Read(name, "texture"); return p == null ? null : p.texture; }
+
+        public void SetTextureOffset(string name, Vector2 value) { Get(name).offset = value; }
+        public Vector2 GetTextureOffset(string name) { var p = Read(name, "texture"); return p == null ? Vector2.zero : p.offset; }
+
+        public void CopyPropertiesFromMaterial(Material mat)
+        {
+            if (mat == null) throw new ArgumentNullException("mat");
+            _properties = mat._properties.Select(p => p.Copy()).ToList();
+        }
+
+        private Property Find(string name) { return _properties.FirstOrDefault(p => p.name == name); }
+
+        private Property Get(string name)
+        {
+            var p = Find(name);
+            if (p == null) _properties.Add(p = new Property { name = name });
+            return p;
+        }
+
+        // A property the shader declares but no one set reads as the shader's default (white, 0, none); one it lacks is an error, as in the engine.
+        private Property Read(string name, string kind)
+        {
+            var p = Find(name);
+            if (p == null && !_shader.declared.Contains(name))
+                Debug.LogError("Material '" + this.name + "' with Shader '" + _shader.name + "' doesn't have a " + kind + " property '" + name + "'");
+            return p;
+        }
+    }
+}

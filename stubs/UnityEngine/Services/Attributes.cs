@@ -1,0 +1,28 @@
+// Stand-in for the engine attributes and namespaces the code names but that change nothing here: HelpURL, FormerlySerializedAs, UnityEngine.Assertions.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class HelpURLAttribute : Attribute
+    {
+        public HelpURLAttribute(string url) { URL = url; }
+        public string URL { get; private set; }
+    }
+}
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+        public string oldName { get; private set; }
+    }
+}
+
+namespace UnityEngine.Assertions
+{
+    /// <summary>The code imports this namespace but calls no assertion.</summary>
+    public static class Assert { }
+}

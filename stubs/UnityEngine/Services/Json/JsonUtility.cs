@@ -1,0 +1,146 @@
+// Stand-in for UnityEngine.JsonUtility: Unity's JSON rules (public and [SerializeField] fields of [Serializable] types, lists, arrays, enums as numbers) on Newtonsoft.Json; the settings assets made with FullInspector also get their dictionaries, other classes and [SerializeField] properties.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        private static readonly JsonSerializerSettings unityRules = Settings(false), fullInspectorRules = Settings(true);
+
+        public static string ToJson(object obj) { return ToJson(obj, false); }
+
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            var text = new StringWriter(CultureInfo.InvariantCulture);
+            using (var writer = new JsonTextWriter(text) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 })
+                JsonSerializer.Create(RulesFor(obj.GetType())).Serialize(writer, obj);
+            return text.ToString();
+        }
+
+        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
+
+        public static object FromJson(string json, Type type)
+        {
+            if (string.IsNullOrEmpty(json)) return null;
+            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
+            try { return JsonConvert.DeserializeObject(json, type, RulesFor(type)); }
+            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
+        }
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
+            if (string.IsNullOrEmpty(json)) return;
+            try { JsonConvert.PopulateObject(json, objectToOverwrite, RulesFor(objectToOverwrite.GetType())); }
+            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
+        }
+
+        private static JsonSerializerSettings RulesFor(Type type)
+        {
+            for (var t = type; t != null; t = t.BaseType) if (t.Namespace == "FullInspector") return fullInspectorRules;
+            return unityRules;
+        }
+
+        private static JsonSerializerSettings Settings(bool fullInspector)
+        {
+            return new JsonSerializerSettings
+            {
+                ContractResolver = new Rules(fullInspector),
+                ObjectCreationHandling = ObjectCreationHandling.Replace,
+                ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                DateParseHandling = DateParseHandling.None,
+                Culture = CultureInfo.InvariantCulture,
+            };
+        }
+
+        /// <summary>Which members are written and read: fields (base class first) that are public or [SerializeField], not static, readonly or [NonSerialized], of a serializable type.</summary>
+        private sealed class Rules : DefaultContractResolver
+        {
+            private readonly bool fullInspector;
+
+            public Rules(bool fullInspector) { this.fullInspector = fullInspector; }
+
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var chain = new List<Type>();
+                for (var t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType) chain.Insert(0, t);
+                var members = new List<MemberInfo>();
+                var names = new HashSet<string>();
+                const BindingFlags declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                foreach (var t in chain)
+                {
+                    foreach (var f in t.GetFields(declared))
+                        if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType, true) && names.Add(f.Name))
+                            members.Add(f);
+                    if (!fullInspector) continue;
+                    foreach (var p in t.GetProperties(declared))
+                        if (p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && p.IsDefined(typeof(SerializeField), true) && Serializable(p.PropertyType, true) && names.Add(p.Name))
+                            members.Add(p);
+                }
+                return members;
+            }
+
+            private bool Serializable(Type t, bool collections)
+            {
+                if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
+                if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.IsPointer) return false;
+                if (t.IsArray) return t.GetArrayRank() == 1 && (collections || fullInspector) && Serializable(t.GetElementType(), false);
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return (collections || fullInspector) && Serializable(t.GetGenericArguments()[0], false);
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>)) return fullInspector && t.GetGenericArguments().All(a => Serializable(a, true));
+                if (typeof(IEnumerable).IsAssignableFrom(t)) return false;
+                if (t.IsValueType && t.Namespace == "UnityEngine") return true;
+                return fullInspector || t.IsDefined(typeof(SerializableAttribute), false);
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.PropertyName = member.Name;
+                property.Readable = property.Writable = true;
+                property.Ignored = false;
+                if (property.PropertyType == typeof(string) || property.PropertyType.IsArray || typeof(IList).IsAssignableFrom(property.PropertyType))
+                    property.ValueProvider = new EmptyForNull(property.ValueProvider, property.PropertyType);
+                return property;
+            }
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (objectType.IsValueType || objectType.IsAbstract || objectType.IsInterface) return contract;
+                var constructor = objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                contract.DefaultCreator = constructor != null ? (Func<object>)(() => constructor.Invoke(null)) : () => RuntimeHelpers.GetUninitializedObject(objectType);
+                contract.DefaultCreatorNonPublic = false;
+                return contract;
+            }
+        }
+
+        /// <summary>Unity writes a null string as "" and a null array or list as [].</summary>
+        private sealed class EmptyForNull : IValueProvider
+        {
+            private readonly IValueProvider inner;
+            private readonly Type type;
+
+            public EmptyForNull(IValueProvider inner, Type type) { this.inner = inner; this.type = type; }
+
+            public void SetValue(object target, object value) { inner.SetValue(target, value); }
+
+            public object GetValue(object target)
+            {
+                var value = inner.GetValue(target);
+                if (value != null) return value;
+                if (type == typeof(string)) return "";
+                return type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type);
+            }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for UnityEngine.Canvas and CanvasRenderer: the canvas's render mode, camera and scale; the renderer keeps the mesh, materials and texture its graphic hands it, nothing is drawn.
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    [RequireComponent(typeof(RectTransform))]
+    public sealed partial class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+        public Camera worldCamera { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+    }
+
+    public sealed partial class CanvasRenderer : Component
+    {
+        private Material[] m_Materials = new Material[0];
+        private Mesh m_Mesh;
+        private Texture m_Texture;
+
+        public int materialCount
+        {
+            get { return m_Materials.Length; }
+            set { System.Array.Resize(ref m_Materials, Mathf.Max(0, value)); }
+        }
+
+        public void SetMaterial(Material material, int index) { if (index >= 0 && index < m_Materials.Length) m_Materials[index] = material; }
+        public Material GetMaterial(int index = 0) { return index >= 0 && index < m_Materials.Length ? m_Materials[index] : null; }
+        public void SetTexture(Texture texture) { m_Texture = texture; }
+        public void SetMesh(Mesh mesh) { m_Mesh = mesh; }
+        public Mesh GetMesh() { return m_Mesh; }
+
+        /// <summary>Drops the mesh, materials and texture, as when the graphic is disabled.</summary>
+        public void Clear()
+        {
+            m_Mesh = null;
+            m_Materials = new Material[0];
+            m_Texture = null;
+        }
+    }
+}
