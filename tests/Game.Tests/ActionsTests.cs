@@ -1,0 +1,66 @@
+using System.IO;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Xunit;
+
+public class ActionsTests
+{
+    public ActionsTests()
+    {
+        EngineHost.Reset();
+    }
+
+    [Fact]
+    public void FsmLoopsWithTheCounterActionThenMovesByTime()
+    {
+        var pm = new GameObject("Hand").AddComponent<PlayMakerFSM>();
+        var index = pm.FsmVariables.Add(new FsmInt("index"));
+        pm.Fsm.AddState("Count", new RZ_FOR { To = 3, Index = index, loop = FsmEvent.GetFsmEvent("loop"), exit = FsmEvent.GetFsmEvent("exit"), ResetIndexOnExit = false })
+            .AddTransition("loop", "Again").AddTransition("exit", "Move");
+        pm.Fsm.AddState("Again", new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Count");
+        pm.Fsm.AddState("Move", new MoveToPositionByTime { gameObject = new FsmOwnerDefault(), Xpos = 5f, time = 1f, FinishEv = FsmEvent.GetFsmEvent("done") })
+            .AddTransition("done", "Done");
+        pm.Fsm.AddState("Done");
+
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal("Move", pm.Fsm.ActiveStateName);
+        Assert.Equal(2, index.Value);
+        Assert.InRange(pm.transform.position.x, 0.1f, 4.9f);
+
+        EngineHost.RunSeconds(1f);
+        Assert.Equal("Done", pm.Fsm.ActiveStateName);
+        Assert.Equal(5f, pm.transform.position.x);
+    }
+
+    [Fact]
+    public void TapOnAColliderReachesTheGamesTouchReceiver()
+    {
+        Resources.root = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(Resources.root, "Sounds"));
+        File.WriteAllBytes(Path.Combine(Resources.root, "Sounds", "pop.wav"), new byte[0]);
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+
+        var cracker = new GameObject("Cracker");
+        cracker.AddComponent<BoxCollider>();
+        var exploser = cracker.AddComponent<RZ_FirecrackerExploser>();
+        exploser.soundName = "pop";
+        exploser.volume = 1f;
+        var speed = cracker.AddComponent<PlayMakerFSM>().FsmVariables.Add(new FsmFloat("yspd"));
+        InputMT.Run();
+        EngineHost.RunFrame();
+
+        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), true);
+        EngineHost.RunFrames(2);
+        Assert.Equal(400f, speed.Value);
+        Assert.Null(cracker.GetComponent<Collider>());
+        var sound = camera.transform.Find("Audio:pop");
+        Assert.NotNull(sound);
+        Assert.True(sound.GetComponent<AudioSource>().isPlaying);
+
+        EngineHost.RunSeconds(1.2f);
+        Assert.True(sound == null);
+    }
+}
