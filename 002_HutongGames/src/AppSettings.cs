@@ -7,6 +7,7 @@ using RENNOVIA.Services.CrossPromotion;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public class AppSettings : FullInspector.BaseScriptableObject<FullInspector.FullSerializerSerializer> {
     [InspectorOrder(1)]

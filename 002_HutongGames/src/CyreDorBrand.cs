@@ -1,5 +1,5 @@
 /*
- * Brand ids start at 1 and PUBLISHER is 6, so no member is 0, 4 or 5.
+ * Brand ids start at 1 and PUBLISHER is 6, so no member is 0 or 5.
  */
 using System;
 
@@ -9,5 +9,6 @@ public enum CyreDorBrand
 	MAGE = 1,
 	BELDERO,
 	TALNETOR,
+	WOOOW,
 	PUBLISHER = 6
 }

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 
 using RENNOVIA.Services.IAP;
+using RENNOVIA.Services.Monetisation;
 
 public class InAppProducts : BaseScriptableObject<FullSerializerSerializer>
 {

@@ -10,7 +10,7 @@ namespace HutongGames.PlayMaker
 
         private FsmEvent(string name) { Name = name ?? ""; }
 
-        public string Name { get; private set; }
+        public string Name { get; set; }
 
         public static FsmEvent Finished { get { return GetFsmEvent("FINISHED"); } }
 

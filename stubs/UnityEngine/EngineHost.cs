@@ -98,6 +98,7 @@ namespace UnityEngine
             foreach (var b in Behaviours()) RunInvocations(b);
             foreach (var b in Behaviours()) RunCoroutines(b, false);
             foreach (var b in Behaviours().Where(b => b.started)) if (b.isActiveAndEnabled) Send(b, "LateUpdate");
+            foreach (var b in Behaviours().Where(b => b.started)) if (b.isActiveAndEnabled) Send(b, "OnGUI");
             foreach (var b in Behaviours()) RunCoroutines(b, true);
             foreach (var d in pendingDestroys.Where(d => d.Value <= Time.timeAsDouble + 1e-6).ToArray())
             {

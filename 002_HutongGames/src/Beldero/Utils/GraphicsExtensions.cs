@@ -23,7 +23,7 @@ namespace Beldero.Utils
 		{
 			if (pixmap._AspectSizeSame(ref w_new, ref h_new, keep_aspect))
 			{
-				pixmap.Copy();
+				return pixmap.Copy();
 			}
 			MagicKernel.CalcKernels(pixmap.w, pixmap.h, w_new, h_new);
 			var pix = new Pixmap<Color>(w_new, h_new);
@@ -228,7 +228,7 @@ namespace Beldero.Utils
 		{
 			if (pixmap._AspectSizeSame(ref w_new, ref h_new, keep_aspect))
 			{
-				pixmap.Copy();
+				return pixmap.Copy();
 			}
 			MagicKernel.CalcKernels(pixmap.w, pixmap.h, w_new, h_new);
 			var pix = new Pixmap<Color32>(w_new, h_new);

@@ -19,6 +19,7 @@ namespace RENNOVIA.FileStorage
         {
             Default = 0,
             SHELL = 1,
+            release = 2,
             AUDIO_LOADER = 5,
             CROSS_PROMO = 6,
         }
@@ -114,7 +115,7 @@ namespace RENNOVIA.FileStorage
         }
 
         public static void GetAssetBundle(LoadSet loadSet, System.Action<RestClient.IRestResponse<AssetBundle>> callback
-            , string resourcePath, Hash128 hash, uint crc)
+            , string resourcePath, Hash128 hash, uint crc = 0)
         {
             Debug.Log("FileLoader:" + "GetAssetBundle() " + "LoadSet: " + loadSet.ToString()
                 + "; Path: " + resourcePath + "; Hash: " + hash + "; CRC: " + crc);

@@ -5,6 +5,7 @@ using I2.Loc;
 using System;
 using System.Collections.Generic;
 using UnityEngine.Analytics;
+using Debug = UnityEngine.Debug;
 
 namespace HutongGames.PlayMaker.Actions
 {

@@ -13,7 +13,8 @@ namespace RENNOVIA.Services.CrossPromotion
 		public enum BoundsType
 		{
 			Collider,
-			Visual // By sprites.
+			Visual, // By sprites.
+			Touch
 		}
 
 		#endregion

@@ -80,7 +80,7 @@ namespace RENNOVIA.Services.CrossPromotion
 
 		//---- Bool.
 
-		public static bool GetBool(string key, bool defaultValue, bool logResult = false)
+		public static bool GetBool(string key, bool defaultValue = false, bool logResult = false)
 		{
 			int intValue   = ConvertBoolToInt(defaultValue);
 			_localPrefs.GetInt(key, ref intValue);
@@ -107,7 +107,7 @@ namespace RENNOVIA.Services.CrossPromotion
 
 		//---- String.
 
-		public static string GetString(string key, string defaultValue, bool logResult = false)
+		public static string GetString(string key, string defaultValue = "", bool logResult = false)
 		{
 			var value = defaultValue;
 			// A null entry counts as missing and yields the default.

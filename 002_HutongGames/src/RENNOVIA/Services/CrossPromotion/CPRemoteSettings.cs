@@ -285,6 +285,34 @@ namespace RENNOVIA.Services.CrossPromotion
 			return false;
 		}
 
+		/// <summary>
+		/// One number ("0.5") or a range of two ("1-3"); ',' and '=' already separate the pairs of the remote string.
+		/// </summary>
+		public static bool TryParseInterval(string value, ref FloatInterval result)
+		{
+			if (string.IsNullOrEmpty(value))
+			{
+				return false;
+			}
+
+			var bounds = value.Split('-');
+			var culture = System.Globalization.CultureInfo.InvariantCulture;
+			float min, max;
+			if (bounds.Length == 1 && float.TryParse(bounds[0], System.Globalization.NumberStyles.Float, culture, out min))
+			{
+				result = new FloatInterval(min);
+				return true;
+			}
+			if (bounds.Length == 2 && float.TryParse(bounds[0], System.Globalization.NumberStyles.Float, culture, out min)
+				&& float.TryParse(bounds[1], System.Globalization.NumberStyles.Float, culture, out max))
+			{
+				result = new FloatInterval(min, max);
+				return true;
+			}
+
+			return false;
+		}
+
 		#endregion
 		//--------------------------------
 		#region Private methods.

@@ -146,7 +146,7 @@ namespace RENNOVIA.Services.CrossPromotion
 				string responceError = CrossStorageUtils.ParseErrorFromServerResponce (response.StatusCode, response.ErrorMessage);
 				LogError ("received server responce with error. Responce error status = ", responceError, ". Url = ", response.Url);
 				// A 404 ends loading with no retry; any other error waits and requests again.
-				BundleDownloadFailed (storageType, responceError, response.StatusCode != RESTClient.HttpStatusCode.NOT_FOUND);
+				BundleDownloadFailed (storageType, responceError, response.StatusCode != System.Net.HttpStatusCode.NotFound);
 			}
 			else {
 				AssetBundle bundle = (AssetBundle)response.Data;

@@ -6,6 +6,7 @@ namespace RENNOVIA.Services.CrossPromotion
 	public enum IconAnimationControlType
 	{
 		Auto,
-		ManualBckg
+		ManualBckg,
+		CustomManual
 	}
 }

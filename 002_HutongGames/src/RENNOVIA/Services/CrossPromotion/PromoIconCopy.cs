@@ -405,7 +405,7 @@ namespace RENNOVIA.Services.CrossPromotion
 			}
 			// Animation restarts on enable only for moving icons; for others the LateUpdate
 			// visibility test decides.
-			if (_enableAnimationByVisibility && !_isVisibleForAnimation && _movementType == IconMovementType.Move)
+			if (_enableAnimationByVisibility && !_isVisibleForAnimation && _movementType == IconMovementType.Dynamic)
 			{
 				SetAnimationState(true);
 			}

@@ -7,6 +7,7 @@ using RENNOVIA.Services.Analytics;
 using RENNOVIA.FileStorage;
 
 using RestResponse = RESTClient.RestResponse;
+using Debug = UnityEngine.Debug;
 
 namespace RENNOVIA.Services.Monetisation
 {

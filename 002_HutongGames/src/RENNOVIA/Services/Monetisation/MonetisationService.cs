@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 
 using UnityEngine;
 
 using RENNOVIA.FileStorage;
 
 using RENNOVIA.Services.Analytics;
+using Debug = UnityEngine.Debug;
 
 namespace RENNOVIA.Services.Monetisation
 {
