@@ -21,7 +21,7 @@ namespace HutongGames.PlayMaker
         private static void Fields(object source, object target, Fsm fsm, Func<Object, Object> map)
         {
             foreach (var f in source.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-                if (!f.IsInitOnly && !f.IsNotSerialized) f.SetValue(target, Value(f.GetValue(source), f.FieldType, fsm, map));
+                if (!f.IsInitOnly && !f.IsDefined(typeof(System.NonSerializedAttribute), false)) f.SetValue(target, Value(f.GetValue(source), f.FieldType, fsm, map));
         }
 
         private static object Value(object value, Type type, Fsm fsm, Func<Object, Object> map)

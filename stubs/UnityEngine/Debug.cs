@@ -7,7 +7,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
+        /// <summary>Stand-in: false, as in a release player, unless the host sets it.</summary>
+        public static bool isDebugBuild { get; set; }
 
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }

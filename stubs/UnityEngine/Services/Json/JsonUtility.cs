@@ -80,7 +80,7 @@ namespace UnityEngine
                 foreach (var t in chain)
                 {
                     foreach (var f in t.GetFields(declared))
-                        if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType, true) && names.Add(f.Name))
+                        if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType, true) && names.Add(f.Name))
                             members.Add(f);
                     if (!fullInspector) continue;
                     foreach (var p in t.GetProperties(declared))
