@@ -26,7 +26,7 @@ namespace UnityEngine
         }
 
         public static string deviceModel { get { return "PC"; } }
-        public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+        public static string operatingSystem { get { return Application.platform == RuntimePlatform.Android ? "Android OS 9 / API-28 (" + RuntimeInformation.OSDescription + ")" : RuntimeInformation.OSDescription; } }
         public static string processorType { get { return RuntimeInformation.ProcessArchitecture.ToString(); } }
         public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
         public static string graphicsDeviceName { get { return "Null Device"; } }
