@@ -145,11 +145,11 @@ public class AnchorWidgetRZ : BaseBehavior
 		Vector3 workOffset = transform.position;
 		Vector3 delta = Vector3.zero;
 
-		AnchorWidget aw = null;
+		AnchorWidgetRZ aw = null;
 		Renderer rend = GetComponent<Renderer>();
 		Renderer rendRelative = null;
 		if (relativeWidget) {
-			 aw = relativeWidget.GetComponent<AnchorWidget>();
+			 aw = relativeWidget.GetComponent<AnchorWidgetRZ>();
 			if (aw) {
 				// The related widget is placed first, so this widget's position uses its final
 				// spot.

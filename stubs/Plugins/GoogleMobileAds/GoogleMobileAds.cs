@@ -79,22 +79,18 @@ namespace GoogleMobileAds.Api
         public double Amount { get; set; }
     }
 
-    public class InterstitialAd
+    /// <summary>Stand-in only: what both ad kinds share (loading and the load events).</summary>
+    public abstract class FullScreenAd
     {
-        private readonly string adUnitId;
-        private bool loaded;
+        protected bool loaded;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdClosed;
-
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
         /// <summary>The last request this ad was loaded with.</summary>
         public AdRequest LastRequest { get; private set; }
 
-        public void LoadAd(AdRequest request)
+        protected void Load(AdRequest request, string adUnitId)
         {
             LastRequest = request;
             MobileAds.Load(adUnitId,
@@ -103,6 +99,18 @@ namespace GoogleMobileAds.Api
         }
 
         public bool IsLoaded() { return loaded; }
+    }
+
+    public class InterstitialAd : FullScreenAd
+    {
+        private readonly string adUnitId;
+
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+
+        public void LoadAd(AdRequest request) { Load(request, adUnitId); }
 
         public void Show()
         {
@@ -114,13 +122,10 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class RewardBasedVideoAd
+    public class RewardBasedVideoAd : FullScreenAd
     {
         private static RewardBasedVideoAd instance;
-        private bool loaded;
 
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
@@ -133,17 +138,7 @@ namespace GoogleMobileAds.Api
 
         public static RewardBasedVideoAd Instance { get { return instance ?? (instance = new RewardBasedVideoAd()); } }
 
-        public AdRequest LastRequest { get; private set; }
-
-        public void LoadAd(AdRequest request, string adUnitId)
-        {
-            LastRequest = request;
-            MobileAds.Load(adUnitId,
-                () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
-                message => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = message }));
-        }
-
-        public bool IsLoaded() { return loaded; }
+        public void LoadAd(AdRequest request, string adUnitId) { Load(request, adUnitId); }
 
         public void Show()
         {
