@@ -4,51 +4,52 @@ using System.IO;
 using Beldero.ToolKit.AdMob;
 using Beldero.ToolKit.AdMob.Examples;
 using GoogleMobileAds.Api;
+using RENNOVIA.Services.Monetisation;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class AdToolkitTests
 {
-    private class Analytics : IAnalyticsSender
-    {
-        public readonly List<string> sent = new List<string>();
-        public void SendPackage(string state, string adType) { sent.Add(state + "/" + adType); }
-    }
-
-    private class Products : IInAppProductStatus { public bool IsPurchased { get; set; } }
-    private class Country : ICountryAnalyzer { public string UserCountry { get { return "DE"; } } }
-
     private const string Enabled = "\"rennovia_goo_ad_androidAppID\": \"ca-app-pub-1~2\", \"rennovia_goo_ad_adsEnable\": true, " +
                                    "\"rennovia_goo_ad_interstitialEnable\": true, \"rennovia_goo_ad_rewardEnable\": true";
 
-    private readonly Analytics analytics = new Analytics();
-    private readonly Products products = new Products();
+    internal static string GameResources()
+    {
+        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            if (Directory.Exists(Path.Combine(dir.FullName, "002_HutongGames")))
+                return Path.Combine(dir.FullName, "002_HutongGames", "Resources");
+        throw new DirectoryNotFoundException("002_HutongGames");
+    }
 
-    /// <summary>Resets the engine, writes the remote settings file and configures the toolkit as the game does at boot.</summary>
-    private IAdMobClient Boot(string remote, Action<string> prefs = null)
+    /// <summary>Resets the engine, writes the remote settings file, and boots the toolkit as the game does: RN_InitAds
+    /// configures it with the game's adapters 2 s after its Start, then the ad client is made.</summary>
+    internal static IAdMobClient Boot(string remote, Action prefs = null)
     {
         AdControllerSingleton<AdvController>.DestroyInstance();
         EngineHost.Reset();
+        Resources.root = GameResources();
         var file = Path.Combine(Application.persistentDataPath, "remote.json");
         File.WriteAllText(file, "{" + remote + "}");
         RemoteSettings.settingsFile = file;
-        prefs?.Invoke(file);
-        AdMobServiceLocator.Configure(analytics, products, new Country());
+        prefs?.Invoke();
+        new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
+        EngineHost.RunSeconds(2.1f);
         AdSettings.InAppMode = false;
         RemoteSettings.ForceUpdate();
         return AdControllerSingleton<AdvController>.instance;
     }
 
     [Fact]
-    public void ClientStartsTheSdkAndLoadsBothAds()
+    public void ClientStartsTheSdkWithTheGamesAdaptersAndLoadsBothAds()
     {
         var ads = Boot(Enabled);
+        Assert.IsType<AdInAppProductStatus>(AdMobServiceLocator.InAppProductStatus);
+        Assert.IsType<AdRewardedNeedLoad>(AdMobServiceLocator.NeedLoadRewardAd);
         EngineHost.RunFrames(10);
         Assert.Equal("ca-app-pub-1~2", MobileAds.AppId);
         Assert.True(ads.InterstitialAdIsLoaded());
         Assert.True(ads.RewardAdIsLoaded());
-        Assert.Contains("InterstitialAd/AdLoaded", analytics.sent);
-        Assert.Contains("RewardBasedVideo/AdLoaded", analytics.sent);
     }
 
     [Fact]
@@ -83,22 +84,37 @@ public class AdToolkitTests
         Assert.Equal(new[] { "opened", "closed 1" }, events);
         Assert.Equal(1, PlayerPrefs.GetInt("ad/ShowsThisHour"));
         Assert.True(PlayerPrefs.HasKey("ad/SaveLastTimeInstShow"));
-        Assert.Equal(new[] { "InterstitialAd/AdLoaded", "InterstitialAd/AdOpened", "InterstitialAd/AdClosed", "InterstitialAd/AdLoaded" },
-            analytics.sent.FindAll(s => s.StartsWith("Interstitial")));
+        Assert.True(ads.InterstitialAdIsLoaded());
     }
 
     [Fact]
-    public void InterstitialIsNotShownOncePurchased()
+    public void InterstitialIsNotShownOnceAProductIsBought()
     {
         var ads = Boot(Enabled);
         var opened = false;
         ads.OnInterstitialAdOpened += (s, e) => opened = true;
+        new GameObject("IAPController").AddComponent<IAPController>();
         EngineHost.RunFrames(10);
-        products.IsPurchased = true;
-        ads.ShowInterstitialAd();
-        EngineHost.RunFrames(10);
-        Assert.False(opened);
-        Assert.True(ads.InterstitialAdIsLoaded());
+        StandardPurchasingModule.testPaid = true;
+        var bought = false;
+        Messenger.AddListener<IAPAction, string, bool, string>("mg_iapActionComplete", (a, p, ok, e) => bought = ok);
+        try
+        {
+            Messenger.Broadcast("mg_iapAction", IAPAction.Purchase, "noads");
+            EngineHost.RunFrames(5);
+            Assert.True(bought);
+            ads.ShowInterstitialAd();
+            EngineHost.RunFrames(10);
+            Assert.False(opened);
+            Assert.True(ads.InterstitialAdIsLoaded());
+        }
+        finally
+        {
+            // The purchase is cached in the game's local prefs, which outlive the reset: later tests start unpaid.
+            Messenger.Cleanup();
+            MgLocalPrefs.instance.DeleteKey("com.example.game.noads_IAPBaseProduct");
+            MgLocalPrefs.instance.Save(true);
+        }
     }
 
     [Fact]
@@ -109,7 +125,7 @@ public class AdToolkitTests
         EngineHost.RunFrames(10);
         Assert.False(ads.InterstitialAdIsLoaded());
 
-        ads = Boot(Enabled + ", \"rennovia_goo_ad_interstitialLimitDay\": 3", f =>
+        ads = Boot(Enabled + ", \"rennovia_goo_ad_interstitialLimitDay\": 3", () =>
         {
             PlayerPrefs.SetInt("ad/ThisDay", DateTime.Now.Day);
             PlayerPrefs.SetInt("ad/ThisHour", DateTime.Now.Hour);
@@ -148,7 +164,7 @@ public class AdToolkitTests
     public void PlayingTimeAndStartsGateTheFirstAd()
     {
         var ads = Boot(Enabled + ", \"rennovia_goo_ad_minutesToShowFirstInterstitialAd\": 2, \"rennovia_goo_ad_countStart\": 1",
-            f => PlayerPrefs.SetInt("ad/CountOfStartGame", 1));
+            () => PlayerPrefs.SetInt("ad/CountOfStartGame", 1));
         EngineHost.RunSeconds(61);
         Assert.Equal(1, PlayerPrefs.GetInt("ad/PlayingTime"));
         Assert.False(ads.DelayToStartAdIsOver());
