@@ -33,7 +33,8 @@ namespace UnityEngine
         /// <summary>Destroys the scene and clears time, PlayerPrefs and remote settings.</summary>
         public static void Reset()
         {
-            foreach (var go in Roots().ToArray()) DestroyNow(go);
+            // Objects that OnDestroy handlers create meanwhile (a singleton asked for again) go too.
+            for (var roots = Roots(); roots.Count > 0; roots = Roots()) foreach (var go in roots) DestroyNow(go);
             foreach (var asset in assets.ToArray()) DestroyNow(asset);
             gameObjects.Clear();
             assets.Clear();
