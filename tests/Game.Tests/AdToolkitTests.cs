@@ -11,7 +11,7 @@ using Xunit;
 
 public class AdToolkitTests
 {
-    private const string Enabled = "\"rennovia_goo_ad_androidAppID\": \"ca-app-pub-1~2\", \"rennovia_goo_ad_adsEnable\": true, " +
+    internal const string Enabled = "\"rennovia_goo_ad_androidAppID\": \"ca-app-pub-1~2\", \"rennovia_goo_ad_adsEnable\": true, " +
                                    "\"rennovia_goo_ad_interstitialEnable\": true, \"rennovia_goo_ad_rewardEnable\": true";
 
     internal static string GameResources()

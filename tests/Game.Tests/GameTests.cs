@@ -1,0 +1,306 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using RENNOVIA.Services.Monetisation;
+using UnityEngine;
+using UnityEngine.Analytics;
+using Xunit;
+
+public class GameTests
+{
+    private readonly Camera camera;
+
+    public GameTests()
+    {
+        EngineHost.Reset();
+        Messenger.Cleanup();
+        Resources.root = AdToolkitTests.GameResources();
+        RemoteSettings.settingsFile = null;
+        camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        InputMT.Run();
+    }
+
+    private static void Remote(string json)
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "remote.json");
+        File.WriteAllText(file, "{" + json + "}");
+        RemoteSettings.settingsFile = file;
+    }
+
+    /// <summary>A copy of the game's Resources with empty files added (a texture or clip each), for the jobs that load art by name.</summary>
+    private static string ResourcesWith(params string[] files)
+    {
+        var root = Directory.CreateTempSubdirectory().FullName;
+        var game = AdToolkitTests.GameResources();
+        foreach (var f in Directory.GetFiles(game, "*", SearchOption.AllDirectories).Select(f => Path.GetRelativePath(game, f)).Concat(files))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, f)));
+            if (File.Exists(Path.Combine(game, f))) File.Copy(Path.Combine(game, f), Path.Combine(root, f));
+            else File.WriteAllBytes(Path.Combine(root, f), new byte[0]);
+        }
+        return root;
+    }
+
+    /// <summary>An FSM waiting in "Wait" that moves to a state named like each global event it is given.</summary>
+    private static PlayMakerFSM Flow(params string[] events)
+    {
+        var flow = new GameObject("Flow").AddComponent<PlayMakerFSM>();
+        flow.Fsm.AddState("Wait");
+        foreach (var e in events)
+        {
+            flow.Fsm.AddState(e);
+            flow.Fsm.AddGlobalTransition(e, e);
+        }
+        return flow;
+    }
+
+    /// <summary>The screen point over world (x, 0): the camera is orthographic, 5 units high each side of the middle.</summary>
+    private static Vector3 At(float x) { return new Vector3(Screen.width / 2f + x * Screen.height / 10f, Screen.height / 2f, 0); }
+
+    private static void Tap(Vector3 at)
+    {
+        Input.SetMouse(at, true);
+        EngineHost.RunFrame();
+        Input.SetMouse(at, false);
+        EngineHost.RunFrames(2);
+    }
+
+    /// <summary>Fingers on the screen for a frame (none: all lifted); the mouse follows the first, as Unity simulates it from touches.</summary>
+    private static void Fingers(params Vector3[] at)
+    {
+        Input.SetTouches(at.Select((p, i) => new Touch { fingerId = i, position = p }).ToArray());
+        if (at.Length > 0) Input.SetMouse(at[0], false);
+        EngineHost.RunFrame();
+    }
+
+    private static T Button<T>(float x, Transform parent = null) where T : ButtonWidget
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.transform.SetParent(parent, false);
+        go.transform.position = new Vector3(x, 0, 0);
+        go.AddComponent<BoxCollider>();
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>The UI view prefab "UI/infoUIView" with its close button 3 units right of the middle; the parental gate prefab.</summary>
+    private static GameObject UIContainerAndPrefabs()
+    {
+        var view = new GameObject("infoUIView");
+        view.SetActive(false);
+        Button<CloseUIView>(3, view.transform).UIViewMode = CyreDorUIViewMode.InfoView;
+        Resources.RegisterPrefab("UI/infoUIView", view);
+        var gate = new GameObject("ParentalGateUIView");
+        gate.SetActive(false);
+        gate.AddComponent<BoxCollider>();
+        gate.AddComponent<ParentalGateController>();
+        Resources.RegisterPrefab("UI/ParentalGateUIView", gate);
+        return new GameObject("UIContainer");
+    }
+
+    /// <summary>An OpenUIView button for the info view, 3 units left of the middle, tapped: the gate (if any) is up after its wobble.</summary>
+    private static void TapOpenUIView(bool parentalGate)
+    {
+        var open = Button<OpenUIView>(-3);
+        open.modeUIView = CyreDorUIViewMode.InfoView;
+        open.widgetSettings.parentalGate = parentalGate;
+        Tap(At(-3));
+        EngineHost.RunSeconds(0.4f);
+    }
+
+    [Fact]
+    public void BootCopiesTheRemoteSettingsIntoPlayerPrefsWithDefaultsForAbsentKeys()
+    {
+        Remote("\"discount\": \"30%\", \"loopCountStartSystem\": 2, \"enableRTAParentalGate\": 1, \"bannerBackBtcClickToShow\": 0, \"playingTimeShowIAPBanner\": 1.5");
+        new GameObject("AN_GetRemoteSettings").AddComponent<AN_GetRemoteSettings>();
+        EngineHost.RunFrame();
+        Assert.Equal("30%", PlayerPrefs.GetString("FunnyFoods/Discount"));
+        Assert.Equal(2, PlayerPrefs.GetInt("FunnyFoods/RTA_FIRST_VIEV"));
+        Assert.Equal(1, PlayerPrefs.GetInt("FunnyFoods/RTA_PARENTAL_GATE_ENABLE"));
+        Assert.Equal(1.5f, PlayerPrefs.GetFloat("playingTime"));
+        Assert.Equal(3, PlayerPrefs.GetInt("FunnyFoods/IAP_Cross_time"));
+        Assert.Equal(0, PlayerPrefs.GetInt("FunnyFoods/IAP_Cross_btnBackCnt"));
+    }
+
+    [Fact]
+    public void LicenceCheckWithTheAndroidKeyRefusesAndTheGameQuitsWithAnAnalyticsEvent()
+    {
+        new GameObject("ES_InitNBO").AddComponent<ES_InitNBO>();
+        EngineHost.RunFrames(3);
+        Assert.True(EngineHost.QuitRequested);
+        Assert.Equal("NOT_LICENSED", Analytics.events.Single(e => e.name == "rennovia_all_lvl_error").parameters["value"]);
+    }
+
+    [Fact]
+    public void LanguageChangeIsAnnouncedAndTexturesFollowIt()
+    {
+        Resources.root = ResourcesWith("UI/Textures/title_en.png", "UI/Textures/title_ru.png", "UI/Textures/title_uni.png");
+        var title = new GameObject("title");
+        var renderer = title.AddComponent<MeshRenderer>();
+        renderer.material = new Material(Shader.Find("Unlit/Texture"));
+        title.AddComponent<TextureLangSwitcher>();
+        Assert.Equal("title_en", renderer.material.mainTexture.name);
+
+        var previous = new List<CyreDorUILang>();
+        AppState.instance.AppLanguageChanged += e => previous.Add(e.PreviousLanguage);
+        AppState.instance.currentLangStr = "ru";
+        Assert.Equal(CyreDorUILang.ru, AppState.instance.currentLang);
+        Assert.Equal("title_ru", renderer.material.mainTexture.name);
+        AppState.instance.currentLangStr = "de";
+        Assert.Equal("title_uni", renderer.material.mainTexture.name);
+        Assert.Equal(new[] { CyreDorUILang.en, CyreDorUILang.ru }, previous);
+    }
+
+    [Fact]
+    public void WowLogoStartsTheGameWhenItsAnimationEndsAndATapEndsItEarly()
+    {
+        var flow = Flow("FunnyFoods/Start");
+        var logo = new GameObject("WowLogo");
+        logo.SetActive(false);
+        var art = new GameObject("Art").AddComponent<MeshRenderer>();
+        art.transform.SetParent(logo.transform, false);
+        var animation = new RuntimeAnimatorController();
+        animation.AddState("Idle", 0f, true);
+        animation.AddState("Show", 3f);
+        animation.AddState("End", 1f, true);
+        animation.AddTransition("Idle", "Show", "Start");
+        animation.AddTransition("Show", "End");
+        animation.AddTransition("Show", "End", "Stop");
+        logo.AddComponent<Animator>().runtimeAnimatorController = animation;
+        var sound = logo.AddComponent<AudioSource>();
+        sound.clip = AudioClip.Create("WowLogo", 44100 * 3, 1, 44100, false);
+        logo.AddComponent<BoxCollider>();
+        logo.AddComponent<FFWowLogo>();
+        logo.SetActive(true);
+
+        EngineHost.RunSeconds(0.5f);
+        Assert.False(art.enabled);
+        EngineHost.RunSeconds(1f);
+        Assert.True(art.enabled);
+        Assert.True(sound.isPlaying);
+        Tap(At(0));
+        Assert.False(sound.isPlaying);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal("Wait", flow.Fsm.ActiveStateName);
+        EngineHost.RunSeconds(0.7f);
+        Assert.Equal("FunnyFoods/Start", flow.Fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void RewardedVideoMarksTheGameRewardedAndTellsTheFsms()
+    {
+        var ads = AdToolkitTests.Boot(AdToolkitTests.Enabled);
+        FsmVariables.GlobalVariables.Add(new FsmInt("Total/RewardedGame") { Value = 3 });
+        new GameObject("FFAdvController").AddComponent<FFAdvController>();
+        var flow = new GameObject("Flow").AddComponent<PlayMakerFSM>();
+        flow.Fsm.AddState("Wait");
+        flow.Fsm.AddState("Rewarded").AddTransition("Total/ClosedVideo", "Closed");
+        flow.Fsm.AddState("Closed");
+        flow.Fsm.AddGlobalTransition("Total/RewardedVideo", "Rewarded");
+        EngineHost.RunFrames(10);
+        ads.ShowRewardVideo();
+        EngineHost.RunFrames(10);
+        Assert.Equal("00010000000000000", PlayerPrefs.GetString("Total/RewardedGames"));
+        Assert.True(PlayerPrefs.HasKey("Total/RewardedTime3"));
+        Assert.Equal("Closed", flow.Fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void OpenUIViewPutsItsViewInTheContainerOnceAndTheViewsCloseButtonRemovesIt()
+    {
+        var container = UIContainerAndPrefabs();
+        TapOpenUIView(false);
+        var view = container.transform.Find("infoUIView(Clone)");
+        Assert.NotNull(view);
+        Assert.Equal(CyreDorUIViewMode.InfoView, AppState.instance.uiViewMode);
+        Tap(At(-3));
+        EngineHost.RunSeconds(0.4f);
+        Assert.Equal(1, container.transform.childCount);
+
+        Tap(At(3));
+        EngineHost.RunSeconds(0.4f);
+        Assert.True(view == null);
+        Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
+    }
+
+    [Fact]
+    public void BehindTheParentalGateTheViewOpensAfterATwoFingerSwipeDown()
+    {
+        var container = UIContainerAndPrefabs();
+        TapOpenUIView(true);
+        Assert.True(AppState.instance.isShowParentalGate);
+        Assert.Equal(0, container.transform.childCount);
+        EngineHost.RunFrame();
+        for (var y = 800; y >= 400; y -= 50) Fingers(new Vector3(900, y), new Vector3(1000, y));
+        Fingers();
+        EngineHost.RunFrame();
+        Assert.False(AppState.instance.isShowParentalGate);
+        Assert.Null(GameObject.Find("ParentalGateUIView(Clone)"));
+        Assert.Equal(1, container.transform.childCount);
+    }
+
+    [Fact]
+    public void ATapOnTheParentalGateRejectsItAndTheViewStaysClosed()
+    {
+        var container = UIContainerAndPrefabs();
+        var cancelled = CyreDorUIViewMode.None;
+        Messenger.AddListener<CyreDorUIViewMode>("CyreDorUIViewEvent.CancelCreateUIView", m => cancelled = m);
+        TapOpenUIView(true);
+        EngineHost.RunFrame();
+        Fingers(new Vector3(500, 500));
+        Fingers();
+        EngineHost.RunFrame();
+        Assert.Equal(CyreDorUIViewMode.InfoView, cancelled);
+        Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
+        Assert.Null(GameObject.Find("ParentalGateUIView(Clone)"));
+        Assert.Equal(0, container.transform.childCount);
+    }
+
+    [Fact]
+    public void ButtonsIgnoreAFingerOnAnotherButtonWhileATapIsInProgress()
+    {
+        var a = new GameObject("A");
+        var b = new GameObject("B");
+        Button<CloseUIView>(-3, a.transform);
+        Button<CloseUIView>(3, b.transform);
+        Fingers(At(-3), At(3));
+        Fingers();
+        EngineHost.RunSeconds(0.4f);
+        Assert.True(a == null);
+        Assert.False(b == null);
+        Tap(At(3));
+        EngineHost.RunSeconds(0.4f);
+        Assert.True(b == null);
+    }
+
+    [Fact]
+    public void StoreRestoreAndACloseWithoutTryingToBuyAreCountedInAnalytics()
+    {
+        new GameObject("IAPController").AddComponent<IAPController>();
+        new GameObject("CheckMessengerEventsIAP").AddComponent<CheckMessengerEventsIAP>();
+        EngineHost.RunFrames(3);
+        Messenger.Broadcast("mg_iapAction", IAPAction.Restore, string.Empty);
+        EngineHost.RunFrames(3);
+        Messenger.Broadcast("mg_iapUICommand", IAPAction.Close, string.Empty);
+        PlayerPrefs.SetInt("IAP/TryBuy", 1);
+        Messenger.Broadcast("mg_iapUICommand", IAPAction.Close, string.Empty);
+        Assert.Equal(new object[] { "restore", "touchClose" }, Analytics.events.Where(e => e.name == "app_goo_ia_clicks").Select(e => e.parameters["action"]));
+    }
+
+    [Fact]
+    public void SoundsAreFoundByNameInResourcesAndTheStateWaitsForTheirEnd()
+    {
+        Resources.root = ResourcesWith("Sounds/pop.wav");
+        var pm = new GameObject("Sounds").AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Play", new RM_PlaySoundByName { clipName = "pop", waitForEnd = true }).AddTransition("FINISHED", "Missing");
+        pm.Fsm.AddState("Missing", new PlayClipByName { clipName = "nothing", noClipEvent = FsmEvent.GetFsmEvent("none") }).AddTransition("none", "Done");
+        pm.Fsm.AddState("Done");
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal("Play", pm.Fsm.ActiveStateName);
+        Assert.True(camera.transform.Find("Audio:pop").GetComponent<AudioSource>().isPlaying);
+        EngineHost.RunSeconds(0.7f);
+        Assert.Equal("Done", pm.Fsm.ActiveStateName);
+    }
+}
