@@ -18,6 +18,7 @@ public class GameTests
         Messenger.Cleanup();
         Resources.root = AdToolkitTests.GameResources();
         RemoteSettings.settingsFile = null;
+        Application.systemLanguage = SystemLanguage.English;
         camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 0, -10);
         InputMT.Run();
@@ -151,6 +152,24 @@ public class GameTests
         AppState.instance.currentLangStr = "de";
         Assert.Equal("title_uni", renderer.material.mainTexture.name);
         Assert.Equal(new[] { CyreDorUILang.en, CyreDorUILang.ru }, previous);
+    }
+
+    [Fact]
+    public void StartLanguageIsTheSavedOneElseASupportedDeviceLanguageElseTheSettingsDefault()
+    {
+        string Start()
+        {
+            var lang = AppState.instance.currentLangStr;
+            AppState.Release();
+            EngineHost.RunFrame();
+            return lang;
+        }
+        Application.systemLanguage = SystemLanguage.German;
+        Assert.Equal("de", Start());
+        Application.systemLanguage = SystemLanguage.Korean;
+        Assert.Equal("en", Start());
+        PlayerPrefs.SetString("FF2/GameLang", "ru");
+        Assert.Equal("ru", Start());
     }
 
     [Fact]
@@ -302,5 +321,27 @@ public class GameTests
         Assert.True(camera.transform.Find("Audio:pop").GetComponent<AudioSource>().isPlaying);
         EngineHost.RunSeconds(0.7f);
         Assert.Equal("Done", pm.Fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void EscapeClosesTheParentalGateFirstThenTheViewWhoseCloseButtonHooksIt()
+    {
+        var container = UIContainerAndPrefabs();
+        TapOpenUIView(false);
+        container.GetComponentInChildren<CloseUIView>().isHookEsc = true;
+        var passed = false;
+        AppState.instance.parentalGateSvc.CreateUIView(p => passed = true);
+        EngineHost.RunFrame();
+        for (var i = 0; i < 2; i++)
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            EngineHost.RunFrame();
+            Input.SetKey(KeyCode.Escape, false);
+            EngineHost.RunSeconds(0.4f);
+            Assert.Null(GameObject.Find("ParentalGateUIView(Clone)"));
+            Assert.Equal(1 - i, container.transform.childCount);
+        }
+        Assert.False(passed);
+        Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
     }
 }
