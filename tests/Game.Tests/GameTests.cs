@@ -168,6 +168,7 @@ public class GameTests
         Assert.Equal("de", Start());
         Application.systemLanguage = SystemLanguage.Korean;
         Assert.Equal("en", Start());
+        Application.systemLanguage = SystemLanguage.English;
         PlayerPrefs.SetString("FF2/GameLang", "ru");
         Assert.Equal("ru", Start());
     }
