@@ -9,7 +9,10 @@ using System.Runtime.Loader;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using RENNOVIA.FileStorage;
+using RENNOVIA.Services.CrossPromotion;
+using RENNOVIA.Services.DynamicLinks;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.Analytics;
 using Xunit;
 
@@ -26,6 +29,7 @@ public class ServicesTests : IDisposable
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         Resources.root = Path.Combine(game, "Resources");
         Remote("{}");
+        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("DBGST " + st); };
     }
 
     public void Dispose()
@@ -85,7 +89,40 @@ public class ServicesTests : IDisposable
         return true;
     }
 
+    /// <summary>A storage folder holding only the given blobs (path, text).</summary>
+    private static string Blobs(params string[] pathsAndTexts)
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        for (var i = 0; i < pathsAndTexts.Length; i += 2)
+        {
+            var file = Path.Combine(folder, pathsAndTexts[i]);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, pathsAndTexts[i + 1]);
+        }
+        return folder;
+    }
+
+    /// <summary>The main camera and the touch input the game reads, for taps in the middle of the screen.</summary>
+    private static void Screen()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        InputMT.Run();
+    }
+
+    /// <summary>Taps the middle of the screen and lets the button's wobble end.</summary>
+    private static void Tap()
+    {
+        var middle = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0);
+        Input.SetMouse(middle, true);
+        EngineHost.RunFrames(2);
+        Input.SetMouse(middle, false);
+        EngineHost.RunSeconds(1);
+    }
+
     private static bool Sent(string name) { return Analytics.events.Any(e => e.name == name); }
+    private static IEnumerable<IReadOnlyDictionary<string, object>> Events(string name) { return Analytics.events.Where(e => e.name == name).Select(e => e.parameters); }
 
     [Fact]
     public void LicenceCheckRefusesAndTheGameQuits()
@@ -115,5 +152,93 @@ public class ServicesTests : IDisposable
         Assert.True(AudioLoader.isUpdated);
         Assert.Contains("\"VersionOfFile\": 2", MgLocalPrefs.instance["_AL_VERSION"]);
         Assert.True(Sent("rennovia_goo_al_start") && Sent("rennovia_goo_al_finish"));
+    }
+
+    [Fact]
+    public void MissingSoundBundleFailsAtOnceWithoutRetries()
+    {
+        Storage(Blobs("app-files/release/game/google/audio/versioncontrol.json", "{}"));
+        var progress = AudioLoader.GetAssetBundle("en", 120, 5f);
+        DownloadingProgress done = null;
+        progress.OnComplited += p => done = p;
+        EngineHost.RunFrames(5);
+
+        Assert.Same(progress, done);
+        Assert.Null(progress.result);
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, progress.responseCode);
+        Assert.Equal(1, progress.AttemptsPast);
+        var failed = Analytics.events.Single(e => e.name == "rennovia_goo_al_failed");
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, failed.parameters["last_response_code"]);
+    }
+
+    /// <summary>A promo prefab as the art has it: CTRL with its bounds markers, whose corners are 2 units apart.</summary>
+    private static void PromoPrefab(string path)
+    {
+        var root = new GameObject("sampleapp");
+        var ctrl = new GameObject("CTRL");
+        ctrl.transform.SetParent(root.transform, false);
+        var bounds = new GameObject("Bounds");
+        bounds.transform.SetParent(ctrl.transform, false);
+        new GameObject("left_top").transform.SetParent(bounds.transform, false);
+        var corner = new GameObject("right_bottom");
+        corner.transform.SetParent(bounds.transform, false);
+        corner.transform.localPosition = new Vector3(2, -2, 0);
+        Resources.RegisterPrefab(path, root);
+    }
+
+    [Fact]
+    public void CrossPromotionLoadsItsConfigAndTheIconOfThePromotedApp()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        PromoPrefab("CrossPromo/sampleapp_ico");
+        PromoPrefab("CrossPromo/sampleapp_banner");
+        var boot = new GameObject("Services");
+        boot.AddComponent<AppsIdentifiersContoller>();
+        boot.AddComponent<AppsCountriesController>();
+        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
+        Remote("{\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, \"rennovia_all_ad_userCountry\": \"DE\"}");
+        var manager = CrossManager.instance;
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<PromoIconOriginal>()?.isReady == true, 10));
+        Assert.Equal(1, manager.CountIconsForCurrentLanguage());
+
+        var icon = manager.GetIconCopyByIndex(0);
+        EngineHost.RunFrame();
+        Assert.Equal("sampleapp", icon.appTag);
+        Assert.True(icon.gameObject.activeInHierarchy);
+        Assert.NotNull(icon.GetComponentInChildren<OpenUIViewPromo>());
+        Assert.Contains(Events("rennovia_goo_cp_loadingBundles"), e => Equals(e.GetValueOrDefault("stage"), "success") && Equals(e.GetValueOrDefault("bundle"), "sampleapp-ico-1-1-en"));
+    }
+
+    [Fact]
+    public void PromotedAppLinkOpensItsStorePageOrTheInstalledApp()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        Screen();
+        SysUtilsProxy.installedApps.Clear();
+        var links = new GameObject("DynamicLinks");
+        links.AddComponent<AppsIdentifiersContoller>();
+        links.AddComponent<AppsCountriesController>();
+        Remote("{\"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2}");
+        var button = new GameObject("AppLink");
+        button.AddComponent<BoxCollider>();
+        var link = button.AddComponent<OpenAppLinkButton>();
+        link.appKey = "sampleapp";
+        link.referalsSource = CyreDorReferalsSource.Cross;
+        link.storeAppLink = new GameObject("Store");
+        EngineHost.RunFrames(3);
+
+        Tap();
+        Assert.StartsWith("market://details?id=com.example.sampleapp", Application.openedUrls.Last());
+        Assert.True(link.storeAppLink.activeSelf);
+        Assert.False(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.CN));
+        Assert.True(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.DE));
+
+        SysUtilsProxy.installedApps.Add("com.example.sampleapp");
+        Tap();
+        Assert.Equal("com.example.sampleapp", SysUtilsProxy.openedApps.Last());
+        Assert.False(link.storeAppLink.activeSelf);
     }
 }
