@@ -11,6 +11,7 @@ using HutongGames.PlayMaker.Actions;
 using RENNOVIA.FileStorage;
 using RENNOVIA.Services.CrossPromotion;
 using RENNOVIA.Services.DynamicLinks;
+using RENNOVIA.Services.Monetisation;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.Analytics;
@@ -240,5 +241,57 @@ public class ServicesTests : IDisposable
         Tap();
         Assert.Equal("com.example.sampleapp", SysUtilsProxy.openedApps.Last());
         Assert.False(link.storeAppLink.activeSelf);
+    }
+
+    /// <summary>The store side started at boot, a lock button over paid content with its linked lock, and the answers the store view hears.</summary>
+    private static List<string> Store(out IAPUILockButton button, out GameObject linked)
+    {
+        AppSettings.instance.iap.enabled = true;
+        new GameObject("IAPController").AddComponent<IAPController>();
+        button = new GameObject("Lock").AddComponent<IAPUILockButton>();
+        button.productName = "level1";
+        linked = new GameObject("LinkedLock");
+        linked.AddComponent<IAPUILinkedLock>().productId = "level1";
+        var answers = new List<string>();
+        Messenger.AddListener<bool>("mg_iapReqProductComplete", ok => answers.Add("products " + ok));
+        Messenger.AddListener<IAPAction, string, bool, string>("mg_iapActionComplete", (a, p, ok, e) => answers.Add(a + " " + p + " " + ok + " " + e));
+        Messenger.AddListener<string, GameObject>("mg_iapUnlockProductComplete", (p, b) => answers.Add("unlocked " + p + " by " + b.name));
+        EngineHost.RunFrames(2);
+        Messenger.Broadcast("mg_iapReqProduct");
+        return answers;
+    }
+
+    [Fact]
+    public void UnpaidPurchaseFailsAndTheProductStaysLocked()
+    {
+        var answers = Store(out var button, out var linked);
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "level1");
+        EngineHost.RunFrames(3);
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Restore, "");
+        EngineHost.RunFrames(3);
+
+        Assert.Equal(new[] { "products True", "Purchase level1 False PurchasingUnavailable", "Restore  True " }, answers);
+        Assert.False(InAppProducts.instance.GetUnlock("level1"));
+        Assert.True(button.gameObject.activeSelf);
+        Assert.True(linked != null);
+    }
+
+    [Fact]
+    public void PaidPurchaseUnlocksTheProductAndItsLocksForGood()
+    {
+        UnityEngine.Purchasing.StandardPurchasingModule.testPaid = true;
+        var answers = Store(out var button, out var linked);
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "level1");
+        EngineHost.RunFrames(3);
+
+        Assert.Equal(new[] { "products True", "unlocked level1 by Lock", "Purchase level1 True " }, answers);
+        Assert.True(InAppProducts.instance.GetUnlock("level1"));
+        Assert.False(InAppProducts.instance.GetUnlock("level2"));
+        Assert.False(button.gameObject.activeSelf);
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(button == null && linked == null);
+
+        EngineHost.Reset();
+        Assert.True(InAppProducts.instance.GetUnlock("level1"));
     }
 }
