@@ -12,6 +12,7 @@ using RENNOVIA.FileStorage;
 using RENNOVIA.Services.CrossPromotion;
 using RENNOVIA.Services.DynamicLinks;
 using RENNOVIA.Services.Monetisation;
+using RENNOVIA.Services.ReviewRequest;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.Analytics;
@@ -293,5 +294,58 @@ public class ServicesTests : IDisposable
 
         EngineHost.Reset();
         Assert.True(InAppProducts.instance.GetUnlock("level1"));
+    }
+
+    [Fact]
+    public void LockButtonOpensTheFullVersionViewWhilePurchasesAreOff()
+    {
+        Screen();
+        new GameObject("GFVController").AddComponent<GFVController>();
+        Resources.RegisterPrefab("UI/getFullVersionUIView", new GameObject("getFullVersionUIView"));
+        var closed = 0;
+        Messenger.AddListener("mg_gfvAfterCloseUIView", () => closed++);
+        var button = new GameObject("Lock");
+        button.AddComponent<BoxCollider>();
+        var lockButton = button.AddComponent<IAPUILockButton>();
+        lockButton.productName = "level1";
+        lockButton.widgetSettings.parentalGate = false;
+        lockButton.parentInAppUIView = new GameObject("UIContainer");
+        EngineHost.RunFrame();
+
+        Tap();
+        Tap();
+        Assert.Single(lockButton.parentInAppUIView.transform.Cast<Transform>(), t => t.name == "getFullVersionUIView");
+        Assert.True(AppState.instance.isShowUIView);
+
+        Messenger.Broadcast("mg_gfvCloseUIView");
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(0, lockButton.parentInAppUIView.transform.childCount);
+        Assert.False(AppState.instance.isShowUIView);
+        Assert.Equal(1, closed);
+    }
+
+    [Fact]
+    public void RateUsPopupOpensTheStoreReviewAndIsNotShownOnceRated()
+    {
+        Screen();
+        Remote("{\"rennovia_goo_rw_pg\": 0, \"rennovia_goo_rw_maxShows\": 2}");
+        new GameObject("UIContainer");
+        var popup = new GameObject("rateUsUIView");
+        popup.SetActive(false);
+        var rate = new GameObject("Rate");
+        rate.transform.SetParent(popup.transform, false);
+        rate.AddComponent<BoxCollider>();
+        rate.AddComponent<RateUsOpenUrlButton>();
+        Resources.RegisterPrefab("UI/rateUsUIView", popup);
+        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Rate", new PE_CallSistemRateThisApp());
+        EngineHost.RunFrames(2);
+        Assert.NotNull(Object.FindObjectOfType<RateUsOpenUrlButton>());
+
+        Tap();
+        Assert.Equal("market://details?id=com.example.game", Application.openedUrls.Last());
+        Assert.Null(Object.FindObjectOfType<RateUsOpenUrlButton>());
+        Assert.Equal(ReviewRequestController.RequestResult.IsRated, ReviewRequestController.instance.RequestReview());
+        Assert.Equal(new object[] { "Showed", "IsRated" }, Events("rennovia_goo_rw_request").Select(e => e["result"]));
     }
 }
