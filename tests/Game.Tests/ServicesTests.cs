@@ -14,6 +14,7 @@ using RENNOVIA.Services.DynamicLinks;
 using RENNOVIA.Services.Monetisation;
 using RENNOVIA.Services.ReviewRequest;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 using UnityEngine.Analytics;
 using Xunit;
@@ -347,5 +348,65 @@ public class ServicesTests : IDisposable
         Assert.Null(Object.FindObjectOfType<RateUsOpenUrlButton>());
         Assert.Equal(ReviewRequestController.RequestResult.IsRated, ReviewRequestController.instance.RequestReview());
         Assert.Equal(new object[] { "Showed", "IsRated" }, Events("rennovia_goo_rw_request").Select(e => e["result"]));
+    }
+
+    /// <summary>The FFEasyJira prefab (RN_InitAds instantiates it in debug builds): the reporter form with its panels and fields, pointed at the Jira server.</summary>
+    private static void JiraPrefab(string restUrl)
+    {
+        var root = new GameObject("FFEasyJira");
+        root.SetActive(false);
+        T Part<T>(string name) where T : Component
+        {
+            var part = new GameObject(name);
+            part.transform.SetParent(root.transform, false);
+            return part.AddComponent<T>();
+        }
+        var form = root.AddComponent<EJFFController>();
+        form.jiraBaseRestURL = restUrl;
+        form.jiraProjectKey = "GAME";
+        form.jiraUsers = new List<string> { "tester" };
+        form.jiraPasswords = new List<string> { "secret" };
+        form.mainCanvas = Part<Canvas>("Canvas");
+        form.busyUI = Part<Transform>("Busy").gameObject;
+        form.fillUI = Part<Transform>("Fill").gameObject;
+        form.loginForm = Part<Transform>("Login").gameObject;
+        form.feedbackForm = Part<Transform>("Feedback").gameObject;
+        form.titleInput = Part<UnityEngine.UI.InputField>("Title");
+        form.descriptionInput = Part<UnityEngine.UI.InputField>("Description");
+        form.screenshotToggle = Part<UnityEngine.UI.Toggle>("Screenshot");
+        form.unityLogToggle = Part<UnityEngine.UI.Toggle>("UnityLog");
+        form.remotesLogToggle = Part<UnityEngine.UI.Toggle>("RemotesLog");
+        form.screenshotToggle.isOn = form.unityLogToggle.isOn = form.remotesLogToggle.isOn = true;
+        form.versionsDropdown = Part<UnityEngine.UI.Dropdown>("Versions");
+        form.reportersDropdown = Part<UnityEngine.UI.Dropdown>("Reporters");
+        Resources.RegisterPrefab("FFEasyJira", root);
+    }
+
+    [Fact]
+    public void BugReportSendsTheIssueWithItsScreenshotAndLogsToJira()
+    {
+        var jira = Jira.JiraServer.Start(null, 0);
+        servers.Add(jira);
+        jira.AddProject("{\"key\": \"GAME\", \"name\": \"Game\", \"versions\": [{\"id\": \"100\", \"name\": \"1.0\", \"released\": false}]}");
+        JiraPrefab(jira.RestUrl);
+        var form = Object.Instantiate(Resources.Load<GameObject>("FFEasyJira")).GetComponent<EJFFController>();
+        EngineHost.RunFrame();
+
+        form.Login();
+        Assert.True(EngineHost.RunUntil(() => form.feedbackForm.activeSelf, 5));
+        form.DoScreen();
+        EngineHost.RunFrame();
+        Debug.Log("the apple does not fall");
+        form.titleInput.text = "Apple stuck";
+        form.descriptionInput.text = "It stays on the plate.";
+        form.SendForm();
+        Assert.True(EngineHost.RunUntil(() => jira.Attachments.Count == 3, 5));
+
+        var issue = jira.Issues.Single();
+        Assert.Equal("Apple stuck", (string)issue.Fields["summary"]);
+        Assert.Equal("tester", (string)issue.Fields["reporter"]["name"]);
+        Assert.Equal("100", (string)issue.Fields["versions"][0]["id"]);
+        Assert.Equal(new[] { "screenshot.png", "UnityLog.txt", "RSLog.txt" }, jira.Attachments.Select(a => a.FileName));
+        Assert.Contains("the apple does not fall", System.Text.Encoding.UTF8.GetString(jira.Attachments[1].Content));
     }
 }
