@@ -8,6 +8,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
+using HutongGames.PlayMaker.Actions._GAMES_SCTIPTS.V.V.V;
 using RENNOVIA.FileStorage;
 using RENNOVIA.Services.CrossPromotion;
 using RENNOVIA.Services.DynamicLinks;
@@ -394,6 +395,7 @@ public class ServicesTests : IDisposable
 
         form.Login();
         Assert.True(EngineHost.RunUntil(() => form.feedbackForm.activeSelf, 5));
+        UnityEngine.Screen.SetResolution(64, 48, true);
         form.DoScreen();
         EngineHost.RunFrame();
         Debug.Log("the apple does not fall");
@@ -408,5 +410,25 @@ public class ServicesTests : IDisposable
         Assert.Equal("100", (string)issue.Fields["versions"][0]["id"]);
         Assert.Equal(new[] { "screenshot.png", "UnityLog.txt", "RSLog.txt" }, jira.Attachments.Select(a => a.FileName));
         Assert.Contains("the apple does not fall", System.Text.Encoding.UTF8.GetString(jira.Attachments[1].Content));
+    }
+
+    [Fact]
+    public void LabelShowsItsLocalizedTermAndFollowsTheLanguage()
+    {
+        Resources.root = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(Resources.root, "I2Languages.asset.json"), "{\"mSource\": {" +
+            "\"mTerms\": [{\"Term\": \"Menu/Play\", \"Languages\": [\"Play\", \"Играть\"]}]," +
+            "\"mLanguages\": [{\"Name\": \"English\", \"Code\": \"en\"}, {\"Name\": \"Russian\", \"Code\": \"ru\"}]}}");
+        var label = new GameObject("Label");
+        var text = label.AddComponent<TMPro.TextMeshPro>();
+        text.text = "?";
+        label.AddComponent<I2.Loc.Localize>();
+        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Show", new SetLocalizeTerm { Text = label, Term = "Menu/Play" });
+        EngineHost.RunFrame();
+        Assert.Equal("Play", text.text);
+
+        I2.Loc.LocalizationManager.CurrentLanguageCode = "ru";
+        Assert.Equal("Играть", text.text);
     }
 }
