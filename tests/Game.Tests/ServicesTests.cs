@@ -33,7 +33,6 @@ public class ServicesTests : IDisposable
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         Resources.root = Path.Combine(game, "Resources");
         Remote("{}");
-        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("DBGST " + st); };
     }
 
     public void Dispose()
@@ -93,7 +92,7 @@ public class ServicesTests : IDisposable
         return true;
     }
 
-    /// <summary>A storage folder holding only the given blobs (path, text).</summary>
+    /// <summary>A new folder holding only the given files (path, text): storage blobs or resources.</summary>
     private static string Blobs(params string[] pathsAndTexts)
     {
         var folder = Directory.CreateTempSubdirectory().FullName;
@@ -430,5 +429,42 @@ public class ServicesTests : IDisposable
 
         I2.Loc.LocalizationManager.CurrentLanguageCode = "ru";
         Assert.Equal("Играть", text.text);
+    }
+
+    [Fact]
+    public void CountryIsFoundWithTheDownloadedCountryRules()
+    {
+        if (NewLaunch()) return;
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        try
+        {
+            Environment.SetEnvironmentVariable("TZ", "UTC");
+            TimeZoneInfo.ClearCachedData();
+            Application.systemLanguage = SystemLanguage.Portuguese;
+            var resources = Blobs("ad/country_config.json", "{\"version\": 1, \"countries\": [" +
+                "{\"code\": \"BR\", \"systemLanguage\": [\"Portuguese\"], \"utcOffset\": [\"-03:00:00\"], \"currencyName\": [\"BRL\"]}]}");
+            foreach (var file in Directory.GetFiles(Resources.root, "*.json", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(resources, Path.GetRelativePath(Resources.root, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            Resources.root = resources;
+            Storage();
+
+            CountryAnalyzer.Init();
+            AppState.Run();
+            Remote("{\"rennovia_all_ad_configCountryVersion\": 2}");
+            EngineHost.RunFrames(3);
+
+            Assert.Contains("\"version\": 2", MgLocalPrefs.instance["userCountryJson"]);
+            Assert.Equal(CyreDorCountryCode.PT, CountryAnalyzer.userCountry);
+            Assert.Equal("PT", Events("rennovia_goo_ad_userCountry").Single()["conclusion"]);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 }
