@@ -189,11 +189,9 @@ public class ServicesTests : IDisposable
         Resources.RegisterPrefab(path, root);
     }
 
-    [Fact]
-    public void CrossPromotionLoadsItsConfigAndTheIconOfThePromotedApp()
+    /// <summary>Boots cross promotion as the menu does (PE_RunnCrossPromo), with the services of the scene and the promo prefabs, until the promoted app's icon is ready.</summary>
+    private static CrossManager PromoteApps(string remote, Action whileLoading = null)
     {
-        if (NewLaunch()) return;
-        Storage();
         PromoPrefab("CrossPromo/sampleapp_ico");
         PromoPrefab("CrossPromo/sampleapp_banner");
         var boot = new GameObject("Services");
@@ -201,9 +199,24 @@ public class ServicesTests : IDisposable
         boot.AddComponent<AppsCountriesController>();
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
-        Remote("{\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, \"rennovia_all_ad_userCountry\": \"DE\"}");
-        var manager = CrossManager.instance;
+        Remote("{\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, " +
+            "\"rennovia_all_ad_userCountry\": \"DE\"" + remote + "}");
+        whileLoading?.Invoke();
         Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<PromoIconOriginal>()?.isReady == true, 10));
+        return CrossManager.instance;
+    }
+
+    private static IEnumerable<string> BundleStages(string bundle)
+    {
+        return Events("rennovia_goo_cp_loadingBundles").Where(e => Equals(e.GetValueOrDefault("bundle"), bundle)).Select(e => e["stage"] + " " + e["attempt"]);
+    }
+
+    [Fact]
+    public void CrossPromotionLoadsItsConfigAndTheIconOfThePromotedApp()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        var manager = PromoteApps("");
         Assert.Equal(1, manager.CountIconsForCurrentLanguage());
 
         var icon = manager.GetIconCopyByIndex(0);
@@ -211,7 +224,25 @@ public class ServicesTests : IDisposable
         Assert.Equal("sampleapp", icon.appTag);
         Assert.True(icon.gameObject.activeInHierarchy);
         Assert.NotNull(icon.GetComponentInChildren<OpenUIViewPromo>());
-        Assert.Contains(Events("rennovia_goo_cp_loadingBundles"), e => Equals(e.GetValueOrDefault("stage"), "success") && Equals(e.GetValueOrDefault("bundle"), "sampleapp-ico-1-1-en"));
+        Assert.Equal(new[] { "request 1", "success 1" }, BundleStages("sampleapp-ico-1-1-en"));
+    }
+
+    [Fact]
+    public void PromoBundleWithoutAnswerIsRequestedAgainAfterTheRemoteDelay()
+    {
+        if (NewLaunch()) return;
+        var server = Storage();
+        string closed;
+        using (var gone = StorageServer.Start(StorageServer.DataFolder, 0)) closed = gone.BaseUrl;
+        PromoteApps(", \"rennovia_goo_cp_bundleRequestDelay\": 2", () =>
+        {
+            EngineHost.RunFrames(3);
+            StorageServices.StorageServicesSettings.instance.ovhEndpoint = closed;
+            Assert.True(EngineHost.RunUntil(() => BundleStages("sampleapp-ico-1-1-en").Any(), 5));
+            StorageServices.StorageServicesSettings.instance.ovhEndpoint = server.BaseUrl;
+        });
+        Assert.Equal(new[] { "request 1", "failure 1", "success 2" }, BundleStages("sampleapp-ico-1-1-en"));
+        Assert.InRange(Time.time, 3f, 5f);
     }
 
     [Fact]
@@ -466,5 +497,41 @@ public class ServicesTests : IDisposable
             Environment.SetEnvironmentVariable("TZ", zone);
             TimeZoneInfo.ClearCachedData();
         }
+    }
+
+    [Fact]
+    public void ConfigsDownloadOnlyForANewerOrOtherValidVersion()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        EngineHost.RunFrame();
+        AudioLoader.Init();
+        Remote("{\"rennovia_goo_al_configVersion\": 1, \"rennovia_goo_cp_configVersion\": 0}");
+        new GameObject("CrossPromo").AddComponent<CrossPromoStateController>();
+        foreach (var version in new[] { 2, 2, 1 })
+        {
+            Remote("{\"rennovia_goo_al_configVersion\": 1, \"rennovia_goo_cp_configVersion\": " + version + "}");
+            EngineHost.RunFrames(3);
+        }
+
+        Assert.True(AudioLoader.isUpdated);
+        Assert.False(MgLocalPrefs.instance.HasKey("_AL_VERSION"));
+        var stages = Events("rennovia_goo_cp_loadingConfig").Where(e => e.ContainsKey("stage") && (string)e["stage"] != "rsRequest")
+            .Select(e => e["stage"] + " " + (e.GetValueOrDefault("rsNoUpdateReason") ?? e.GetValueOrDefault("configFailureReason") ?? e["version"]));
+        Assert.Equal(new[] { "rsNoUpdate wrongValue", "configRequest 2", "configUpdate 2", "rsNoUpdate sameValue", "configRequest 1", "configFailure versionMismatch" }, stages);
+    }
+
+    [Fact]
+    public void RateUsPopupIsShownAtMostTheRemoteNumberOfTimes()
+    {
+        Remote("{\"rennovia_goo_rw_maxShows\": 2}");
+        new GameObject("UIContainer");
+        var popup = new GameObject("rateUsUIView");
+        Resources.RegisterPrefab("UI/rateUsUIView", popup);
+        var results = Enumerable.Range(0, 3).Select(i => ReviewRequestController.instance.RequestReview()).ToList();
+
+        Assert.Equal(new[] { ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.ToManyCalls }, results);
+        Assert.Equal(2, GameObject.Find("UIContainer").transform.childCount);
+        Assert.False(ReviewRequestController.instance.IsRated);
     }
 }
