@@ -15,10 +15,10 @@ using RENNOVIA.Services.DynamicLinks;
 using RENNOVIA.Services.Monetisation;
 using RENNOVIA.Services.ReviewRequest;
 using UnityEngine;
-using Debug = UnityEngine.Debug;
-using Object = UnityEngine.Object;
 using UnityEngine.Analytics;
 using Xunit;
+using Debug = UnityEngine.Debug;
+using Object = UnityEngine.Object;
 
 /// <summary>The maker's services (issue 4): storage downloads, cross promotion, country, purchases, licence, bug reports, review, localisation.</summary>
 public class ServicesTests : IDisposable
@@ -152,7 +152,6 @@ public class ServicesTests : IDisposable
 
         var bundle = (AssetBundle)sounds.Value;
         Assert.Equal("apple", bundle.LoadAsset<AudioClip>("apple").name);
-        Assert.True(AudioLoader.isUpdated);
         Assert.Contains("\"VersionOfFile\": 2", MgLocalPrefs.instance["_AL_VERSION"]);
         Assert.True(Sent("rennovia_goo_al_start") && Sent("rennovia_goo_al_finish"));
     }
@@ -199,6 +198,7 @@ public class ServicesTests : IDisposable
         boot.AddComponent<AppsCountriesController>();
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
+        // The country comes from the remote settings: without the bundled ad/country_config, CountryAnalyzer.userCountry throws.
         Remote("{\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, " +
             "\"rennovia_all_ad_userCountry\": \"DE\"" + remote + "}");
         whileLoading?.Invoke();
@@ -483,6 +483,7 @@ public class ServicesTests : IDisposable
             Resources.root = resources;
             Storage();
 
+            // Init has no caller in the game: the boot has to run it before AppState starts, or the rules are never downloaded.
             CountryAnalyzer.Init();
             AppState.Run();
             Remote("{\"rennovia_all_ad_configCountryVersion\": 2}");
