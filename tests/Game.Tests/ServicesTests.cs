@@ -1,0 +1,538 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using HutongGames.PlayMaker.Actions._GAMES_SCTIPTS.V.V.V;
+using RENNOVIA.FileStorage;
+using RENNOVIA.Services.CrossPromotion;
+using RENNOVIA.Services.DynamicLinks;
+using RENNOVIA.Services.Monetisation;
+using RENNOVIA.Services.ReviewRequest;
+using UnityEngine;
+using UnityEngine.Analytics;
+using Xunit;
+using Debug = UnityEngine.Debug;
+using Object = UnityEngine.Object;
+
+/// <summary>The maker's services (issue 4): storage downloads, cross promotion, country, purchases, licence, bug reports, review, localisation.</summary>
+public class ServicesTests : IDisposable
+{
+    private static readonly string game = FindGame();
+    private readonly List<IDisposable> servers = new List<IDisposable>();
+
+    public ServicesTests()
+    {
+        EngineHost.Reset();
+        Messenger.Cleanup();
+        Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+        Resources.root = Path.Combine(game, "Resources");
+        Remote("{}");
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        foreach (var s in servers) s.Dispose();
+    }
+
+    private static string FindGame()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "002_HutongGames"))) dir = dir.Parent;
+        return Path.Combine(dir.FullName, "002_HutongGames");
+    }
+
+    /// <summary>Writes the remote settings file and fetches it, as the service does on an update.</summary>
+    private static void Remote(string json)
+    {
+        RemoteSettings.settingsFile = Path.Combine(Application.persistentDataPath, "remote.json");
+        File.WriteAllText(RemoteSettings.settingsFile, json);
+        RemoteSettings.ForceUpdate();
+    }
+
+    /// <summary>Starts the storage server on a folder (the shipped data by default) and points both storages at it.</summary>
+    private StorageServer Storage(string folder = null)
+    {
+        var server = StorageServer.Start(folder ?? StorageServer.DataFolder, 0);
+        servers.Add(server);
+        StorageServices.StorageServicesSettings.instance.azureBlobEndpoint = server.BaseUrl;
+        StorageServices.StorageServicesSettings.instance.ovhEndpoint = server.BaseUrl;
+        return server;
+    }
+
+    /// <summary>Loads the game afresh, as a new launch: its static state (AudioLoader, CountryAnalyzer...) lives as long as the app.</summary>
+    private sealed class Launch : AssemblyLoadContext
+    {
+        protected override Assembly Load(AssemblyName name)
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+            return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+        }
+    }
+
+    /// <summary>Runs the calling test again in a new launch of the game and returns true; false in that launch.</summary>
+    private bool NewLaunch([CallerMemberName] string test = null)
+    {
+        if (AssemblyLoadContext.GetLoadContext(GetType().Assembly) != AssemblyLoadContext.Default) return false;
+        var type = new Launch().LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
+        IDisposable tests = null;
+        try
+        {
+            tests = (IDisposable)Activator.CreateInstance(type);
+            type.GetMethod(test).Invoke(tests, null);
+        }
+        catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+        finally { tests?.Dispose(); }
+        return true;
+    }
+
+    /// <summary>A new folder holding only the given files (path, text): storage blobs or resources.</summary>
+    private static string Blobs(params string[] pathsAndTexts)
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        for (var i = 0; i < pathsAndTexts.Length; i += 2)
+        {
+            var file = Path.Combine(folder, pathsAndTexts[i]);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, pathsAndTexts[i + 1]);
+        }
+        return folder;
+    }
+
+    /// <summary>The main camera and the touch input the game reads, for taps in the middle of the screen.</summary>
+    private static void Screen()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        InputMT.Run();
+    }
+
+    /// <summary>Taps the middle of the screen and lets the button's wobble end.</summary>
+    private static void Tap()
+    {
+        var middle = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0);
+        Input.SetMouse(middle, true);
+        EngineHost.RunFrames(2);
+        Input.SetMouse(middle, false);
+        EngineHost.RunSeconds(1);
+    }
+
+    private static bool Sent(string name) { return Analytics.events.Any(e => e.name == name); }
+    private static IEnumerable<IReadOnlyDictionary<string, object>> Events(string name) { return Analytics.events.Where(e => e.name == name).Select(e => e.parameters); }
+
+    [Fact]
+    public void LicenceCheckRefusesAndTheGameQuits()
+    {
+        new GameObject("ES_InitNBO").AddComponent<ES_InitNBO>();
+        EngineHost.RunFrames(5);
+        Assert.True(EngineHost.QuitRequested);
+        var error = Analytics.events.Single(e => e.name == "rennovia_all_lvl_error");
+        Assert.Equal("NOT_LICENSED", error.parameters["value"]);
+    }
+
+    [Fact]
+    public void SoundBundleOfTheLanguageDownloadsWithTheNewerVersionFile()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
+        var sounds = FsmVariables.GlobalVariables.Add(new FsmObject("Total/AssetBandleSound"));
+        var fsm = new GameObject("Sounds").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Load", new Total_LoadSoundBandle());
+        EngineHost.RunFrame();
+        Remote("{\"rennovia_goo_al_configVersion\": 2}");
+        Assert.True(EngineHost.RunUntil(() => sounds.Value != null && AudioLoader.isUpdated, 10));
+
+        var bundle = (AssetBundle)sounds.Value;
+        Assert.Equal("apple", bundle.LoadAsset<AudioClip>("apple").name);
+        Assert.Contains("\"VersionOfFile\": 2", MgLocalPrefs.instance["_AL_VERSION"]);
+        Assert.True(Sent("rennovia_goo_al_start") && Sent("rennovia_goo_al_finish"));
+    }
+
+    [Fact]
+    public void MissingSoundBundleFailsAtOnceWithoutRetries()
+    {
+        Storage(Blobs("app-files/release/game/google/audio/versioncontrol.json", "{}"));
+        var progress = AudioLoader.GetAssetBundle("en", 120, 5f);
+        DownloadingProgress done = null;
+        progress.OnComplited += p => done = p;
+        EngineHost.RunFrames(5);
+
+        Assert.Same(progress, done);
+        Assert.Null(progress.result);
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, progress.responseCode);
+        Assert.Equal(1, progress.AttemptsPast);
+        var failed = Analytics.events.Single(e => e.name == "rennovia_goo_al_failed");
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, failed.parameters["last_response_code"]);
+    }
+
+    /// <summary>A promo prefab as the art has it: CTRL with its bounds markers, whose corners are 2 units apart.</summary>
+    private static void PromoPrefab(string path)
+    {
+        var root = new GameObject("sampleapp");
+        var ctrl = new GameObject("CTRL");
+        ctrl.transform.SetParent(root.transform, false);
+        var bounds = new GameObject("Bounds");
+        bounds.transform.SetParent(ctrl.transform, false);
+        new GameObject("left_top").transform.SetParent(bounds.transform, false);
+        var corner = new GameObject("right_bottom");
+        corner.transform.SetParent(bounds.transform, false);
+        corner.transform.localPosition = new Vector3(2, -2, 0);
+        Resources.RegisterPrefab(path, root);
+    }
+
+    /// <summary>Boots cross promotion as the menu does (PE_RunnCrossPromo), with the services of the scene and the promo prefabs, until the promoted app's icon is ready.</summary>
+    private static CrossManager PromoteApps(string remote, Action whileLoading = null)
+    {
+        PromoPrefab("CrossPromo/sampleapp_ico");
+        PromoPrefab("CrossPromo/sampleapp_banner");
+        var boot = new GameObject("Services");
+        boot.AddComponent<AppsIdentifiersContoller>();
+        boot.AddComponent<AppsCountriesController>();
+        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
+        // The country comes from the remote settings: without the bundled ad/country_config, CountryAnalyzer.userCountry throws.
+        Remote("{\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, " +
+            "\"rennovia_all_ad_userCountry\": \"DE\"" + remote + "}");
+        whileLoading?.Invoke();
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<PromoIconOriginal>()?.isReady == true, 10));
+        return CrossManager.instance;
+    }
+
+    private static IEnumerable<string> BundleStages(string bundle)
+    {
+        return Events("rennovia_goo_cp_loadingBundles").Where(e => Equals(e.GetValueOrDefault("bundle"), bundle)).Select(e => e["stage"] + " " + e["attempt"]);
+    }
+
+    [Fact]
+    public void CrossPromotionLoadsItsConfigAndTheIconOfThePromotedApp()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        var manager = PromoteApps("");
+        Assert.Equal(1, manager.CountIconsForCurrentLanguage());
+
+        var icon = manager.GetIconCopyByIndex(0);
+        EngineHost.RunFrame();
+        Assert.Equal("sampleapp", icon.appTag);
+        Assert.True(icon.gameObject.activeInHierarchy);
+        Assert.NotNull(icon.GetComponentInChildren<OpenUIViewPromo>());
+        Assert.Equal(new[] { "request 1", "success 1" }, BundleStages("sampleapp-ico-1-1-en"));
+    }
+
+    [Fact]
+    public void PromoBundleWithoutAnswerIsRequestedAgainAfterTheRemoteDelay()
+    {
+        if (NewLaunch()) return;
+        var server = Storage();
+        string closed;
+        using (var gone = StorageServer.Start(StorageServer.DataFolder, 0)) closed = gone.BaseUrl;
+        PromoteApps(", \"rennovia_goo_cp_bundleRequestDelay\": 2", () =>
+        {
+            EngineHost.RunFrames(3);
+            StorageServices.StorageServicesSettings.instance.ovhEndpoint = closed;
+            Assert.True(EngineHost.RunUntil(() => BundleStages("sampleapp-ico-1-1-en").Any(), 5));
+            StorageServices.StorageServicesSettings.instance.ovhEndpoint = server.BaseUrl;
+        });
+        Assert.Equal(new[] { "request 1", "failure 1", "success 2" }, BundleStages("sampleapp-ico-1-1-en"));
+        Assert.InRange(Time.time, 3f, 5f);
+    }
+
+    [Fact]
+    public void PromotedAppLinkOpensItsStorePageOrTheInstalledApp()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        Screen();
+        SysUtilsProxy.installedApps.Clear();
+        var links = new GameObject("DynamicLinks");
+        links.AddComponent<AppsIdentifiersContoller>();
+        links.AddComponent<AppsCountriesController>();
+        Remote("{\"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2}");
+        var button = new GameObject("AppLink");
+        button.AddComponent<BoxCollider>();
+        var link = button.AddComponent<OpenAppLinkButton>();
+        link.appKey = "sampleapp";
+        link.referalsSource = CyreDorReferalsSource.Cross;
+        link.storeAppLink = new GameObject("Store");
+        EngineHost.RunFrames(3);
+
+        Tap();
+        Assert.StartsWith("market://details?id=com.example.sampleapp", Application.openedUrls.Last());
+        Assert.True(link.storeAppLink.activeSelf);
+        Assert.False(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.CN));
+        Assert.True(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.DE));
+
+        SysUtilsProxy.installedApps.Add("com.example.sampleapp");
+        Tap();
+        Assert.Equal("com.example.sampleapp", SysUtilsProxy.openedApps.Last());
+        Assert.False(link.storeAppLink.activeSelf);
+    }
+
+    /// <summary>The store side started at boot, a lock button over paid content with its linked lock, and the answers the store view hears.</summary>
+    private static List<string> Store(out IAPUILockButton button, out GameObject linked)
+    {
+        AppSettings.instance.iap.enabled = true;
+        new GameObject("IAPController").AddComponent<IAPController>();
+        button = new GameObject("Lock").AddComponent<IAPUILockButton>();
+        button.productName = "level1";
+        linked = new GameObject("LinkedLock");
+        linked.AddComponent<IAPUILinkedLock>().productId = "level1";
+        var answers = new List<string>();
+        Messenger.AddListener<bool>("mg_iapReqProductComplete", ok => answers.Add("products " + ok));
+        Messenger.AddListener<IAPAction, string, bool, string>("mg_iapActionComplete", (a, p, ok, e) => answers.Add(a + " " + p + " " + ok + " " + e));
+        Messenger.AddListener<string, GameObject>("mg_iapUnlockProductComplete", (p, b) => answers.Add("unlocked " + p + " by " + b.name));
+        EngineHost.RunFrames(2);
+        Messenger.Broadcast("mg_iapReqProduct");
+        return answers;
+    }
+
+    [Fact]
+    public void UnpaidPurchaseFailsAndTheProductStaysLocked()
+    {
+        var answers = Store(out var button, out var linked);
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "level1");
+        EngineHost.RunFrames(3);
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Restore, "");
+        EngineHost.RunFrames(3);
+
+        Assert.Equal(new[] { "products True", "Purchase level1 False PurchasingUnavailable", "Restore  True " }, answers);
+        Assert.False(InAppProducts.instance.GetUnlock("level1"));
+        Assert.True(button.gameObject.activeSelf);
+        Assert.True(linked != null);
+    }
+
+    [Fact]
+    public void PaidPurchaseUnlocksTheProductAndItsLocksForGood()
+    {
+        UnityEngine.Purchasing.StandardPurchasingModule.testPaid = true;
+        var answers = Store(out var button, out var linked);
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "level1");
+        EngineHost.RunFrames(3);
+
+        Assert.Equal(new[] { "products True", "unlocked level1 by Lock", "Purchase level1 True " }, answers);
+        Assert.True(InAppProducts.instance.GetUnlock("level1"));
+        Assert.False(InAppProducts.instance.GetUnlock("level2"));
+        Assert.False(button.gameObject.activeSelf);
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(button == null && linked == null);
+
+        EngineHost.Reset();
+        Assert.True(InAppProducts.instance.GetUnlock("level1"));
+    }
+
+    [Fact]
+    public void LockButtonOpensTheFullVersionViewWhilePurchasesAreOff()
+    {
+        Screen();
+        new GameObject("GFVController").AddComponent<GFVController>();
+        Resources.RegisterPrefab("UI/getFullVersionUIView", new GameObject("getFullVersionUIView"));
+        var closed = 0;
+        Messenger.AddListener("mg_gfvAfterCloseUIView", () => closed++);
+        var button = new GameObject("Lock");
+        button.AddComponent<BoxCollider>();
+        var lockButton = button.AddComponent<IAPUILockButton>();
+        lockButton.productName = "level1";
+        lockButton.widgetSettings.parentalGate = false;
+        lockButton.parentInAppUIView = new GameObject("UIContainer");
+        EngineHost.RunFrame();
+
+        Tap();
+        Tap();
+        Assert.Single(lockButton.parentInAppUIView.transform.Cast<Transform>(), t => t.name == "getFullVersionUIView");
+        Assert.True(AppState.instance.isShowUIView);
+
+        Messenger.Broadcast("mg_gfvCloseUIView");
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(0, lockButton.parentInAppUIView.transform.childCount);
+        Assert.False(AppState.instance.isShowUIView);
+        Assert.Equal(1, closed);
+    }
+
+    [Fact]
+    public void RateUsPopupOpensTheStoreReviewAndIsNotShownOnceRated()
+    {
+        Screen();
+        Remote("{\"rennovia_goo_rw_pg\": 0, \"rennovia_goo_rw_maxShows\": 2}");
+        new GameObject("UIContainer");
+        var popup = new GameObject("rateUsUIView");
+        popup.SetActive(false);
+        var rate = new GameObject("Rate");
+        rate.transform.SetParent(popup.transform, false);
+        rate.AddComponent<BoxCollider>();
+        rate.AddComponent<RateUsOpenUrlButton>();
+        Resources.RegisterPrefab("UI/rateUsUIView", popup);
+        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Rate", new PE_CallSistemRateThisApp());
+        EngineHost.RunFrames(2);
+        Assert.NotNull(Object.FindObjectOfType<RateUsOpenUrlButton>());
+
+        Tap();
+        Assert.Equal("market://details?id=com.example.game", Application.openedUrls.Last());
+        Assert.Null(Object.FindObjectOfType<RateUsOpenUrlButton>());
+        Assert.Equal(ReviewRequestController.RequestResult.IsRated, ReviewRequestController.instance.RequestReview());
+        Assert.Equal(new object[] { "Showed", "IsRated" }, Events("rennovia_goo_rw_request").Select(e => e["result"]));
+    }
+
+    /// <summary>The FFEasyJira prefab (RN_InitAds instantiates it in debug builds): the reporter form with its panels and fields, pointed at the Jira server.</summary>
+    private static void JiraPrefab(string restUrl)
+    {
+        var root = new GameObject("FFEasyJira");
+        root.SetActive(false);
+        T Part<T>(string name) where T : Component
+        {
+            var part = new GameObject(name);
+            part.transform.SetParent(root.transform, false);
+            return part.AddComponent<T>();
+        }
+        var form = root.AddComponent<EJFFController>();
+        form.jiraBaseRestURL = restUrl;
+        form.jiraProjectKey = "GAME";
+        form.jiraUsers = new List<string> { "tester" };
+        form.jiraPasswords = new List<string> { "secret" };
+        form.mainCanvas = Part<Canvas>("Canvas");
+        form.busyUI = Part<Transform>("Busy").gameObject;
+        form.fillUI = Part<Transform>("Fill").gameObject;
+        form.loginForm = Part<Transform>("Login").gameObject;
+        form.feedbackForm = Part<Transform>("Feedback").gameObject;
+        form.titleInput = Part<UnityEngine.UI.InputField>("Title");
+        form.descriptionInput = Part<UnityEngine.UI.InputField>("Description");
+        form.screenshotToggle = Part<UnityEngine.UI.Toggle>("Screenshot");
+        form.unityLogToggle = Part<UnityEngine.UI.Toggle>("UnityLog");
+        form.remotesLogToggle = Part<UnityEngine.UI.Toggle>("RemotesLog");
+        form.screenshotToggle.isOn = form.unityLogToggle.isOn = form.remotesLogToggle.isOn = true;
+        form.versionsDropdown = Part<UnityEngine.UI.Dropdown>("Versions");
+        form.reportersDropdown = Part<UnityEngine.UI.Dropdown>("Reporters");
+        Resources.RegisterPrefab("FFEasyJira", root);
+    }
+
+    [Fact]
+    public void BugReportSendsTheIssueWithItsScreenshotAndLogsToJira()
+    {
+        var jira = Jira.JiraServer.Start(null, 0);
+        servers.Add(jira);
+        jira.AddProject("{\"key\": \"GAME\", \"name\": \"Game\", \"versions\": [{\"id\": \"100\", \"name\": \"1.0\", \"released\": false}]}");
+        JiraPrefab(jira.RestUrl);
+        var form = Object.Instantiate(Resources.Load<GameObject>("FFEasyJira")).GetComponent<EJFFController>();
+        EngineHost.RunFrame();
+
+        form.Login();
+        Assert.True(EngineHost.RunUntil(() => form.feedbackForm.activeSelf, 5));
+        UnityEngine.Screen.SetResolution(64, 48, true);
+        form.DoScreen();
+        EngineHost.RunFrame();
+        Debug.Log("the apple does not fall");
+        form.titleInput.text = "Apple stuck";
+        form.descriptionInput.text = "It stays on the plate.";
+        form.SendForm();
+        Assert.True(EngineHost.RunUntil(() => jira.Attachments.Count == 3, 5));
+
+        var issue = jira.Issues.Single();
+        Assert.Equal("Apple stuck", (string)issue.Fields["summary"]);
+        Assert.Equal("tester", (string)issue.Fields["reporter"]["name"]);
+        Assert.Equal("100", (string)issue.Fields["versions"][0]["id"]);
+        Assert.Equal(new[] { "screenshot.png", "UnityLog.txt", "RSLog.txt" }, jira.Attachments.Select(a => a.FileName));
+        Assert.Contains("the apple does not fall", System.Text.Encoding.UTF8.GetString(jira.Attachments[1].Content));
+    }
+
+    [Fact]
+    public void LabelShowsItsLocalizedTermAndFollowsTheLanguage()
+    {
+        Resources.root = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(Resources.root, "I2Languages.asset.json"), "{\"mSource\": {" +
+            "\"mTerms\": [{\"Term\": \"Menu/Play\", \"Languages\": [\"Play\", \"Играть\"]}]," +
+            "\"mLanguages\": [{\"Name\": \"English\", \"Code\": \"en\"}, {\"Name\": \"Russian\", \"Code\": \"ru\"}]}}");
+        var label = new GameObject("Label");
+        var text = label.AddComponent<TMPro.TextMeshPro>();
+        text.text = "?";
+        label.AddComponent<I2.Loc.Localize>();
+        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Show", new SetLocalizeTerm { Text = label, Term = "Menu/Play" });
+        EngineHost.RunFrame();
+        Assert.Equal("Play", text.text);
+
+        I2.Loc.LocalizationManager.CurrentLanguageCode = "ru";
+        Assert.Equal("Играть", text.text);
+    }
+
+    [Fact]
+    public void CountryIsFoundWithTheDownloadedCountryRules()
+    {
+        if (NewLaunch()) return;
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        try
+        {
+            Environment.SetEnvironmentVariable("TZ", "UTC");
+            TimeZoneInfo.ClearCachedData();
+            Application.systemLanguage = SystemLanguage.Portuguese;
+            var resources = Blobs("ad/country_config.json", "{\"version\": 1, \"countries\": [" +
+                "{\"code\": \"BR\", \"systemLanguage\": [\"Portuguese\"], \"utcOffset\": [\"-03:00:00\"], \"currencyName\": [\"BRL\"]}]}");
+            foreach (var file in Directory.GetFiles(Resources.root, "*.json", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(resources, Path.GetRelativePath(Resources.root, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            Resources.root = resources;
+            Storage();
+
+            // Init has no caller in the game: the boot has to run it before AppState starts, or the rules are never downloaded.
+            CountryAnalyzer.Init();
+            AppState.Run();
+            Remote("{\"rennovia_all_ad_configCountryVersion\": 2}");
+            EngineHost.RunFrames(3);
+
+            Assert.Contains("\"version\": 2", MgLocalPrefs.instance["userCountryJson"]);
+            Assert.Equal(CyreDorCountryCode.PT, CountryAnalyzer.userCountry);
+            Assert.Equal("PT", Events("rennovia_goo_ad_userCountry").Single()["conclusion"]);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
+    public void ConfigsDownloadOnlyForANewerOrOtherValidVersion()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        EngineHost.RunFrame();
+        AudioLoader.Init();
+        Remote("{\"rennovia_goo_al_configVersion\": 1, \"rennovia_goo_cp_configVersion\": 0}");
+        new GameObject("CrossPromo").AddComponent<CrossPromoStateController>();
+        foreach (var version in new[] { 2, 2, 1 })
+        {
+            Remote("{\"rennovia_goo_al_configVersion\": 1, \"rennovia_goo_cp_configVersion\": " + version + "}");
+            EngineHost.RunFrames(3);
+        }
+
+        Assert.True(AudioLoader.isUpdated);
+        Assert.False(MgLocalPrefs.instance.HasKey("_AL_VERSION"));
+        var stages = Events("rennovia_goo_cp_loadingConfig").Where(e => e.ContainsKey("stage") && (string)e["stage"] != "rsRequest")
+            .Select(e => e["stage"] + " " + (e.GetValueOrDefault("rsNoUpdateReason") ?? e.GetValueOrDefault("configFailureReason") ?? e["version"]));
+        Assert.Equal(new[] { "rsNoUpdate wrongValue", "configRequest 2", "configUpdate 2", "rsNoUpdate sameValue", "configRequest 1", "configFailure versionMismatch" }, stages);
+    }
+
+    [Fact]
+    public void RateUsPopupIsShownAtMostTheRemoteNumberOfTimes()
+    {
+        Remote("{\"rennovia_goo_rw_maxShows\": 2}");
+        new GameObject("UIContainer");
+        var popup = new GameObject("rateUsUIView");
+        Resources.RegisterPrefab("UI/rateUsUIView", popup);
+        var results = Enumerable.Range(0, 3).Select(i => ReviewRequestController.instance.RequestReview()).ToList();
+
+        Assert.Equal(new[] { ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.ToManyCalls }, results);
+        Assert.Equal(2, GameObject.Find("UIContainer").transform.childCount);
+        Assert.False(ReviewRequestController.instance.IsRated);
+    }
+}
