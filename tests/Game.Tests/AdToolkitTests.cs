@@ -90,6 +90,7 @@ public class AdToolkitTests
     [Fact]
     public void InterstitialIsNotShownOnceAProductIsBought()
     {
+        if (Launch.Again(this, nameof(InterstitialIsNotShownOnceAProductIsBought))) return;
         var ads = Boot(Enabled);
         var opened = false;
         ads.OnInterstitialAdOpened += (s, e) => opened = true;
@@ -98,23 +99,13 @@ public class AdToolkitTests
         StandardPurchasingModule.testPaid = true;
         var bought = false;
         Messenger.AddListener<IAPAction, string, bool, string>("mg_iapActionComplete", (a, p, ok, e) => bought = ok);
-        try
-        {
-            Messenger.Broadcast("mg_iapAction", IAPAction.Purchase, "noads");
-            EngineHost.RunFrames(5);
-            Assert.True(bought);
-            ads.ShowInterstitialAd();
-            EngineHost.RunFrames(10);
-            Assert.False(opened);
-            Assert.True(ads.InterstitialAdIsLoaded());
-        }
-        finally
-        {
-            // The purchase is cached in the game's local prefs, which outlive the reset: later tests start unpaid.
-            Messenger.Cleanup();
-            MgLocalPrefs.instance.DeleteKey("com.example.game.noads_IAPBaseProduct");
-            MgLocalPrefs.instance.Save(true);
-        }
+        Messenger.Broadcast("mg_iapAction", IAPAction.Purchase, "noads");
+        EngineHost.RunFrames(5);
+        Assert.True(bought);
+        ads.ShowInterstitialAd();
+        EngineHost.RunFrames(10);
+        Assert.False(opened);
+        Assert.True(ads.InterstitialAdIsLoaded());
     }
 
     [Fact]

@@ -66,31 +66,7 @@ public class ServicesTests : IDisposable
         return server;
     }
 
-    /// <summary>Loads the game afresh, as a new launch: its static state (AudioLoader, CountryAnalyzer...) lives as long as the app.</summary>
-    private sealed class Launch : AssemblyLoadContext
-    {
-        protected override Assembly Load(AssemblyName name)
-        {
-            var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-            return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
-        }
-    }
-
-    /// <summary>Runs the calling test again in a new launch of the game and returns true; false in that launch.</summary>
-    private bool NewLaunch([CallerMemberName] string test = null)
-    {
-        if (AssemblyLoadContext.GetLoadContext(GetType().Assembly) != AssemblyLoadContext.Default) return false;
-        var type = new Launch().LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
-        IDisposable tests = null;
-        try
-        {
-            tests = (IDisposable)Activator.CreateInstance(type);
-            type.GetMethod(test).Invoke(tests, null);
-        }
-        catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-        finally { tests?.Dispose(); }
-        return true;
-    }
+    private bool NewLaunch([CallerMemberName] string test = null) { return Launch.Again(this, test); }
 
     /// <summary>A new folder holding only the given files (path, text): storage blobs or resources.</summary>
     private static string Blobs(params string[] pathsAndTexts)
@@ -312,6 +288,7 @@ public class ServicesTests : IDisposable
     [Fact]
     public void PaidPurchaseUnlocksTheProductAndItsLocksForGood()
     {
+        if (NewLaunch()) return;
         UnityEngine.Purchasing.StandardPurchasingModule.testPaid = true;
         var answers = Store(out var button, out var linked);
         Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "level1");
@@ -478,7 +455,7 @@ public class ServicesTests : IDisposable
             {
                 var copy = Path.Combine(resources, Path.GetRelativePath(Resources.root, file));
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
+                if (!File.Exists(copy)) File.Copy(file, copy);
             }
             Resources.root = resources;
             Storage();
