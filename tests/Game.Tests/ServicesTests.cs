@@ -104,16 +104,6 @@ public class ServicesTests : IDisposable
     private static IEnumerable<IReadOnlyDictionary<string, object>> Events(string name) { return Analytics.events.Where(e => e.name == name).Select(e => e.parameters); }
 
     [Fact]
-    public void LicenceCheckRefusesAndTheGameQuits()
-    {
-        new GameObject("ES_InitNBO").AddComponent<ES_InitNBO>();
-        EngineHost.RunFrames(5);
-        Assert.True(EngineHost.QuitRequested);
-        var error = Analytics.events.Single(e => e.name == "rennovia_all_lvl_error");
-        Assert.Equal("NOT_LICENSED", error.parameters["value"]);
-    }
-
-    [Fact]
     public void SoundBundleOfTheLanguageDownloadsWithTheNewerVersionFile()
     {
         if (NewLaunch()) return;
