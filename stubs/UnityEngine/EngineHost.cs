@@ -204,7 +204,7 @@ namespace UnityEngine
             foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Activate(child.gameObject);
         }
 
-        internal static void Deactivate(GameObject go, bool unused = false)
+        internal static void Deactivate(GameObject go)
         {
             foreach (var c in go.components.ToArray())
             {

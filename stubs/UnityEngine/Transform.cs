@@ -58,7 +58,7 @@ namespace UnityEngine
                 _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
             var isActive = gameObject.activeInHierarchy;
-            if (wasActive && !isActive) EngineHost.Deactivate(gameObject, true);
+            if (wasActive && !isActive) EngineHost.Deactivate(gameObject);
             if (!wasActive && isActive) EngineHost.Activate(gameObject);
         }
 

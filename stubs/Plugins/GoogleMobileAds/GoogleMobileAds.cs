@@ -87,12 +87,8 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-        /// <summary>The last request this ad was loaded with.</summary>
-        public AdRequest LastRequest { get; private set; }
-
         protected void Load(AdRequest request, string adUnitId)
         {
-            LastRequest = request;
             MobileAds.Load(adUnitId,
                 () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
                 message => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = message }));
