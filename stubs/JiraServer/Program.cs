@@ -1,4 +1,4 @@
-// Stand-in for a Jira server, the console host: serves a folder until Ctrl+C or SIGTERM. Usage: JiraServer [--folder DIR] [--port N]
+// Stand-in for a Jira server, the console host: serves the projects of a folder until Ctrl+C or SIGTERM. Usage: JiraServer [--folder DIR] [--port N]
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -24,7 +24,7 @@ namespace Jira
             using (PosixSignalRegistration.Create(PosixSignal.SIGTERM, quit))
             using (var server = JiraServer.Start(folder, port))
             {
-                Console.WriteLine("Jira REST API v2 at " + server.RestUrl + " serving " + folder + " (projects/*.json; issues/ as received). Ctrl+C stops.");
+                Console.WriteLine("Jira REST API v2 at " + server.RestUrl + " with the projects of " + folder + " ({KEY}.json). Ctrl+C stops.");
                 stop.Wait();
             }
         }
