@@ -1,26 +1,15 @@
 // The maker's proxy to the device's system utilities: installed apps and opening them, free disk space, Android API
-// level, TV devices, screen density and size. There is no native SysUtils plug-in here: the installed apps are the
-// ones listed in installedApps, and opening one is logged and recorded.
-using System.Collections.Generic;
+// level, TV devices, screen density and size. There is no native SysUtils plug-in here: the installed apps are those of
+// the device stand-in (Device), which records the apps opened on it.
 using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class SysUtilsProxy
 {
-	/// <summary>
-	/// Package ids of the apps installed on the device (on a device the native plug-in answers; here the host lists them).
-	/// </summary>
-	public static readonly HashSet<string> installedApps = new HashSet<string>();
-
-	/// <summary>
-	/// The apps opened through OpenApp, newest last.
-	/// </summary>
-	public static readonly List<string> openedApps = new List<string>();
-
 	public static bool AppIsInstalled(string appId)
 	{
-		return !string.IsNullOrEmpty(appId) && installedApps.Contains(appId);
+		return !string.IsNullOrEmpty(appId) && Device.installedApps.Contains(appId);
 	}
 
 	/// <summary>
@@ -35,7 +24,7 @@ public static class SysUtilsProxy
 			return false;
 		}
 
-		openedApps.Add(appId);
+		Device.openedApps.Add(appId);
 		Debug.Log("SysUtilsProxy: open app " + appId);
 		if (closeCurrent)
 		{

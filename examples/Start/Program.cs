@@ -7,6 +7,7 @@ using System.IO;
 using RENNOVIA.Services.Analytics;
 using RENNOVIA.Services.Monetisation;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
 public static class Program
@@ -19,6 +20,7 @@ public static class Program
         Application.streamingAssetsPath = Path.Combine(game, "StreamingAssets");
         Resources.root = Path.Combine(game, "Resources");
         RemoteSettings.settingsFile = Path.Combine(game, "Resources", "RemoteSettings.json");
+        UnityPurchasing.pricesFile = Path.Combine(game, "Resources", "StorePrices.json");
 
         SceneManager.Register("StartScreen", BuildStartScreen);
         SceneManager.LoadScene("StartScreen");

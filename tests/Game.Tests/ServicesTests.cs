@@ -6,16 +6,21 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
+using com.beldero.installreferrer;
+using com.beldero.services.infoshare;
+using com.mage.messagesevice;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using HutongGames.PlayMaker.Actions._GAMES_SCTIPTS.V.V.V;
 using RENNOVIA.FileStorage;
+using RENNOVIA.Services.Android;
 using RENNOVIA.Services.CrossPromotion;
 using RENNOVIA.Services.DynamicLinks;
 using RENNOVIA.Services.Monetisation;
 using RENNOVIA.Services.ReviewRequest;
 using UnityEngine;
 using UnityEngine.Analytics;
+using UnityEngine.Purchasing;
 using Xunit;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
@@ -32,6 +37,7 @@ public class ServicesTests : IDisposable
         Messenger.Cleanup();
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         Resources.root = Path.Combine(game, "Resources");
+        UnityPurchasing.pricesFile = Path.Combine(game, "Resources", "StorePrices.json");
         Remote("{}");
     }
 
@@ -217,7 +223,6 @@ public class ServicesTests : IDisposable
         if (NewLaunch()) return;
         Storage();
         Screen();
-        SysUtilsProxy.installedApps.Clear();
         var links = new GameObject("DynamicLinks");
         links.AddComponent<AppsIdentifiersContoller>();
         links.AddComponent<AppsCountriesController>();
@@ -236,9 +241,9 @@ public class ServicesTests : IDisposable
         Assert.False(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.CN));
         Assert.True(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.DE));
 
-        SysUtilsProxy.installedApps.Add("com.example.sampleapp");
+        Device.installedApps.Add("com.example.sampleapp");
         Tap();
-        Assert.Equal("com.example.sampleapp", SysUtilsProxy.openedApps.Last());
+        Assert.Equal("com.example.sampleapp", Device.openedApps.Last());
         Assert.False(link.storeAppLink.activeSelf);
     }
 
@@ -279,7 +284,7 @@ public class ServicesTests : IDisposable
     public void PaidPurchaseUnlocksTheProductAndItsLocksForGood()
     {
         if (NewLaunch()) return;
-        UnityEngine.Purchasing.StandardPurchasingModule.testPaid = true;
+        StandardPurchasingModule.testPaid = true;
         var answers = Store(out var button, out var linked);
         Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "level1");
         EngineHost.RunFrames(3);
@@ -501,5 +506,86 @@ public class ServicesTests : IDisposable
         Assert.Equal(new[] { ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.ToManyCalls }, results);
         Assert.Equal(2, GameObject.Find("UIContainer").transform.childCount);
         Assert.False(ReviewRequestController.instance.IsRated);
+    }
+
+    [Fact]
+    public void PriceLabelShowsTheStorePriceAndTheOldPriceByTheRemoteFactor()
+    {
+        Remote("{\"ANDROID_IAP_OLD_PRICE_MODE\": \"MUL 2\"}");
+        new GameObject("IAPController").AddComponent<IAPController>();
+        EngineHost.RunFrames(2);
+        var buy = new GameObject("Buy").AddComponent<IAPUICommandButton>();
+        buy.productName = "level1";
+        var label = new GameObject("Price");
+        var price = label.AddComponent<TMPro.TextMeshPro>();
+        var controller = label.AddComponent<DK_FF3_PriceController>();
+        controller.IAP_GO = buy.gameObject;
+        controller.labelObjects = new[] { new GameObject("Currency") };
+        controller.labelObjects[0].SetActive(false);
+        controller.OldPrice = new GameObject("OldPrice");
+        var oldPrice = controller.OldPrice.AddComponent<TMPro.TextMeshPro>();
+        controller.OldPrice.SetActive(false);
+        EngineHost.RunFrame();
+
+        Assert.Equal("$2.50", price.text);
+        Assert.Equal("5$", oldPrice.text);
+        Assert.True(controller.labelObjects[0].activeSelf && controller.OldPrice.activeSelf);
+    }
+
+    [Fact]
+    public void StoreCurrencyUsedByOneCountryDecidesTheCountry()
+    {
+        if (NewLaunch()) return;
+        Application.systemLanguage = SystemLanguage.German;
+        new GameObject("IAPController").AddComponent<IAPController>();
+        EngineHost.RunFrames(2);
+
+        Assert.Equal(CyreDorCountryCode.US, CountryAnalyzer.userCountry);
+        Assert.Equal("USD", Events("rennovia_goo_ad_userCountry").Single()["userCurrency"]);
+    }
+
+    [Fact]
+    public void InstallReferrerLinkIsParsedAndSentToAnalytics()
+    {
+        InstallReferrerService.ReferrerLink = "utm_source=cross&utm_medium=APP&utm_campaign=sampleapp";
+        InstallReferrerService.ReferrerClickTime = 86400;
+        InstallReferrerService.ReferrerInstallTime = 90000;
+        var service = new GameObject("InstallReferrer").AddComponent<AndroidInstallReferrerService>();
+        EngineHost.RunSeconds(2);
+
+        var info = service.ReferrerInfo.Value;
+        Assert.Equal(("cross", "APP", "sampleapp"), (info.Source, info.Medium, info.Campaign));
+        Assert.Equal(new DateTime(1970, 1, 2, 1, 0, 0, DateTimeKind.Utc), info.InstallTime);
+        Assert.Equal("sampleapp", Events("rennovia_goo_air_referrer").Single()["utm_campaign"]);
+    }
+
+    [Fact]
+    public void PurchasesAreSharedBetweenTheMakersAppsOnTheDevice()
+    {
+        if (NewLaunch()) return;
+        Controller.shared["IAPBOUGHT"] = new List<string> { "sampleapp:com.example.sampleapp.full" };
+        StandardPurchasingModule.testPaid = true;
+        new GameObject("IAPController").AddComponent<IAPController>();
+        EngineHost.RunFrames(2);
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "level1");
+        EngineHost.RunFrames(3);
+
+        Assert.Equal(new[] { "sampleapp:com.example.sampleapp.full", "game:com.example.game.level1" }, IAPProxyController.GetSharedInfo());
+    }
+
+    [Fact]
+    public void MessagesOfTheMakersOtherAppsAreShownAndTheGreetingIsSent()
+    {
+        messenger.messages.Add("FF1_HELLO");
+        messenger.iapShares.Add("ff1:full");
+        var form = new GameObject("AppCommunication");
+        var line = new GameObject("Text");
+        line.transform.SetParent(form.transform, false);
+        var text = line.AddComponent<UnityEngine.UI.Text>();
+        form.AddComponent<AN_TestAppCommunication>();
+        EngineHost.RunFrame();
+
+        Assert.Equal("FF1_HELLO \nff1:full ", text.text);
+        Assert.Equal(new[] { "FF2_ANDOID_HELLO" }, messenger.sent);
     }
 }

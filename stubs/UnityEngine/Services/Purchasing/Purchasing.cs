@@ -1,9 +1,11 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the billing stand-in: it answers unpaid (no receipt, purchases fail on a later frame, a restore restores nothing).
-// Only test code may set StandardPurchasingModule.testPaid, to have purchases succeed.
+// The device store's prices come from a JSON file that the host names (UnityPurchasing.pricesFile).
+// Only test code may set StandardPurchasingModule.testPaid (internal, seen by the tests alone), to have purchases succeed.
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
 {
@@ -19,7 +21,7 @@ namespace UnityEngine.Purchasing
         private static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
 
         /// <summary>Stand-in only, for test code: purchases succeed (with a receipt) while this is set. Off by default; a reset turns it off; nothing else sets it.</summary>
-        public static bool testPaid;
+        internal static bool testPaid;
 
         static StandardPurchasingModule() { EngineHost.Resetting += () => testPaid = false; }
 
@@ -28,22 +30,10 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
 
         public string id { get; private set; }
-        public string storeSpecificId { get; private set; }
         public ProductType type { get; private set; }
-    }
-
-    /// <summary>Store-specific ids of a product, by store name.</summary>
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
-    {
-        private readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-
-        public void Add(string id, params string[] stores) { foreach (var s in stores) ids[s] = id; }
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return ids.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class ConfigurationBuilder
@@ -54,49 +44,40 @@ namespace UnityEngine.Purchasing
 
         public HashSet<ProductDefinition> products { get; } = new HashSet<ProductDefinition>();
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
-
-        /// <summary>The Google Play id is the store-specific one when given.</summary>
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            var store = storeIDs?.FirstOrDefault(p => p.Key == "GooglePlay").Value ?? id;
             products.RemoveWhere(p => p.id == id);
-            products.Add(new ProductDefinition(id, store, type));
+            products.Add(new ProductDefinition(id, type));
             return this;
         }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        internal ProductMetadata(string priceString, string currencyCode)
         {
             localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
             isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
         }
 
         public string localizedPriceString { get; private set; }
-        public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
+        public string localizedTitle { get { return ""; } }
+        public string localizedDescription { get { return ""; } }
         public string isoCurrencyCode { get; private set; }
-        public decimal localizedPrice { get; private set; }
     }
 
     public class Product
     {
         internal DateTime purchaseDate;
 
-        internal Product(ProductDefinition definition)
+        internal Product(ProductDefinition definition, ProductMetadata metadata)
         {
             this.definition = definition;
-            metadata = new ProductMetadata("", "", "", "", 0m);
+            this.metadata = metadata;
         }
 
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
-        public bool availableToPurchase { get { return true; } }
         public bool hasReceipt { get { return receipt != null; } }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
@@ -109,7 +90,6 @@ namespace UnityEngine.Purchasing
 
         public Product[] all { get { return products; } }
         public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id); }
-        public Product WithStoreSpecificID(string id) { return products.FirstOrDefault(p => p.definition.storeSpecificId == id); }
     }
 
     public class PurchaseEventArgs
@@ -129,11 +109,7 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product, string payload);
-        void InitiatePurchase(string productId, string payload);
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreExtension { }
@@ -143,10 +119,18 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        /// <summary>The store answers on the next frame with the products, none of them owned.</summary>
+        /// <summary>Stand-in only: the device store's prices, a JSON file of {"product id": {"price": "$1.99", "currency": "USD"}};
+        /// a product it does not list has an empty price. None unless the host sets it; a reset clears it.</summary>
+        public static string pricesFile;
+
+        static UnityPurchasing() { EngineHost.Resetting += () => pricesFile = null; }
+
+        /// <summary>The store answers on the next frame with the products and their prices, none of them owned.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var store = new StandInStore(listener, builder.products.Select(d => new Product(d)).ToArray());
+            var prices = pricesFile != null && File.Exists(pricesFile) ? JObject.Parse(File.ReadAllText(pricesFile)) : new JObject();
+            var store = new StandInStore(listener, builder.products.Select(d => new Product(d,
+                new ProductMetadata((string)prices[d.id]?["price"] ?? "", (string)prices[d.id]?["currency"] ?? ""))).ToArray());
             Debug.Log("UnityPurchasing.Initialize: " + store.products.all.Length + " products");
             EngineHost.After(1, () => listener.OnInitialized(store, store));
         }
@@ -165,15 +149,12 @@ namespace UnityEngine.Purchasing
 
         public ProductCollection products { get; private set; }
 
-        public void InitiatePurchase(Product product) { InitiatePurchase(product, ""); }
-        public void InitiatePurchase(string productId) { InitiatePurchase(productId, ""); }
-        public void InitiatePurchase(string productId, string payload) { InitiatePurchase(products.WithID(productId), payload); }
-
         /// <summary>Unpaid: fails with PurchasingUnavailable on the next frame. With testPaid the product gets a receipt and ProcessPurchase is called.</summary>
-        public void InitiatePurchase(Product product, string payload)
+        public void InitiatePurchase(string productId)
         {
-            Debug.Log("Purchasing: InitiatePurchase " + product?.definition.id);
-            if (product == null || !products.all.Contains(product))
+            Debug.Log("Purchasing: InitiatePurchase " + productId);
+            var product = products.WithID(productId);
+            if (product == null)
             {
                 EngineHost.After(1, () => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
                 return;
@@ -195,13 +176,11 @@ namespace UnityEngine.Purchasing
                 }
                 product.transactionID = Guid.NewGuid().ToString("N");
                 product.purchaseDate = DateTime.UtcNow;
-                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + payload + "\"}";
+                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\"}";
                 Debug.Log("Purchasing: " + product.definition.id + " bought (test)");
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
             });
         }
-
-        public void ConfirmPendingPurchase(Product product) { Debug.Log("Purchasing: ConfirmPendingPurchase " + product?.definition.id); }
 
         public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
 
@@ -212,8 +191,6 @@ namespace UnityEngine.Purchasing
             EngineHost.After(1, () => callback?.Invoke(true));
         }
     }
-
-    public enum Result { True, False, Unsupported }
 
     public class NullReceiptException : Exception { public NullReceiptException() : base("The product has no receipt.") { } }
     public class StoreSubscriptionInfoNotSupportedException : Exception { public StoreSubscriptionInfoNotSupportedException(string message) : base(message) { } }
@@ -230,31 +207,17 @@ namespace UnityEngine.Purchasing
             if (!product.hasReceipt) throw new NullReceiptException();
             if (product.definition.type != ProductType.Subscription)
                 throw new StoreSubscriptionInfoNotSupportedException(product.definition.id + " is not a subscription.");
-            return new SubscriptionInfo(product.definition.id, product.purchaseDate, product.purchaseDate.AddMonths(1));
+            return new SubscriptionInfo(product.purchaseDate.AddMonths(1));
         }
     }
 
     public class SubscriptionInfo
     {
-        private readonly string productId;
-        private readonly DateTime purchaseDate, expireDate;
+        private readonly DateTime expireDate;
 
         /// <summary>A test subscription bought in this run lasts one month.</summary>
-        public SubscriptionInfo(string productId, DateTime purchaseDate, DateTime expireDate)
-        {
-            this.productId = productId;
-            this.purchaseDate = purchaseDate;
-            this.expireDate = expireDate;
-        }
+        public SubscriptionInfo(DateTime expireDate) { this.expireDate = expireDate; }
 
-        public string getProductId() { return productId; }
-        public DateTime getPurchaseDate() { return purchaseDate; }
         public DateTime getExpireDate() { return expireDate; }
-        public Result isSubscribed() { return DateTime.UtcNow < expireDate ? Result.True : Result.False; }
-        public Result isExpired() { return DateTime.UtcNow < expireDate ? Result.False : Result.True; }
-        public Result isCancelled() { return Result.False; }
-        public Result isFreeTrial() { return Result.False; }
-        public Result isAutoRenewing() { return Result.True; }
-        public TimeSpan getRemainingTime() { var left = expireDate - DateTime.UtcNow; return left > TimeSpan.Zero ? left : TimeSpan.Zero; }
     }
 }
