@@ -1,6 +1,7 @@
 // The maker's application state: the global singleton that keeps the UI language, the open UI views (one bit each),
 // the widget lock, the parental gate service and the UI container, and tells everyone when the language changes.
 using System;
+using RENNOVIA.Services.Monetisation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -75,6 +76,10 @@ public class AppState : GlobalSingletonBehaviour<AppState>
 	protected override void DoAwake() {
 		parentalGateSvc = new ParentalGateService();
 		SetLanguage(DetectLanguage());
+		// The boot: the touch relay for every scene, and the services that wait for OnInited and the store.
+		InputMT.Run();
+		CountryAnalyzer.Init();
+		MonetisationService.Init();
 	}
 
 	void Start() {

@@ -5,6 +5,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using RENNOVIA.Services.Analytics;
+using RENNOVIA.Services.Android;
+using RENNOVIA.Services.DynamicLinks;
 using RENNOVIA.Services.Monetisation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,7 +22,7 @@ public static class Program
         Resources.root = Path.Combine(game, "Resources");
         RemoteSettings.settingsFile = Path.Combine(game, "Resources", "RemoteSettings.json");
 
-        SceneManager.Register("StartScreen", BuildStartScreen);
+        SceneManager.Register("StartScreen", () => BuildStartScreen(true));
         SceneManager.LoadScene("StartScreen");
 
         EngineHost.RunSeconds(seconds);
@@ -29,21 +31,30 @@ public static class Program
         return 0;
     }
 
-    /// <summary>The first scene: the camera, the boot objects, the logo and the FSM that the logo starts.</summary>
-    private static void BuildStartScreen()
+    /// <summary>The first scene: the camera, the boot objects, the logo and the FSM that the logo starts. Only tests leave
+    /// the licence check out, to begin behind it.</summary>
+    public static void BuildStartScreen(bool licenceCheck)
     {
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 0, -10);
 
         new GameObject("MessengerHelper").AddComponent<MessengerHelper>();
+        new GameObject("AppState").AddComponent<AppState>();
         new GameObject("RennoviaSomeAnalytics").AddComponent<RennoviaSomeAnalytics>();
         new GameObject("AN_GetRemoteSettings").AddComponent<AN_GetRemoteSettings>();
-        new GameObject("AN_GameLoadAnalytics").AddComponent<AN_GameLoadAnalytics>();
+        var gameLoads = new GameObject("AN_GameLoadAnalytics");
+        gameLoads.AddComponent<RM_DontDestroyOnLoad>();
+        gameLoads.AddComponent<AN_GameLoadAnalytics>().NonIncludedScenesCaps = new[] { "STARTSCREEN", "MENU" };
         new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
         new GameObject("IAPController").AddComponent<IAPController>();
         new GameObject("GFVController").AddComponent<GFVController>();
-        new GameObject("ES_InitNBO").AddComponent<ES_InitNBO>();
+        new GameObject("AppsIdentifiersContoller").AddComponent<AppsIdentifiersContoller>();
+        new GameObject("AppsCountriesController").AddComponent<AppsCountriesController>();
+        if (Application.platform == RuntimePlatform.Android)
+            new GameObject("AndroidInstallReferrerService").AddComponent<AndroidInstallReferrerService>();
+        if (licenceCheck)
+            new GameObject("ES_InitNBO").AddComponent<ES_InitNBO>();
 
         var logo = new GameObject("WowLogo");
         logo.SetActive(false);

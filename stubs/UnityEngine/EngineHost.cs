@@ -81,12 +81,13 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.Advance(DeltaTime);
-            if (Time.frameCount == 1) RemoteSettings.FetchOnStart();
             foreach (var s in scheduled.Where(s => s.Key <= Time.frameCount).ToArray())
             {
                 scheduled.Remove(s);
                 Guard(s.Value);
             }
+            // The first fetch answers once the first scene (loaded at the start of frame 1) is awake.
+            if (Time.frameCount == 1) RemoteSettings.FetchOnStart();
             FrameStarting?.Invoke();
             foreach (var b in Behaviours().Where(b => !b.started && b.awoken && b.isActiveAndEnabled))
             {

@@ -6,6 +6,7 @@ using HutongGames.PlayMaker.Actions;
 using RENNOVIA.Services.Monetisation;
 using UnityEngine;
 using UnityEngine.Analytics;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class GameTests
@@ -21,7 +22,14 @@ public class GameTests
         Application.systemLanguage = SystemLanguage.English;
         camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 0, -10);
-        InputMT.Run();
+    }
+
+    /// <summary>Launches the start's first scene, built by the start itself, behind the licence check (it is left out).</summary>
+    internal static void Boot()
+    {
+        SceneManager.Register("StartScreen", () => Program.BuildStartScreen(false));
+        SceneManager.LoadScene("StartScreen");
+        EngineHost.RunFrames(3);
     }
 
     private static void Remote(string json)
@@ -281,6 +289,7 @@ public class GameTests
     [Fact]
     public void ButtonsIgnoreAFingerOnAnotherButtonWhileATapIsInProgress()
     {
+        InputMT.Run();
         var a = new GameObject("A");
         var b = new GameObject("B");
         Button<CloseUIView>(-3, a.transform);
@@ -344,5 +353,38 @@ public class GameTests
         }
         Assert.False(passed);
         Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
+    }
+
+    [Fact]
+    public void ATapClosesAViewInASceneLoadedAfterTheFirst()
+    {
+        Boot();
+        SceneManager.Register("Menu", () =>
+        {
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
+            Button<CloseUIView>(3, new GameObject("infoUIView").transform);
+        });
+        SceneManager.LoadScene("Menu");
+        EngineHost.RunFrames(2);
+        Tap(At(3));
+        EngineHost.RunSeconds(0.4f);
+        Assert.Null(GameObject.Find("infoUIView"));
+    }
+
+    [Fact]
+    public void MinigameLoadsAndPlayingTimeAreCountedAcrossScenes()
+    {
+        Boot();
+        SceneManager.Register("Game1", null);
+        SceneManager.Register("Menu", null);
+        SceneManager.LoadScene("Game1");
+        EngineHost.RunSeconds(12);
+        SceneManager.LoadScene("Menu");
+        EngineHost.RunFrames(2);
+
+        Assert.Equal(1, PlayerPrefs.GetInt("GameLoadCount"));
+        Assert.Equal(1, PlayerPrefs.GetInt("GAME1_LoadCount"));
+        Assert.Equal("MENU", PlayerPrefs.GetString("CurMiniGame"));
+        Assert.InRange(PlayerPrefs.GetFloat("TotalPlayingTime"), 12f, 12.2f);
     }
 }

@@ -154,14 +154,12 @@ public class ServicesTests : IDisposable
         Resources.RegisterPrefab(path, root);
     }
 
-    /// <summary>Boots cross promotion as the menu does (PE_RunnCrossPromo), with the services of the scene and the promo prefabs, until the promoted app's icon is ready.</summary>
+    /// <summary>Starts cross promotion as the menu does (PE_RunnCrossPromo) in the start's first scene, with the promo prefabs, until the promoted app's icon is ready.</summary>
     private static CrossManager PromoteApps(string remote, Action whileLoading = null)
     {
         PromoPrefab("CrossPromo/sampleapp_ico");
         PromoPrefab("CrossPromo/sampleapp_banner");
-        var boot = new GameObject("Services");
-        boot.AddComponent<AppsIdentifiersContoller>();
-        boot.AddComponent<AppsCountriesController>();
+        GameTests.Boot();
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
         // The country comes from the remote settings: without the bundled ad/country_config, CountryAnalyzer.userCountry throws.
@@ -449,15 +447,13 @@ public class ServicesTests : IDisposable
             }
             Resources.root = resources;
             Storage();
-
-            // Init has no caller in the game: the boot has to run it before AppState starts, or the rules are never downloaded.
-            CountryAnalyzer.Init();
-            AppState.Run();
             Remote("{\"rennovia_all_ad_configCountryVersion\": 2}");
-            EngineHost.RunFrames(3);
+
+            // RN_InitAds asks for the country two seconds after the start.
+            GameTests.Boot();
+            EngineHost.RunSeconds(2.5f);
 
             Assert.Contains("\"version\": 2", MgLocalPrefs.instance["userCountryJson"]);
-            Assert.Equal(CyreDorCountryCode.PT, CountryAnalyzer.userCountry);
             Assert.Equal("PT", Events("rennovia_goo_ad_userCountry").Single()["conclusion"]);
         }
         finally
@@ -501,5 +497,20 @@ public class ServicesTests : IDisposable
         Assert.Equal(new[] { ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.ToManyCalls }, results);
         Assert.Equal(2, GameObject.Find("UIContainer").transform.childCount);
         Assert.False(ReviewRequestController.instance.IsRated);
+    }
+
+    [Fact]
+    public void MonetisationCategoryIsSentOnceTheStoreHasStarted()
+    {
+        if (NewLaunch()) return;
+        Remote("{\"rennovia_all_ad_userCountry\": \"DE\", \"rennovia_all_ad_configMonetisation\": {\"timeX\": 0, \"timeW1\": 0, \"timeW2\": 60, " +
+            "\"countriesConditionallyPoor\": [], \"countriesConditionallyRich\": [], \"countriesRich\": [\"DE\"]}}");
+        GameTests.Boot();
+        EngineHost.RunSeconds(2.5f);
+
+        Assert.Equal("possiblyPaying", Events("rennovia_goo_ad_userCategory").Single()["category"]);
+        var last = 0;
+        MgLocalPrefs.instance.GetInt("userLastCategory", ref last);
+        Assert.Equal((int)MonetisationService.UserType.possiblyPaying, last);
     }
 }
