@@ -43,24 +43,7 @@ namespace HutongGames.PlayMaker
         }
     }
 
-    public abstract class ComponentAction<T> : FsmStateAction where T : Component
-    {
-        protected GameObject cachedGameObject;
-        protected T cachedComponent;
-
-        /// <summary>Finds the T on the object, once per object; false (with a warning) when it has none.</summary>
-        protected bool UpdateCache(GameObject go)
-        {
-            if (go == null) return false;
-            if (cachedComponent == null || cachedGameObject != go)
-            {
-                cachedGameObject = go;
-                cachedComponent = go.GetComponent<T>();
-                if (cachedComponent == null) LogWarning("Missing component: " + typeof(T).FullName + " on: " + go.name);
-            }
-            return cachedComponent != null;
-        }
-    }
+    public abstract class ComponentAction<T> : FsmStateAction where T : Component { }
 
     public static class ActionHelpers
     {

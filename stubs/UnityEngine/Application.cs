@@ -37,21 +37,16 @@ namespace UnityEngine
         }
 
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath { get; set; } = AppContext.BaseDirectory;
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.example.game";
         public static string productName { get; set; } = "Game";
         public static string companyName { get; set; } = "";
         public static string unityVersion { get { return "2018.4.0f1"; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         /// <summary>The URLs opened so far, newest last; nothing is opened here.</summary>
         public static readonly System.Collections.Generic.List<string> openedUrls = new System.Collections.Generic.List<string>();

@@ -59,9 +59,7 @@ namespace UnityEngine
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<EngineHost.Invocation> invocations = new List<EngineHost.Invocation>();
 
-        public bool useGUILayout { get; set; } = true;
 
-        public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

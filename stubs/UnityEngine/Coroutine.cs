@@ -31,7 +31,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -39,13 +38,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly double end;
-        public WaitForSecondsRealtime(float time) { end = Time.unscaledTimeAsDouble + time; }
-        public override bool keepWaiting { get { return Time.unscaledTimeAsDouble + 1e-6 < end; } }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -67,7 +59,6 @@ namespace UnityEngine
         private bool _isDone;
         public bool isDone { get { return _isDone; } internal set { _isDone = value; if (value) completed?.Invoke(this); } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event System.Action<AsyncOperation> completed;
     }

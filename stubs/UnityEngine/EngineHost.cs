@@ -113,13 +113,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends OnApplicationPause and OnApplicationFocus to every behaviour, as the player does when the app goes to the background and back.</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (var b in Behaviours()) if (b.gameObject.activeInHierarchy) Send(b, "OnApplicationPause", paused);
-            foreach (var b in Behaviours()) if (b.gameObject.activeInHierarchy) Send(b, "OnApplicationFocus", !paused);
-        }
-
         private static void RunInvocations(MonoBehaviour b)
         {
             foreach (var inv in b.invocations.ToArray())

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.PlayerPrefs: int, float and string values kept in a JSON file under Application.persistentDataPath.
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
+using Newtonsoft.Json;
 
 namespace UnityEngine
 {
@@ -23,7 +23,7 @@ namespace UnityEngine
             get
             {
                 if (_store == null)
-                    _store = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
+                    _store = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(FilePath)) : new Store();
                 return _store;
             }
         }
@@ -53,6 +53,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(store)); }
+        public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(store)); }
     }
 }

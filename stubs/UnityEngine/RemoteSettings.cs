@@ -3,7 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Text.Json;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -14,7 +15,7 @@ namespace UnityEngine
         public static event Action BeforeFetchFromServer;
         public static event Action<bool, bool, int> Completed;
 
-        private static Dictionary<string, JsonElement> _values;
+        private static Dictionary<string, JToken> _values;
         private static string _settingsFile;
 
         /// <summary>Stand-in only: the JSON file (one object of key/values) that plays the server's part.</summary>
@@ -24,16 +25,17 @@ namespace UnityEngine
             set { _settingsFile = value; _values = null; }
         }
 
-        private static Dictionary<string, JsonElement> values
+        private static Dictionary<string, JToken> values
         {
             get
             {
                 if (_values == null)
                 {
-                    _values = new Dictionary<string, JsonElement>();
+                    _values = new Dictionary<string, JToken>();
                     if (_settingsFile != null && File.Exists(_settingsFile))
-                        foreach (var p in JsonDocument.Parse(File.ReadAllText(_settingsFile)).RootElement.EnumerateObject())
-                            _values[p.Name] = p.Value.Clone();
+                        using (var reader = new JsonTextReader(File.OpenText(_settingsFile)) { DateParseHandling = DateParseHandling.None })
+                            foreach (var p in JObject.Load(reader).Properties())
+                                _values[p.Name] = p.Value;
                 }
                 return _values;
             }
@@ -57,30 +59,29 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static int GetCount() { return values.Count; }
-        public static string[] GetKeys() { return new List<string>(values.Keys).ToArray(); }
 
         public static int GetInt(string key, int defaultValue = 0) { return (int)GetLong(key, defaultValue); }
 
         public static long GetLong(string key, long defaultValue = 0)
         {
             if (!values.TryGetValue(key, out var v)) return defaultValue;
-            if (v.ValueKind == JsonValueKind.Number) return v.TryGetInt64(out var l) ? l : (long)v.GetDouble();
+            if (v.Type == JTokenType.Integer) return (long)v;
+            if (v.Type == JTokenType.Float) return (long)(double)v;
             return long.TryParse(Text(v), NumberStyles.Integer, CultureInfo.InvariantCulture, out var p) ? p : defaultValue;
         }
 
         public static float GetFloat(string key, float defaultValue = 0f)
         {
             if (!values.TryGetValue(key, out var v)) return defaultValue;
-            if (v.ValueKind == JsonValueKind.Number) return (float)v.GetDouble();
+            if (v.Type == JTokenType.Integer || v.Type == JTokenType.Float) return (float)v;
             return float.TryParse(Text(v), NumberStyles.Float, CultureInfo.InvariantCulture, out var p) ? p : defaultValue;
         }
 
         public static bool GetBool(string key, bool defaultValue = false)
         {
             if (!values.TryGetValue(key, out var v)) return defaultValue;
-            if (v.ValueKind == JsonValueKind.True || v.ValueKind == JsonValueKind.False) return v.GetBoolean();
-            if (v.ValueKind == JsonValueKind.Number) return v.GetDouble() != 0;
+            if (v.Type == JTokenType.Boolean) return (bool)v;
+            if (v.Type == JTokenType.Integer || v.Type == JTokenType.Float) return (double)v != 0;
             return bool.TryParse(Text(v), out var p) ? p : defaultValue;
         }
 
@@ -89,6 +90,6 @@ namespace UnityEngine
             return values.TryGetValue(key, out var v) ? Text(v) : defaultValue;
         }
 
-        private static string Text(JsonElement v) { return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText(); }
+        private static string Text(JToken v) { return v.Type == JTokenType.String ? (string)v : v.ToString(Formatting.None); }
     }
 }

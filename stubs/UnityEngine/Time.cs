@@ -16,8 +16,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return _unscaledDelta; } }
         public static float smoothDeltaTime { get { return _delta; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return (float)_time; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float realtimeSinceStartup { get { return (float)_unscaled; } }
         public static float timeSinceLevelLoad { get { return (float)(_time - levelLoadTime); } }
         internal static double levelLoadTime;

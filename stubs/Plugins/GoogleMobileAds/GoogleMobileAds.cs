@@ -2,7 +2,6 @@
 // Application.internetReachability says there is no network, Show raises the SDK's events in order a frame or more apart,
 // and nothing is displayed.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -43,28 +42,14 @@ namespace GoogleMobileAds.Api
         }
     }
 
+    // No ad server here reads a request's targeting, so the builder keeps none of it.
     public class AdRequest
     {
-        public bool? TagForChildDirectedTreatment { get; private set; }
-        public Dictionary<string, string> Extras { get; } = new Dictionary<string, string>();
-
         public class Builder
         {
-            private readonly AdRequest request = new AdRequest();
-
-            public Builder TagForChildDirectedTreatment(bool tagForChildDirectedTreatment)
-            {
-                request.TagForChildDirectedTreatment = tagForChildDirectedTreatment;
-                return this;
-            }
-
-            public Builder AddExtra(string key, string value)
-            {
-                request.Extras[key] = value;
-                return this;
-            }
-
-            public AdRequest Build() { return request; }
+            public Builder TagForChildDirectedTreatment(bool tagForChildDirectedTreatment) { return this; }
+            public Builder AddExtra(string key, string value) { return this; }
+            public AdRequest Build() { return new AdRequest(); }
         }
     }
 
@@ -87,7 +72,7 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-        protected void Load(AdRequest request, string adUnitId)
+        protected void Load(string adUnitId)
         {
             MobileAds.Load(adUnitId,
                 () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
@@ -106,7 +91,7 @@ namespace GoogleMobileAds.Api
 
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
-        public void LoadAd(AdRequest request) { Load(request, adUnitId); }
+        public void LoadAd(AdRequest request) { Load(adUnitId); }
 
         public void Show()
         {
@@ -134,7 +119,7 @@ namespace GoogleMobileAds.Api
 
         public static RewardBasedVideoAd Instance { get { return instance ?? (instance = new RewardBasedVideoAd()); } }
 
-        public void LoadAd(AdRequest request, string adUnitId) { Load(request, adUnitId); }
+        public void LoadAd(AdRequest request, string adUnitId) { Load(adUnitId); }
 
         public void Show()
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.LayerMask: the engine's built-in layer names and those the host names for the project.
+// Stand-in for UnityEngine.LayerMask: the engine's built-in layer names.
 using System;
 
 namespace UnityEngine
@@ -18,9 +18,6 @@ namespace UnityEngine
 
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
-        /// <summary>Stand-in only: names a user layer (8..31) as the project's tag manager does.</summary>
-        public static void SetLayerName(int layer, string name) { names[layer] = name; }
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material and Shader: a shader found by name (with the properties the host declares for it), named properties (colours, floats, vectors, textures) kept per material, and the global shader keywords; nothing is drawn.
+// Stand-in for UnityEngine.Material and Shader: a shader found by name, named properties (colours and vectors as one value, floats, textures) kept per material, and the global shader keywords; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         private static readonly List<string> names = new List<string>();
         private static readonly HashSet<string> globalKeywords = new HashSet<string>();
-        internal readonly HashSet<string> declared = new HashSet<string>();
 
         private Shader() { }
 
@@ -21,14 +20,6 @@ namespace UnityEngine
             if (name == null) return null;
             Shader s;
             if (!shaders.TryGetValue(name, out s)) shaders[name] = s = new Shader { name = name };
-            return s;
-        }
-
-        /// <summary>Stand-in only: names the properties a shader declares (its file is not here), so that Material.HasProperty answers as the engine would.</summary>
-        public static Shader Declare(string name, params string[] properties)
-        {
-            var s = Find(name);
-            s.declared.UnionWith(properties);
             return s;
         }
 
@@ -43,7 +34,6 @@ namespace UnityEngine
 
         public static void EnableKeyword(string keyword) { globalKeywords.Add(keyword); }
         public static void DisableKeyword(string keyword) { globalKeywords.Remove(keyword); }
-        public static bool IsKeywordEnabled(string keyword) { return globalKeywords.Contains(keyword); }
     }
 
     public class Material : Object
@@ -52,7 +42,6 @@ namespace UnityEngine
         internal class Property
         {
             public string name;
-            public Color color;
             public float number;
             public Vector4 vector;
             public Texture texture;
@@ -87,10 +76,11 @@ namespace UnityEngine
         public int passCount { get { return 1; } }
         public bool SetPass(int pass) { return pass >= 0 && pass < passCount; }
 
-        public bool HasProperty(string name) { return _shader.declared.Contains(name) || Find(name) != null; }
+        public bool HasProperty(string name) { return Find(name) != null; }
 
-        public void SetColor(string name, Color value) { Get(name).color = value; }
-        public Color GetColor(string name) { var p = Read(name, "color"); return p != null ? p.color : _shader.declared.Contains(name) ? Color.white : Color.clear; }
+        // As in the engine, a colour and a vector of one name are one value.
+        public void SetColor(string name, Color value) { Get(name).vector = value; }
+        public Color GetColor(string name) { var p = Read(name, "color"); return p == null ? Color.clear : (Color)p.vector; }
 
         public void SetFloat(string name, float value) { Get(name).number = value; }
         public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
@@ -121,11 +111,11 @@ namespace UnityEngine
             return p;
         }
 
-        // A property the shader declares but no one set reads as the shader's default (white, 0, none); one it lacks is an error, as in the engine.
+        // A property no one set is one the shader lacks: reading it is an error, as in the engine.
         private Property Read(string name, string kind)
         {
             var p = Find(name);
-            if (p == null && !_shader.declared.Contains(name))
+            if (p == null)
                 Debug.LogError("Material '" + this.name + "' with Shader '" + _shader.name + "' doesn't have a " + kind + " property '" + name + "'");
             return p;
         }

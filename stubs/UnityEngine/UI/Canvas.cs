@@ -27,7 +27,6 @@ namespace UnityEngine
         public Material GetMaterial(int index = 0) { return index >= 0 && index < m_Materials.Length ? m_Materials[index] : null; }
         public void SetTexture(Texture texture) { m_Texture = texture; }
         public void SetMesh(Mesh mesh) { m_Mesh = mesh; }
-        public Mesh GetMesh() { return m_Mesh; }
 
         /// <summary>Drops the mesh, materials and texture, as when the graphic is disabled.</summary>
         public void Clear()

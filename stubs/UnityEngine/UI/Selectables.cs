@@ -81,7 +81,6 @@ namespace UnityEngine.UI
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         /// <summary>The label that shows the chosen option's text.</summary>
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 

@@ -12,7 +12,6 @@ namespace UnityEngine.UI
         private readonly List<Vector4> m_Uv1S = new List<Vector4>();
         private readonly List<int> m_Indices = new List<int>();
 
-        public int currentVertCount { get { return m_Positions.Count; } }
 
         public void Clear()
         {

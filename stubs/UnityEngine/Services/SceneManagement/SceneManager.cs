@@ -15,9 +15,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>Null once the scene is unloaded, as in Unity.</summary>
         public string name { get { return SceneManager.Loaded(handle)?.name; } }
         public int buildIndex { get { return SceneManager.Loaded(handle)?.buildIndex ?? -1; } }
-        public bool isLoaded { get { return SceneManager.Loaded(handle) != null; } }
-        public bool IsValid() { return SceneManager.Loaded(handle) != null; }
-        public GameObject[] GetRootGameObjects() { var self = this; return EngineHost.Roots().Where(r => SceneManager.SceneOf(r) == self).ToArray(); }
 
         public bool Equals(Scene other) { return handle == other.handle; }
         public override bool Equals(object other) { return other is Scene s && Equals(s); }
