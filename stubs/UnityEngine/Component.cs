@@ -10,7 +10,7 @@ namespace UnityEngine
         internal bool awoken;
 
         public GameObject gameObject { get; internal set; }
-        public Transform transform { get { return gameObject.transform; } }
+        public Transform transform { get { ThrowIfDestroyed(); return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 

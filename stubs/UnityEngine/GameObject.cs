@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -54,9 +56,14 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return this.tag == tag; }
 
+        // Runs the class's parameterless constructor; a class without one is made, as the engine does, without a constructor of its own (its nearest base class's runs).
         internal Component CreateComponent(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = (Component)RuntimeHelpers.GetUninitializedObject(type);
+            ConstructorInfo constructor = null;
+            for (var t = type; constructor == null; t = t.BaseType)
+                constructor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            constructor.Invoke(c, null);
             c.gameObject = this;
             components.Add(c);
             return c;
@@ -70,7 +77,7 @@ namespace UnityEngine
             if (c is RectTransform rt) UseRectTransform(rt);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                    if (t != null && typeof(Component).IsAssignableFrom(t) && GetComponent(t) == null) AddComponent(t);
             EngineHost.Added(c);
             return c;
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object: names, ids, Unity's null for destroyed objects, Destroy, Instantiate and the Find calls.
+// Stand-in for UnityEngine.Object: names, ids, Unity's null for destroyed objects (using one throws MissingReferenceException), Destroy, Instantiate and the Find calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +19,11 @@ namespace UnityEngine
 
 
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
+
+        internal void ThrowIfDestroyed()
+        {
+            if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.\nYour script should either check if it is null or you should not destroy the object.");
+        }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -83,5 +88,10 @@ namespace UnityEngine
         {
             return EngineHost.AllObjects(false).Where(type.IsInstanceOfType).ToArray();
         }
+    }
+
+    public class MissingReferenceException : SystemException
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 }

@@ -16,10 +16,10 @@ namespace UnityEngine
 
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t._parent != null) t = t._parent; return t; } }
-        public int childCount { get { return children.Count; } }
+        public int childCount { get { ThrowIfDestroyed(); return children.Count; } }
         public bool hasChanged { get; set; }
 
-        public Transform GetChild(int index) { return children[index]; }
+        public Transform GetChild(int index) { ThrowIfDestroyed(); return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
         public int GetSiblingIndex() { return _parent == null ? EngineHost.Roots().IndexOf(gameObject) : _parent.children.IndexOf(this); }
         public void SetSiblingIndex(int index) { if (_parent == null) return; _parent.children.Remove(this); _parent.children.Insert(Mathf.Clamp(index, 0, _parent.children.Count), this); }
@@ -43,6 +43,7 @@ namespace UnityEngine
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            ThrowIfDestroyed();
             if (p == _parent) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;

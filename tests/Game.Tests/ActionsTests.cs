@@ -1,7 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
+using FunnyFoods;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class ActionsTests
@@ -62,5 +66,162 @@ public class ActionsTests
 
         EngineHost.RunSeconds(1.2f);
         Assert.True(sound == null);
+    }
+
+    /// <summary>An object with a child and a grandchild, as the food prefabs and their template are built.</summary>
+    private static GameObject ThreeLevels(string name)
+    {
+        var root = new GameObject(name);
+        var art = new GameObject("Art");
+        art.transform.SetParent(root.transform);
+        new GameObject("Mesh").transform.SetParent(art.transform);
+        return root;
+    }
+
+    [Fact]
+    public void FoodOfTheGameLanguageIsLoadedUnderItsParentWithItsLetter()
+    {
+        Resources.root = AdToolkitTests.GameResources();
+        Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "ru_FoodAlphabet.json"),
+            "{\"Letters\":[{\"LetterName\":\"А\",\"LetterTranslit\":\"A\",\"FoodName\":\"WATERMELON\",\"FoodLangName\":\"арбуз\"}]}");
+        var prefab = ThreeLevels("WATERMELON");
+        prefab.AddComponent<PolygonCollider2D>();
+        Resources.RegisterPrefab("Prefabs/FOOD1/WATERMELON", prefab);
+        var foods = new GameObject("Foods").AddComponent<PlayMakerFSM>();
+        foods.Fsm.AddState("Load", new DK_LoadFoodByLang { GameLang = "ru", loadFoodCount = 1, foodParentGO = new FsmOwnerDefault(), FsmEtalon = ThreeLevels("Etalon"), NoRandom = true });
+
+        EngineHost.RunFrame();
+        var letter = foods.transform.Find("WATERMELON").GetComponent<FoodLangManager>();
+        Assert.Equal("А", letter.OriginalLetter);
+        Assert.Equal("A", letter.TranslitLetter);
+    }
+
+    [Fact]
+    public void OutlineSetOnTheMaterialIsReadBackAsItsColour()
+    {
+        var food = new GameObject("Food");
+        var renderer = food.AddComponent<MeshRenderer>();
+        renderer.material = new Material(Shader.Find("Outlined/Diffuse")) { color = Color.white };
+        var pm = food.AddComponent<PlayMakerFSM>();
+        FsmFloat red = pm.FsmVariables.Add(new FsmFloat("red")), green = pm.FsmVariables.Add(new FsmFloat("green")), size = pm.FsmVariables.Add(new FsmFloat("size"));
+        pm.Fsm.AddState("Outline", new ChangeShader { mat = renderer.material, OutlineColor = new Color(1f, 0.5f, 0f, 1f), OutlineSize = 0.2f }).AddTransition("FINISHED", "Read");
+        pm.Fsm.AddState("Read", new GetOutlineShaderParameters { objs = new FsmGameObject[] { food }, OutlineR = red, OutlineG = green, OutlineSize = size });
+
+        EngineHost.RunFrames(2);
+        Assert.Equal("Read", pm.Fsm.ActiveStateName);
+        Assert.Equal(new[] { 1f, 0.5f, 0.2f }, new[] { red.Value, green.Value, size.Value });
+    }
+
+    /// <summary>A particle system as its prefab sets it (the serialized fields of its modules).</summary>
+    private static ParticleSystem Particles(GameObject go, string modules)
+    {
+        var system = go.AddComponent<ParticleSystem>();
+        JsonUtility.FromJsonOverwrite(modules, system);
+        return system;
+    }
+
+    [Fact]
+    public void HelpHandFadesInWaitsForItsTapEffectToDieThenFadesOut()
+    {
+        var hand = new GameObject("HelpHand");
+        hand.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent")) { color = Color.white };
+        var effect = new GameObject("PS_Tap");
+        effect.SetActive(false);
+        Particles(effect, "{\"_loop\":false,\"_duration\":0.3,\"_startLifetime\":0.2}");
+        var pm = hand.AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Help", new RZ_HelpHandControl { handControl = new FsmOwnerDefault(), OriginalGO = new GameObject("Food"), EffectGO = effect,
+            appearanceTime = 0.1f, onlyTap = true, scaleTo = Vector3.one }).AddTransition("FINISHED", "Done");
+        pm.Fsm.AddState("Done");
+
+        EngineHost.RunSeconds(0.2f);
+        Assert.True(effect.activeSelf);
+        Assert.Equal(1f, hand.GetComponent<Renderer>().material.color.a);
+        EngineHost.RunSeconds(0.6f);
+        Assert.False(effect.activeSelf);
+        Assert.Equal("Done", pm.Fsm.ActiveStateName);
+        Assert.Equal(0f, hand.GetComponent<Renderer>().material.color.a);
+    }
+
+    [Fact]
+    public void WaterFromTheValveWashesTheDirtOffTheDishItReaches()
+    {
+        Resources.root = AdToolkitTests.GameResources();
+        var counter = new GameObject("0") { tag = "counter" };
+        var valve = new GameObject("Valve").AddComponent<AudioSource>();
+        var washing = new GameObject("Washing").AddComponent<AudioSource>();
+        var water = new GameObject("Water");
+        water.transform.rotation = Quaternion.Euler(90, 0, 0);
+        var stream = Particles(water, "{\"_startSpeed\":5,\"_emissionRate\":30,\"_startLifetime\":2,\"_collision\":true}");
+        var washer = water.AddComponent<AddKaplya>();
+        washer.ventil = valve.gameObject;
+        washer.MoetGO = washing.gameObject;
+        washer.counter = counter;
+        var splash = new GameObject("Splash");
+        splash.SetActive(false);
+        splash.transform.SetParent(water.transform);
+        water.AddComponent<Brizgi>();
+        var dish = ThreeLevels("Dish");
+        dish.transform.position = new Vector3(0, -5, 0);
+        dish.AddComponent<BoxCollider>();
+        var dirt = new GameObject("Dirt").AddComponent<MeshRenderer>();
+        dirt.transform.SetParent(dish.transform.Find("Art/Mesh"));
+        dirt.material = new Material(Shader.Find("Unlit/Transparent")) { color = Color.white };
+        EngineHost.RunSeconds(0.1f);
+        dish.AddComponent<Dirka>().PS = water;
+        EngineHost.RunFrame();
+        var held = stream.particleCount;
+
+        Assert.True(EngineHost.RunUntil(() => counter.name != "0", 1.5f));
+        Assert.Equal(held, stream.particleCount);
+        Assert.True(splash.activeSelf);
+        Assert.False(valve.enabled);
+        EngineHost.RunSeconds(0.5f);
+        var hits = int.Parse(counter.name);
+        Assert.InRange(hits, 2, 30);
+        Assert.Equal(1f - hits / 130f, dirt.material.color.a, 3);
+    }
+
+    [Fact]
+    public void FanfaresOfTheSceneGoOnItsLoadAndAControllerOfAnUnloadedSceneFailsWithoutStoppingThePlayer()
+    {
+        SceneManager.Register("Game", () => new GameObject("Star").transform.SetParent(new GameObject("Fanfares").AddComponent<Total_fanfares_controller>().transform));
+        SceneManager.Register("Menu", () => new GameObject("Menu"));
+        var errors = new List<string>();
+        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
+        Application.logMessageReceived += log;
+        try
+        {
+            SceneManager.LoadScene("Game");
+            EngineHost.RunFrame();
+            var fanfares = GameObject.Find("Fanfares").transform;
+            Assert.Equal(0, fanfares.childCount);
+            new GameObject("Balloon").transform.SetParent(fanfares);
+            SceneManager.LoadScene("Menu");
+            Assert.True(Task.Run(() => EngineHost.RunFrames(2)).Wait(10000));
+            Assert.StartsWith("MissingReferenceException", Assert.Single(errors));
+            Assert.NotNull(GameObject.Find("Menu"));
+        }
+        finally { Application.logMessageReceived -= log; }
+    }
+
+    [Fact]
+    public void FoodIsTaggedWithItsGenderInTheGameLanguageAndTheFsmStoresIt()
+    {
+        Resources.root = AdToolkitTests.GameResources();
+        AppState.instance.currentLangStr = "de";
+        var banana = new GameObject("Banana");
+        banana.AddComponent<SexTagger>().thisGameElement = GameElements.Banana;
+        var egg = new GameObject("Egg").AddComponent<SexTagger>();
+        egg.thisGameElement = GameElements.Egg;
+        egg.useOwnerName = true;
+        var pm = banana.AddComponent<PlayMakerFSM>();
+        var gender = pm.FsmVariables.Add(new FsmString("gender"));
+        pm.Fsm.AddState("Gender", new RZ_SpecificTagAnalyzer { goWithSex = new FsmOwnerDefault(), storeTag = gender });
+
+        EngineHost.RunFrame();
+        Assert.Equal("SHE", banana.tag);
+        Assert.Equal("IT", egg.name);
+        Assert.Equal("SHE", gender.Value);
     }
 }

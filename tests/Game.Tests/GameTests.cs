@@ -69,11 +69,10 @@ public class GameTests
         EngineHost.RunFrames(2);
     }
 
-    /// <summary>Fingers on the screen for a frame (none: all lifted); the mouse follows the first, as Unity simulates it from touches.</summary>
+    /// <summary>Fingers on the screen for a frame (none: all lifted).</summary>
     private static void Fingers(params Vector3[] at)
     {
         Input.SetTouches(at.Select((p, i) => new Touch { fingerId = i, position = p }).ToArray());
-        if (at.Length > 0) Input.SetMouse(at[0], false);
         EngineHost.RunFrame();
     }
 
@@ -344,5 +343,34 @@ public class GameTests
         }
         Assert.False(passed);
         Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
+    }
+
+    [Fact]
+    public void ParentalGateBackdropTakesTheColourOfTheSettings()
+    {
+        var backdrop = new GameObject("Backdrop").AddComponent<MeshRenderer>();
+        backdrop.material = new Material(Shader.Find("Unlit/Transparent")) { color = Color.white };
+        backdrop.gameObject.AddComponent<ParentalGateBackScreen>();
+        Assert.Equal(new Color(0, 0, 0, 0.67f), backdrop.material.color);
+    }
+
+    [Fact]
+    public void TouchEffectFollowsTheFirstFingerAndGoesHalfASecondAfterItLifts()
+    {
+        var effects = new GameObject("TouchCamera");
+        effects.AddComponent<Camera>();
+        var sparkle = new GameObject("Sparkle");
+        sparkle.SetActive(false);
+        effects.AddComponent<TouchEffect>().effectTouch = sparkle;
+        Fingers(At(-2), At(1));
+        var touch = effects.transform.Find("Sparkle(Clone)");
+        Assert.Equal(-2f, touch.position.x, 3);
+        Fingers(At(3));
+        Assert.Equal(3f, touch.position.x, 3);
+        Fingers();
+        EngineHost.RunSeconds(0.4f);
+        Assert.False(touch == null);
+        EngineHost.RunSeconds(0.2f);
+        Assert.True(touch == null);
     }
 }

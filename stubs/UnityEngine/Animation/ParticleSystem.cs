@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.ParticleSystem: no drawing and no motion; while playing it emits particles at its rate for its duration (again and again when looping), each living startLifetime seconds at the emitter (local simulation space).
+// Stand-in for UnityEngine.ParticleSystem: no drawing; while playing it emits particles at its rate for its duration (again and again when looping), each living
+// startLifetime seconds and moving from the emitter along its forward axis at startSpeed (local simulation space). With the collision module on, a particle that
+// reaches a 3D collider dies there and OnParticleCollision goes, once a frame, to the scripts of the system (with the collider's object) and of the collider (with the system's).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -21,8 +23,8 @@ namespace UnityEngine
             public bool useUnscaledTime { get { return system._useUnscaledTime; } set { system._useUnscaledTime = value; } }
         }
 
-        [SerializeField] private float _duration = 5f, _startLifetime = 5f, _startSize = 1f, _emissionRate = 10f;
-        [SerializeField] private bool _loop = true, _playOnAwake = true, _useUnscaledTime;
+        [SerializeField] private float _duration = 5f, _startLifetime = 5f, _startSpeed = 5f, _startSize = 1f, _emissionRate = 10f;
+        [SerializeField] private bool _loop = true, _playOnAwake = true, _useUnscaledTime, _collision;
         private readonly List<Particle> particles = new List<Particle>();
         private bool playing, wasActive;
         private float time, toEmit;
@@ -40,9 +42,10 @@ namespace UnityEngine
         public float startSize { get { return _startSize; } set { _startSize = value; } }
         public int particleCount { get { return particles.Count; } }
 
-        // Emitting, or with particles still alive (here or, with withChildren, in a child system).
+        // Emitting, or with particles still alive (here or, with withChildren, in a child system); a system activated this frame plays already.
         public bool IsAlive(bool withChildren)
         {
+            Sync();
             if (playing || particles.Count > 0) return true;
             return withChildren && GetComponentsInChildren<ParticleSystem>(true).Any(p => p != this && p.IsAlive(false));
         }
@@ -64,7 +67,7 @@ namespace UnityEngine
         // Starts on enable when playOnAwake is set; a disabled system stops and loses its particles.
         private void Sync()
         {
-            if (destroyed) { systems.Remove(this); return; }
+            if (destroyed) { systems.Remove(this); wasActive = false; return; }
             var active = gameObject.activeInHierarchy;
             if (active == wasActive) return;
             wasActive = active;
@@ -77,11 +80,26 @@ namespace UnityEngine
             Sync();
             if (!wasActive) return;
             var dt = _useUnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            var hits = new List<GameObject>();
             for (var i = particles.Count - 1; i >= 0; i--)
             {
                 var p = particles[i];
+                var from = transform.TransformPoint(p.position);
+                p.position += Vector3.forward * _startSpeed * dt;
                 p.remainingLifetime -= dt;
+                var to = transform.TransformPoint(p.position);
+                RaycastHit hit;
+                if (_collision && to != from && Physics.Raycast(new Ray(from, to - from), out hit, (to - from).magnitude))
+                {
+                    if (!hits.Contains(hit.collider.gameObject)) hits.Add(hit.collider.gameObject);
+                    p.remainingLifetime = 0f;
+                }
                 if (p.remainingLifetime <= 0f) particles.RemoveAt(i); else particles[i] = p;
+            }
+            foreach (var other in hits)
+            {
+                gameObject.SendMessage("OnParticleCollision", other, SendMessageOptions.DontRequireReceiver);
+                other.SendMessage("OnParticleCollision", gameObject, SendMessageOptions.DontRequireReceiver);
             }
             if (!playing) return;
             time += dt;

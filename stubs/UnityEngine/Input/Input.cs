@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: the mouse, keys and touches as the host sets them, seen by the game frame by frame (the *Down/*Up answers hold for the one frame after a change), and the OnMouse* messages sent each frame to the collider under the mouse through Camera.main.
+// Stand-in for UnityEngine.Input: the mouse (while fingers are down, the first one plays it), keys and touches as the host sets them, seen by the game frame by frame (the *Down/*Up answers hold for the one frame after a change), and the OnMouse* messages sent each frame to the collider under the mouse through Camera.main.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -105,6 +105,9 @@ namespace UnityEngine
             var prev = frame;
             if (pending.Count > 0) host = pending.Dequeue();
             frame = host;
+            // As Unity's simulateMouseWithTouches on a touch device: the mouse is held at the first finger, and stays where it was lifted.
+            if (frame.touches.Length > 0) { frame.mouse = frame.touches[0].position; frame.button = true; }
+            else if (prev.touches.Length > 0 && !frame.mouseSet) { frame.mouse = prev.mouse; frame.button = false; }
             buttonDown = frame.button && !prev.button;
             buttonUp = !frame.button && prev.button;
             keysDown = new HashSet<KeyCode>(frame.keys.Except(prev.keys));

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.JsonUtility: Unity's JSON rules (public and [SerializeField] fields of [Serializable] types, lists, arrays, enums as numbers) on Newtonsoft.Json; the settings assets made with FullInspector also get their dictionaries, other classes and [SerializeField] properties.
+// Stand-in for UnityEngine.JsonUtility: Unity's JSON rules (public and [SerializeField] fields of [Serializable] types, lists, arrays, enums as numbers) on Newtonsoft.Json; the settings assets made with FullInspector, and FullInspector objects held by other assets, also get their dictionaries, other classes and [SerializeField] properties.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,10 +45,12 @@ namespace UnityEngine
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
 
-        private static JsonSerializerSettings RulesFor(Type type)
+        private static JsonSerializerSettings RulesFor(Type type) { return FromFullInspector(type) ? fullInspectorRules : unityRules; }
+
+        private static bool FromFullInspector(Type type)
         {
-            for (var t = type; t != null; t = t.BaseType) if (t.Namespace == "FullInspector") return fullInspectorRules;
-            return unityRules;
+            for (var t = type; t != null; t = t.BaseType) if (t.Namespace == "FullInspector") return true;
+            return false;
         }
 
         private static JsonSerializerSettings Settings(bool fullInspector)
@@ -72,6 +74,7 @@ namespace UnityEngine
 
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
+                var fullInspector = this.fullInspector || FromFullInspector(objectType);
                 var chain = new List<Type>();
                 for (var t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType) chain.Insert(0, t);
                 var members = new List<MemberInfo>();
@@ -80,23 +83,23 @@ namespace UnityEngine
                 foreach (var t in chain)
                 {
                     foreach (var f in t.GetFields(declared))
-                        if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType, true) && names.Add(f.Name))
+                        if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType, true, fullInspector) && names.Add(f.Name))
                             members.Add(f);
                     if (!fullInspector) continue;
                     foreach (var p in t.GetProperties(declared))
-                        if (p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && p.IsDefined(typeof(SerializeField), true) && Serializable(p.PropertyType, true) && names.Add(p.Name))
+                        if (p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && p.IsDefined(typeof(SerializeField), true) && Serializable(p.PropertyType, true, fullInspector) && names.Add(p.Name))
                             members.Add(p);
                 }
                 return members;
             }
 
-            private bool Serializable(Type t, bool collections)
+            private static bool Serializable(Type t, bool collections, bool fullInspector)
             {
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
                 if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.IsPointer) return false;
-                if (t.IsArray) return t.GetArrayRank() == 1 && (collections || fullInspector) && Serializable(t.GetElementType(), false);
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return (collections || fullInspector) && Serializable(t.GetGenericArguments()[0], false);
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>)) return fullInspector && t.GetGenericArguments().All(a => Serializable(a, true));
+                if (t.IsArray) return t.GetArrayRank() == 1 && (collections || fullInspector) && Serializable(t.GetElementType(), false, fullInspector);
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return (collections || fullInspector) && Serializable(t.GetGenericArguments()[0], false, fullInspector);
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>)) return fullInspector && t.GetGenericArguments().All(a => Serializable(a, true, fullInspector));
                 if (typeof(IEnumerable).IsAssignableFrom(t)) return false;
                 if (t.IsValueType && t.Namespace == "UnityEngine") return true;
                 return fullInspector || t.IsDefined(typeof(SerializableAttribute), false);
