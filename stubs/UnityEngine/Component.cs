@@ -10,7 +10,7 @@ namespace UnityEngine
         internal bool awoken;
 
         public GameObject gameObject { get; internal set; }
-        public Transform transform { get { return gameObject.transform; } }
+        public Transform transform { get { ThrowIfDestroyed(); return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
@@ -59,9 +59,7 @@ namespace UnityEngine
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<EngineHost.Invocation> invocations = new List<EngineHost.Invocation>();
 
-        public bool useGUILayout { get; set; } = true;
 
-        public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
