@@ -453,6 +453,7 @@ public class ServicesTests : IDisposable
             Resources.root = resources;
             Storage();
             Remote("{\"rennovia_all_ad_configCountryVersion\": 2}");
+            UnityPurchasing.pricesFile = null; // no store currency: the language and the time zone decide
 
             // RN_InitAds asks for the country two seconds after the start.
             GameTests.Boot();
