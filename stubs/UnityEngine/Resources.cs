@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources: assets loaded by path from the folder the host sets (Resources.root), prefabs that the host registers in code, and the objects in memory.
 // Files under the root: <path>.asset.json is a ScriptableObject (its JSON applied by JsonUtility.FromJsonOverwrite), <path>.txt|.json|.xml|.bytes a TextAsset,
-// <path>.png|.jpg a blank Texture2D or Sprite, <path>.wav|.ogg|.mp3 a silent AudioClip, <path>.mat a Material (details: AssetFiles). A path with no file loads null, as in Unity.
+// <path>.png|.jpg a blank Texture2D or Sprite, <path>.wav|.ogg|.mp3 a silent AudioClip, <path>.mat a Material, <path>.prefab.json a prefab (details: AssetFiles, PrefabFile).
+// A path with no file loads null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,7 +57,7 @@ namespace UnityEngine
                 if (!loaded.TryGetValue(file, out var list)) loaded[file] = list = new List<Object>();
                 var asset = list.FirstOrDefault(o => o && systemTypeInstance.IsInstanceOfType(o));
                 if (asset != null) return asset;
-                asset = AssetFiles.Create(file, File.ReadAllBytes(file), systemTypeInstance);
+                asset = AssetFiles.Create(file, File.ReadAllBytes(file), systemTypeInstance, Load);
                 if (asset == null) continue;
                 list.Add(asset);
                 return asset;

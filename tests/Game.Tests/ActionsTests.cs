@@ -63,4 +63,32 @@ public class ActionsTests
         EngineHost.RunSeconds(1.2f);
         Assert.True(sound == null);
     }
+
+    [Fact]
+    public void BuyFormComesFromItsPrefabFileAndItsCloseButtonClosesTheCopy()
+    {
+        Resources.root = Path.Combine(AdToolkitTests.GameResources(), "..", "..", "tests", "Game.Tests", "Resources");
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        InputMT.Run();
+        var shop = new GameObject("Shop").AddComponent<PlayMakerFSM>();
+        var form = shop.FsmVariables.Add(new FsmGameObject("form"));
+        shop.Fsm.AddState("Open", new RM_LoadBuyFormFromPrefab { parentObj = new FsmOwnerDefault(), newName = "", newPos = new FsmVector3 { UseVariable = true }, storeBuyForm = form });
+        EngineHost.RunFrame();
+
+        Assert.Same(shop.transform, form.Value.transform.parent);
+        Assert.True(form.Value.GetComponent<AudioSource>().isPlaying);
+        var close = Assert.Single(Object.FindObjectsOfType<CloseUIView>());
+        Assert.Same(form.Value, close.UIView);
+        Assert.Equal(CyreDorUIViewMode.BuyFullVersionView, close.UIViewMode);
+
+        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), true);
+        EngineHost.RunFrame();
+        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), false);
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(form.Value == null);
+        var prefab = Resources.Load<GameObject>("Prefabs/BUY_FORM");
+        Assert.Same(prefab, prefab.transform.Find("Close").GetComponent<CloseUIView>().UIView);
+    }
 }

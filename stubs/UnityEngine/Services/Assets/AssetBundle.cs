@@ -90,7 +90,7 @@ namespace UnityEngine
             foreach (var path in entries.Keys.Where(p => p == key || Path.GetFileName(p) == key || AssetFiles.BaseName(p) == key))
             {
                 if (!made.TryGetValue(path, out var list)) made[path] = list = new List<Object>();
-                var found = list.FirstOrDefault(o => o && type.IsInstanceOfType(o)) ?? AssetFiles.Create(entries[path].Key, entries[path].Value, type);
+                var found = list.FirstOrDefault(o => o && type.IsInstanceOfType(o)) ?? AssetFiles.Create(entries[path].Key, entries[path].Value, type, LoadAsset);
                 if (found == null) continue;
                 if (!list.Contains(found)) list.Add(found);
                 return found;

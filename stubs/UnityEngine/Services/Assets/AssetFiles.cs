@@ -4,7 +4,8 @@
 //   .png .jpg .jpeg .tga .psd .bmp .gif           a blank Texture2D (or a Sprite over it) of the PNG's size, or of {"width":W,"height":H}, else 1x1;
 //   .wav .ogg .mp3 .aif .aiff                     a silent AudioClip of the WAV's length, or of {"length":s,"frequency":Hz,"channels":n}, else 1 s;
 //   .mat                                          a Material of the shader named in the file;
-//   .prefab (bundles)                             the prefab registered with Resources.RegisterPrefab under the path the file holds, else an empty one.
+//   .prefab.json (Resources) / .prefab (bundles)  a prefab: the tree of GameObjects the file holds (format: PrefabFile); in a bundle, a file that holds
+//                                                 a path instead gives the prefab registered with Resources.RegisterPrefab there, else an empty one.
 using System;
 using System.IO;
 using System.Linq;
@@ -19,22 +20,23 @@ namespace UnityEngine
         private static readonly string[] imageKinds = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif" };
         private static readonly string[] audioKinds = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
 
-        /// <summary>The asset's name: the file name without its extension (".asset.json" counts as one).</summary>
+        /// <summary>The asset's name: the file name without its extension (".asset.json" and ".prefab.json" count as one).</summary>
         internal static string BaseName(string fileName)
         {
             fileName = Path.GetFileName(fileName);
-            return fileName.EndsWith(".asset.json", StringComparison.OrdinalIgnoreCase) ? fileName.Substring(0, fileName.Length - 11) : Path.GetFileNameWithoutExtension(fileName);
+            return fileName.EndsWith(".asset.json", StringComparison.OrdinalIgnoreCase) || fileName.EndsWith(".prefab.json", StringComparison.OrdinalIgnoreCase)
+                ? Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(fileName)) : Path.GetFileNameWithoutExtension(fileName);
         }
 
-        /// <summary>The asset a file gives as the type asked for, or null when it gives no such asset.</summary>
-        internal static Object Create(string fileName, byte[] data, Type type)
+        /// <summary>The asset a file gives as the type asked for, or null when it gives no such asset; load gives the asset at a path where the file lies.</summary>
+        internal static Object Create(string fileName, byte[] data, Type type, Func<string, Type, Object> load)
         {
             var name = BaseName(fileName);
             var lower = fileName.ToLowerInvariant();
             var ext = Path.GetExtension(lower);
             if (lower.EndsWith(".asset.json") || ext == ".asset")
                 return typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(ScriptableObject) && !type.IsAbstract ? Settings(name, data, type) : null;
-            if (ext == ".prefab") return Accepts(type, typeof(GameObject)) || typeof(Component).IsAssignableFrom(type) ? Prefab(name, data, type) : null;
+            if (lower.EndsWith(".prefab.json") || ext == ".prefab") return Accepts(type, typeof(GameObject)) || typeof(Component).IsAssignableFrom(type) ? Prefab(name, data, type, load) : null;
             if (textKinds.Contains(ext)) return Accepts(type, typeof(TextAsset)) ? new TextAsset(data) { name = name } : null;
             if (audioKinds.Contains(ext)) return Accepts(type, typeof(AudioClip)) ? Audio(name, data) : null;
             if (ext == ".mat") return Accepts(type, typeof(Material)) ? new Material(Shader.Find(Text(data).Trim())) { name = name } : null;
@@ -60,10 +62,10 @@ namespace UnityEngine
             return asset;
         }
 
-        private static Object Prefab(string name, byte[] data, Type type)
+        private static Object Prefab(string name, byte[] data, Type type, Func<string, Type, Object> load)
         {
             var path = Text(data).Trim();
-            var prefab = path.Length > 0 ? Resources.Prefab(path) : null;
+            var prefab = path.StartsWith("{") ? PrefabFile.Read(name, path, load) : path.Length > 0 ? Resources.Prefab(path) : null;
             if (prefab == null)
             {
                 prefab = new GameObject(name);

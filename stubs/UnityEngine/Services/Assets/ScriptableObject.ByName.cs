@@ -16,7 +16,7 @@ namespace UnityEngine
             return null;
         }
 
-        private static Type[] Types(Assembly assembly)
+        internal static Type[] Types(Assembly assembly)
         {
             try { return assembly.GetTypes(); }
             catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }

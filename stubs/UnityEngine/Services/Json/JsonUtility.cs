@@ -8,13 +8,15 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
     public static class JsonUtility
     {
-        private static readonly JsonSerializerSettings unityRules = Settings(false), fullInspectorRules = Settings(true);
+        private static readonly JsonSerializerSettings unityRules = Settings(false, false), fullInspectorRules = Settings(true, false);
+        private static readonly JsonSerializerSettings unityReferences = Settings(false, true), fullInspectorReferences = Settings(true, true);
 
         public static string ToJson(object obj) { return ToJson(obj, false); }
 
@@ -45,17 +47,25 @@ namespace UnityEngine
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
 
-        private static JsonSerializerSettings RulesFor(Type type)
+        /// <summary>Stand-in only: FromJsonOverwrite that also fills the fields holding Objects, each read by the converter given (prefab files).</summary>
+        internal static void FromJsonOverwrite(JToken json, object objectToOverwrite, JsonConverter references)
         {
-            for (var t = type; t != null; t = t.BaseType) if (t.Namespace == "FullInspector") return fullInspectorRules;
-            return unityRules;
+            var serializer = JsonSerializer.Create(RulesFor(objectToOverwrite.GetType(), true));
+            serializer.Converters.Add(references);
+            using (var reader = json.CreateReader()) serializer.Populate(reader, objectToOverwrite);
         }
 
-        private static JsonSerializerSettings Settings(bool fullInspector)
+        private static JsonSerializerSettings RulesFor(Type type, bool references = false)
+        {
+            for (var t = type; t != null; t = t.BaseType) if (t.Namespace == "FullInspector") return references ? fullInspectorReferences : fullInspectorRules;
+            return references ? unityReferences : unityRules;
+        }
+
+        private static JsonSerializerSettings Settings(bool fullInspector, bool references)
         {
             return new JsonSerializerSettings
             {
-                ContractResolver = new Rules(fullInspector),
+                ContractResolver = new Rules(fullInspector, references),
                 ObjectCreationHandling = ObjectCreationHandling.Replace,
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
                 DateParseHandling = DateParseHandling.None,
@@ -66,9 +76,13 @@ namespace UnityEngine
         /// <summary>Which members are written and read: fields (base class first) that are public or [SerializeField], not static, readonly or [NonSerialized], of a serializable type.</summary>
         private sealed class Rules : DefaultContractResolver
         {
-            private readonly bool fullInspector;
+            private readonly bool fullInspector, references;
 
-            public Rules(bool fullInspector) { this.fullInspector = fullInspector; }
+            public Rules(bool fullInspector, bool references)
+            {
+                this.fullInspector = fullInspector;
+                this.references = references;
+            }
 
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
@@ -93,7 +107,8 @@ namespace UnityEngine
             private bool Serializable(Type t, bool collections)
             {
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
-                if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.IsPointer) return false;
+                if (typeof(Object).IsAssignableFrom(t)) return references;
+                if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.IsPointer) return false;
                 if (t.IsArray) return t.GetArrayRank() == 1 && (collections || fullInspector) && Serializable(t.GetElementType(), false);
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return (collections || fullInspector) && Serializable(t.GetGenericArguments()[0], false);
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>)) return fullInspector && t.GetGenericArguments().All(a => Serializable(a, true));
@@ -111,6 +126,12 @@ namespace UnityEngine
                 if (property.PropertyType == typeof(string) || property.PropertyType.IsArray || typeof(IList).IsAssignableFrom(property.PropertyType))
                     property.ValueProvider = new EmptyForNull(property.ValueProvider, property.PropertyType);
                 return property;
+            }
+
+            /// <summary>An Object (a component filled from a prefab file) is read field by field, even a Transform, which is enumerable.</summary>
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                return typeof(Object).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
             }
 
             protected override JsonObjectContract CreateObjectContract(Type objectType)
