@@ -1,4 +1,4 @@
-// Stand-in for PlayMaker's FsmVariables: the named variables of one FSM, and the global ones shared by all FSMs.
+// Stand-in for PlayMaker's FsmVariables: the named variables of one FSM, and the global ones shared by all FSMs, declared in the PlayMakerGlobals asset.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,12 +8,13 @@ namespace HutongGames.PlayMaker
 {
     public class FsmVariables
     {
-        private static FsmVariables globals = new FsmVariables();
+        private static FsmVariables globals;
         private readonly List<NamedVariable> variables = new List<NamedVariable>();
 
-        static FsmVariables() { EngineHost.Resetting += () => globals = new FsmVariables(); }
+        static FsmVariables() { EngineHost.Resetting += () => globals = null; }
 
-        public static FsmVariables GlobalVariables { get { return globals; } }
+        /// <summary>Read from the PlayMakerGlobals asset on first use, as PlayMaker does, and again on first use after a reset.</summary>
+        public static FsmVariables GlobalVariables { get { return globals ?? (globals = PlayMakerGlobals.Load()); } }
 
         /// <summary>Stand-in only: adds a named variable (the host's way to declare what the editor would) and returns it.</summary>
         public T Add<T>(T variable) where T : NamedVariable

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -90,5 +91,24 @@ public class ActionsTests
         Assert.True(form.Value == null);
         var prefab = Resources.Load<GameObject>("Prefabs/BUY_FORM");
         Assert.Same(prefab, prefab.transform.Find("Close").GetComponent<CloseUIView>().UIView);
+    }
+
+    [Fact]
+    public void TheCakeColourOneFsmSetsInItsGlobalIsWhatAnotherFsmReads()
+    {
+        Resources.root = Path.Combine(AdToolkitTests.GameResources(), "..", "..", "tests", "Game.Tests", "Resources");
+        var level = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        level.Fsm.AddState("Set", new MotherDay_LEVEL_CONTROL { TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.CHOCOLATE, IngrAlgoritm = 1 });
+        var cake = new GameObject("Cake").AddComponent<PlayMakerFSM>();
+        cake.Fsm.AddState("Wait").AddTransition("FINISHED", "Choose");
+        var pairs = new[] { "VANILLA", "CHOCOLATE" }.Select(c => new FsmStringEventPair { StringVar = c, EventVar = FsmEvent.GetFsmEvent(c) }).ToArray();
+        cake.Fsm.AddState("Choose", new RM_ChooseRightString { mainString = new FsmString("Velverel_motherDay_TortColor"), pairs = pairs })
+            .AddTransition("VANILLA", "Vanilla").AddTransition("CHOCOLATE", "Chocolate");
+        cake.Fsm.AddState("Vanilla");
+        cake.Fsm.AddState("Chocolate");
+        Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
+
+        EngineHost.RunFrames(3);
+        Assert.Equal("Chocolate", cake.Fsm.ActiveStateName);
     }
 }
