@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using FunnyFoods;
 using HutongGames.PlayMaker;
@@ -223,5 +224,52 @@ public class ActionsTests
         Assert.Equal("SHE", banana.tag);
         Assert.Equal("IT", egg.name);
         Assert.Equal("SHE", gender.Value);
+    }
+
+    [Fact]
+    public void BuyFormComesFromItsPrefabFileAndItsCloseButtonClosesTheCopy()
+    {
+        Resources.root = Path.Combine(AdToolkitTests.GameResources(), "..", "..", "tests", "Game.Tests", "Resources");
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        InputMT.Run();
+        var shop = new GameObject("Shop").AddComponent<PlayMakerFSM>();
+        var form = shop.FsmVariables.Add(new FsmGameObject("form"));
+        shop.Fsm.AddState("Open", new RM_LoadBuyFormFromPrefab { parentObj = new FsmOwnerDefault(), newName = "", newPos = new FsmVector3 { UseVariable = true }, storeBuyForm = form });
+        EngineHost.RunFrame();
+
+        Assert.Same(shop.transform, form.Value.transform.parent);
+        Assert.True(form.Value.GetComponent<AudioSource>().isPlaying);
+        var close = Assert.Single(Object.FindObjectsOfType<CloseUIView>());
+        Assert.Same(form.Value, close.UIView);
+        Assert.Equal(CyreDorUIViewMode.BuyFullVersionView, close.UIViewMode);
+
+        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), true);
+        EngineHost.RunFrame();
+        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), false);
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(form.Value == null);
+        var prefab = Resources.Load<GameObject>("Prefabs/BUY_FORM");
+        Assert.Same(prefab, prefab.transform.Find("Close").GetComponent<CloseUIView>().UIView);
+    }
+
+    [Fact]
+    public void TheCakeColourOneFsmSetsInItsGlobalIsWhatAnotherFsmReads()
+    {
+        Resources.root = Path.Combine(AdToolkitTests.GameResources(), "..", "..", "tests", "Game.Tests", "Resources");
+        var level = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        level.Fsm.AddState("Set", new MotherDay_LEVEL_CONTROL { TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.CHOCOLATE, IngrAlgoritm = 1 });
+        var cake = new GameObject("Cake").AddComponent<PlayMakerFSM>();
+        cake.Fsm.AddState("Wait").AddTransition("FINISHED", "Choose");
+        var pairs = new[] { "VANILLA", "CHOCOLATE" }.Select(c => new FsmStringEventPair { StringVar = c, EventVar = FsmEvent.GetFsmEvent(c) }).ToArray();
+        cake.Fsm.AddState("Choose", new RM_ChooseRightString { mainString = new FsmString("Velverel_motherDay_TortColor"), pairs = pairs })
+            .AddTransition("VANILLA", "Vanilla").AddTransition("CHOCOLATE", "Chocolate");
+        cake.Fsm.AddState("Vanilla");
+        cake.Fsm.AddState("Chocolate");
+        Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
+
+        EngineHost.RunFrames(3);
+        Assert.Equal("Chocolate", cake.Fsm.ActiveStateName);
     }
 }
