@@ -5,6 +5,6 @@ namespace Beldero.ToolKit.AdMob
         /// <summary>
         /// Reports an ad event state for an ad type.
         /// </summary>
-        void SendPackage(string state, string adType);
+        void SendPackage(string adType, string state);
     }
 }

@@ -36,11 +36,11 @@ public class RN_InitAds : MonoBehaviour
 
 public class AdAnalytics : IAnalyticsSender
 {
-    public void SendPackage(string state, string adType)
+    public void SendPackage(string adType, string state)
     {
         // Builds the key from the ad type and the state, applies SetStore, then passes it to
-        // Create.
-        AnalyticsKey.Create(new AppAnalyticsKey(adType, state).SetStore());
+        // Create and sends the key through AnalyticsService.
+        AnalyticsService.instance.TrackEvent(AnalyticsKey.Create(new AppAnalyticsKey(adType, state).SetStore()), new System.Collections.Generic.Dictionary<string, object>());
     }
 }
 

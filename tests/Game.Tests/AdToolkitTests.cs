@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Beldero.ToolKit.AdMob;
 using Beldero.ToolKit.AdMob.Examples;
 using GoogleMobileAds.Api;
 using RENNOVIA.Services.Monetisation;
 using UnityEngine;
+using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -205,5 +207,19 @@ public class AdToolkitTests
 
         var placed = new GameObject("placed").AddComponent<UnityDispatcher>();
         Assert.Same(placed, UnityDispatcher.instance);
+    }
+
+    [Fact]
+    public void AdEventsReachTheGamesAnalyticsByAdTypeThenState()
+    {
+        var ads = Boot(Enabled);
+        EngineHost.RunFrames(10);
+        ads.ShowInterstitialAd();
+        EngineHost.RunFrames(10);
+        ads.ShowRewardVideo();
+        EngineHost.RunFrames(10);
+        Assert.Contains("app_goo_InterstitialAd_AdLoaded", Analytics.events.Select(e => e.name));
+        Assert.Equal(new[] { "InterstitialAd_AdOpened", "InterstitialAd_AdClosed", "RewardBasedVideo_AdOpened", "RewardBasedVideo_AdStarted", "RewardBasedVideo_AdRewarded",
+            "RewardBasedVideo_AdClosed" }.Select(n => "app_goo_" + n), Analytics.events.Select(e => e.name).Where(n => n.StartsWith("app_") && !n.EndsWith("Loaded")));
     }
 }
