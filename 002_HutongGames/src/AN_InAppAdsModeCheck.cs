@@ -140,14 +140,14 @@ public class AN_InAppAdsModeCheck : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns true once at least CountHoursOfFreeContent hours have passed since the stored local
-    /// time. Example: a time stored 30 h ago against a limit of 24 gives 30 &gt;= 24, so the result
-    /// is true.
+    /// Returns true once at least CountHoursOfFreeContent minutes have passed since the stored
+    /// local time. Example: a time stored 40 min ago against a limit of 30 gives 40 &gt;= 30, so the
+    /// result is true.
     /// </summary>
     private bool CheckRepeatRewardTime(int index)
     {
         System.DateTime time1 = System.DateTime.Parse(PlayerPrefs.GetString("Total/RewardedTime" + index));
-        float timeSpan1 = (float)(System.DateTime.Now - time1).TotalHours;
+        float timeSpan1 = (float)(System.DateTime.Now - time1).TotalMinutes;
         if (timeSpan1 >= (float)Beldero.ToolKit.AdMob.AdSettings.CountHoursOfFreeContent)
             return true;
         return false;

@@ -104,10 +104,13 @@ public class CheckMessengerEventsIAP : MonoBehaviour
 
     void OnDestroy()
     {
-        // Only the action-complete listener is removed; the close listener stays registered.
         if (Messenger.eventTable.ContainsKey(GlobalEvents.mg_iapActionComplete))
         {
             Messenger.RemoveListener<IAPAction, string, bool, string>(GlobalEvents.mg_iapActionComplete, OnActionComplete);
+        }
+        if (Messenger.eventTable.ContainsKey(GlobalEvents.mg_iapUICommand))
+        {
+            Messenger.RemoveListener<IAPAction, string>(GlobalEvents.mg_iapUICommand, OnClose);
         }
     }
 }

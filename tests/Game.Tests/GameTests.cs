@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Ads.Other;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using RENNOVIA.Services.Monetisation;
@@ -299,6 +301,8 @@ public class GameTests
     public void StoreRestoreAndACloseWithoutTryingToBuyAreCountedInAnalytics()
     {
         new GameObject("IAPController").AddComponent<IAPController>();
+        Object.Destroy(new GameObject("CheckMessengerEventsIAP").AddComponent<CheckMessengerEventsIAP>().gameObject);
+        EngineHost.RunFrames(3);
         new GameObject("CheckMessengerEventsIAP").AddComponent<CheckMessengerEventsIAP>();
         EngineHost.RunFrames(3);
         Messenger.Broadcast("mg_iapAction", IAPAction.Restore, string.Empty);
@@ -344,5 +348,56 @@ public class GameTests
         }
         Assert.False(passed);
         Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
+    }
+
+    /// <summary>A level button as the map scene holds it: lock and reward icons, the animation it plays.</summary>
+    private static VV_Level Level(string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        var level = go.AddComponent<VV_Level>();
+        var animation = go.AddComponent<Animation>();
+        animation.clip = new AnimationClip { length = 1 };
+        foreach (var part in new[] { "Lock", "Reward" })
+        {
+            var icon = new GameObject(part);
+            icon.transform.SetParent(go.transform, false);
+            typeof(VV_Level).GetField(part, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(level, icon);
+        }
+        typeof(VV_Level).GetField("Animation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(level, animation);
+        go.SetActive(true);
+        return level;
+    }
+
+    [Fact]
+    public void AWatchedLevelIsFreeForTheRemoteMinutesThenOffersItsRewardAgain()
+    {
+        if (Launch.Again(this, nameof(AWatchedLevelIsFreeForTheRemoteMinutesThenOffersItsRewardAgain))) return;
+        AdToolkitTests.Boot(AdToolkitTests.Enabled + ", \"rennovia_goo_ad_rewardGames\": \"111\", \"rennovia_goo_ad_countMinutesOfFreeContent\": 120, " +
+            "\"rennovia_all_ad_userCountry\": \"DE\"", () =>
+        {
+            PlayerPrefs.SetString("Total/RewardedGames", "111");
+            foreach (var (i, minutes) in new[] { (0, 125), (1, 30), (2, 125) })
+                PlayerPrefs.SetString("Total/RewardedTime" + i, System.DateTime.Now.AddMinutes(-minutes).ToString());
+        });
+        // Levels 0 (free time over) and 1 (still free) on the map, button 2's reward icon, the icons of the map's button 0.
+        var map = new GameObject("Levels");
+        map.SetActive(false);
+        var levels = map.AddComponent<VV_RewardOrLockChecker>().Levels;
+        levels.AddRange(new[] { Level("L0"), Level("L1") });
+        map.SetActive(true);
+        var button = new GameObject("L2");
+        var reward = new GameObject("reward");
+        reward.SetActive(false);
+        reward.transform.SetParent(button.transform, false);
+        new GameObject("Check").AddComponent<PlayMakerFSM>().Fsm.AddState("Check", new RZ_CheckRewardIco { game = button, index = 2 });
+        var icons = new GameObject("Map").AddComponent<AN_InAppAdsModeCheck>();
+        new GameObject("Button0").transform.SetParent(icons.transform, false);
+        EngineHost.RunFrame();
+
+        Assert.Equal(new[] { true, false }, levels.Select(l => l.transform.Find("Reward").gameObject.activeSelf));
+        Assert.False(levels[1].transform.Find("Lock").gameObject.activeSelf);
+        Assert.True(reward.activeSelf);
+        Assert.False(PlayerPrefs.HasKey("Total/RewardedTime0"));
     }
 }

@@ -105,8 +105,7 @@ namespace HutongGames.PlayMaker.Actions
         {
             System.DateTime time = System.DateTime.Parse(PlayerPrefs.GetString("Total/RewardedTime" + index.Value));
 
-            // Minutes is the minutes part (0 to 59), not the total elapsed time.
-            float min = (System.DateTime.Now - time).Minutes;
+            float min = (float)(System.DateTime.Now - time).TotalMinutes;
 
             float lowerLimit = AdSettings.CountHoursOfFreeContent;
 

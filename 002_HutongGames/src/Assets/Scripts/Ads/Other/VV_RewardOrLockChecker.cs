@@ -265,9 +265,7 @@ namespace Assets.Scripts.Ads.Other
         private static bool CheckRepeatRewardTime(int index)
         {
             DateTime time = DateTime.Parse(PlayerPrefs.GetString("Total/RewardedTime" + index));
-            // TimeSpan.Minutes is only the minutes part from 0 to 59, not the total. For 2 h 5 min
-            // it gives 5, and that is compared with an hours setting.
-            float min = (DateTime.Now - time).Minutes;
+            float min = (float)(DateTime.Now - time).TotalMinutes;
             float lowerLimit = Beldero.ToolKit.AdMob.AdSettings.CountHoursOfFreeContent;
             return min >= lowerLimit;
         }

@@ -1,5 +1,5 @@
 /*
- * None is 0 and the default, then Reward 1, Locked 2 and Normal 3.
+ * None is 0 and the default, then Reward 1 and Locked 2. Normal is None under another name.
  */
 namespace HutongGames.PlayMaker.Actions.Level
 {
@@ -7,6 +7,7 @@ namespace HutongGames.PlayMaker.Actions.Level
 	{
 		None,
 		Reward,
-		Locked, Normal
+		Locked,
+		Normal = None
 	}
 }
