@@ -390,9 +390,7 @@ public static class MgCommonUtils
 
 	private static string GetCampaignLinkSuffix(string appId, CyreDorReferalsSource referalsSource)
 	{
-		// The campaign parameters are pre-escaped with %26/%3D and then escaped again as one
-		// referrer value.
-		return "&referrer=utm_source%3D" + Uri.EscapeDataString(
-				referalsSource + "%26utm_medium%3DAPP" + "%26utm_campaign%3D" + AppSettings.instance.appInfo.appTag);
+		return "&referrer=" + Uri.EscapeDataString(
+				"utm_source=" + referalsSource + "&utm_medium=APP" + "&utm_campaign=" + AppSettings.instance.appInfo.appTag);
 	}
 }

@@ -64,12 +64,12 @@ public class RSFill : MonoBehaviour {
                 continue;
             }
             VariableTypeRS varType;
-            SetRsIntoPlayerPrefs(rsKey, exist, out varType);
+            string prefsName = SetRsIntoPlayerPrefs(rsKey, exist, out varType);
             LoadRemoteSettings.RemoteVariable variable = new LoadRemoteSettings.RemoteVariable()
             {
                 RemoteVariableName = rsKey.Name,
                 VarType = varType,
-                DefaultValue = rsKey.Value,
+                DefaultValue = varType == VariableTypeRS.StringType ? PlayerPrefs.GetString(prefsName) : varType == VariableTypeRS.FloatType ? PlayerPrefs.GetFloat(prefsName).ToString() : PlayerPrefs.GetInt(prefsName).ToString(),
                 LoadOnce = true,
                 IsCrossPlatform = false
             };
@@ -92,7 +92,7 @@ public class RSFill : MonoBehaviour {
         }
     }
 
-    void SetRsIntoPlayerPrefs(RSKey rskey, bool isLoadedFromServer, out VariableTypeRS typeRs)
+    string SetRsIntoPlayerPrefs(RSKey rskey, bool isLoadedFromServer, out VariableTypeRS typeRs)
     {
         string name = null;
         if (rskey.Name != null)
@@ -176,6 +176,7 @@ public class RSFill : MonoBehaviour {
                 typeRs = VariableTypeRS.IntType;
                 break;
         }
+        return name;
     }
 
     private RSData LoadRSConfig()

@@ -231,7 +231,7 @@ public class ServicesTests : IDisposable
         EngineHost.RunFrames(3);
 
         Tap();
-        Assert.StartsWith("market://details?id=com.example.sampleapp", Application.openedUrls.Last());
+        Assert.Equal("market://details?id=com.example.sampleapp&referrer=utm_source%3DCross%26utm_medium%3DAPP%26utm_campaign%3Dgame", Application.openedUrls.Last());
         Assert.True(link.storeAppLink.activeSelf);
         Assert.False(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.CN));
         Assert.True(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.DE));
@@ -501,5 +501,76 @@ public class ServicesTests : IDisposable
         Assert.Equal(new[] { ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.ToManyCalls }, results);
         Assert.Equal(2, GameObject.Find("UIContainer").transform.childCount);
         Assert.False(ReviewRequestController.instance.IsRated);
+    }
+
+    [Fact]
+    public void ShopFsmTimesTheFirstPurchaseCountsTheProductsBoughtAndTurnsMultiTouchOff()
+    {
+        if (NewLaunch()) return;
+        UnityEngine.Purchasing.StandardPurchasingModule.testPaid = true;
+        var first = DateTime.Now.AddHours(-27);
+        PlayerPrefs.SetString("FirstDay", first.Year + "_" + first.Month + "_" + first.Day + "_" + first.Hour + "_" + first.Minute + "_");
+        Store(out _, out _);
+        var fsm = new GameObject("Shop").AddComponent<PlayMakerFSM>();
+        var bought = new FsmInt();
+        var group = new FsmString();
+        fsm.Fsm.AddState("Play", new RZ_FirstPurchase(), new TD_MultiTouchEnabled { multiTouchEnabled = false }).AddTransition("bought", "Bought");
+        fsm.Fsm.AddState("Bought", new MG_GetCountBoughtProducts { boughtProducts = bought }, new RZ_FirstPurchaseConvertor { GroupLongName = group })
+            .AddTransition("FINISHED", "Done");
+        fsm.Fsm.AddState("Done");
+        EngineHost.RunSeconds(3.5f);
+        Assert.False(Input.multiTouchEnabled);
+        foreach (var product in new[] { "noads", "alllevels" })
+        {
+            Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, product);
+            EngineHost.RunFrames(3);
+        }
+        fsm.SendEvent("bought");
+
+        Assert.Equal("Done", fsm.Fsm.ActiveStateName);
+        Assert.Equal(3, PlayerPrefs.GetInt("TimeToFirstPurchase"));
+        Assert.Equal(2, bought.Value);
+        Assert.Equal("2-3 days", group.Value);
+    }
+
+    [Fact]
+    public void BundledRemoteSettingsGiveThePlayMakerGlobalsWhatThePrefsGetAndTheRemoteRateUsSwitchHolds()
+    {
+        if (NewLaunch()) return;
+        string Key(string name, string type, string value) { return "<RSData KEY=\"" + name + "\"><Name>" + name + "</Name><Type>" + type + "</Type><Value>" + value + "</Value><Enable>true</Enable></RSData>"; }
+        Application.streamingAssetsPath = Blobs("_RSData.xml", "<FoodLettersCollection><RSData>" + Key("app_goo_speed", "float", "5") +
+            Key("app_goo_title", "string", "Hello") + Key("app_goo_sound", "bool", "true") + Key("app_goo_lives", "int", "4") + "</RSData></FoodLettersCollection>");
+        Remote("{\"app_goo_speed\": 7, \"enableCustomRateUs\": 0}");
+        new GameObject("RSFill").AddComponent<RSFill>().addToGlobals = true;
+        new GameObject("AN_GetRemoteSettings").AddComponent<AN_GetRemoteSettings>();
+        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Rate", new ShowSystemRateThisApp { showCustomRate = FsmEvent.GetFsmEvent("custom") }).AddTransition("custom", "Custom").AddTransition("FINISHED", "System");
+        fsm.Fsm.AddState("Custom");
+        fsm.Fsm.AddState("System");
+        EngineHost.RunFrames(2);
+
+        var globals = FsmVariables.GlobalVariables;
+        Assert.Equal(new object[] { 7f, "Hello", 1, 4 }, new object[] { PlayerPrefs.GetFloat("speed"), PlayerPrefs.GetString("title"), PlayerPrefs.GetInt("sound"), PlayerPrefs.GetInt("lives") });
+        Assert.Equal(new object[] { 7f, "Hello", 1, 4 }, new object[] { globals.FindFsmFloat("RemoteSettings/speed").Value, globals.FindFsmString("RemoteSettings/title").Value,
+            globals.FindFsmInt("RemoteSettings/sound").Value, globals.FindFsmInt("RemoteSettings/lives").Value });
+        Assert.Equal("System", fsm.Fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void AForcedReviewOpensTheStorePageAndTheNextLaunchDoesNotAskAgain()
+    {
+        Screen();
+        var review = new GameObject("Review");
+        review.AddComponent<BoxCollider>();
+        review.AddComponent<ReviewButton>().widgetSettings.parentalGate = false;
+        EngineHost.RunFrame();
+        Tap();
+        Assert.Equal("market://details?id=com.example.game", Application.openedUrls.Last());
+
+        ReviewRequestController.Release();
+        EngineHost.RunFrame();
+        new GameObject("Menu").AddComponent<PlayMakerFSM>().Fsm.AddState("Rate", new PE_CallSistemRateThisApp());
+        EngineHost.RunFrames(2);
+        Assert.Equal(new object[] { "Showed", "IsRated" }, Events("rennovia_goo_rw_request").Select(e => e["result"]));
     }
 }

@@ -64,10 +64,9 @@ namespace RSLoader
                                 FsmVariables.GlobalVariables.ApplyVariableValues(FsmVariables.GlobalVariables);
                             }
 
-                            // The value comes from RemoteSettings under the full, untrimmed name.
-                            // A key that is missing there yields the library default, not
-                            // DefaultValue.
-                            temp.Value = RemoteSettings.GetInt(variable.RemoteVariableName);
+                            // The value comes from RemoteSettings under the full, untrimmed name,
+                            // or DefaultValue when the key is missing there.
+                            temp.Value = RemoteSettings.GetInt(variable.RemoteVariableName, int.Parse(variable.DefaultValue));
                         }
                         break;
                     case VariableTypeRS.StringType:
@@ -84,7 +83,7 @@ namespace RSLoader
                                     FsmVariables.GlobalVariables.ApplyVariableValues(FsmVariables.GlobalVariables);
                                 }
 
-                                temp.Value = RemoteSettings.GetString(variable.RemoteVariableName);
+                                temp.Value = RemoteSettings.GetString(variable.RemoteVariableName, variable.DefaultValue);
                             }
                         break;
                     case VariableTypeRS.FloatType:
@@ -101,7 +100,7 @@ namespace RSLoader
                                     FsmVariables.GlobalVariables.ApplyVariableValues(FsmVariables.GlobalVariables);
                                 }
 
-                                temp.Value = RemoteSettings.GetFloat(variable.RemoteVariableName);
+                                temp.Value = RemoteSettings.GetFloat(variable.RemoteVariableName, float.Parse(variable.DefaultValue));
                             }
                         break;
                 }

@@ -1,5 +1,5 @@
 /*
- * Exposes one FSM int. Entering the state runs no code.
+ * Exposes one FSM int: the number of products bought.
  */
 using UnityEngine;
 
@@ -9,6 +9,8 @@ namespace HutongGames.PlayMaker.Actions{
         public FsmInt boughtProducts;
 
         public override void OnEnter(){
+            boughtProducts.Value = InAppProducts.instance.GetAllBoughtProductNames(false).Count;
+            Finish();
         }
     }
 }

@@ -411,14 +411,14 @@ namespace HutongGames.PlayMaker.Actions
         {
             if (Application.internetReachability != NetworkReachability.NotReachable)
             {
-                Debug.Log("!!!! RATE_US_CUSTOM " + (PlayerPrefs.GetInt("FunnyFoods / RTA_CUSTOM_ENABLE") == 1) + " " + (PlayerPrefs.GetInt("RTA_isShow",0) == 0));
+                Debug.Log("!!!! RATE_US_CUSTOM " + (PlayerPrefs.GetInt("FunnyFoods/RTA_CUSTOM_ENABLE") == 1) + " " + (PlayerPrefs.GetInt("RTA_isShow",0) == 0));
                 // The custom prompt flag defaults to 1 on first use, so the custom prompt is shown
                 // until "RTA_isShow" becomes non-zero.
-                if (!PlayerPrefs.HasKey("FunnyFoods / RTA_CUSTOM_ENABLE"))
-                    PlayerPrefs.SetInt("FunnyFoods / RTA_CUSTOM_ENABLE", (int)1);
+                if (!PlayerPrefs.HasKey("FunnyFoods/RTA_CUSTOM_ENABLE"))
+                    PlayerPrefs.SetInt("FunnyFoods/RTA_CUSTOM_ENABLE", (int)1);
                 
 
-                if (PlayerPrefs.GetInt("FunnyFoods / RTA_CUSTOM_ENABLE") == 1 && PlayerPrefs.GetInt("RTA_isShow", 0) == 0)
+                if (PlayerPrefs.GetInt("FunnyFoods/RTA_CUSTOM_ENABLE") == 1 && PlayerPrefs.GetInt("RTA_isShow", 0) == 0)
                 {
                     if(showCustomRate != null)
                     {

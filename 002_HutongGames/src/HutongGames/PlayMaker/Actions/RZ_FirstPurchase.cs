@@ -49,9 +49,7 @@ namespace HutongGames.PlayMaker.Actions
 			ticker+= Time.deltaTime;
 			if (ticker >= 1)
 			{
-				// Post-increment stores the value before adding one, so the saved count lags the
-				// in-memory count by one.
-				PlayerPrefs.SetInt("TimeToFirstPurchase", seconds++);
+				PlayerPrefs.SetInt("TimeToFirstPurchase", ++seconds);
 				ticker = 0;
 			}
 		}

@@ -75,9 +75,7 @@ namespace HutongGames.PlayMaker.Actions
 
             var tp = new System.DateTime(year, month, day, hour, minute, 0);
             var span = System.DateTime.Now - tp;
-			// Days of 0 or 1 use the hour component; with Days 1, Hours is the remainder past 24,
-			// so 30 hours reads as 6 and gives "5-10 hour".
-			if (span.Days <=1)
+			if (span.Days <1)
 			{
 				// Hours never exceeds 23, so one of these four always matches.
 				if ((System.DateTime.Now - tp).Hours <=3)

@@ -6,13 +6,11 @@ namespace HutongGames.PlayMaker.Actions
 	[Tooltip("Input.multiTouchEnabled")]
 	public class TD_MultiTouchEnabled : FsmStateAction
 	{
-		/// <summary>
-		/// This field is only stored and is never applied to input. OnEnter simply finishes.
-		/// </summary>
 		public FsmBool multiTouchEnabled = false;
 
 		public override void OnEnter()
 		{
+			Input.multiTouchEnabled = multiTouchEnabled.Value;
 			Finish();
 		}
 	}

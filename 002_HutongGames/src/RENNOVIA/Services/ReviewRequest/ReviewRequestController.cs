@@ -157,6 +157,7 @@ namespace RENNOVIA.Services.ReviewRequest
         {
             PlayerPrefs.SetInt(_playerPrefsPrefix + "ShowsCount", ShowsCount);
             PlayerPrefs.SetInt(_playerPrefsPrefix + "RequestCount", RequestCount);
+            PlayerPrefs.SetInt(_playerPrefsPrefix + "IsRated", IsRated ? 1 : 0);
 
             // Written on every save, whether or not the player has rated.
             PlayerPrefs.SetString("Total/RENNOVIA/AppRated", "True");
