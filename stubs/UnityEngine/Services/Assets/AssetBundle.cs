@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.AssetBundle: a bundle file is a zip whose entries are its assets by path (what each kind of entry gives: see AssetFiles); assets are made when first loaded.
+// A bundle shipped as plain files is the folder <file>.bundle beside where the file would be (the storage server's convention): its files by relative path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,10 +32,22 @@ namespace UnityEngine
         {
             if (!File.Exists(path))
             {
+                if (Directory.Exists(path + ".bundle")) return FromFolder(path + ".bundle", Path.GetFileName(path));
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
             return FromBytes(File.ReadAllBytes(path), 0, Path.GetFileName(path));
+        }
+
+        private static AssetBundle FromFolder(string folder, string name)
+        {
+            var entries = new Dictionary<string, KeyValuePair<string, byte[]>>();
+            foreach (var file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+            {
+                var path = Path.GetRelativePath(folder, file).Replace('\\', '/');
+                entries[path.ToLowerInvariant()] = new KeyValuePair<string, byte[]>(path, File.ReadAllBytes(file));
+            }
+            return Loaded(name, entries);
         }
 
         public static AssetBundle LoadFromMemory(byte[] binary) { return LoadFromMemory(binary, 0); }
@@ -66,6 +79,11 @@ namespace UnityEngine
                 Debug.LogError("Unable to read header from archive file: " + name);
                 return null;
             }
+            return Loaded(name, entries);
+        }
+
+        private static AssetBundle Loaded(string name, Dictionary<string, KeyValuePair<string, byte[]>> entries)
+        {
             if (name.Length > 0 && loadedBundles.Any(b => b.name == name))
             {
                 Debug.LogError("The AssetBundle '" + name + "' can't be loaded because another AssetBundle with the same files is already loaded.");
