@@ -83,12 +83,7 @@ public class ActionsTests
     public void FoodOfTheGameLanguageIsLoadedUnderItsParentWithItsLetter()
     {
         Resources.root = AdToolkitTests.GameResources();
-        Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
-        File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "ru_FoodAlphabet.json"),
-            "{\"Letters\":[{\"LetterName\":\"А\",\"LetterTranslit\":\"A\",\"FoodName\":\"WATERMELON\",\"FoodLangName\":\"арбуз\"}]}");
-        var prefab = ThreeLevels("WATERMELON");
-        prefab.AddComponent<PolygonCollider2D>();
-        Resources.RegisterPrefab("Prefabs/FOOD1/WATERMELON", prefab);
+        Application.streamingAssetsPath = StreamingAssets();
         var foods = new GameObject("Foods").AddComponent<PlayMakerFSM>();
         foods.Fsm.AddState("Load", new DK_LoadFoodByLang { GameLang = "ru", loadFoodCount = 1, foodParentGO = new FsmOwnerDefault(), FsmEtalon = ThreeLevels("Etalon"), NoRandom = true });
 
@@ -229,7 +224,7 @@ public class ActionsTests
     [Fact]
     public void BuyFormComesFromItsPrefabFileAndItsCloseButtonClosesTheCopy()
     {
-        Resources.root = Path.Combine(AdToolkitTests.GameResources(), "..", "..", "tests", "Game.Tests", "Resources");
+        Resources.root = AdToolkitTests.GameResources();
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 0, -10);
@@ -257,7 +252,7 @@ public class ActionsTests
     [Fact]
     public void TheCakeColourOneFsmSetsInItsGlobalIsWhatAnotherFsmReads()
     {
-        Resources.root = Path.Combine(AdToolkitTests.GameResources(), "..", "..", "tests", "Game.Tests", "Resources");
+        Resources.root = AdToolkitTests.GameResources();
         var level = new GameObject("Level").AddComponent<PlayMakerFSM>();
         level.Fsm.AddState("Set", new MotherDay_LEVEL_CONTROL { TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.CHOCOLATE, IngrAlgoritm = 1 });
         var cake = new GameObject("Cake").AddComponent<PlayMakerFSM>();
@@ -271,5 +266,57 @@ public class ActionsTests
 
         EngineHost.RunFrames(3);
         Assert.Equal("Chocolate", cake.Fsm.ActiveStateName);
+    }
+
+    /// <summary>The game's StreamingAssets, as the player's data folder holds them.</summary>
+    private static string StreamingAssets() { return Path.Combine(AdToolkitTests.GameResources(), "..", "StreamingAssets"); }
+
+    [Fact]
+    public void HelpHandShowsItsWaveOnTheTapThenFadesAndTakesItAway()
+    {
+        Resources.root = AdToolkitTests.GameResources();
+        PlayerPrefs.SetInt("FF1/HelpHand", 1);
+        var hand = new GameObject("Hand");
+        hand.transform.SetParent(new GameObject("HelpHand").transform);
+        hand.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent")) { color = Color.white };
+        var help = new DK_HelpHandControl();
+        help.Reset();
+        help.OnlyTap = true;
+        help.ForceHand = true;
+        help.AppearingTime = 0.1f;
+        help.DisappearingTime = 0.1f;
+        hand.AddComponent<PlayMakerFSM>().Fsm.AddState("Help", help);
+
+        EngineHost.RunSeconds(0.2f);
+        var wave = hand.transform.Find("PS_Wave");
+        Assert.True(wave.GetComponent<ParticleSystem>().IsAlive(true));
+        Assert.Equal(1f, hand.GetComponent<Renderer>().material.color.a);
+        EngineHost.RunSeconds(0.5f);
+        Assert.True(wave == null);
+        Assert.Equal(0f, hand.GetComponent<Renderer>().material.color.a);
+    }
+
+    [Fact]
+    public void FanfaresFlyOutOfTheFanfareBundleWithItsWinSoundAndTheFsmHearsWhenTheyAreGone()
+    {
+        Application.streamingAssetsPath = StreamingAssets();
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        var options = ScriptableObject.CreateInstance<Total_fanfares_Data>();
+        options.fanfareList.Add(new Total_fanfares_Data.Fanfare { assets = new[] { new Total_fanfares_Data.NameAndAssetBundle { name = "star" } },
+            countFanfares = 3, time = 0.1f, timeMove = 0.3f, timeMoveRC = 0f, distanse = 1f });
+        var flow = new GameObject("Fanfares").AddComponent<PlayMakerFSM>();
+        flow.Fsm.AddState("Play", new Total_fanfares_controller_PM { fanfaresOptions = options, goHasFanContScript = new FsmOwnerDefault(), createFanContScript = true,
+            waitEnd = true, randomFanfares = false, conteinerForFanfares = new FsmOwnerDefault(), goFsmFinishEvent = new FsmEventTarget(),
+            finishEvent = FsmEvent.GetFsmEvent("Total/FanfaresDone") }).AddTransition("FINISHED", "Wait");
+        flow.Fsm.AddState("Wait").AddTransition("Total/FanfaresDone", "Done");
+        flow.Fsm.AddState("Done");
+
+        EngineHost.RunSeconds(0.15f);
+        Assert.Equal("star(Clone)", flow.transform.GetChild(0).name);
+        Assert.True(camera.transform.Find("Audio:win").GetComponent<AudioSource>().isPlaying);
+        Assert.True(EngineHost.RunUntil(() => flow.Fsm.ActiveStateName == "Done", 3f));
+        Assert.Equal(0, flow.transform.childCount);
     }
 }

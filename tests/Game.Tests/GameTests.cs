@@ -219,7 +219,7 @@ public class GameTests
     public void RewardedVideoMarksTheGameRewardedAndTellsTheFsms()
     {
         var ads = AdToolkitTests.Boot(AdToolkitTests.Enabled);
-        FsmVariables.GlobalVariables.Add(new FsmInt("Total/RewardedGame") { Value = 3 });
+        FsmVariables.GlobalVariables.GetFsmInt("Total/RewardedGame").Value = 3;
         new GameObject("FFAdvController").AddComponent<FFAdvController>();
         var flow = new GameObject("Flow").AddComponent<PlayMakerFSM>();
         flow.Fsm.AddState("Wait");

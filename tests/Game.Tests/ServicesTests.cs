@@ -115,7 +115,7 @@ public class ServicesTests : IDisposable
         if (NewLaunch()) return;
         Storage();
         I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
-        var sounds = FsmVariables.GlobalVariables.Add(new FsmObject("Total/AssetBandleSound"));
+        var sounds = FsmVariables.GlobalVariables.GetFsmObject("Total/AssetBandleSound");
         var fsm = new GameObject("Sounds").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Load", new Total_LoadSoundBandle());
         EngineHost.RunFrame();
@@ -599,5 +599,39 @@ public class ServicesTests : IDisposable
         var last = 0;
         MgLocalPrefs.instance.GetInt("userLastCategory", ref last);
         Assert.Equal((int)MonetisationService.UserType.possiblyPaying, last);
+    }
+
+    [Fact]
+    public void BundledRemoteKeysFillThePrefsWithTheServerValueOrTheDefaultAndTheGlobalsWithTheServerValue()
+    {
+        Application.streamingAssetsPath = Path.Combine(game, "StreamingAssets");
+        Remote("{\"app_goo_cp_EnablePlayableCross\": 1}");
+        new GameObject("RSFill").AddComponent<RSFill>().addToGlobals = true;
+        EngineHost.RunFrame();
+
+        Assert.Equal(1, PlayerPrefs.GetInt("cp_EnablePlayableCross"));
+        Assert.Equal("1", PlayerPrefs.GetString("ad_adssphrase"));
+        Assert.Equal(1, PlayerPrefs.GetInt("RemoteSettingsLoaded"));
+        Assert.Equal(1, FsmVariables.GlobalVariables.FindFsmInt("RemoteSettings/cp_EnablePlayableCross").Value);
+        Assert.NotNull(FsmVariables.GlobalVariables.FindFsmString("RemoteSettings/ad_adssphrase"));
+    }
+
+    [Fact]
+    public void StoreViewWithoutNetworkShowsTheConnectionFailureThenClearsItAsItCloses()
+    {
+        Application.internetReachability = NetworkReachability.NotReachable;
+        try
+        {
+            var view = new GameObject("IAPUIView");
+            var text = new GameObject("TextIAPMessage").AddComponent<TMPro.TextMeshPro>();
+            text.transform.SetParent(view.transform);
+            view.AddComponent<IAPUIViewController>();
+            EngineHost.RunFrame();
+            Assert.Equal("Could not connect to Google Play. Check your internet connection and try again.", text.text);
+
+            EngineHost.RunSeconds(3.1f);
+            Assert.Equal("", text.text);
+        }
+        finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
     }
 }
