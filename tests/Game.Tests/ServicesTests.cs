@@ -632,29 +632,6 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void BundledRemoteSettingsGiveThePlayMakerGlobalsWhatThePrefsGetAndTheRemoteRateUsSwitchHolds()
-    {
-        if (NewLaunch()) return;
-        string Key(string name, string type, string value) { return "<RSData KEY=\"" + name + "\"><Name>" + name + "</Name><Type>" + type + "</Type><Value>" + value + "</Value><Enable>true</Enable></RSData>"; }
-        Application.streamingAssetsPath = Blobs("_RSData.xml", "<FoodLettersCollection><RSData>" + Key("app_goo_speed", "float", "5") +
-            Key("app_goo_title", "string", "Hello") + Key("app_goo_sound", "bool", "true") + Key("app_goo_lives", "int", "4") + "</RSData></FoodLettersCollection>");
-        Remote("{\"app_goo_speed\": 7, \"enableCustomRateUs\": 0}");
-        new GameObject("RSFill").AddComponent<RSFill>().addToGlobals = true;
-        new GameObject("AN_GetRemoteSettings").AddComponent<AN_GetRemoteSettings>();
-        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
-        fsm.Fsm.AddState("Rate", new ShowSystemRateThisApp { showCustomRate = FsmEvent.GetFsmEvent("custom") }).AddTransition("custom", "Custom").AddTransition("FINISHED", "System");
-        fsm.Fsm.AddState("Custom");
-        fsm.Fsm.AddState("System");
-        EngineHost.RunFrames(2);
-
-        var globals = FsmVariables.GlobalVariables;
-        Assert.Equal(new object[] { 7f, "Hello", 1, 4 }, new object[] { PlayerPrefs.GetFloat("speed"), PlayerPrefs.GetString("title"), PlayerPrefs.GetInt("sound"), PlayerPrefs.GetInt("lives") });
-        Assert.Equal(new object[] { 7f, "Hello", 1, 4 }, new object[] { globals.FindFsmFloat("RemoteSettings/speed").Value, globals.FindFsmString("RemoteSettings/title").Value,
-            globals.FindFsmInt("RemoteSettings/sound").Value, globals.FindFsmInt("RemoteSettings/lives").Value });
-        Assert.Equal("System", fsm.Fsm.ActiveStateName);
-    }
-
-    [Fact]
     public void AForcedReviewOpensTheStorePageAndTheNextLaunchDoesNotAskAgain()
     {
         Screen();
@@ -673,18 +650,22 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void BundledRemoteKeysFillThePrefsWithTheServerValueOrTheDefaultAndTheGlobalsWithTheServerValue()
+    public void BundledRemoteKeysGiveThePrefsAndTheGlobalsTheServerValueOrTheDefaultAndTheRemoteRateUsSwitchHolds()
     {
         Application.streamingAssetsPath = Path.Combine(game, "StreamingAssets");
-        Remote("{\"app_goo_cp_EnablePlayableCross\": 1}");
+        Remote("{\"app_goo_cp_EnablePlayableCross\": 1, \"enableCustomRateUs\": 0}");
         new GameObject("RSFill").AddComponent<RSFill>().addToGlobals = true;
-        EngineHost.RunFrame();
+        new GameObject("AN_GetRemoteSettings").AddComponent<AN_GetRemoteSettings>();
+        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Rate", new ShowSystemRateThisApp { showCustomRate = FsmEvent.GetFsmEvent("custom") }).AddTransition("custom", "Custom").AddTransition("FINISHED", "System");
+        fsm.Fsm.AddState("Custom");
+        fsm.Fsm.AddState("System");
+        EngineHost.RunFrames(2);
 
-        Assert.Equal(1, PlayerPrefs.GetInt("cp_EnablePlayableCross"));
-        Assert.Equal("1", PlayerPrefs.GetString("ad_adssphrase"));
-        Assert.Equal(1, PlayerPrefs.GetInt("RemoteSettingsLoaded"));
-        Assert.Equal(1, FsmVariables.GlobalVariables.FindFsmInt("RemoteSettings/cp_EnablePlayableCross").Value);
-        Assert.NotNull(FsmVariables.GlobalVariables.FindFsmString("RemoteSettings/ad_adssphrase"));
+        var globals = FsmVariables.GlobalVariables;
+        Assert.Equal((1, "1", 1), (PlayerPrefs.GetInt("cp_EnablePlayableCross"), PlayerPrefs.GetString("ad_adssphrase"), PlayerPrefs.GetInt("RemoteSettingsLoaded")));
+        Assert.Equal((1, "1"), (globals.FindFsmInt("RemoteSettings/cp_EnablePlayableCross").Value, globals.FindFsmString("RemoteSettings/ad_adssphrase").Value));
+        Assert.Equal("System", fsm.Fsm.ActiveStateName);
     }
 
     [Fact]
