@@ -13,7 +13,7 @@ public enum ReadyLanguages
 	it,
 	pt,
 	zh_tw,
-	msMy,
+	msMY,
 	hi,
 	id
 }

@@ -502,4 +502,22 @@ public class ServicesTests : IDisposable
         Assert.Equal(2, GameObject.Find("UIContainer").transform.childCount);
         Assert.False(ReviewRequestController.instance.IsRated);
     }
+
+    [Fact]
+    public void MalayChosenOnItsButtonIsTheTextLanguageAndTheLocalizationLanguage()
+    {
+        var button = new GameObject("msMY");
+        new GameObject("Text").transform.SetParent(button.transform, false);
+        button.transform.GetChild(0).gameObject.AddComponent<TMPro.TextMeshPro>();
+        var fsm = button.AddComponent<PlayMakerFSM>();
+        var text = fsm.FsmVariables.Add(new FsmString("text"));
+        var voice = fsm.FsmVariables.Add(new FsmString("voice"));
+        fsm.Fsm.AddState("Choose", new RM_SetAppLang { activeLang = text, activeLangForSound = voice, needLang = button.name }).AddTransition("FINISHED", "Apply");
+        fsm.Fsm.AddState("Apply", new RM_GetActiveAppParams { activeLang = text, activeLangForSound = voice });
+        EngineHost.RunFrame();
+
+        Assert.Equal(new[] { "msMY", "msMY" }, new[] { text.Value, voice.Value });
+        Assert.Equal(CyreDorUILang.msMY, AppState.instance.currentLang);
+        Assert.Equal("ms-MY", I2.Loc.LocalizationManager.CurrentLanguageCode);
+    }
 }

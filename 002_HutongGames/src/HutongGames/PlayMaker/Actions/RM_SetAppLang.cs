@@ -37,12 +37,12 @@ namespace HutongGames.PlayMaker.Actions
             textComponent.color = Color.yellow;
 
             string[] readyLanguages = Enum.GetNames (typeof(ReadyLanguages));
-            string actualLang = needLang.Value.ToLower ();
+            string actualLang = needLang.Value;
             // Only the UI language falls back; activeLangForSound and currentLangStr below keep
             // the raw request.
             activeLang.Value = readyLanguages.Contains(actualLang) ? actualLang : "en";
-            activeLangForSound.Value = needLang.Value.ToLower ();
-            AppState.instance.currentLangStr = needLang.Value.ToLower ();
+            activeLangForSound.Value = needLang.Value;
+            AppState.instance.currentLangStr = needLang.Value;
 
             Finish ();
         }
