@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -62,5 +63,56 @@ public class ActionsTests
 
         EngineHost.RunSeconds(1.2f);
         Assert.True(sound == null);
+    }
+
+    private static Camera MainCamera()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        return camera;
+    }
+
+    private static Animation Animated(string name, string clip, float length)
+    {
+        var animation = new GameObject(name).AddComponent<Animation>();
+        animation.AddClip(new AnimationClip { name = clip, length = length }, clip);
+        return animation;
+    }
+
+    private static FsmOwnerDefault Target(Component c) { return new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = c.gameObject }; }
+
+    [Fact]
+    public void SoundActionsWaitForTheirSoundAndStartItOnce()
+    {
+        Resources.root = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(Resources.root, "Sounds"));
+        foreach (var sound in new[] { "pop", "wave", "high_bark" }) File.WriteAllBytes(Path.Combine(Resources.root, "Sounds", sound + ".wav"), new byte[0]);
+        var camera = MainCamera();
+        var dog = Animated("Dog", "wave", 0.5f);
+        var pups = new[] { Animated("Pup1", "bark", 0.5f), Animated("Pup2", "bark", 0.5f) };
+        var pm = dog.gameObject.AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Clip", new PlayAudioClip { clipName = "pop", finishEvent = FsmEvent.GetFsmEvent("played") }).AddTransition("played", "Wave");
+        pm.Fsm.AddState("Wave", new PlayWithSound { animationName = "wave", waitForEndAnim = true, finishEvent = FsmEvent.GetFsmEvent("end") }).AddTransition("end", "Bark");
+        pm.Fsm.AddState("Bark", pups.Select(p => new RZ_PlayWithSound { gameObject = Target(p), animName = "bark", highLowMedium = "high_" }).ToArray())
+            .AddTransition("FINISHED", "Bundle");
+        pm.Fsm.AddState("Bundle", new Total_GetSoundFromBandle { soundName = "apple" }).AddTransition("FINISHED", "Done");
+        pm.Fsm.AddState("Done");
+        var voice = new GameObject("Voice");
+        var source = voice.AddComponent<AudioSource>();
+        source.clip = AN_SoundLoader.GetAudioclip("pop");
+        source.Play();
+        voice.AddComponent<PlayMakerFSM>().Fsm.AddState("Wait", new IsAudioPlaying());
+
+        // pop plays 1 s, the dog waves 0.5 s; the pups bark one sound; without a sound bundle the state goes on.
+        EngineHost.RunSeconds(0.9f);
+        Assert.Equal("Clip", pm.Fsm.ActiveStateName);
+        Assert.True(voice != null);
+        EngineHost.RunSeconds(0.3f);
+        Assert.Equal("Wave", pm.Fsm.ActiveStateName);
+        Assert.True(voice == null);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal("Done", pm.Fsm.ActiveStateName);
+        Assert.False(dog.isPlaying);
+        Assert.Single(camera.transform.Cast<Transform>(), t => t.name == "Audio:high_bark");
     }
 }

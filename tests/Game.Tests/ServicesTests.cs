@@ -57,9 +57,9 @@ public class ServicesTests : IDisposable
     }
 
     /// <summary>Starts the storage server on a folder (the shipped data by default) and points both storages at it.</summary>
-    private StorageServer Storage(string folder = null)
+    private StorageServer Storage(string folder = null, int port = 0)
     {
-        var server = StorageServer.Start(folder ?? StorageServer.DataFolder, 0);
+        var server = StorageServer.Start(folder ?? StorageServer.DataFolder, port);
         servers.Add(server);
         StorageServices.StorageServicesSettings.instance.azureBlobEndpoint = server.BaseUrl;
         StorageServices.StorageServicesSettings.instance.ovhEndpoint = server.BaseUrl;
@@ -123,9 +123,10 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void MissingSoundBundleFailsAtOnceWithoutRetries()
+    public void MissingSoundBundleFailsAtOnceWithoutRetriesAndIsRequestedAgainOnceThere()
     {
-        Storage(Blobs("app-files/release/game/google/audio/versioncontrol.json", "{}"));
+        if (NewLaunch()) return;
+        var server = Storage(Blobs("app-files/release/game/google/audio/versioncontrol.json", "{}"));
         var progress = AudioLoader.GetAssetBundle("en", 120, 5f);
         DownloadingProgress done = null;
         progress.OnComplited += p => done = p;
@@ -137,6 +138,13 @@ public class ServicesTests : IDisposable
         Assert.Equal(1, progress.AttemptsPast);
         var failed = Analytics.events.Single(e => e.name == "rennovia_goo_al_failed");
         Assert.Equal(System.Net.HttpStatusCode.NotFound, failed.parameters["last_response_code"]);
+
+        // The server comes back with the bundle at the same address.
+        server.Dispose();
+        Storage(null, new Uri(server.BaseUrl).Port);
+        var again = AudioLoader.GetAssetBundle("en", 120, 5f);
+        Assert.True(EngineHost.RunUntil(() => again.isDone, 5));
+        Assert.Equal("apple", again.result.LoadAsset<AudioClip>("apple").name);
     }
 
     /// <summary>A promo prefab as the art has it: CTRL with its bounds markers, whose corners are 2 units apart.</summary>

@@ -119,8 +119,8 @@ namespace RENNOVIA.FileStorage
             DownloadingProgress loadingProgress = null;
             if (_allDownloadingProgresses.TryGetValue(restRequest.Request.url, out loadingProgress))
             {
-                // A null entry is stale and is dropped so that a new download can start.
-                if (loadingProgress == null)
+                // A null or finished entry is stale and is dropped so that a new download can start.
+                if (loadingProgress == null || loadingProgress.isDone)
                     _allDownloadingProgresses.Remove(restRequest.Request.url);
                 else
                 {

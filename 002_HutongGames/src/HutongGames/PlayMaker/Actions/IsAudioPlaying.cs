@@ -23,15 +23,13 @@ namespace HutongGames.PlayMaker.Actions
             {
                 if (audioSource.isPlaying)
                 {
-                    Finish();
+                    _go = objFsm;
 
                 }
                 else
                 {
 							UnityEngine.Object.Destroy(objFsm);
                 }
-
-                Finish();
             }
             
 
@@ -41,8 +39,7 @@ namespace HutongGames.PlayMaker.Actions
         {
 
 
-            // _go is never assigned here, and audioSource stays null when the owner has no
-            // AudioSource.
+            // audioSource stays null when the owner has no AudioSource.
             if (audioSource.isPlaying == false)
             {
 			UnityEngine.Object.Destroy(_go);

@@ -31,7 +31,7 @@ namespace HutongGames.PlayMaker.Actions
             time = 0;            
             ScenarioUtils.PlaySound(clip	,volume.Value,speed.Value,false,false);            
             Fsm.Event(startEvent);
-			if (finishEvent != null) Finish ();       
+			if (finishEvent == null) Finish ();       
         }
 
         public override void OnUpdate()

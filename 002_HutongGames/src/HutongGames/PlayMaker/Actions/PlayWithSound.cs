@@ -156,6 +156,7 @@ namespace HutongGames.PlayMaker.Actions
             {
                 if (finishEvent != null) Fsm.Event(finishEvent);
                 Finish();
+                return;
             }
 			// Runs only while a deferred start is pending. After starting, the flag is inverted so
 			// this branch does not repeat in later frames.

@@ -15,7 +15,7 @@ namespace HutongGames.PlayMaker.Actions
 			// If a source for this clip already sits under the camera, its volume is reused
 			// instead of a second copy being started; the source is assumed to be the last child
 			// of the camera.
-			if (Camera.main.gameObject.transform.Find("Audio:" + this.animName.Value) && this.checkSimilarSounds.Value)
+			if (Camera.main.gameObject.transform.Find("Audio:" + this.highLowMedium.Value + ClipName) && this.checkSimilarSounds.Value)
 			{
 				this.audioSourceGO = Camera.main.transform.GetChild(Camera.main.transform.childCount - 1).gameObject;
 				this.audioSourceGO.GetComponent<AudioSource>().volume = this.audioVolume.Value;

@@ -11,10 +11,13 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{
 			// Uses the bundle that Total_LoadSoundBandle stores. If it is missing, the action
-			// returns without Finish.
+			// finishes with no clip.
 			AssetBundle b = FsmVariables.GlobalVariables.GetFsmObject("Total/AssetBandleSound").Value as AssetBundle;
 			if (b == null)
+			{
+				Finish();
 				return;
+			}
 
 			string[] assetNamesInBundle = b.GetAllAssetNames();
 			if (assetNamesInBundle == null || assetNamesInBundle.Length == 0)
