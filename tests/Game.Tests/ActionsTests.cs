@@ -115,4 +115,46 @@ public class ActionsTests
         Assert.False(dog.isPlaying);
         Assert.Single(camera.transform.Cast<Transform>(), t => t.name == "Audio:high_bark");
     }
+
+    [Fact]
+    public void FlowActionsWaitForTheAnimationTheNextHalfBeatAndTheMiddleOfEachThrow()
+    {
+        MainCamera();
+        var train = new GameObject("Train");
+        new GameObject("Mystery") { tag = "MisteryPos" }.transform.SetParent(train.transform);
+        var ball = Animated("Ball", "wave", 0.2f);
+        ball.transform.SetParent(train.transform);
+        ball.Play("wave");
+        var pm = ball.gameObject.AddComponent<PlayMakerFSM>();
+        var after = pm.FsmVariables.Add(new FsmString("after"));
+        var rest = pm.FsmVariables.Add(new FsmString("rest"));
+        var secondary = pm.FsmVariables.Add(new FsmBool("secondary"));
+        pm.Fsm.AddState("Read", new RZ_GetSubstringBeforeAfterSeporator { inputStr = "apple::red", seporator = "::", outputStr = after },
+            new RM_GetSubstringBeforeAfterSeporator { inputStr = "pear::green", seporator = "::", outputStr = rest },
+            new RM_Train_CheckIfSecondary { isSecondery = secondary }).AddTransition("FINISHED", "Wait");
+        pm.Fsm.AddState("Wait", new RZ_AnimationIsPlayingWithName { AnimName = "wave", everyFrame = true, isNotPlaying = FsmEvent.GetFsmEvent("stopped") })
+            .AddTransition("stopped", "Beat");
+        pm.Fsm.AddState("Beat", new TaktChecker { startTime = 0.1f, taktLength = 1f }).AddTransition("FINISHED", "Throw");
+        pm.Fsm.AddState("Throw", new RZ_MoveByCurve { TargetPosition = new Vector3(2, 0, -5), Gravity = 10f, Height = 1f, FinishEvent = FsmEvent.GetFsmEvent("landed") })
+            .AddTransition("landed", "Landed");
+        pm.Fsm.AddState("Landed");
+        pm.Fsm.AddGlobalTransition("throw", "Throw");
+
+        // The ball's train has a mystery place beside it; its wave ends at 0.2 s, the half beats fall at 0.1, 0.6...
+        Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Beat", 0.3f));
+        Assert.Equal(new[] { "red", "green" }, new[] { after.Value, rest.Value });
+        Assert.True(secondary.Value);
+        Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Throw", 1f));
+        Assert.InRange(Time.timeSinceLevelLoad, 0.6f, 0.64f);
+
+        // A throw of 0.89 s: at 0.7 s the ball is past the middle and on the target's depth, the second time too.
+        for (var i = 0; i < 2; i++)
+        {
+            ball.transform.position = Vector3.zero;
+            pm.Fsm.Event("throw");
+            EngineHost.RunSeconds(0.7f);
+            Assert.Equal(-5f, ball.transform.position.z);
+            Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Landed", 0.3f));
+        }
+    }
 }

@@ -39,9 +39,7 @@ namespace HutongGames.PlayMaker.Actions
                 }
                 else
                 {
-                    // The skip of sepIndex + 1 assumes a separator one character long. For
-                    // example, "ab_cd" with "_" gives "cd".
-                    outputStr.Value = inputStr.Value.Substring(sepIndex + 1, inputStr.Value.Length - (sepIndex + 1));
+                    outputStr.Value = inputStr.Value.Substring(sepIndex + seporator.Value.Length);
                 }
             }
             else

@@ -22,8 +22,8 @@ namespace HutongGames.PlayMaker.Actions
 					this.isSecondery.Value = true;
 					break;
 				}
-				base.Finish();
 			}
+			base.Finish();
 		}
 	}
 }

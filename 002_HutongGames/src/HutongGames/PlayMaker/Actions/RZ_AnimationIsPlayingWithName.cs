@@ -24,8 +24,8 @@ namespace HutongGames.PlayMaker.Actions
         private GameObject _go;
         private Animation _animation;
         /// <summary>
-        /// Every call ends in Finish. An empty name or a missing Animation component sends no event
-        /// at all.
+        /// An empty name ends the action. An empty name or a missing Animation component sends no
+        /// event at all.
         /// </summary>
         public void DoCheckIsAnimationPlaying()
         {
@@ -47,7 +47,6 @@ namespace HutongGames.PlayMaker.Actions
                     Finish();
                 }
             }
-            Finish();
         }
 
         public override void OnEnter()

@@ -26,9 +26,7 @@ namespace HutongGames.PlayMaker.Actions
 				if (before.Value) {
 					outputStr.Value = inputStr.Value.Substring (0, indexOfSeporator);
 				} else {
-					// Skips exactly one character after the index, so a separator longer than one
-					// character leaves its tail in the output.
-					outputStr.Value = inputStr.Value.Substring (indexOfSeporator + 1, inputStr.Value.Length - (indexOfSeporator + 1));
+					outputStr.Value = inputStr.Value.Substring (indexOfSeporator + seporator.Value.Length);
 				}
 				
 			} else {

@@ -23,6 +23,7 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnEnter()
         {
             time = 0;
+            once = true;
             go = Fsm.GetOwnerDefaultTarget(gameObject);
 
             Vector3 startPos = go.transform.position;

@@ -25,8 +25,8 @@ namespace HutongGames.PlayMaker.Actions
         }
         IEnumerator TaktCheck()
         {
-            // Half-beat grid; the wait equals the time elapsed into the current half beat.
-            float deltaTime = (Time.timeSinceLevelLoad - startTime.Value) % (taktLength.Value/2);
+            // Half-beat grid; the wait is the time left to the next half beat.
+            float deltaTime = taktLength.Value/2 - (Time.timeSinceLevelLoad - startTime.Value) % (taktLength.Value/2);
             yield return new WaitForSeconds(deltaTime);
 
             Finish();
