@@ -157,4 +157,88 @@ public class ActionsTests
             Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Landed", 0.3f));
         }
     }
+
+    /// <summary>A food prefab as Prefabs/FOOD1 holds it: the root with its 2D collider, the model, and the mesh part with its gender tagger.</summary>
+    private static void FoodPrefab(string name)
+    {
+        var root = new GameObject(name);
+        root.AddComponent<PolygonCollider2D>();
+        var model = new GameObject(name + "_MODEL");
+        model.transform.SetParent(root.transform, false);
+        var mesh = new GameObject("MESH");
+        mesh.transform.SetParent(model.transform, false);
+        mesh.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        mesh.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+        mesh.AddComponent<SexTagger>();
+        Resources.RegisterPrefab("Prefabs/FOOD1/" + name, root);
+    }
+
+    /// <summary>An object with its first child and that child's first child (the last named as given).</summary>
+    private static GameObject ThreeLevels(string name, string last, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        var child = new GameObject("BODY");
+        child.transform.SetParent(go.transform, false);
+        new GameObject(last).transform.SetParent(child.transform, false);
+        return go;
+    }
+
+    // The food alphabet and prefabs are built here: the game's own are not in the repository yet.
+    [Fact]
+    public void FoodIsLoadedByTheAlphabetLessTheExceptionsAndDrawnFromAllTheHolders()
+    {
+        Resources.root = AdToolkitTests.GameResources();
+        Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "all_FoodAlphabet.json"), "{\"Letters\": [" +
+            "{\"LetterName\": \"A\", \"FoodName\": \"APPLE\"}, {\"LetterName\": \"P\", \"FoodName\": \"PEAR\"}]}");
+        FoodPrefab("APPLE");
+        FoodPrefab("PEAR");
+        var plate = new GameObject("Plate");
+        var names = new GameObject("Names");
+        foreach (var food in new[] { "APPLE", "PEAR" }) ThreeLevels(food, "GOLOVA", names.transform).transform.GetChild(0).GetChild(0).gameObject.AddComponent<SexTagger>();
+        var table = new GameObject("Table");
+        var pm = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        var exceptions = pm.FsmVariables.Add(new FsmArray("exceptions") { Values = new object[] { "APPLE" } });
+        pm.Fsm.AddState("Alphabet", new DK_LoadFoodByLang { GameLang = "", loadFoodCount = 1, NoRandom = true, foodParentGO = Target(plate.transform),
+            FsmEtalon = ThreeLevels("Etalon", "HEAD"), NameExceptions = exceptions }).AddTransition("FINISHED", "Draw");
+        pm.Fsm.AddState("Draw", new RZ_FoodsLoad { NamesParent = Target(names.transform), NamesCount = 1, GameObjectsParent = Target(table.transform) })
+            .AddTransition("FINISHED", "Loaded");
+        pm.Fsm.AddState("Loaded");
+        pm.Fsm.AddGlobalTransition("again", "Alphabet");
+
+        UnityEngine.Random.InitState(2); // the draw of one of two holders falls on the second
+        EngineHost.RunFrame();
+        Assert.Equal("Loaded", pm.Fsm.ActiveStateName);
+        Assert.Equal("PEAR", plate.transform.GetChild(0).name);
+        Assert.Equal("PEAR", table.transform.GetChild(0).name);
+
+        // A later round without exceptions: the apple comes back.
+        exceptions.Values = new object[0];
+        pm.Fsm.Event("again");
+        Assert.Equal(new[] { "PEAR", "APPLE" }, plate.transform.Cast<Transform>().Select(t => t.name));
+    }
+
+    [Fact]
+    public void HelpHandShowsItsHintWithACopyOfAChildlessTweenedFood()
+    {
+        PlayerPrefs.SetInt("FF1/HelpHand", 1);
+        Resources.RegisterPrefab("Prefabs/HAND/PS_Wave", new GameObject("PS_Wave"));
+        var level = new GameObject("Level");
+        var food = new GameObject("CANDY");
+        food.transform.SetParent(level.transform);
+        food.AddComponent<iTween>();
+        var hand = new GameObject("Hand");
+        hand.transform.SetParent(level.transform);
+        hand.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        var pm = hand.AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Hint", new DK_HelpHandControl { OriginalGO = food, ForceHand = true, OnlyTap = true, WaitForAnimEnd = false, AppearingTime = 0.2f,
+            DisappearingTime = 0.2f, MoveFinishedAction = FsmEvent.GetFsmEvent("shown") }).AddTransition("shown", "Shown");
+        pm.Fsm.AddState("Shown");
+
+        // While the hand shows: the copy of the food, in its holder beside the hand.
+        EngineHost.RunSeconds(0.4f);
+        Assert.Contains(level.GetComponentsInChildren<Transform>(true), t => t.name == "CANDY" && t.parent.parent == level.transform);
+        Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Shown", 2));
+    }
 }

@@ -325,13 +325,13 @@ namespace HutongGames.PlayMaker.Actions
 
                 int childrenCount = Clone.transform.childCount;
 
-                // A childless object still gets one pass, and GetChild(0) is then called on it.
+                // A childless object still gets one pass, which copies the object itself.
                 if (childrenCount == 0)
                     childrenCount = 1;
 
                 for (int i = 0; i < childrenCount; i++)
                 {
-                    comp = Clone.transform.GetChild(i).gameObject;
+                    comp = Clone.transform.childCount > 0 ? Clone.transform.GetChild(i).gameObject : Clone;
 
                     action.DontUseFinish = true;
                     action.storeObject = _GOInstance;

@@ -92,9 +92,9 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
-            // exceptionList is an instance field and is never cleared here, so names from earlier
-            // entries stay excluded. Duplicates from overlapping colour and size choices are
-            // harmless, because only Contains is used.
+            exceptionList.Clear();
+            // Duplicates from overlapping colour and size choices are harmless, because only
+            // Contains is used.
             foreach (var color in ColorExceptions)
             {
                 if (color == colors.Yellow)

@@ -164,10 +164,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		void GetFood()
 		{
-			// Random.Range excludes its upper bound, and childCount here is one less than the real
-			// count. For example, with 5 children, indices 0 to 3 are drawn, so the last child is
-			// never chosen.
-			childCount = _namesParent.transform.childCount - 1;
+			childCount = _namesParent.transform.childCount;
 			// The outer loop draws a new candidate and loads its prefab each pass, until the last
 			// lookup in SetFoodName succeeds.
 			do
