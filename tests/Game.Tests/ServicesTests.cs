@@ -147,12 +147,16 @@ public class ServicesTests : IDisposable
         Assert.Equal("apple", again.result.LoadAsset<AudioClip>("apple").name);
     }
 
-    /// <summary>A promo prefab as the art has it: CTRL with its bounds markers, whose corners are 2 units apart.</summary>
+    /// <summary>A promo prefab as the art has it: CTRL with its animated part (intro and background clips) and its bounds markers, whose corners are 2 units apart.</summary>
     private static void PromoPrefab(string path)
     {
         var root = new GameObject("sampleapp");
         var ctrl = new GameObject("CTRL");
         ctrl.transform.SetParent(root.transform, false);
+        var animated = new GameObject(path.EndsWith("_ico") ? "ICO_CTRL" : "BANNER_CTRL");
+        animated.transform.SetParent(ctrl.transform, false);
+        var animation = animated.AddComponent<Animation>();
+        foreach (var clip in new[] { "intro", "background" }) animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
         var bounds = new GameObject("Bounds");
         bounds.transform.SetParent(ctrl.transform, false);
         new GameObject("left_top").transform.SetParent(bounds.transform, false);
@@ -527,5 +531,32 @@ public class ServicesTests : IDisposable
         Assert.Equal(new[] { "msMY", "msMY" }, new[] { text.Value, voice.Value });
         Assert.Equal(CyreDorUILang.msMY, AppState.instance.currentLang);
         Assert.Equal("ms-MY", I2.Loc.LocalizationManager.CurrentLanguageCode);
+    }
+
+    [Fact]
+    public void PromoIconTakesTheSlotOfTheFirstDigitAndPlaysItsIntro()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        // The menu comes after the ads' boot (the premium check reads the country the toolkit was given).
+        new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
+        EngineHost.RunSeconds(2.1f);
+        PlayerPrefs.SetString("crossActivePlace", "1234");
+        var places = new FsmArray("places") { Values = new object[] { new GameObject("Slot1"), new GameObject("Slot2") } };
+        var fsm = new GameObject("Promo").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Place", new PE_LoadCrossPromo { crossPlace = places }).AddTransition("FINISHED", "Placed");
+        fsm.Fsm.AddState("Placed");
+        fsm.Fsm.AddGlobalTransition("place", "Place");
+        EngineHost.RunFrame();
+        Assert.Equal("Placed", fsm.Fsm.ActiveStateName); // no icons yet
+
+        // An icon animation not tied to the icon's visibility plays from its Start.
+        PromoteApps(", \"rennovia_goo_cp_iconAnimation\": \"tieToVisibility=false\"");
+        fsm.Fsm.Event("place");
+        var icon = Object.FindObjectOfType<PromoIconCopy>();
+        Assert.Equal("Slot1", icon.transform.parent.name);
+        EngineHost.RunFrames(2);
+        Assert.True(icon.animationController.isPlaying);
+        Assert.True(icon.GetComponentInChildren<Animation>().IsPlaying("intro"));
     }
 }

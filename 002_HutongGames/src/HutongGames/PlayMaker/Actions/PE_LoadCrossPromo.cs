@@ -123,18 +123,17 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			else
 			{
-				// With no icons for the language, it returns before Finish.
+				// With no icons for the language, it finishes at once.
 				if (CountOfIconsForCurrentLanguage == 0)
 				{
+					base.Finish();
 					return;
 				}
 				PromoIconCopy iconCopyByIndex2 = GlobalSingletonBehaviour<CrossManager>.instance.GetIconCopyByIndex(CountOfIconsForCurrentLanguage - 1);
 				if (iconCopyByIndex2)
 				{
 					Debug.Log("CROSS:: hasicon");
-					// Uses the first digit as the index directly, with no minus one, unlike the
-					// loop above.
-					gameObject = (GameObject)crossPlace.Get((int)char.GetNumericValue(__chars[0]));
+					gameObject = (GameObject)crossPlace.Get((int)char.GetNumericValue(__chars[0]) - 1);
 					iconCopyByIndex2.SetParent(gameObject.transform, this.resetToParent.Value);
 					if (!this.resetToParent.Value && this.position != null)
 					{
