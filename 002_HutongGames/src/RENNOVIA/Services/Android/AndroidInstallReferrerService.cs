@@ -70,8 +70,8 @@ namespace RENNOVIA.Services.Android
         }
 
         /// <summary>
-        /// Polls the native service up to six times, one second apart, then writes an empty string
-        /// so later launches skip the query.
+        /// Polls the native service up to six times, one second apart; without a saved referrer it
+        /// then writes an empty string so later launches skip the query.
         /// </summary>
         IEnumerator ConnectAndReadData()
         {
@@ -105,9 +105,8 @@ namespace RENNOVIA.Services.Android
                 AnalyticsService.instance.TrackEvent(new RennoviaAnalyticsKey("air", "fail").SetStore().ToString(), "no referrerClass");
                 Debug.LogError(_referrerClass + " was now found.");
             }
-            // Runs after polling, so a referrer that arrives late is never saved and the empty
-            // marker replaces it.
-            PlayerPrefs.SetString(savedKey, string.Empty);
+            if (!PlayerPrefs.HasKey(savedKey))
+                PlayerPrefs.SetString(savedKey, string.Empty);
         }
 
         /// <summary>
