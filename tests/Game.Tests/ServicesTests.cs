@@ -63,9 +63,9 @@ public class ServicesTests : IDisposable
     }
 
     /// <summary>Starts the storage server on a folder (the shipped data by default) and points both storages at it.</summary>
-    private StorageServer Storage(string folder = null)
+    private StorageServer Storage(string folder = null, int port = 0)
     {
-        var server = StorageServer.Start(folder ?? StorageServer.DataFolder, 0);
+        var server = StorageServer.Start(folder ?? StorageServer.DataFolder, port);
         servers.Add(server);
         StorageServices.StorageServicesSettings.instance.azureBlobEndpoint = server.BaseUrl;
         StorageServices.StorageServicesSettings.instance.ovhEndpoint = server.BaseUrl;
@@ -129,9 +129,10 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void MissingSoundBundleFailsAtOnceWithoutRetries()
+    public void MissingSoundBundleFailsAtOnceWithoutRetriesAndIsRequestedAgainOnceThere()
     {
-        Storage(Blobs("app-files/release/game/google/audio/versioncontrol.json", "{}"));
+        if (NewLaunch()) return;
+        var server = Storage(Blobs("app-files/release/game/google/audio/versioncontrol.json", "{}"));
         var progress = AudioLoader.GetAssetBundle("en", 120, 5f);
         DownloadingProgress done = null;
         progress.OnComplited += p => done = p;
@@ -143,14 +144,25 @@ public class ServicesTests : IDisposable
         Assert.Equal(1, progress.AttemptsPast);
         var failed = Analytics.events.Single(e => e.name == "rennovia_goo_al_failed");
         Assert.Equal(System.Net.HttpStatusCode.NotFound, failed.parameters["last_response_code"]);
+
+        // The server comes back with the bundle at the same address.
+        server.Dispose();
+        Storage(null, new Uri(server.BaseUrl).Port);
+        var again = AudioLoader.GetAssetBundle("en", 120, 5f);
+        Assert.True(EngineHost.RunUntil(() => again.isDone, 5));
+        Assert.Equal("apple", again.result.LoadAsset<AudioClip>("apple").name);
     }
 
-    /// <summary>A promo prefab as the art has it: CTRL with its bounds markers, whose corners are 2 units apart.</summary>
+    /// <summary>A promo prefab as the art has it: CTRL with its animated part (intro and background clips) and its bounds markers, whose corners are 2 units apart.</summary>
     private static void PromoPrefab(string path)
     {
         var root = new GameObject("sampleapp");
         var ctrl = new GameObject("CTRL");
         ctrl.transform.SetParent(root.transform, false);
+        var animated = new GameObject(path.EndsWith("_ico") ? "ICO_CTRL" : "BANNER_CTRL");
+        animated.transform.SetParent(ctrl.transform, false);
+        var animation = animated.AddComponent<Animation>();
+        foreach (var clip in new[] { "intro", "background" }) animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
         var bounds = new GameObject("Bounds");
         bounds.transform.SetParent(ctrl.transform, false);
         new GameObject("left_top").transform.SetParent(bounds.transform, false);
@@ -685,5 +697,53 @@ public class ServicesTests : IDisposable
             Assert.Equal("", text.text);
         }
         finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+    }
+
+    [Fact]
+    public void MalayChosenOnItsButtonIsTheTextLanguageAndTheLocalizationLanguage()
+    {
+        var button = new GameObject("msMY");
+        new GameObject("Text").transform.SetParent(button.transform, false);
+        button.transform.GetChild(0).gameObject.AddComponent<TMPro.TextMeshPro>();
+        var fsm = button.AddComponent<PlayMakerFSM>();
+        var text = fsm.FsmVariables.Add(new FsmString("text"));
+        var voice = fsm.FsmVariables.Add(new FsmString("voice"));
+        fsm.Fsm.AddState("Choose", new RM_SetAppLang { activeLang = text, activeLangForSound = voice, needLang = button.name }).AddTransition("FINISHED", "Apply");
+        fsm.Fsm.AddState("Apply", new RM_GetActiveAppParams { activeLang = text, activeLangForSound = voice });
+        EngineHost.RunFrame();
+
+        Assert.Equal(new[] { "msMY", "msMY" }, new[] { text.Value, voice.Value });
+        Assert.Equal(CyreDorUILang.msMY, AppState.instance.currentLang);
+        Assert.Equal("ms-MY", I2.Loc.LocalizationManager.CurrentLanguageCode);
+    }
+
+    [Fact]
+    public void PromoIconTakesTheSlotOfTheFirstDigitAndPlaysItsIntro()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        // The menu comes after the ads' boot (the premium check reads the country the toolkit was given).
+        new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
+        EngineHost.RunSeconds(2.1f);
+        PlayerPrefs.SetString("crossActivePlace", "1234");
+        PlayMakerFSM Menu()
+        {
+            var places = new FsmArray("places") { Values = new object[] { new GameObject("Slot1"), new GameObject("Slot2") } };
+            var fsm = new GameObject("Promo").AddComponent<PlayMakerFSM>();
+            fsm.Fsm.AddState("Place", new PE_LoadCrossPromo { crossPlace = places }).AddTransition("FINISHED", "Placed");
+            fsm.Fsm.AddState("Placed");
+            EngineHost.RunFrame();
+            return fsm;
+        }
+        Assert.Equal("Placed", Menu().Fsm.ActiveStateName); // no icons yet
+
+        // An icon animation not tied to the icon's visibility plays from its Start.
+        PromoteApps(", \"rennovia_goo_cp_iconAnimation\": \"tieToVisibility=false\", \"crossActivePlace\": \"1234\"");
+        Menu();
+        var icon = Object.FindObjectOfType<PromoIconCopy>();
+        Assert.Equal("Slot1", icon.transform.parent.name);
+        EngineHost.RunFrames(2);
+        Assert.True(icon.animationController.isPlaying);
+        Assert.True(icon.GetComponentInChildren<Animation>().IsPlaying("intro"));
     }
 }
