@@ -149,4 +149,107 @@ public class GraphicsTests
         Assert.True(mesh == null);
         Assert.True(material == null);
     }
+
+    /// <summary>A w x h quad around its origin with a textured material, under a parent if one is given.</summary>
+    private static GameObject Quad(string name, float w, float h, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        var mesh = new Mesh { vertices = new[] { new Vector3(-w / 2, -h / 2), new Vector3(-w / 2, h / 2), new Vector3(w / 2, h / 2), new Vector3(w / 2, -h / 2) } };
+        mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+        go.AddComponent<MeshFilter>().sharedMesh = mesh;
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("BelderoUber/RGBA/TC/Default")) { mainTexture = new Texture2D(4, 4) };
+        return go;
+    }
+
+    [Fact]
+    public void HeadIsBakedIntoOneTexturedQuadWhereItStood()
+    {
+        var head = Quad("GOLOVA", 4, 2);
+        head.SetActive(false);
+        head.transform.position = new Vector3(10, 5, 0);
+        Quad("Eye", 2, 2, head.transform).transform.localPosition = new Vector3(3, 0, 0);
+        head.AddComponent<RZ_RenderTexture>();
+        head.SetActive(true);
+        EngineHost.RunFrame();
+
+        Assert.Equal(new[] { new Vector3(-2, -1), new Vector3(-2, 1), new Vector3(4, 1), new Vector3(4, -1) }, head.GetComponent<MeshFilter>().sharedMesh.vertices);
+        var texture = head.GetComponent<Renderer>().material.mainTexture;
+        Assert.Equal((6, 2), (texture.width, texture.height));
+        Assert.Equal(0, head.transform.childCount);
+        Assert.Equal(new Vector3(10, 5, 0), head.transform.position);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Camera>(), c => c.name.StartsWith("rendCamFor"));
+    }
+
+    [Fact]
+    public void KeySSavesANumberedScreenshotInThePicturesFolder()
+    {
+        var home = Directory.CreateTempSubdirectory().FullName;
+        var pictures = Directory.CreateDirectory(Path.Combine(home, "Pictures")).FullName;
+        var (oldHome, oldConfig) = (System.Environment.GetEnvironmentVariable("HOME"), System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"));
+        System.Environment.SetEnvironmentVariable("HOME", home);
+        System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+        try
+        {
+            Screen.SetResolution(32, 18, false);
+            new GameObject("Shooter").AddComponent<ScreenShot>().superSize = 2;
+            foreach (var down in new[] { true, false, true })
+            {
+                Input.SetKey(KeyCode.S, down);
+                EngineHost.RunFrame();
+            }
+            var png = File.ReadAllBytes(Path.Combine(pictures, "ScreenShot.png"));
+            Assert.Equal(64, System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(new System.ReadOnlySpan<byte>(png, 16, 4)));
+            Assert.True(File.Exists(Path.Combine(pictures, "ScreenShot1.png")));
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("HOME", oldHome);
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+        }
+    }
+
+    [Fact]
+    public void EditorMenusMaskTheChildMaterialsAndReadAndColourAMesh()
+    {
+        var window = new GameObject("Window");
+        var child = Quad("Picture", 2, 2, window.transform);
+        var setter = window.AddComponent<MaskMatsSetter>();
+        setter.MaskGO = Quad("Mask", 4, 2);
+        setter.MaskGO.transform.position = new Vector3(1, 1, 0);
+        setter.mask = new Texture2D(2, 2);
+        setter.everyFrame = true;
+        setter.Init();
+        EngineHost.RunFrame();
+        var material = child.GetComponent<Renderer>().sharedMaterial;
+        Assert.Equal("BelderoUber/RGBA/TC/Mask", material.shader.name);
+        Assert.Same(setter.mask, material.GetTexture("_MaskTex"));
+        Assert.Equal(new Vector4(-1, 0, 4, 2), material.GetVector("_PosSize"));
+
+        var tools = child.AddComponent<RazborMesha>();
+        foreach (var menu in new[] { "StartRazbor", "LineGradient" })
+            typeof(RazborMesha).GetMethod(menu, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(tools, null);
+        Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, tools.tria);
+        Assert.Equal(new Vector3(-1, 1), tools.vert[1]);
+        Assert.Equal(new[] { Color.red, Color.red, Color.blue, Color.blue }, child.GetComponent<MeshFilter>().sharedMesh.colors);
+    }
+
+    [Fact]
+    public void DraggedObjectFollowsThePointerUntilItIsReleased()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        var toy = new GameObject("Toy");
+        toy.AddComponent<BoxCollider>();
+        toy.AddComponent<TestDrag>();
+        var pixel = 10f / Screen.height;
+        foreach (var (x, held) in new[] { (0, true), (108, true), (216, true), (216, false), (324, false) })
+        {
+            Input.SetMouse(new Vector3(Screen.width / 2f + x, Screen.height / 2f), held);
+            EngineHost.RunFrame();
+        }
+        Assert.Equal(216 * pixel, toy.transform.position.x, 3);
+        Assert.Equal(0f, toy.transform.position.y, 3);
+    }
 }
