@@ -272,4 +272,148 @@ public class ActionsTests
         EngineHost.RunFrames(3);
         Assert.Equal("Chocolate", cake.Fsm.ActiveStateName);
     }
+
+    [Fact]
+    public void ThrownObjectArcsToItsTargetThenCirclesMovesAtItsSpeedAndDriftsAsABubble()
+    {
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        var pm = new GameObject("Ball").AddComponent<PlayMakerFSM>();
+        var flight = pm.FsmVariables.Add(new FsmFloat("flight"));
+        var self = new FsmOwnerDefault();
+        pm.Fsm.AddState("Throw", new RZ_MoveByCurve { gameObject = self, TargetPosition = new Vector3(6, 0, -1), Gravity = 40f, Height = 2f, storeTime = flight, FinishEvent = FsmEvent.GetFsmEvent("landed") })
+            .AddTransition("landed", "Back");
+        pm.Fsm.AddState("Back", new BOX_DetalMoveByCurveNewVer { gameObject = self, TargetPosition = Vector3.zero, arcHeight = 1f, Gravity = 40f, FinishEvent = FsmEvent.GetFsmEvent("landed") })
+            .AddTransition("landed", "Circle");
+        pm.Fsm.AddState("Circle", new Minies_MoveToWithCircle { owner = self, target = new Vector3(4, 0, 0), time = 0.5f, radius = 1f, numOfHalfs = 1 }).AddTransition("FINISHED", "Up");
+        pm.Fsm.AddState("Up", new MoveToPosBySpeed { gameObject = self, Ypos = 3f, speed = 6f, FinishEv = FsmEvent.GetFsmEvent("there") }).AddTransition("there", "Left");
+        pm.Fsm.AddState("Left", new RZ_MoveToBySpeed { obj = self, destinationPosition = new Vector3(0, 3, 0), speed = 8f, finishEvent = FsmEvent.GetFsmEvent("there") })
+            .AddTransition("there", "Bubble");
+        pm.Fsm.AddState("Bubble", new Bubbles_FlyingBubble { owner = self, xspd = 0f, yspd = 2f, xa = 0.5f, xt = 0.1f, ya = 0f, yt = 1f });
+        (float top, float seconds) Run(string state)
+        {
+            var (top, frames) = (float.MinValue, 0);
+            for (; frames < 120 && (frames == 0 || pm.Fsm.ActiveStateName == state); frames++)
+            {
+                EngineHost.RunFrame();
+                top = Mathf.Max(top, pm.transform.position.y);
+            }
+            return (top, frames * Time.deltaTime);
+        }
+
+        var throwing = Run("Throw");
+        Assert.Equal(2f * Mathf.Sqrt(2f * 2f / 40f), flight.Value, 3);
+        Assert.Equal(2f, throwing.top, 1);
+        Assert.Equal(new Vector3(6, 0, -1), pm.transform.position);
+        Assert.Equal(1f, Run("Back").top, 1);
+        Assert.Equal(Vector3.zero, pm.transform.position);
+        Assert.Equal(1f, Run("Circle").top, 1);
+        Assert.Equal(new Vector3(4, 0, 0), pm.transform.position);
+        Assert.Equal(0.5f, Run("Up").seconds, 1);
+        Assert.Equal(new Vector3(4, 3, 0), pm.transform.position);
+        Assert.Equal(0.5f, Run("Left").seconds, 1);
+        Assert.Equal(new Vector3(0, 3, 0), pm.transform.position);
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal(4f, pm.transform.position.y, 3);
+        Assert.InRange(pm.transform.position.x, -0.5f, 0.5f);
+    }
+
+    [Fact]
+    public void ChildrenAreLookedUpAndPickedAtRandomWithoutRepeats()
+    {
+        var shelf = new GameObject("Shelf");
+        var fruits = Enumerable.Range(0, 5).Select(i => ThreeLevels("Fruit" + i)).ToArray();
+        for (var i = 0; i < 5; i++)
+        {
+            fruits[i].transform.SetParent(shelf.transform);
+            fruits[i].transform.position = new Vector3(2 * i, 0, 0);
+        }
+        var hand = new GameObject("Hand");
+        hand.transform.position = new Vector3(6.4f, 1, 0);
+        var pm = shelf.AddComponent<PlayMakerFSM>();
+        FsmInt count = pm.FsmVariables.Add(new FsmInt("count")), lastIndex = pm.FsmVariables.Add(new FsmInt("lastIndex")), randomIndex = pm.FsmVariables.Add(new FsmInt("randomIndex"));
+        var found = new[] { "last", "art", "wrapped", "nearest", "random", "pick", "recent" }.Select(n => pm.FsmVariables.Add(new FsmGameObject(n))).ToArray();
+        var three = Enumerable.Range(0, 3).Select(i => new FsmGameObject()).ToArray();
+        var colour = new FsmMaterial();
+        var self = new FsmOwnerDefault();
+        pm.Fsm.AddState("Look", new GetChildCount { gameObject = self, storeResult = count }, new GetLastChild { gameObject = self, lastChildIndex = lastIndex, store = found[0] },
+            new GetChildNumNum { gameObject = self, childIndexes = new FsmInt[] { 7, 0 }, store = found[1] }, new RZ_GetChildNum { gameObject = self, childIndex = 6, store = found[2] },
+            new CaltavelGetNearestChild { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = hand }, ParentGO = shelf, StoreGO = found[3] },
+            new GetRandomChildAndIndex { gameObject = self, storeResult = found[4], storeResultIndex = randomIndex }, new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Pick");
+        // An FSM starts and updates in its first frame: Look waits that frame out so that each frame after it picks once.
+        pm.Fsm.AddState("Pick", new RZ_GetRandomChild { gameObject = self, noRepeat = true, storeResult = found[5] }, new RandomWithLastRandom { gameObject = self, storeResult = found[6], g = 5 },
+            new RM_SelectSomeRandomObjects { gameObjects = fruits.Select(f => (FsmGameObject)f).ToArray(), storeGameObjects = three },
+            new RZ_GetRandomMaterial { materials = new[] { "Red", "Green", "Blue", "Yellow", "Pink" }.Select(n => new FsmMaterial { Value = new Material(Shader.Find("Unlit/Color")) { name = n } }).ToArray(),
+                resultMaterial = colour, noRepeat = true },
+            new RM_SelectRandomEvent { events = new[] { FsmEvent.GetFsmEvent("never"), FsmEvent.GetFsmEvent("again") }, weights = new FsmFloat[] { 0f, 1f } })
+            .AddTransition("again", "Wait").AddTransition("never", "Never");
+        pm.Fsm.AddState("Wait", new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Count");
+        pm.Fsm.AddState("Count", new RZ_FOR { To = 5, Index = new FsmInt(), loop = FsmEvent.GetFsmEvent("loop"), exit = FsmEvent.GetFsmEvent("exit") })
+            .AddTransition("loop", "Pick").AddTransition("exit", "Done");
+        pm.Fsm.AddState("Never");
+        pm.Fsm.AddState("Done");
+
+        var picks = new List<(GameObject pick, GameObject recent, string colour)>();
+        for (var i = 0; i < 5; i++)
+        {
+            EngineHost.RunFrame();
+            picks.Add((found[5].Value, found[6].Value, colour.Value.name));
+            Assert.Equal(3, three.Select(o => o.Value).Intersect(fruits).Count());
+        }
+        EngineHost.RunFrame();
+        Assert.Equal("Done", pm.Fsm.ActiveStateName);
+        Assert.Equal((5, 4), (count.Value, lastIndex.Value));
+        Assert.Equal(new[] { fruits[4], fruits[2].transform.GetChild(0).gameObject, fruits[1], fruits[3], fruits[randomIndex.Value] }, found.Take(5).Select(f => f.Value));
+        Assert.Equal(fruits.OrderBy(f => f.name), picks.Select(p => p.pick).OrderBy(f => f.name));
+        Assert.Equal(5, picks.Select(p => p.colour).Distinct().Count());
+        Assert.All(picks.Zip(picks.Skip(1)), p => Assert.NotSame(p.First.recent, p.Second.recent));
+    }
+
+    [Fact]
+    public void CameraIsZoomedMeasuredAndTheCornerButtonsAndLorriesFitTheScreensAspect()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        GameObject Button(string name)
+        {
+            var button = new GameObject(name);
+            button.AddComponent<BoxCollider2D>().size = new Vector2(2, 1);
+            return button;
+        }
+        FsmOwnerDefault Specify(GameObject go) => new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = go };
+        GameObject back = Button("Back"), sound = Button("Sound"), home = Button("Home"), next = Button("Next");
+        var pm = back.AddComponent<PlayMakerFSM>();
+        FsmFloat halfWidth = new FsmFloat(), halfHeight = new FsmFloat(), aspect = new FsmFloat();
+        FsmVector3 lorry = new FsmVector3(), lorryStart = new FsmVector3();
+        var aspectName = new FsmString();
+        pm.Fsm.AddState("Zoom", new RM_GetSetMainCameraParam { Get = false, OrthographicSize = 6f }).AddTransition("FINISHED", "Measure");
+        pm.Fsm.AddState("Measure", new GetMainCameraParam { XSize = halfWidth, YSize = halfHeight, aspect = aspect, Pos = new FsmVector3() },
+            new RM_CheckAspect { _16on9 = FsmEvent.GetFsmEvent("wide"), _4on3 = FsmEvent.GetFsmEvent("narrow"), saveAspectName = aspectName })
+            .AddTransition("wide", "Layout").AddTransition("narrow", "Narrow");
+        pm.Fsm.AddState("Layout", new RM_PositionGUIElements { leftTop = new FsmOwnerDefault(), rightTop = Specify(sound), leftBottom = Specify(home), rightBottom = Specify(next),
+                leftTopIndent = 0.5f, rightTopIndent = 0.5f, leftBottomIndent = 0.5f, rightBottomIndent = 0.5f, everyFrame = true },
+            new LorrysPos { Level = 1, IndexX = 0, IndexY = 0, LorryPos = lorry, StartLorryPos = lorryStart });
+        pm.Fsm.AddState("Narrow");
+        void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
+
+        EngineHost.RunFrame();
+        var w = 6f * 16 / 9;
+        Assert.Equal("Layout", pm.Fsm.ActiveStateName);
+        Assert.Equal("16on9", aspectName.Value);
+        Assert.Equal((w, 6f, 16f / 9), (halfWidth.Value, halfHeight.Value, aspect.Value));
+        Near(new Vector3(-w + 1.5f, 5), back.transform.position);
+        Near(new Vector3(w - 1.5f, 5), sound.transform.position);
+        Near(new Vector3(-w + 1.5f, -5), home.transform.position);
+        Near(new Vector3(w - 1.5f, -5), next.transform.position);
+        Near(new Vector3(-0.2f * w, -2, -400), lorry.Value);
+        Near(new Vector3(w + 6, -2, -400), lorryStart.Value);
+
+        // On a 2:1 screen the top buttons come in to 80% of the half-width; the bottom ones stay in the corners.
+        Screen.SetResolution(2160, 1080, true);
+        EngineHost.RunFrame();
+        Near(new Vector3(-9.6f + 1.5f, 5), back.transform.position);
+        Near(new Vector3(9.6f - 1.5f, 5), sound.transform.position);
+        Near(new Vector3(-12 + 1.5f, -5), home.transform.position);
+        Near(new Vector3(12 - 1.5f, -5), next.transform.position);
+    }
 }
