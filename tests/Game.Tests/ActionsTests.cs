@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using FunnyFoods;
@@ -415,5 +416,92 @@ public class ActionsTests
         Near(new Vector3(9.6f - 1.5f, 5), sound.transform.position);
         Near(new Vector3(-12 + 1.5f, -5), home.transform.position);
         Near(new Vector3(12 - 1.5f, -5), next.transform.position);
+    }
+
+    [Fact]
+    public void FoodLoadedByNameIsCopiedUnderTheTableThenThinnedAndCleared()
+    {
+        var prefab = ThreeLevels("APPLE");
+        prefab.AddComponent<MeshRenderer>().material = new Material(Shader.Find("BelderoUber/RGBA/TC/Blend: Alpha"));
+        Resources.RegisterPrefab("Prefabs/FOOD1/APPLE", prefab);
+        Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
+        using (var bundle = ZipFile.Open(Path.Combine(Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "AssetBundles")).FullName, "food1"), ZipArchiveMode.Create))
+        using (var pear = new StreamWriter(bundle.CreateEntry("assets/prefabs/food1/pear.prefab").Open())) pear.Write("{\"name\": \"PEAR\"}");
+        var table = new GameObject("Table").AddComponent<PlayMakerFSM>();
+        FsmGameObject apple = new FsmGameObject(), copy = new FsmGameObject(), asset = new FsmGameObject(), bundled = new FsmGameObject();
+        table.Fsm.AddState("Load", new RZ_LoadPrefabByName { prefabName = "Prefabs/FOOD1/APPLE", assetName = "food1", isInstantiate = true, storeResult = apple },
+            new RZ_LoadPrefabByName { prefabName = "Prefabs/FOOD1/PEAR", assetName = "food1", storeResult = bundled },
+            new CreateObjectFromPrefab { prefabName = "FOOD1/APPLE", storeGameObject = asset }).AddTransition("FINISHED", "Copy");
+        table.Fsm.AddState("Copy", new RZ_CreateObject { gameObject = apple, newObjectCount = 3, parentObject = new FsmOwnerDefault(), resetLocalPosition = true,
+            getSourceObjectName = true, tag = "Little", storeObject = copy }, new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Thin");
+        table.Fsm.AddState("Thin", new RM_DestroyRandomChildren { obj = new FsmOwnerDefault(), count = 2 }).AddTransition("FINISHED", "Kept");
+        table.Fsm.AddState("Kept").AddTransition("clear", "Clear");
+        table.Fsm.AddState("Clear", new DestroyAllChildrenGO { gameObject = new FsmOwnerDefault() }, new RZ_FastDestroyObject { gameObject = apple, detachChildren = true });
+
+        EngineHost.RunFrame();
+        Assert.Same(prefab, asset.Value);
+        Assert.Equal("PEAR", bundled.Value.name);
+        Assert.Equal("APPLE", apple.Value.name);
+        Assert.NotSame(prefab, apple.Value);
+        var copies = table.transform.Cast<Transform>().ToArray();
+        Assert.Equal(3, copies.Length);
+        Assert.Same(copies[2].gameObject, copy.Value);
+        Assert.All(copies, c => Assert.Equal(("APPLE", "Little", Vector3.zero), (c.name, c.tag, c.localPosition)));
+        EngineHost.RunFrames(5);
+        Assert.Equal("Kept", table.Fsm.ActiveStateName);
+        Assert.Single(table.transform.Cast<Transform>());
+
+        table.SendEvent("clear");
+        EngineHost.RunFrame();
+        Assert.Equal(0, table.transform.childCount);
+        Assert.True(apple.Value == null);
+        Assert.Null(GameObject.Find("APPLE"));
+        Assert.NotNull(GameObject.Find("Art"));
+    }
+
+    [Fact]
+    public void SwipeAlongTheCutLineSlicesTheQuadIntoPiecesWithTheirSilhouettes()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 0, -10);
+        var pizza = GraphicsTests.Quad("Pizza", 4, 4);
+        var cut = pizza.GetComponent<Renderer>().sharedMaterial;
+        cut.SetFloat("_Angle", 0);
+        cut.SetVector("_PosScale", new Vector4(0, 1, 0, 0));
+        var template = ScriptableObject.CreateInstance<FsmTemplate>();
+        template.fsm.Variables.Add(new FsmGameObject("siluet"));
+        var piece = new GameObject("PieceTemplate").AddComponent<PlayMakerFSM>();
+        piece.SetFsmTemplate(template);
+        var pm = pizza.AddComponent<PlayMakerFSM>();
+        FsmVector2 point1 = new FsmVector2(), point2 = new FsmVector2();
+        var p1 = new FsmVector3();
+        Caltavel_MeshSliser_VerifyInOutPoints Swipe(float inX, float inY, float outX, float outY) => new Caltavel_MeshSliser_VerifyInOutPoints { owner = new FsmOwnerDefault(),
+            point1 = point1, point2 = point2, inX = inX, inY = inY, outX = outX, outY = outY, maxNormalizzedDistance = 0.2f, goodResult = FsmEvent.GetFsmEvent("good"), badResult = FsmEvent.GetFsmEvent("bad") };
+        pm.Fsm.AddState("Line", new Caltavel_MeshSliser_GetShaderProp { owner = new FsmOwnerDefault(), point1 = point1, point2 = point2, p1 = p1 }).AddTransition("FINISHED", "Swipe");
+        pm.Fsm.AddState("Swipe", Swipe(0.5f, 0.1f, 0.5f, 0.9f)).AddTransition("bad", "Again").AddTransition("good", "Lost");
+        pm.Fsm.AddState("Again", Swipe(0.3f, 0.6f, 0.7f, 0.6f)).AddTransition("bad", "Lost").AddTransition("good", "Slice");
+        pm.Fsm.AddState("Slice", new Caltavel_MeshSliser { fromGameObject = new FsmOwnerDefault(), GOWithFSMTemplate = piece.gameObject, center = new Vector2(0.5f, 0.5f), points = new FsmVector2[0],
+            NameStartForGO = "Piece", varName = "siluet", NewPosKoef = 1f, NewPosKoefSiluet = 0f, completedVersion = 2 });
+        pm.Fsm.AddState("Lost");
+
+        EngineHost.RunFrame();
+        Assert.Equal((new Vector2(0, 0.75f), new Vector2(1, 0.75f)), (point1.Value, point2.Value));
+        Assert.Equal(new Vector3(-2, 1, 0), p1.Value);
+        Assert.Equal("Slice", pm.Fsm.ActiveStateName);
+        Assert.False(pizza.GetComponent<Renderer>().enabled);
+        var pieces = pizza.transform.Find("PieceParent").Cast<Transform>().ToArray();
+        Assert.Equal(new[] { "Piece1", "Piece2", "Piece3", "Piece4" }, pieces.Select(p => p.name));
+        foreach (var p in pieces)
+        {
+            var mesh = p.GetComponent<MeshFilter>().sharedMesh;
+            var (v, t) = (mesh.vertices, mesh.triangles);
+            Assert.Equal(4f, Enumerable.Range(0, t.Length / 3).Sum(i => Mathf.Abs(Vector3.Cross(v[t[3 * i + 1]] - v[t[3 * i]], v[t[3 * i + 2]] - v[t[3 * i]]).z) / 2));
+            Assert.Equal(v.Select(x => (Vector2)x), p.GetComponent<PolygonCollider2D>().points);
+            var silhouette = p.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmGameObject("siluet").Value;
+            Assert.Equal(p.name + "_siluette", silhouette.name);
+            Assert.Same(pizza.transform.Find("PieceSiluette_Parent"), silhouette.transform.parent);
+            Assert.Same(mesh, silhouette.GetComponent<MeshFilter>().sharedMesh);
+        }
     }
 }

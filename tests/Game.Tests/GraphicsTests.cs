@@ -151,7 +151,7 @@ public class GraphicsTests
     }
 
     /// <summary>A w x h quad around its origin with a textured material, under a parent if one is given.</summary>
-    private static GameObject Quad(string name, float w, float h, Transform parent = null)
+    internal static GameObject Quad(string name, float w, float h, Transform parent = null)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
