@@ -76,7 +76,8 @@ public class GraphicsTests
         Assert.Same(shape.materialForRendering, material);
         var collider = body.GetComponent<BoxCollider2D>();
         Assert.Equal(material.GetFloat("_BorderRadius"), collider.edgeRadius);
-        Assert.Equal(new Vector2(104, 54), collider.size + Vector2.one * 2 * collider.edgeRadius);
+        // The collider is the shape with its border, less the corners' radius, which its edge radius adds back.
+        Assert.Equal(shape.size + Vector2.one * 2 * 2, collider.size + Vector2.one * 2 * collider.edgeRadius);
 
         // The shipped settings name the MAGE brand: its dialogs show the fourth extra and keep the body's stroke off.
         EngineHost.RunFrame();
@@ -104,6 +105,7 @@ public class GraphicsTests
         TriSerializer.TrisToBytes(grid, tris, out var vertices, out var walk);
         var packed = new MemoryStream();
         var bits = new BitWriter(packed);
+        // The header (no uv, no bones, 9 vertices, 1 part), then the part's depth, vertices, x and y minimum in eighths, and bits per x and y.
         foreach (var (value, width) in new[] { (0, 8), (9, 16), (1, 16), (0, 8), (9, 16), (0, 16), (0, 16), (3, 8), (3, 8) }) bits.Write(value, width);
         foreach (var v in vertices) bits.Write((int)v.x, 3);
         bits.Flush();
