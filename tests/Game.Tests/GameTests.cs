@@ -185,6 +185,8 @@ public class GameTests
     [Fact]
     public void WowLogoStartsTheGameWhenItsAnimationEndsAndATapEndsItEarly()
     {
+        // The logo shows once per process: a boot test before this one may have shown it.
+        if (Launch.Again(this, nameof(WowLogoStartsTheGameWhenItsAnimationEndsAndATapEndsItEarly))) return;
         var flow = Flow("FunnyFoods/Start");
         var logo = new GameObject("WowLogo");
         logo.SetActive(false);

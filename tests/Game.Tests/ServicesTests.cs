@@ -559,13 +559,14 @@ public class ServicesTests : IDisposable
         InstallReferrerService.ReferrerLink = "utm_source=cross&utm_medium=APP&utm_campaign=sampleapp";
         InstallReferrerService.ReferrerClickTime = 86400;
         InstallReferrerService.ReferrerInstallTime = 90000;
-        var service = new GameObject("InstallReferrer").AddComponent<AndroidInstallReferrerService>();
-        EngineHost.RunSeconds(2);
+        GameTests.Boot();
+        EngineHost.RunSeconds(6);
 
-        var info = service.ReferrerInfo.Value;
+        var info = AndroidInstallReferrerService.instance.ReferrerInfo.Value;
         Assert.Equal(("cross", "APP", "sampleapp"), (info.Source, info.Medium, info.Campaign));
         Assert.Equal(new DateTime(1970, 1, 2, 1, 0, 0, DateTimeKind.Utc), info.InstallTime);
         Assert.Equal("sampleapp", Events("rennovia_goo_air_referrer").Single()["utm_campaign"]);
+        Assert.Contains("sampleapp", PlayerPrefs.GetString("AndroidInstallReferrerData"));
     }
 
     [Fact]
