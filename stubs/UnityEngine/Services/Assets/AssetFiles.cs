@@ -3,7 +3,8 @@
 //   .txt .json .xml .bytes .csv .html .htm .yaml  a TextAsset (text and bytes);
 //   .png .jpg .jpeg .tga .psd .bmp .gif           a blank Texture2D (or a Sprite over it) of the PNG's size, or of {"width":W,"height":H}, else 1x1;
 //   .wav .ogg .mp3 .aif .aiff                     a silent AudioClip of the WAV's length, or of {"length":s,"frequency":Hz,"channels":n}, else 1 s;
-//   .mat                                          a Material of the shader named in the file;
+//   .mat                                          a Material of the shader named in the file, or of {"shader": name, "_Color": {"r","g","b","a"}, ...}
+//                                                 with those colour properties;
 //   .prefab.json (Resources) / .prefab (bundles)  a prefab: the tree of GameObjects the file holds (format: PrefabFile); in a bundle, a file that holds
 //                                                 a path instead gives the prefab registered with Resources.RegisterPrefab there, else an empty one.
 using System;
@@ -39,7 +40,7 @@ namespace UnityEngine
             if (lower.EndsWith(".prefab.json") || ext == ".prefab") return Accepts(type, typeof(GameObject)) || typeof(Component).IsAssignableFrom(type) ? Prefab(name, data, type, load) : null;
             if (textKinds.Contains(ext)) return Accepts(type, typeof(TextAsset)) ? new TextAsset(data) { name = name } : null;
             if (audioKinds.Contains(ext)) return Accepts(type, typeof(AudioClip)) ? Audio(name, data) : null;
-            if (ext == ".mat") return Accepts(type, typeof(Material)) ? new Material(Shader.Find(Text(data).Trim())) { name = name } : null;
+            if (ext == ".mat") return Accepts(type, typeof(Material)) ? Material(name, data) : null;
             if (!imageKinds.Contains(ext)) return null;
             if (type == typeof(Sprite))
             {
@@ -72,6 +73,15 @@ namespace UnityEngine
                 EngineHost.TakeOutOfScene(prefab);
             }
             return type.IsAssignableFrom(typeof(GameObject)) ? prefab : (Object)prefab.GetComponent(type);
+        }
+
+        private static Material Material(string name, byte[] data)
+        {
+            var d = Descriptor(data);
+            var material = new Material(Shader.Find(d == null ? Text(data).Trim() : (string)d["shader"])) { name = name };
+            foreach (var p in d?.Properties().Where(p => p.Name != "shader") ?? Enumerable.Empty<JProperty>())
+                material.SetColor(p.Name, JsonUtility.FromJson<Color>(p.Value.ToString()));
+            return material;
         }
 
         internal static Texture2D Texture(string name, byte[] data)
