@@ -66,8 +66,10 @@ public class GameTests
         return flow;
     }
 
-    /// <summary>The screen point over world (x, 0): the camera is orthographic, 5 units high each side of the middle.</summary>
-    private static Vector3 At(float x) { return new Vector3(Screen.width / 2f + x * Screen.height / 10f, Screen.height / 2f, 0); }
+    /// <summary>The screen point over world (x, y): the camera is orthographic, 5 units high each side of the middle.</summary>
+    private static Vector3 At(float x, float y = 0) { return new Vector3(Screen.width / 2f + x * Screen.height / 10f, Screen.height / 2f + y * Screen.height / 10f, 0); }
+
+    private static Vector3 At(Transform t) { return At(t.position.x, t.position.y); }
 
     private static void Tap(Vector3 at)
     {
@@ -91,21 +93,6 @@ public class GameTests
         go.transform.position = new Vector3(x, 0, 0);
         go.AddComponent<BoxCollider>();
         return go.AddComponent<T>();
-    }
-
-    /// <summary>The UI view prefab "UI/infoUIView" with its close button 3 units right of the middle; the parental gate prefab.</summary>
-    private static GameObject UIContainerAndPrefabs()
-    {
-        var view = new GameObject("infoUIView");
-        view.SetActive(false);
-        Button<CloseUIView>(3, view.transform).UIViewMode = CyreDorUIViewMode.InfoView;
-        Resources.RegisterPrefab("UI/infoUIView", view);
-        var gate = new GameObject("ParentalGateUIView");
-        gate.SetActive(false);
-        gate.AddComponent<BoxCollider>();
-        gate.AddComponent<ParentalGateController>();
-        Resources.RegisterPrefab("UI/ParentalGateUIView", gate);
-        return new GameObject("UIContainer");
     }
 
     /// <summary>An OpenUIView button for the info view, 3 units left of the middle, tapped: the gate (if any) is up after its wobble.</summary>
@@ -237,7 +224,7 @@ public class GameTests
     [Fact]
     public void OpenUIViewPutsItsViewInTheContainerOnceAndTheViewsCloseButtonRemovesIt()
     {
-        var container = UIContainerAndPrefabs();
+        var container = new GameObject("UIContainer");
         TapOpenUIView(false);
         var view = container.transform.Find("infoUIView(Clone)");
         Assert.NotNull(view);
@@ -246,7 +233,7 @@ public class GameTests
         EngineHost.RunSeconds(0.4f);
         Assert.Equal(1, container.transform.childCount);
 
-        Tap(At(3));
+        Tap(At(view.Find("close")));
         EngineHost.RunSeconds(0.4f);
         Assert.True(view == null);
         Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
@@ -255,7 +242,7 @@ public class GameTests
     [Fact]
     public void BehindTheParentalGateTheViewOpensAfterATwoFingerSwipeDown()
     {
-        var container = UIContainerAndPrefabs();
+        var container = new GameObject("UIContainer");
         TapOpenUIView(true);
         Assert.True(AppState.instance.isShowParentalGate);
         Assert.Equal(0, container.transform.childCount);
@@ -271,7 +258,7 @@ public class GameTests
     [Fact]
     public void ATapOnTheParentalGateRejectsItAndTheViewStaysClosed()
     {
-        var container = UIContainerAndPrefabs();
+        var container = new GameObject("UIContainer");
         var cancelled = CyreDorUIViewMode.None;
         Messenger.AddListener<CyreDorUIViewMode>("CyreDorUIViewEvent.CancelCreateUIView", m => cancelled = m);
         TapOpenUIView(true);
@@ -335,9 +322,8 @@ public class GameTests
     [Fact]
     public void EscapeClosesTheParentalGateFirstThenTheViewWhoseCloseButtonHooksIt()
     {
-        var container = UIContainerAndPrefabs();
+        var container = new GameObject("UIContainer");
         TapOpenUIView(false);
-        container.GetComponentInChildren<CloseUIView>().isHookEsc = true;
         var passed = false;
         AppState.instance.parentalGateSvc.CreateUIView(p => passed = true);
         EngineHost.RunFrame();
@@ -388,12 +374,19 @@ public class GameTests
     }
 
     [Fact]
-    public void ParentalGateBackdropTakesTheColourOfTheSettings()
+    public void InOtherLanguagesTheGateAsksASumOverTheBackdropOfTheSettingsAndTheRightAnswerPassesIt()
     {
-        var backdrop = new GameObject("Backdrop").AddComponent<MeshRenderer>();
-        backdrop.material = new Material(Shader.Find("Unlit/Transparent")) { color = Color.white };
-        backdrop.gameObject.AddComponent<ParentalGateBackScreen>();
-        Assert.Equal(new Color(0, 0, 0, 0.67f), backdrop.material.color);
+        AppState.instance.currentLangStr = "de";
+        var passed = false;
+        AppState.instance.parentalGateSvc.CreateUIView(p => passed = true);
+        EngineHost.RunFrame();
+        var gate = GameObject.Find("ParentalGateUIView_uni(Clone)").transform;
+        Assert.Equal(new Color(0, 0, 0, 0.67f), gate.Find("back").GetComponent<MeshRenderer>().material.color);
+        var sum = System.Text.RegularExpressions.Regex.Match(gate.Find("questionBanner").GetComponent<TMPro.TextMeshPro>().text, @"^(\d+)([+-])(\d+)=\?$");
+        var answer = int.Parse(sum.Groups[1].Value) + (sum.Groups[2].Value == "+" ? 1 : -1) * int.Parse(sum.Groups[3].Value);
+        Tap(At(gate.Find("buttons").Cast<Transform>().Single(b => b.Find("label").GetComponent<TMPro.TextMeshPro>().text == answer.ToString())));
+        Assert.True(passed);
+        Assert.True(gate == null);
     }
 
     [Fact]
@@ -414,5 +407,34 @@ public class GameTests
         Assert.False(touch == null);
         EngineHost.RunSeconds(0.2f);
         Assert.True(touch == null);
+    }
+
+    [Fact]
+    public void InfoButtonFadesTheScreenOutOpensTheInfoViewAndFadesBackIn()
+    {
+        var container = new GameObject("UIContainer");
+        var info = Button<InfoButton>(-3);
+        info.infoSettings = new InfoButton.InfoButtonSettings();
+        info.widgetSettings.parentalGate = false;
+        EngineHost.RunFrame();
+        Tap(At(-3));
+        Assert.True(EngineHost.RunUntil(() => container.transform.Find("InfoUIViewControl") != null, 2));
+        var fader = GameObject.Find("_fvtAuto_MgScreenFader").GetComponent<GUITexture>();
+        Assert.True(fader.enabled);
+        Assert.Equal(CyreDorUIViewMode.InfoView | CyreDorUIViewMode.FadingView, AppState.instance.uiViewMode);
+        EngineHost.RunSeconds(0.6f);
+        Assert.False(fader.enabled);
+        Assert.Equal(CyreDorUIViewMode.InfoView, AppState.instance.uiViewMode);
+    }
+
+    [Fact]
+    public void ExitFormCountsItsOpeningAndItsExitAnswerQuitsTheGame()
+    {
+        var form = Object.Instantiate(Resources.Load<GameObject>("UI/ExitFormUIView")).transform;
+        EngineHost.RunFrame();
+        Assert.Equal(CyreDorUIViewMode.DummyView, AppState.instance.uiViewMode);
+        Tap(At(form.Find("exit")));
+        Assert.True(EngineHost.QuitRequested);
+        Assert.Equal(new object[] { "open", "exit" }, Analytics.events.Where(e => e.name.EndsWith("butExit")).Select(e => e.parameters["action"]));
     }
 }

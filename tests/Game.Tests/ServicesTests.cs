@@ -96,13 +96,14 @@ public class ServicesTests : IDisposable
         InputMT.Run();
     }
 
-    /// <summary>Taps the middle of the screen and lets the button's wobble end.</summary>
-    private static void Tap()
+    /// <summary>Taps an object (else the middle of the screen) and lets the button's wobble end; the camera is orthographic, 5 units high each side of the middle.</summary>
+    private static void Tap(Transform on = null)
     {
-        var middle = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0);
-        Input.SetMouse(middle, true);
+        var p = on == null ? Vector3.zero : on.transform.position;
+        var at = new Vector3(UnityEngine.Screen.width / 2f + p.x * UnityEngine.Screen.height / 10f, UnityEngine.Screen.height / 2f + p.y * UnityEngine.Screen.height / 10f, 0);
+        Input.SetMouse(at, true);
         EngineHost.RunFrames(2);
-        Input.SetMouse(middle, false);
+        Input.SetMouse(at, false);
         EngineHost.RunSeconds(1);
     }
 
@@ -245,13 +246,18 @@ public class ServicesTests : IDisposable
         Assert.False(link.storeAppLink.activeSelf);
     }
 
-    /// <summary>The store side started at boot, a lock button over paid content with its linked lock, and the answers the store view hears.</summary>
+    /// <summary>The store side started at boot, a lock button over paid content with its linked lock, and the answers the store view hears;
+    /// a tap on the lock opens the store view, which asks for the products.</summary>
     private static List<string> Store(out IAPUILockButton button, out GameObject linked)
     {
+        Screen();
         AppSettings.instance.iap.enabled = true;
         new GameObject("IAPController").AddComponent<IAPController>();
-        button = new GameObject("Lock").AddComponent<IAPUILockButton>();
+        var lockObject = new GameObject("Lock");
+        lockObject.AddComponent<BoxCollider>();
+        button = lockObject.AddComponent<IAPUILockButton>();
         button.productName = "level1";
+        button.widgetSettings.parentalGate = false;
         linked = new GameObject("LinkedLock");
         linked.AddComponent<IAPUILinkedLock>().productId = "level1";
         var answers = new List<string>();
@@ -259,7 +265,7 @@ public class ServicesTests : IDisposable
         Messenger.AddListener<IAPAction, string, bool, string>("mg_iapActionComplete", (a, p, ok, e) => answers.Add(a + " " + p + " " + ok + " " + e));
         Messenger.AddListener<string, GameObject>("mg_iapUnlockProductComplete", (p, b) => answers.Add("unlocked " + p + " by " + b.name));
         EngineHost.RunFrames(2);
-        Messenger.Broadcast("mg_iapReqProduct");
+        Tap();
         return answers;
     }
 
@@ -267,12 +273,13 @@ public class ServicesTests : IDisposable
     public void UnpaidPurchaseFailsAndTheProductStaysLocked()
     {
         var answers = Store(out var button, out var linked);
-        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "level1");
-        EngineHost.RunFrames(3);
-        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Restore, "");
-        EngineHost.RunFrames(3);
+        var view = GameObject.Find("InAppUIViewControl").transform;
+        Tap(view.Find("purchase"));
+        Assert.EndsWith("PurchasingUnavailable", view.Find("TextIAPMessage").GetComponent<TMPro.TextMeshPro>().text);
+        Tap(view.Find("restore"));
 
-        Assert.Equal(new[] { "products True", "Purchase level1 False PurchasingUnavailable", "Restore  True " }, answers);
+        Assert.Equal(new[] { "products True", "Purchase alllevels False PurchasingUnavailable", "Restore  True " }, answers);
+        Assert.True(view == null);
         Assert.False(InAppProducts.instance.GetUnlock("level1"));
         Assert.True(button.gameObject.activeSelf);
         Assert.True(linked != null);
@@ -303,7 +310,6 @@ public class ServicesTests : IDisposable
     {
         Screen();
         new GameObject("GFVController").AddComponent<GFVController>();
-        Resources.RegisterPrefab("UI/getFullVersionUIView", new GameObject("getFullVersionUIView"));
         var closed = 0;
         Messenger.AddListener("mg_gfvAfterCloseUIView", () => closed++);
         var button = new GameObject("Lock");
@@ -319,8 +325,7 @@ public class ServicesTests : IDisposable
         Assert.Single(lockButton.parentInAppUIView.transform.Cast<Transform>(), t => t.name == "getFullVersionUIView");
         Assert.True(AppState.instance.isShowUIView);
 
-        Messenger.Broadcast("mg_gfvCloseUIView");
-        EngineHost.RunSeconds(0.5f);
+        Tap(GameObject.Find("UIContainer/getFullVersionUIView/close").transform);
         Assert.Equal(0, lockButton.parentInAppUIView.transform.childCount);
         Assert.False(AppState.instance.isShowUIView);
         Assert.Equal(1, closed);
@@ -332,13 +337,6 @@ public class ServicesTests : IDisposable
         Screen();
         Remote("{\"rennovia_goo_rw_pg\": 0, \"rennovia_goo_rw_maxShows\": 2}");
         new GameObject("UIContainer");
-        var popup = new GameObject("rateUsUIView");
-        popup.SetActive(false);
-        var rate = new GameObject("Rate");
-        rate.transform.SetParent(popup.transform, false);
-        rate.AddComponent<BoxCollider>();
-        rate.AddComponent<RateUsOpenUrlButton>();
-        Resources.RegisterPrefab("UI/rateUsUIView", popup);
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Rate", new PE_CallSistemRateThisApp());
         EngineHost.RunFrames(2);
@@ -348,60 +346,32 @@ public class ServicesTests : IDisposable
         Assert.Equal("market://details?id=com.example.game", Application.openedUrls.Last());
         Assert.Null(Object.FindObjectOfType<RateUsOpenUrlButton>());
         Assert.Equal(ReviewRequestController.RequestResult.IsRated, ReviewRequestController.instance.RequestReview());
-        Assert.Equal(new object[] { "Showed", "IsRated" }, Events("rennovia_goo_rw_request").Select(e => e["result"]));
-    }
-
-    /// <summary>The FFEasyJira prefab (RN_InitAds instantiates it in debug builds): the reporter form with its panels and fields, pointed at the Jira server.</summary>
-    private static void JiraPrefab(string restUrl)
-    {
-        var root = new GameObject("FFEasyJira");
-        root.SetActive(false);
-        T Part<T>(string name) where T : Component
-        {
-            var part = new GameObject(name);
-            part.transform.SetParent(root.transform, false);
-            return part.AddComponent<T>();
-        }
-        var form = root.AddComponent<EJFFController>();
-        form.jiraBaseRestURL = restUrl;
-        form.jiraProjectKey = "GAME";
-        form.jiraUsers = new List<string> { "tester" };
-        form.jiraPasswords = new List<string> { "secret" };
-        form.mainCanvas = Part<Canvas>("Canvas");
-        form.busyUI = Part<Transform>("Busy").gameObject;
-        form.fillUI = Part<Transform>("Fill").gameObject;
-        form.loginForm = Part<Transform>("Login").gameObject;
-        form.feedbackForm = Part<Transform>("Feedback").gameObject;
-        form.titleInput = Part<UnityEngine.UI.InputField>("Title");
-        form.descriptionInput = Part<UnityEngine.UI.InputField>("Description");
-        form.screenshotToggle = Part<UnityEngine.UI.Toggle>("Screenshot");
-        form.unityLogToggle = Part<UnityEngine.UI.Toggle>("UnityLog");
-        form.remotesLogToggle = Part<UnityEngine.UI.Toggle>("RemotesLog");
-        form.screenshotToggle.isOn = form.unityLogToggle.isOn = form.remotesLogToggle.isOn = true;
-        form.versionsDropdown = Part<UnityEngine.UI.Dropdown>("Versions");
-        form.reportersDropdown = Part<UnityEngine.UI.Dropdown>("Reporters");
-        Resources.RegisterPrefab("FFEasyJira", root);
+        Assert.Equal(new object[] { "open", "Showed", "IsRated" }, Events("rennovia_goo_rw_request").Select(e => e.GetValueOrDefault("result") ?? e["action"]));
     }
 
     [Fact]
     public void BugReportSendsTheIssueWithItsScreenshotAndLogsToJira()
     {
+        if (NewLaunch()) return;
         var jira = Jira.JiraServer.Start(null, 0);
         servers.Add(jira);
         jira.AddProject("{\"key\": \"GAME\", \"name\": \"Game\", \"versions\": [{\"id\": \"100\", \"name\": \"1.0\", \"released\": false}]}");
-        JiraPrefab(jira.RestUrl);
-        var form = Object.Instantiate(Resources.Load<GameObject>("FFEasyJira")).GetComponent<EJFFController>();
-        EngineHost.RunFrame();
+        Debug.isDebugBuild = true; // in this launch only: RN_InitAds brings the reporter up two seconds after the start
+        new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
+        EngineHost.RunSeconds(2.1f);
+        var form = Object.FindObjectOfType<EJFFController>();
+        form.jiraBaseRestURL = jira.RestUrl;
+        void Press(string button) { form.transform.Find("Canvas/" + button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); }
 
-        form.Login();
-        Assert.True(EngineHost.RunUntil(() => form.feedbackForm.activeSelf, 5));
         UnityEngine.Screen.SetResolution(64, 48, true);
-        form.DoScreen();
-        EngineHost.RunFrame();
+        Press("Report");
+        Assert.True(EngineHost.RunUntil(() => form.loginForm.activeSelf, 5));
+        Press("Login/Enter");
+        Assert.True(EngineHost.RunUntil(() => form.feedbackForm.activeSelf, 5));
         Debug.Log("the apple does not fall");
         form.titleInput.text = "Apple stuck";
         form.descriptionInput.text = "It stays on the plate.";
-        form.SendForm();
+        Press("Feedback/Send");
         Assert.True(EngineHost.RunUntil(() => jira.Attachments.Count == 3, 5));
 
         var issue = jira.Issues.Single();
@@ -495,9 +465,8 @@ public class ServicesTests : IDisposable
     public void RateUsPopupIsShownAtMostTheRemoteNumberOfTimes()
     {
         Remote("{\"rennovia_goo_rw_maxShows\": 2}");
+        Screen();
         new GameObject("UIContainer");
-        var popup = new GameObject("rateUsUIView");
-        Resources.RegisterPrefab("UI/rateUsUIView", popup);
         var results = Enumerable.Range(0, 3).Select(i => ReviewRequestController.instance.RequestReview()).ToList();
 
         Assert.Equal(new[] { ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.ToManyCalls }, results);
