@@ -5,11 +5,13 @@ using System.Reflection;
 using Assets.Scripts.Ads.Other;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
+using RENNOVIA.Services.Analytics;
 using RENNOVIA.Services.Monetisation;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 using Xunit;
+using ZalteRex.Services.Push;
 
 public class GameTests
 {
@@ -148,25 +150,6 @@ public class GameTests
         AppState.instance.currentLangStr = "de";
         Assert.Equal("title_uni", renderer.material.mainTexture.name);
         Assert.Equal(new[] { CyreDorUILang.en, CyreDorUILang.ru }, previous);
-    }
-
-    [Fact]
-    public void StartLanguageIsTheSavedOneElseASupportedDeviceLanguageElseTheSettingsDefault()
-    {
-        string Start()
-        {
-            var lang = AppState.instance.currentLangStr;
-            AppState.Release();
-            EngineHost.RunFrame();
-            return lang;
-        }
-        Application.systemLanguage = SystemLanguage.German;
-        Assert.Equal("de", Start());
-        Application.systemLanguage = SystemLanguage.Korean;
-        Assert.Equal("en", Start());
-        Application.systemLanguage = SystemLanguage.English;
-        PlayerPrefs.SetString("FF2/GameLang", "ru");
-        Assert.Equal("ru", Start());
     }
 
     [Fact]
@@ -493,5 +476,257 @@ public class GameTests
         Tap(At(form.Find("exit")));
         Assert.True(EngineHost.QuitRequested);
         Assert.Equal(new object[] { "open", "exit" }, Analytics.events.Where(e => e.name.EndsWith("butExit")).Select(e => e.parameters["action"]));
+    }
+
+    [Fact]
+    public void LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryAndPlayTimeDecidesThePlayersCategory()
+    {
+        if (Launch.Again(this, nameof(LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryAndPlayTimeDecidesThePlayersCategory))) return;
+        var prefs = MgLocalPrefs.instance;
+        prefs.SetInt("CurrentGameLaunchCount", 4);
+        prefs.SetInt("TimeFristLaunchInMinutes", (int)(System.DateTime.Now.Ticks / RennoviaSomeAnalytics.TicksToMinutes) - 90);
+        prefs.SetInt("TotalGameTimeInMinutes", 50);
+        prefs.Save(true);
+        Remote("\"rennovia_all_ad_userCountry\": \"DE\", \"rennovia_all_ad_configMonetisation\": {\"timeX\": 0, \"timeW1\": 30, \"timeW2\": 60, " +
+            "\"countriesConditionallyPoor\": [], \"countriesConditionallyRich\": [], \"countriesRich\": [\"DE\"]}");
+        Boot();
+        EngineHost.RunSeconds(2.5f);
+
+        var country = Analytics.events.Single(e => e.name == "rennovia_goo_ad_userCountry").parameters;
+        Assert.Equal(5, country["gameLaunchNumber"]);
+        Assert.InRange((int)country["minutesAfterFirstLaunch"], 90, 91);
+        Assert.Equal("possiblyPaying", Analytics.events.Single(e => e.name == "rennovia_goo_ad_userCategory").parameters["category"]);
+        Assert.Equal("5", MgLocalPrefs.instance["CurrentGameLaunchCount"]);
+        Assert.Single(Analytics.events, e => e.name == "exp_rennovia_goo_ot_graphicsAPI");
+    }
+
+    [Fact]
+    public void AnalyticsActionsSendTheirEventsWithTheirValues()
+    {
+        var key = new FsmString("key");
+        new GameObject("Menu").AddComponent<PlayMakerFSM>().Fsm.AddState("Send",
+            new UAnalCustomEvent { eventName = "Play_Fish_Game" },
+            new UAnalUniversalCustomEvent { eventName = "Menu", parametr = UAnalParameters.action, parametrValue = "open" },
+            new AN_CustomAnalEvent { Topic = "menu", EventName = "play", Key = key, EventParam2 = new FsmString[] { "game" }, EventValue2 = new FsmString[] { "fish" } },
+            new RZ_SendAnalyticsEvent { eventName = "start", parametr = "game", parametrValue = "fish", checkFirstLaunch = true });
+        EngineHost.RunFrame();
+
+        Assert.Equal("app_goo_menu_play", key.Value);
+        Assert.Equal(new[] { "Play gameName=Fish_Game", "Android_Menu action=open", "app_goo_menu_play appVersion=1.0 game=fish", "1_start game=fish" },
+            Analytics.events.Select(e => string.Join(" ", new[] { e.name }.Concat(e.parameters.Where(p => p.Key != "sendTime").Select(p => p.Key + "=" + p.Value)))));
+    }
+
+    [Fact]
+    public void TheGameStartsInTheDeviceLanguageAndThePickersChoiceIsTheLanguageOfTheNextStart()
+    {
+        Application.systemLanguage = SystemLanguage.Russian;
+        Boot();
+        // The language picker of the menu: a button per language, each with its label.
+        var picker = new GameObject("Languages");
+        picker.SetActive(false);
+        foreach (var code in new[] { "de", "ru", "zh", "zh_tw" })
+        {
+            var button = new GameObject(code);
+            button.transform.SetParent(picker.transform, false);
+            button.AddComponent<RectTransform>();
+            button.AddComponent<BoxCollider>();
+            new GameObject("Text").AddComponent<TMPro.TextMeshPro>().transform.SetParent(button.transform, false);
+        }
+        var languages = picker.AddComponent<Total_SetLanguage>();
+        picker.SetActive(true);
+        var slogan = new GameObject("Slogan");
+        foreach (var code in new[] { "RU", "DE" }) new GameObject("slogan_" + code).transform.SetParent(slogan.transform, false);
+        var sloganSwitcher = slogan.AddComponent<PE_SetSloganLang>();
+        sloganSwitcher.strNameUniversal = "slogan_";
+        sloganSwitcher.ToUpper = true;
+        var lang = new FsmString("lang");
+        var native = new FsmBool("native");
+        var menu = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        menu.Fsm.AddState("Lang", new PE_GetLang { stringVariable = lang }, new CheckSystemLanguage { languages = new FsmString[] { "uk", "ru" }, storeValue = native },
+            new RZ_CheckSpecificLanguage { specificLanguage = FsmEvent.GetFsmEvent("specific") }).AddTransition("specific", "Specific");
+        menu.Fsm.AddState("Specific");
+        EngineHost.RunFrame();
+        (Color, bool) Button(string code)
+        {
+            var button = picker.transform.Find(code);
+            return (button.Find("Text").GetComponent<TMPro.TextMeshPro>().color, button.GetComponent<BoxCollider>().enabled);
+        }
+        bool[] Slogans() { return slogan.transform.Cast<Transform>().Select(t => t.gameObject.activeSelf).ToArray(); }
+        Assert.Equal(("RU", true, "Specific"), (lang.Value, native.Value, menu.Fsm.ActiveStateName));
+        Assert.Equal(new[] { true, false }, Slogans());
+        Assert.Equal("ru", I2.Loc.LocalizationManager.CurrentLanguageCode);
+        Assert.Equal((Color.yellow, false), Button("ru"));
+
+        languages.SetLang(picker.transform.Find("de").gameObject);
+        Assert.Equal((Color.white, true), Button("ru"));
+        Assert.Equal((Color.yellow, false), Button("de"));
+        Assert.Equal("de", I2.Loc.LocalizationManager.CurrentLanguageCode);
+        Assert.Equal(("de", "de"), (FsmVariables.GlobalVariables.FindFsmString("FF2/AppLangForTextOnly").Value, FsmVariables.GlobalVariables.FindFsmString("FunnyFoods/AppLang").Value));
+        EngineHost.RunFrame();
+        Assert.Equal(new[] { false, true }, Slogans());
+
+        AppState.Release();
+        EngineHost.RunFrame();
+        Boot();
+        Assert.Equal(CyreDorUILang.de, AppState.instance.currentLang);
+    }
+
+    [Fact]
+    public void APressedButtonGrowsThenWobblesWithAClickAndActsWhenTheWobbleEndsButNotWhenTheFingerSlidesOff()
+    {
+        InputMT.Run();
+        var view = new GameObject("infoUIView");
+        var button = Button<CloseUIView>(3, view.transform).transform;
+        EngineHost.RunFrame();
+        Input.SetMouse(At(3), true);
+        EngineHost.RunFrame();
+        Assert.Equal(new Vector3(1.01f, 1.01f, 1), button.localScale);
+        Input.SetMouse(At(-3), true);
+        EngineHost.RunFrame();
+        Assert.Equal(Vector3.one, button.localScale);
+        Input.SetMouse(At(-3), false);
+        EngineHost.RunSeconds(0.5f);
+        Assert.False(view == null);
+
+        Input.SetMouse(At(3), true);
+        EngineHost.RunFrame();
+        Input.SetMouse(At(3), false);
+        EngineHost.RunFrame();
+        var click = GameObject.Find("_auto_AudioClick").GetComponent<AudioSource>();
+        Assert.True(click.isPlaying && click.clip.name == "SingleClick");
+        Assert.True(button.localScale.x > 1 && button.localScale.y < 1);
+        EngineHost.RunSeconds(0.25f);
+        Assert.False(view == null);
+        EngineHost.RunSeconds(0.1f);
+        Assert.True(view == null);
+    }
+
+    /// <summary>A two-finger swipe down: the parental gate in English.</summary>
+    private static void SwipeDown()
+    {
+        for (var y = 800; y >= 400; y -= 50) Fingers(new Vector3(900, y), new Vector3(1000, y));
+        Fingers();
+        EngineHost.RunFrame();
+    }
+
+    [Fact]
+    public void FullVersionButtonOpensTheFullVersionsStorePageAndOnceInstalledTheGameSwitchesToItAtStartIfTheRemoteFlagSaysSo()
+    {
+        Boot();
+        var container = new GameObject("UIContainer");
+        Messenger.Broadcast<GameObject, GameObject>("mg_gfvCreateUIView", container, null);
+        var view = container.transform.Find("getFullVersionUIView");
+        Tap(At(view.Find("getFullVersion")));
+        EngineHost.RunSeconds(0.4f);
+        SwipeDown();
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal("market://details?id=com.example.game", Application.openedUrls.Last());
+        Assert.True(view == null);
+
+        Device.installedApps.Add("com.example.game");
+        for (var flag = 0; flag < 2; flag++)
+        {
+            Remote("\"rennovia_goo_fvs_enable\": " + (flag == 1 ? "true" : "false"));
+            RemoteSettings.ForceUpdate();
+            FVTSwitchAppController.Release();
+            EngineHost.RunFrame();
+            new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
+            EngineHost.RunFrames(10);
+            Assert.Equal(flag == 1, EngineHost.QuitRequested);
+        }
+        Assert.Equal(new[] { "com.example.game" }, Device.openedApps);
+        Assert.Single(Analytics.events, e => e.name == "rennovia_all_fvs_open");
+    }
+
+    [Fact]
+    public void LinkButtonsOpenTheirPagesTheSupportMailAndAnInstalledApp()
+    {
+        if (Launch.Again(this, nameof(LinkButtonsOpenTheirPagesTheSupportMailAndAnInstalledApp))) return;
+        using var storage = StorageServer.Start(StorageServer.DataFolder, 0);
+        StorageServices.StorageServicesSettings.instance.ovhEndpoint = StorageServices.StorageServicesSettings.instance.azureBlobEndpoint = storage.BaseUrl;
+        Remote("\"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2");
+        Boot();
+        T Link<T>(float x) where T : ButtonWidget
+        {
+            var link = Button<T>(x);
+            link.widgetSettings.parentalGate = false;
+            return link;
+        }
+        Link<UriOpenButton>(-6).defaultUri = "https://kids.example/privacy";
+        Link<SupportButton>(-4);
+        Link<DevPageButton>(-2);
+        Link<UrlHomeButton>(2);
+        var app = Button<OpenAppLinkButtonPlayable>(4);
+        app.appKey = "sampleapp";
+        app.localAppLink = new GameObject("Open");
+        Device.installedApps.Add("com.example.sampleapp");
+        EngineHost.RunFrames(3);
+        foreach (var x in new[] { -6f, -4, -2, 2 })
+        {
+            Tap(At(x));
+            EngineHost.RunSeconds(0.4f);
+        }
+        Assert.Equal("https://kids.example/privacy", Application.openedUrls[^4]);
+        Assert.StartsWith("mailto:support@appstudio.example?subject=Support%20for%3A%20Game&body=", Application.openedUrls[^3]);
+        Assert.Contains("BUNDLE%3A%20com.example.game", Application.openedUrls[^3]);
+        Assert.Equal(new[] { "https://play.google.com/store/apps/dev?id=DEVELOPER_ID", "http://kidsstudio.example" }, Application.openedUrls.TakeLast(2));
+        Assert.Equal(new object[] { "create", "touch", "open" }, Analytics.events.Where(e => e.name == "DevPageButton").Select(e => e.parameters["action"]));
+
+        Assert.True(app.localAppLink.activeSelf);
+        Tap(At(4));
+        EngineHost.RunSeconds(0.4f);
+        Assert.Equal(new[] { "com.example.sampleapp" }, Device.openedApps);
+    }
+
+    [Fact]
+    public void PushScreenShowsItsBannerAndItsButtonOpensThePromotedAppsStorePageThenTheFirstScene()
+    {
+        Boot();
+        SceneManager.Register("Push", () =>
+        {
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
+            camera.AddComponent<MagePushAdaptiveSize>();
+            var banner = new GameObject("Banner");
+            banner.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+            banner.AddComponent<MagePushGetTexure>();
+            var open = new GameObject("Open");
+            open.AddComponent<BoxCollider>().size = new Vector3(200, 100, 1);
+            open.AddComponent<MagePushOpenButton>();
+        });
+        // The push service keeps the message's app and banner, then shows the push scene.
+        PushNotificationState.bundleID = "com.example.sampleapp";
+        PushNotificationState.paidBundleID = "com.example.sampleapp.full";
+        PushNotificationState.banner = new Texture2D(4, 2) { name = "push" };
+        SceneManager.LoadScene("Push");
+        EngineHost.RunFrames(2);
+        Assert.Equal(1.333333f * 550 / (16f / 9), Camera.main.orthographicSize, 3);
+        Assert.Equal("push", GameObject.Find("Banner").GetComponent<MeshRenderer>().sharedMaterial.mainTexture.name);
+
+        Tap(At(0));
+        EngineHost.RunSeconds(0.4f);
+        SwipeDown();
+        EngineHost.RunFrames(2);
+        Assert.Equal("market://details?id=com.example.sampleapp&referrer=utm_source%3DPush%26utm_medium%3DAPP%26utm_campaign%3Dgame", Application.openedUrls.Last());
+        Assert.Equal("StartScreen", SceneManager.GetActiveScene().name);
+        Assert.Equal("", PushNotificationState.bundleID);
+    }
+
+    [Fact]
+    public void DebugConsoleOpensOnATapElsewhereAndBackAndShowsTheLog()
+    {
+        var console = new GameObject("DebugGUI").AddComponent<DebugGUI>();
+        Debug.LogWarning("the apple does not fall");
+        foreach (var x in new[] { 0f, 3, 0 }) Tap(At(x));
+        Assert.True(console.wndMain.is_visible);
+        foreach (var button in new[] { "Logs", "the apple does not fall", "Pause" })
+        {
+            GUI.clickedButton = button;
+            EngineHost.RunFrame();
+        }
+        Assert.True(console.wndLogs.is_visible);
+        Assert.StartsWith("the apple does not fall", console.wndInfobox.content);
+        Assert.Equal(DebugGUI.Log.color_warning, (Color32)console.wndInfobox.color);
+        Assert.Equal(0f, Time.timeScale);
     }
 }
