@@ -727,4 +727,29 @@ public class ActionsTests
             Assert.Same(mesh, silhouette.GetComponent<MeshFilter>().sharedMesh);
         }
     }
+
+    [Fact]
+    public void AFanfareTappedInFlightBurstsWithItsSoundAndTheFsmHearsWhenItIsGone()
+    {
+        Application.streamingAssetsPath = StreamingAssets();
+        var camera = MainCamera();
+        var options = ScriptableObject.CreateInstance<Total_fanfares_Data>();
+        options.fanfareList.Add(new Total_fanfares_Data.Fanfare { assets = new[] { new Total_fanfares_Data.NameAndAssetBundle { name = "star" } },
+            countFanfares = 1, time = 0.1f, timeMove = 5f, timeMoveRC = 0f, directionMove = Total_fanfares_Data.TypeMove.centerDownForUp });
+        var flow = new GameObject("Fanfares").AddComponent<PlayMakerFSM>();
+        flow.Fsm.AddState("Play", new Total_fanfares_controller_PM { fanfaresOptions = options, goHasFanContScript = new FsmOwnerDefault(), createFanContScript = true,
+            waitEnd = true, conteinerForFanfares = new FsmOwnerDefault(), goFsmFinishEvent = new FsmEventTarget(), finishEvent = FsmEvent.GetFsmEvent("Total/FanfaresDone") })
+            .AddTransition("FINISHED", "Wait");
+        flow.Fsm.AddState("Wait").AddTransition("Total/FanfaresDone", "Done");
+        flow.Fsm.AddState("Done");
+        EngineHost.RunSeconds(0.1f);
+        var star = flow.transform.GetChild(0);
+
+        // Pressed where the star rises from the bottom middle: it bursts with its own sound and goes long before its 5 s flight would end.
+        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height * 0.02f, 0), true);
+        EngineHost.RunFrame();
+        Assert.True(camera.transform.Find("Audio:star").GetComponent<AudioSource>().isPlaying);
+        Assert.True(EngineHost.RunUntil(() => flow.Fsm.ActiveStateName == "Done", 1.5f));
+        Assert.True(star == null);
+    }
 }

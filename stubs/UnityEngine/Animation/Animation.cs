@@ -72,6 +72,9 @@ namespace UnityEngine
                 if (_states == null)
                 {
                     _states = new List<AnimationState>();
+                    // A prefab names its clips alone: the default clip is among them, each under its own name.
+                    if (_clip != null && !_clips.Contains(_clip)) _clips.Add(_clip);
+                    while (_names.Count < _clips.Count) _names.Add(_clips[_names.Count].name);
                     for (var i = 0; i < _clips.Count; i++) _states.Add(new AnimationState(_clips[i], _names[i]) { wrapMode = _wrapMode });
                 }
                 return _states;

@@ -3,6 +3,7 @@
 //   .txt .json .xml .bytes .csv .html .htm .yaml  a TextAsset (text and bytes);
 //   .png .jpg .jpeg .tga .psd .bmp .gif           a blank Texture2D (or a Sprite over it) of the PNG's size, or of {"width":W,"height":H}, else 1x1;
 //   .wav .ogg .mp3 .aif .aiff                     a silent AudioClip of the WAV's length, or of {"length":s,"frequency":Hz,"channels":n}, else 1 s;
+//   .anim                                         an AnimationClip of {"length": s} (its curves are not kept), else 1 s;
 //   .mat                                          a Material of the shader named in the file, or of {"shader": name, "_Color": {"r","g","b","a"}, ...}
 //                                                 with those colour properties;
 //   .prefab.json (Resources) / .prefab (bundles)  a prefab: the tree of GameObjects the file holds (format: PrefabFile); in a bundle, a file that holds
@@ -40,6 +41,7 @@ namespace UnityEngine
             if (lower.EndsWith(".prefab.json") || ext == ".prefab") return Accepts(type, typeof(GameObject)) || typeof(Component).IsAssignableFrom(type) ? Prefab(name, data, type, load) : null;
             if (textKinds.Contains(ext)) return Accepts(type, typeof(TextAsset)) ? new TextAsset(data) { name = name } : null;
             if (audioKinds.Contains(ext)) return Accepts(type, typeof(AudioClip)) ? Audio(name, data) : null;
+            if (ext == ".anim") return Accepts(type, typeof(AnimationClip)) ? new AnimationClip { name = name, length = (float?)Descriptor(data)?["length"] ?? 1f } : null;
             if (ext == ".mat") return Accepts(type, typeof(Material)) ? Material(name, data) : null;
             if (!imageKinds.Contains(ext)) return null;
             if (type == typeof(Sprite))
