@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using FunnyFoods;
@@ -414,21 +413,6 @@ public class ActionsTests
         }
     }
 
-    /// <summary>A food prefab as Prefabs/FOOD1 holds it: the root with its 2D collider, the model, and the mesh part with its gender tagger.</summary>
-    private static void FoodPrefab(string name)
-    {
-        var root = new GameObject(name);
-        root.AddComponent<PolygonCollider2D>();
-        var model = new GameObject(name + "_MODEL");
-        model.transform.SetParent(root.transform, false);
-        var mesh = new GameObject("MESH");
-        mesh.transform.SetParent(model.transform, false);
-        mesh.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
-        mesh.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-        mesh.AddComponent<SexTagger>();
-        Resources.RegisterPrefab("Prefabs/FOOD1/" + name, root);
-    }
-
     /// <summary>An object with its first child and that child's first child (the last named as given).</summary>
     private static GameObject ThreeLevels(string name, string last, Transform parent = null)
     {
@@ -440,22 +424,17 @@ public class ActionsTests
         return go;
     }
 
-    // The food alphabet and prefabs are built here: the game's own are not in the repository yet.
     [Fact]
     public void FoodIsLoadedByTheAlphabetLessTheExceptionsAndDrawnFromAllTheHolders()
     {
         Resources.root = AdToolkitTests.GameResources();
-        Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
-        File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "all_FoodAlphabet.json"), "{\"Letters\": [" +
-            "{\"LetterName\": \"A\", \"FoodName\": \"APPLE\"}, {\"LetterName\": \"P\", \"FoodName\": \"PEAR\"}]}");
-        FoodPrefab("APPLE");
-        FoodPrefab("PEAR");
+        Application.streamingAssetsPath = StreamingAssets();
         var plate = new GameObject("Plate");
         var names = new GameObject("Names");
-        foreach (var food in new[] { "APPLE", "PEAR" }) ThreeLevels(food, "GOLOVA", names.transform).transform.GetChild(0).GetChild(0).gameObject.AddComponent<SexTagger>();
+        foreach (var food in new[] { "BANANA", "APPLE_YELLOW" }) ThreeLevels(food, "GOLOVA", names.transform).transform.GetChild(0).GetChild(0).gameObject.AddComponent<SexTagger>();
         var table = new GameObject("Table");
         var pm = new GameObject("Level").AddComponent<PlayMakerFSM>();
-        var exceptions = pm.FsmVariables.Add(new FsmArray("exceptions") { Values = new object[] { "APPLE" } });
+        var exceptions = pm.FsmVariables.Add(new FsmArray("exceptions") { Values = new object[] { "BANANA" } });
         pm.Fsm.AddState("Alphabet", new DK_LoadFoodByLang { GameLang = "", loadFoodCount = 1, NoRandom = true, foodParentGO = Target(plate.transform),
             FsmEtalon = ThreeLevels("Etalon", "HEAD"), NameExceptions = exceptions }).AddTransition("FINISHED", "Draw");
         pm.Fsm.AddState("Draw", new RZ_FoodsLoad { NamesParent = Target(names.transform), NamesCount = 1, GameObjectsParent = Target(table.transform) })
@@ -463,23 +442,24 @@ public class ActionsTests
         pm.Fsm.AddState("Loaded");
         pm.Fsm.AddGlobalTransition("again", "Alphabet");
 
+        // The shared alphabet starts with the banana, then the yellow apple.
         UnityEngine.Random.InitState(2); // the draw of one of two holders falls on the second
         EngineHost.RunFrame();
         Assert.Equal("Loaded", pm.Fsm.ActiveStateName);
-        Assert.Equal("PEAR", plate.transform.GetChild(0).name);
-        Assert.Equal("PEAR", table.transform.GetChild(0).name);
+        Assert.Equal("APPLE_YELLOW", plate.transform.GetChild(0).name);
+        Assert.Equal("APPLE_YELLOW", table.transform.GetChild(0).name);
 
-        // A later round without exceptions: the apple comes back.
+        // A later round without exceptions: the banana comes back.
         exceptions.Values = new object[0];
         pm.Fsm.Event("again");
-        Assert.Equal(new[] { "PEAR", "APPLE" }, plate.transform.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(new[] { "APPLE_YELLOW", "BANANA" }, plate.transform.Cast<Transform>().Select(t => t.name));
     }
 
     [Fact]
     public void HelpHandShowsItsHintWithACopyOfAChildlessTweenedFood()
     {
+        Resources.root = AdToolkitTests.GameResources();
         PlayerPrefs.SetInt("FF1/HelpHand", 1);
-        Resources.RegisterPrefab("Prefabs/HAND/PS_Wave", new GameObject("PS_Wave"));
         var level = new GameObject("Level");
         var food = new GameObject("CANDY");
         food.transform.SetParent(level.transform);
@@ -644,32 +624,27 @@ public class ActionsTests
     [Fact]
     public void FoodLoadedByNameIsCopiedUnderTheTableThenThinnedAndCleared()
     {
-        var prefab = ThreeLevels("APPLE");
-        prefab.AddComponent<MeshRenderer>().material = new Material(Shader.Find("BelderoUber/RGBA/TC/Blend: Alpha"));
-        Resources.RegisterPrefab("Prefabs/FOOD1/APPLE", prefab);
-        Application.streamingAssetsPath = Directory.CreateTempSubdirectory().FullName;
-        using (var bundle = ZipFile.Open(Path.Combine(Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "AssetBundles")).FullName, "food1"), ZipArchiveMode.Create))
-        using (var pear = new StreamWriter(bundle.CreateEntry("assets/prefabs/food1/pear.prefab").Open())) pear.Write("{\"name\": \"PEAR\"}");
+        Resources.root = AdToolkitTests.GameResources();
         var table = new GameObject("Table").AddComponent<PlayMakerFSM>();
-        FsmGameObject apple = new FsmGameObject(), copy = new FsmGameObject(), asset = new FsmGameObject(), bundled = new FsmGameObject();
-        table.Fsm.AddState("Load", new RZ_LoadPrefabByName { prefabName = "Prefabs/FOOD1/APPLE", assetName = "food1", isInstantiate = true, storeResult = apple },
-            new RZ_LoadPrefabByName { prefabName = "Prefabs/FOOD1/PEAR", assetName = "food1", storeResult = bundled },
-            new CreateObjectFromPrefab { prefabName = "FOOD1/APPLE", storeGameObject = asset }).AddTransition("FINISHED", "Copy");
-        table.Fsm.AddState("Copy", new RZ_CreateObject { gameObject = apple, newObjectCount = 3, parentObject = new FsmOwnerDefault(), resetLocalPosition = true,
+        FsmGameObject pear = new FsmGameObject(), copy = new FsmGameObject(), asset = new FsmGameObject(), loaded = new FsmGameObject();
+        table.Fsm.AddState("Load", new RZ_LoadPrefabByName { prefabName = "Prefabs/FOOD1/PEAR", assetName = "food1", isInstantiate = true, storeResult = pear },
+            new RZ_LoadPrefabByName { prefabName = "Prefabs/FOOD1/PEAR", assetName = "food1", storeResult = loaded },
+            new CreateObjectFromPrefab { prefabName = "FOOD1/PEAR", storeGameObject = asset }).AddTransition("FINISHED", "Copy");
+        table.Fsm.AddState("Copy", new RZ_CreateObject { gameObject = pear, newObjectCount = 3, parentObject = new FsmOwnerDefault(), resetLocalPosition = true,
             getSourceObjectName = true, tag = "Little", storeObject = copy }, new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Thin");
         table.Fsm.AddState("Thin", new RM_DestroyRandomChildren { obj = new FsmOwnerDefault(), count = 2 }).AddTransition("FINISHED", "Kept");
         table.Fsm.AddState("Kept").AddTransition("clear", "Clear");
-        table.Fsm.AddState("Clear", new DestroyAllChildrenGO { gameObject = new FsmOwnerDefault() }, new RZ_FastDestroyObject { gameObject = apple, detachChildren = true });
+        table.Fsm.AddState("Clear", new DestroyAllChildrenGO { gameObject = new FsmOwnerDefault() }, new RZ_FastDestroyObject { gameObject = pear, detachChildren = true });
 
         EngineHost.RunFrame();
-        Assert.Same(prefab, asset.Value);
-        Assert.Equal("PEAR", bundled.Value.name);
-        Assert.Equal("APPLE", apple.Value.name);
-        Assert.NotSame(prefab, apple.Value);
+        Assert.Same(Resources.Load<GameObject>("Prefabs/FOOD1/PEAR"), asset.Value);
+        Assert.Same(asset.Value, loaded.Value);
+        Assert.Equal("PEAR", pear.Value.name);
+        Assert.NotSame(asset.Value, pear.Value);
         var copies = table.transform.Cast<Transform>().ToArray();
         Assert.Equal(3, copies.Length);
         Assert.Same(copies[2].gameObject, copy.Value);
-        Assert.All(copies, c => Assert.Equal(("APPLE", "Little", Vector3.zero), (c.name, c.tag, c.localPosition)));
+        Assert.All(copies, c => Assert.Equal(("PEAR", "Little", Vector3.zero), (c.name, c.tag, c.localPosition)));
         EngineHost.RunFrames(5);
         Assert.Equal("Kept", table.Fsm.ActiveStateName);
         Assert.Single(table.transform.Cast<Transform>());
@@ -677,9 +652,9 @@ public class ActionsTests
         table.SendEvent("clear");
         EngineHost.RunFrame();
         Assert.Equal(0, table.transform.childCount);
-        Assert.True(apple.Value == null);
-        Assert.Null(GameObject.Find("APPLE"));
-        Assert.NotNull(GameObject.Find("Art"));
+        Assert.True(pear.Value == null);
+        Assert.Null(GameObject.Find("PEAR"));
+        Assert.NotNull(GameObject.Find("Model"));
     }
 
     [Fact]
