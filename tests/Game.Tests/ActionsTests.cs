@@ -727,4 +727,177 @@ public class ActionsTests
         Assert.True(EngineHost.RunUntil(() => flow.Fsm.ActiveStateName == "Done", 1.5f));
         Assert.True(star == null);
     }
+
+    [Fact]
+    public void FoodIsMadeClearFadedInToItsColourThenDimmedUnderAnotherShaderAndItsPrefabKeepsItsLook()
+    {
+        Resources.root = AdToolkitTests.GameResources();
+        var prefab = Resources.Load<GameObject>("Prefabs/FOOD1/LEMON");
+        var food = Object.Instantiate(prefab);
+        var mesh = food.transform.Find("Model/Mesh").GetComponent<Renderer>();
+        var pm = food.AddComponent<PlayMakerFSM>();
+        var alpha = pm.FsmVariables.Add(new FsmFloat("alpha") { Value = 1f });
+        var colour = pm.FsmVariables.Add(new FsmColor("colour"));
+        var self = new FsmOwnerDefault();
+        pm.Fsm.AddState("Clear", new RZ_SetAlpha { owner = self, alpha = 0f }, new RZ_GetAlpha { owner = Target(mesh), alpha = alpha }).AddTransition("FINISHED", "Show");
+        pm.Fsm.AddState("Show", new SetColor { GO = self, isRecursive = true, FromSelfColor = true, ToColor = new Color(1f, 0.9f, 0f, 1f), time = 0.5f,
+            finishEvent = FsmEvent.GetFsmEvent("shown") }).AddTransition("shown", "Dim");
+        pm.Fsm.AddState("Dim", new RM_SetShaderAndColor { owner = self, shaderName = "BelderoUber/RGBA/TC/Color: Silhouette Alpha", R = 0.2f, G = 0.2f, B = 0.2f, A = 1f },
+            new RM_SetAlpha { owner = self, alpha = 0.5f }, new RZ_GetColor { gameObject = Target(mesh), color = colour });
+
+        EngineHost.RunFrame();
+        Assert.Equal(0f, alpha.Value);
+        EngineHost.RunSeconds(0.3f);
+        Assert.Equal("Show", pm.Fsm.ActiveStateName);
+        Assert.InRange(mesh.material.color.a, 0.3f, 0.8f);
+        Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Dim", 0.4f));
+        Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 0.5f), colour.Value);
+        Assert.Equal("BelderoUber/RGB+A/TC/Color: Silhouette Alpha", mesh.material.shader.name);
+        // The lemons still in the box share the prefab's material: it keeps its shader and no colour was set on it.
+        var shared = prefab.transform.Find("Model/Mesh").GetComponent<Renderer>().sharedMaterial;
+        Assert.Equal(("BelderoUber/RGBA/TC/Blend: Alpha", false), (shared.shader.name, shared.HasProperty("_Color")));
+    }
+
+    [Fact]
+    public void PlayingAnimationIsSeenThenRewoundAnotherPosedBackwardsAndTheAnimatorLeavesRootMotion()
+    {
+        var dog = Animated("Dog", "wave", 1f);
+        dog.AddClip(new AnimationClip { name = "bark", length = 2f }, "bark");
+        var animator = dog.gameObject.AddComponent<Animator>();
+        animator.applyRootMotion = true;
+        dog.Play("wave");
+        var pm = dog.gameObject.AddComponent<PlayMakerFSM>();
+        FsmBool playing = pm.FsmVariables.Add(new FsmBool("playing")), after = pm.FsmVariables.Add(new FsmBool("after"));
+        var self = new FsmOwnerDefault();
+        pm.Fsm.AddState("Wait", new RM_WaitFrames { frames = 30 }).AddTransition("FINISHED", "Check");
+        pm.Fsm.AddState("Check", new RM_IsAnimationPlaying { animObj = self, isPlaying = playing },
+            new RZ_IsAnimationPlaying { animObj = self, isTrue = FsmEvent.GetFsmEvent("on"), isFalse = FsmEvent.GetFsmEvent("off") })
+            .AddTransition("on", "Reset").AddTransition("off", "Still");
+        pm.Fsm.AddState("Reset", new RZ_ResetPlayingAnimation { gameObject = new[] { self } }, new RN_ChangeAnimatorPar { go = self },
+            new AnimationIsPlaing { gameObject = self, isPlaying = after }).AddTransition("FINISHED", "Pose");
+        pm.Fsm.AddState("Pose", new Caltavel_SetAnimTime { owner = self, animName = "bark", animTime = 0.25f, normallize = true, revertTime = true });
+        pm.Fsm.AddState("Still");
+
+        EngineHost.RunSeconds(0.6f);
+        Assert.Equal("Pose", pm.Fsm.ActiveStateName);
+        Assert.Equal((true, false), (playing.Value, after.Value));
+        Assert.False(dog.isPlaying);
+        Assert.Equal(0f, dog["wave"].time);
+        Assert.Equal(1.5f, dog["bark"].time);
+        Assert.False(animator.applyRootMotion);
+    }
+
+    [Fact]
+    public void SoundIsAwaitedTheWaterIsHeardAndMutedByNameAndAScoldingVoiceCutsThePraise()
+    {
+        Resources.root = AdToolkitTests.GameResources();
+        var camera = MainCamera();
+        // The language's sound bundle as its download leaves it.
+        FsmVariables.GlobalVariables.GetFsmObject("Total/AssetBandleSound").Value =
+            AssetBundle.LoadFromFile(Path.Combine(StorageServer.DataFolder, "app-files/release/game/google/audio/en_1"));
+        // The valve turns with its water sound on the audio controller (the game's actions start their animations there without one).
+        var valve = Animated("Valve", "turn", 1f);
+        var water = Beldero.Utils.Anim.PlayWithSound(valve.gameObject, "turn", 1f, true, WrapMode.Loop, 1f, AN_SoundLoader.GetAudioclip("VODA_MOET"), true).sound;
+        var pm = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        AN_IsAudioPlaying Hear() => new AN_IsAudioPlaying { SoundName = "VODA_MOET", hasSound = FsmEvent.GetFsmEvent("heard"), hasNoSound = FsmEvent.GetFsmEvent("silent") };
+        pm.Fsm.AddState("Open", new RM_PlaySoundByName { clipName = "open", waitForEnd = true }).AddTransition("FINISHED", "Hear");
+        pm.Fsm.AddState("Hear", Hear()).AddTransition("heard", "Mute").AddTransition("silent", "Lost");
+        pm.Fsm.AddState("Mute", new PE_MuteSoundByName { SoundName = new FsmString[] { "VODA_MOET" } }, new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Again");
+        pm.Fsm.AddState("Again", Hear()).AddTransition("heard", "Lost").AddTransition("silent", "Praise");
+        pm.Fsm.AddState("Praise", new RZ_GoodBadSound { GoodOrBadValue = GoodOrBad.good, Language = "en" }, new RM_WaitFrames { frames = 10 }).AddTransition("FINISHED", "Scold");
+        pm.Fsm.AddState("Scold", new RZ_GoodBadSound { GoodOrBadValue = GoodOrBad.bad, Language = "en", finishEvent = FsmEvent.GetFsmEvent("said") }).AddTransition("said", "Done");
+        pm.Fsm.AddState("Lost");
+        pm.Fsm.AddState("Done");
+        Transform Voice(string prefix) => camera.transform.Cast<Transform>().SingleOrDefault(t => t.name.StartsWith("Audio:" + prefix));
+
+        // The open sound plays 1 s; the voices 1 s each.
+        EngineHost.RunSeconds(0.5f);
+        Assert.Equal("Open", pm.Fsm.ActiveStateName);
+        Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Praise", 0.6f));
+        Assert.True(water == null);
+        var praise = Voice("R_");
+        Assert.True(praise.GetComponent<AudioSource>().isPlaying);
+        Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Scold", 0.3f));
+        EngineHost.RunFrame();
+        Assert.True(praise == null);
+        Assert.True(Voice("W_").GetComponent<AudioSource>().isPlaying);
+        EngineHost.RunSeconds(0.8f);
+        Assert.Equal("Scold", pm.Fsm.ActiveStateName);
+        Assert.True(EngineHost.RunUntil(() => pm.Fsm.ActiveStateName == "Done", 0.4f));
+    }
+
+    [Fact]
+    public void FlowWaitsItsRandomTimeCallsThePupsAfterADelayThenComparesThemAndSetsItsValues()
+    {
+        var level = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        var pups = Enumerable.Range(0, 2).Select(i => new GameObject("Pup").AddComponent<PlayMakerFSM>()).ToArray();
+        foreach (var pup in pups)
+        {
+            pup.Fsm.AddState("Sit").AddTransition("come", "Come");
+            pup.Fsm.AddState("Come");
+        }
+        FsmBool same = level.FsmVariables.Add(new FsmBool("same")), flipped = level.FsmVariables.Add(new FsmBool("flipped"));
+        var word = level.FsmVariables.Add(new FsmString("word"));
+        level.Fsm.AddState("Wait", new RM_RandomWait { fromTime = 0.5f, toTime = 1f, finishEvent = FsmEvent.GetFsmEvent("waited") }).AddTransition("waited", "Call");
+        level.Fsm.AddState("Call", new SendEventToManyGOs { eventTarget = pups.Select(p => new FsmEventTarget { target = FsmEventTarget.EventTarget.GameObject, gameObject = Target(p) }).ToArray(),
+            sendEvent = FsmEvent.GetFsmEvent("come"), delay = 0.5f }).AddTransition("FINISHED", "Compare");
+        level.Fsm.AddState("Compare", new RM_GameObjectCompareName { object1 = Target(pups[0]), object2 = Target(pups[1]), storeResult = same,
+            ifTrue = FsmEvent.GetFsmEvent("same"), ifFalse = FsmEvent.GetFsmEvent("different") }).AddTransition("same", "Same").AddTransition("different", "Different");
+        level.Fsm.AddState("Same", new BoolFlipCustom { boolVariable = same, storeResult = flipped }, new RM_SetStringValue { stringVariable = word, stringValue = "sit" });
+        level.Fsm.AddState("Different");
+
+        EngineHost.RunSeconds(0.45f);
+        Assert.Equal("Wait", level.Fsm.ActiveStateName);
+        Assert.True(EngineHost.RunUntil(() => level.Fsm.ActiveStateName == "Call", 0.6f));
+        EngineHost.RunSeconds(0.45f);
+        Assert.All(pups, p => Assert.Equal("Sit", p.Fsm.ActiveStateName));
+        Assert.True(EngineHost.RunUntil(() => level.Fsm.ActiveStateName == "Same", 0.1f));
+        Assert.All(pups, p => Assert.Equal("Come", p.Fsm.ActiveStateName));
+        Assert.Equal((true, false, "sit"), (same.Value, flipped.Value, word.Value));
+    }
+
+    [Fact]
+    public void PointerIsReadIntoTheFsmAndALockedScreenKeepsTapsFromTheGameUntilUnlocked()
+    {
+        Resources.root = AdToolkitTests.GameResources();
+        var camera = MainCamera();
+        var shield = camera.gameObject.AddComponent<BoxCollider>();
+        shield.center = new Vector3(0, 0, 1);
+        shield.size = new Vector3(40, 20, 0.1f);
+        shield.enabled = false;
+        var cracker = new GameObject("Cracker");
+        cracker.AddComponent<BoxCollider>();
+        cracker.AddComponent<RZ_FirecrackerExploser>().soundName = "open";
+        var pm = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        FsmFloat x = pm.FsmVariables.Add(new FsmFloat("x")), y = pm.FsmVariables.Add(new FsmFloat("y"));
+        var held = pm.FsmVariables.Add(new FsmBool("held"));
+        pm.Fsm.AddState("Play", new AN_POS_MOUSE_MT { storeResultX = x, storeResultY = y, normalize = true }, new GetMouseButtonWithOnEnter { button = MouseButton.Left, storeResult = held })
+            .AddTransition("lock", "Locked");
+        pm.Fsm.AddState("Locked", new RZ_LOCK_SCREEN { Status = RZ_LOCK_SCREEN.StatusEnum.Lock }).AddTransition("unlock", "Unlocked");
+        pm.Fsm.AddState("Unlocked", new RZ_LOCK_SCREEN { Status = RZ_LOCK_SCREEN.StatusEnum.Unlock });
+        var corner = new Vector3(Screen.width * 0.25f, Screen.height * 0.75f, 0);
+        void Tap()
+        {
+            Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), true);
+            EngineHost.RunFrames(2);
+            Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), false);
+            EngineHost.RunFrame();
+        }
+
+        Input.SetMouse(corner, true);
+        EngineHost.RunFrame();
+        Assert.Equal((0.25f, 0.75f, true), (x.Value, y.Value, held.Value));
+        Input.SetMouse(corner, false);
+        EngineHost.RunFrame();
+        Assert.False(held.Value);
+
+        pm.SendEvent("lock");
+        Tap();
+        Assert.True(FsmVariables.GlobalVariables.GetFsmBool("FunnyFoods/FreezeFF").Value);
+        Assert.NotNull(cracker.GetComponent<Collider>());
+        pm.SendEvent("unlock");
+        Tap();
+        Assert.False(FsmVariables.GlobalVariables.GetFsmBool("FunnyFoods/FreezeFF").Value);
+        Assert.Null(cracker.GetComponent<Collider>());
+    }
 }
