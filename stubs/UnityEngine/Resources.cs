@@ -39,7 +39,6 @@ namespace UnityEngine
         }
 
         internal static GameObject Prefab(string path) { return prefabs.TryGetValue(Normalize(path), out var p) && p ? p : null; }
-        internal static bool IsRegistered(GameObject go) { return prefabs.ContainsValue(go); }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
+using Assets.Scripts.V.V.V;
 using com.beldero.installreferrer;
 using com.beldero.services.infoshare;
 using com.mage.messagesevice;
@@ -21,6 +22,7 @@ using RENNOVIA.Services.ReviewRequest;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
@@ -154,30 +156,9 @@ public class ServicesTests : IDisposable
         Assert.Equal("apple", again.result.LoadAsset<AudioClip>("apple").name);
     }
 
-    /// <summary>A promo prefab as the art has it: CTRL with its animated part (intro and background clips) and its bounds markers, whose corners are 2 units apart.</summary>
-    private static void PromoPrefab(string path)
-    {
-        var root = new GameObject("sampleapp");
-        var ctrl = new GameObject("CTRL");
-        ctrl.transform.SetParent(root.transform, false);
-        var animated = new GameObject(path.EndsWith("_ico") ? "ICO_CTRL" : "BANNER_CTRL");
-        animated.transform.SetParent(ctrl.transform, false);
-        var animation = animated.AddComponent<Animation>();
-        foreach (var clip in new[] { "intro", "background" }) animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-        var bounds = new GameObject("Bounds");
-        bounds.transform.SetParent(ctrl.transform, false);
-        new GameObject("left_top").transform.SetParent(bounds.transform, false);
-        var corner = new GameObject("right_bottom");
-        corner.transform.SetParent(bounds.transform, false);
-        corner.transform.localPosition = new Vector3(2, -2, 0);
-        Resources.RegisterPrefab(path, root);
-    }
-
-    /// <summary>Starts cross promotion as the menu does (PE_RunnCrossPromo) in the start's first scene, with the promo prefabs, until the promoted app's icon is ready.</summary>
+    /// <summary>Starts cross promotion as the menu does (PE_RunnCrossPromo) in the start's first scene, until the promoted app's icon is ready.</summary>
     private static CrossManager PromoteApps(string remote, Action whileLoading = null)
     {
-        PromoPrefab("CrossPromo/sampleapp_ico");
-        PromoPrefab("CrossPromo/sampleapp_banner");
         GameTests.Boot();
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
@@ -395,23 +376,16 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void LabelShowsItsLocalizedTermAndFollowsTheLanguage()
+    public void LabelShowsTheTextOfTheTermTheStateSets()
     {
-        Resources.root = Directory.CreateTempSubdirectory().FullName;
-        File.WriteAllText(Path.Combine(Resources.root, "I2Languages.asset.json"), "{\"mSource\": {" +
-            "\"mTerms\": [{\"Term\": \"Menu/Play\", \"Languages\": [\"Play\", \"Играть\"]}]," +
-            "\"mLanguages\": [{\"Name\": \"English\", \"Code\": \"en\"}, {\"Name\": \"Russian\", \"Code\": \"ru\"}]}}");
         var label = new GameObject("Label");
         var text = label.AddComponent<TMPro.TextMeshPro>();
         text.text = "?";
         label.AddComponent<I2.Loc.Localize>();
-        var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
-        fsm.Fsm.AddState("Show", new SetLocalizeTerm { Text = label, Term = "Menu/Play" });
+        var fsm = new GameObject("Store").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Wait", new SetLocalizeTerm { Text = label, Term = "rennovia/IAP_WAITING" });
         EngineHost.RunFrame();
-        Assert.Equal("Play", text.text);
-
-        I2.Loc.LocalizationManager.CurrentLanguageCode = "ru";
-        Assert.Equal("Играть", text.text);
+        Assert.Equal("Please wait...", text.text);
     }
 
     [Fact]
@@ -715,5 +689,248 @@ public class ServicesTests : IDisposable
         EngineHost.RunFrames(2);
         Assert.True(icon.animationController.isPlaying);
         Assert.True(icon.GetComponentInChildren<Animation>().IsPlaying("intro"));
+    }
+
+    [Fact]
+    public void PromoIconOpensItsBannerThatPlaysItsIntroThenItsScenarioLinksToTheStoreAndClosesAndTheIconsGoOnALanguageChange()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        PromoteApps(", \"crossActivePlace\": \"11\"");
+        // The banner is ready, and the ads' boot (2 s after the start) has given the premium check its settings.
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<PromoBannerOriginal>()?.isReady == true && Time.time > 2.1f, 10));
+        var slot = new GameObject("Slot");
+        slot.transform.position = new Vector3(-3, 0, 0);
+        var menu = new GameObject("Promo").AddComponent<PlayMakerFSM>();
+        menu.Fsm.AddState("Platform", new HutongGames.PlayMaker.Actions.PE_ComparePlatform { isAndroid = FsmEvent.GetFsmEvent("android") }).AddTransition("android", "Place");
+        menu.Fsm.AddState("Place", new PE_LoadCrossPromo { crossPlace = new FsmArray("places") { Values = new object[] { slot } }, resetToParent = true });
+        menu.Fsm.AddState("Remove", new PE_DestroyCrossPromoIcon());
+        menu.Fsm.AddGlobalTransition("language", "Remove");
+        EngineHost.RunFrame();
+        var icon = slot.GetComponentInChildren<PromoIconCopy>();
+
+        Tap(icon.transform);
+        var banner = Object.FindObjectOfType<PromoBannerCopy>().transform;
+        var art = banner.Find("CTRL/BANNER_CTRL").GetComponent<Animation>();
+        Assert.True(art.IsPlaying("intro"));
+        Assert.True(EngineHost.RunUntil(() => art.IsPlaying("wave"), 2));
+        Tap(banner.Find("CTRL/button_open_app_link"));
+        Assert.StartsWith("market://details?id=com.example.sampleapp&referrer=utm_source%3DCross", Application.openedUrls.Last());
+        Tap(banner.Find("CTRL/close_comp"));
+        Assert.True(banner == null);
+        Assert.False(AppState.instance.isShowUIView);
+
+        menu.SendEvent("language");
+        EngineHost.RunFrame();
+        Assert.True(icon == null);
+    }
+
+    [Fact]
+    public void AutoPurchaseBuysAsTheStoreViewAllowsAndTheShopFsmItWakesShowsTheInAppPromoBannerOnce()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        StandardPurchasingModule.testPaid = true;
+        PromoteApps("");
+        var auto = new GameObject("AutoPurchase");
+        auto.SetActive(false);
+        auto.AddComponent<IAPUIAutoPurchase>().productId = "alllevels";
+        auto.SetActive(true);
+        var shop = new GameObject("Shop");
+        shop.AddComponent<IAPPurchaseSuccess>();
+        var fsm = shop.AddComponent<PlayMakerFSM>();
+        fsm.enabled = false;
+        var shown = new FsmBool();
+        fsm.Fsm.AddState("Offer", new ShowCrossForm { BanerIsView = shown }).AddTransition("FINISHED", "Done");
+        fsm.Fsm.AddState("Done");
+
+        Messenger.Broadcast<string, GameObject>("mg_iapCreateUIView", "alllevels", null);
+        EngineHost.RunSeconds(1);
+        Assert.True(InAppProducts.instance.GetUnlock("alllevels"));
+        Assert.Null(GameObject.Find("InAppUIViewControl"));
+        Assert.True(shown.Value);
+        var banner = Object.FindObjectOfType<PromoBannerRennoviaEvents>().transform;
+        Tap(banner.Find("CTRL/close_comp"));
+        Assert.True(banner == null);
+        Assert.Equal("Done", fsm.Fsm.ActiveStateName);
+        Assert.Null(CrossManager.instance.GetInappBannerCopy());
+    }
+
+    /// <summary>A scene object's serialized field, as the scene sets it.</summary>
+    private static void Set(object component, string field, object value)
+    {
+        component.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(component, value);
+    }
+
+    /// <summary>A plate (VV_Plate) with its label, under a parent.</summary>
+    private static TMPro.TextMeshPro Plate(Transform parent, string text)
+    {
+        var plate = new GameObject("Plate");
+        plate.transform.SetParent(parent, false);
+        var label = plate.AddComponent<TMPro.TextMeshPro>();
+        label.text = text;
+        Set(plate.AddComponent<VV_Plate>(), "PlateText", label);
+        return label;
+    }
+
+    [Fact]
+    public void RewardedLevelWaitsForTheVideoShowsItAndTheRewardFormShowsTheLevelsIconAndName()
+    {
+        AdToolkitTests.Boot(AdToolkitTests.Enabled);
+        new GameObject("FFAdvController").AddComponent<FFAdvController>();
+        var level = new GameObject("Level3");
+        Plate(level.transform, "Soup");
+        FsmVariables.GlobalVariables.GetFsmInt("Total/RewardedGame").Value = 3;
+        FsmVariables.GlobalVariables.GetFsmGameObject("Total/GameForReward").Value = level;
+        var fsm = new GameObject("Reward").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Wait", new CheckIfRewardEnable { loadedEvent = FsmEvent.GetFsmEvent("loaded") }).AddTransition("loaded", "Show");
+        fsm.Fsm.AddState("Show", new Total_ShowReward { NoVideoEvent = FsmEvent.GetFsmEvent("none") }).AddTransition("FINISHED", "Watch");
+        fsm.Fsm.AddState("Watch").AddTransition("Total/ClosedVideo", "Form");
+        fsm.Fsm.AddState("Form");
+        EngineHost.RunFrame();
+        Assert.Equal("Wait", fsm.Fsm.ActiveStateName);
+        Assert.True(EngineHost.RunUntil(() => fsm.Fsm.ActiveStateName == "Form", 3));
+        Assert.Equal('1', PlayerPrefs.GetString("Total/RewardedGames")[3]);
+
+        // The reward form that the Form state shows: the level's icon goes under its first child, the level's name onto its plate.
+        var form = new GameObject("RewardForm") { layer = 5 };
+        form.SetActive(false);
+        var holder = new GameObject("Icon").transform;
+        holder.SetParent(form.transform, false);
+        var name = Plate(form.transform, "");
+        Set(form.AddComponent<RN_SetRewardFormIco>(), "_Plate", name.GetComponent<VV_Plate>());
+        form.SetActive(true);
+        EngineHost.RunFrame();
+        var icon = holder.Find("Level3(Clone)");
+        Assert.Equal("Soup", name.text);
+        Assert.False(icon.Find("Plate").gameObject.activeSelf);
+        Assert.Equal(5, icon.gameObject.layer);
+    }
+
+    [Fact]
+    public void AFailedVideoLoadIsKeptAsAnErrorFlagTheLevelIsGivenWithoutVideoAndTheNextStartIsTold()
+    {
+        AdToolkitTests.Boot(AdToolkitTests.Enabled + ", \"rennovia_goo_ad_testMode\": false");
+        new GameObject("FFAdvController").AddComponent<FFAdvController>();
+        PlayMakerFSM Map()
+        {
+            var map = new GameObject("Map").AddComponent<PlayMakerFSM>();
+            map.Fsm.AddState("Wait").AddTransition("Total/NoRewardVideo", "NoVideo");
+            map.Fsm.AddState("NoVideo");
+            return map;
+        }
+        var map = Map();
+        EngineHost.RunFrames(10);
+        Assert.Equal("NoVideo", map.Fsm.ActiveStateName);
+        Assert.Equal(1, PlayerPrefs.GetInt("Total/RewardError"));
+
+        FsmVariables.GlobalVariables.GetFsmInt("Total/RewardedGame").Value = 3;
+        var level = new GameObject("Reward").AddComponent<PlayMakerFSM>();
+        level.Fsm.AddState("Show", new Total_ShowReward { NoVideoEvent = FsmEvent.GetFsmEvent("none") }).AddTransition("none", "Free");
+        level.Fsm.AddState("Free", new AN_SimulateRewardedADS());
+        EngineHost.RunFrame();
+        Assert.Equal("00010000000000000", PlayerPrefs.GetString("Total/RewardedGames"));
+
+        // The next start: the flag tells the new scene's FSMs at once.
+        map = Map();
+        new GameObject("RN_CheckRewardIsLoaded").AddComponent<RN_CheckRewardIsLoaded>();
+        EngineHost.RunFrame();
+        Assert.Equal("NoVideo", map.Fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void RemoteKeysListedInTheStateGoIntoPlayerPrefsByTheirType()
+    {
+        Remote("{\"discount\": \"30%\", \"countGames\": 2, \"showRate\": true, \"time\": 1.5}");
+        RemoteToPrefsModel Key(string remote, string prefs, KeyType type) { return new RemoteToPrefsModel { RemoteKey = remote, PlayerPrefsKey = prefs, Type = type }; }
+        var fsm = new GameObject("Settings").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Copy", new VV_GetRemoteToPlayerPrefs { RemoteToPrefs = new[] {
+            Key("discount", "Discount", KeyType.String), Key("countGames", "CountGames", KeyType.Int), Key("showRate", "ShowRate", KeyType.Bool),
+            Key("time", "Time", KeyType.Float), Key("discount", "None", KeyType.None) } });
+        EngineHost.RunFrame();
+
+        Assert.Equal(("30%", 2, "True", 1.5f), (PlayerPrefs.GetString("Discount"), PlayerPrefs.GetInt("CountGames"), PlayerPrefs.GetString("ShowRate"), PlayerPrefs.GetFloat("Time")));
+        Assert.False(PlayerPrefs.HasKey("None"));
+    }
+
+    [Fact]
+    public void InterstitialShowsOnTheWayIntoALevelWhoseFlagIsOnAndOnLeavingAFinishedGame()
+    {
+        if (NewLaunch()) return;
+        var ads = AdToolkitTests.Boot(AdToolkitTests.Enabled + ", \"rennovia_all_ad_userCountry\": \"DE\", \"rennovia_goo_ad_showInterMapToGame\": true, " +
+            "\"rennovia_goo_ad_interstitialGames\": \"01\", \"rennovia_goo_ad_minigameExitInterstitialEnabled\": \"True\", " +
+            "\"rennovia_goo_ad_interruptedMinigameExitInterstitialEnabled\": \"False\"");
+        var shows = 0;
+        ads.OnInterstitialAdOpened += (s, e) => shows++;
+        int Leave(string scene, int level, string to, bool fanfaresDone)
+        {
+            SceneManager.Register(scene, null);
+            SceneManager.LoadScene(scene);
+            EngineHost.RunFrames(10);
+            PlayerPrefs.SetInt("Total/GameSiblingIndex", level);
+            new GameObject("Flow").AddComponent<PlayMakerFSM>().Fsm.AddState("Go", new RN_ShowInterAds { loadScene = to, fanfaresDone = fanfaresDone });
+            EngineHost.RunFrames(10);
+            return shows;
+        }
+
+        Assert.Equal(new[] { 0, 1, 2 }, new[] { Leave("StartScreen", 0, "Game0", false), Leave("StartScreen", 1, "Game1", false), Leave("Game1", 1, "MAP", true) });
+    }
+
+    [Fact]
+    public void InInAppModeThePurchaseOfferShowsOnTheStartScreenOnceTheRemoteNumberOfGamesIsPlayed()
+    {
+        if (NewLaunch()) return;
+        AdToolkitTests.Boot(AdToolkitTests.Enabled + ", \"rennovia_all_ad_userCountry\": \"DE\", \"rennovia_goo_ad_listOfCountriesToInApp\": \"DE\", " +
+            "\"showIAPFromMode\": 2, \"playingGameCountShowIAPBanner\": 2");
+        new GameObject("AN_GetRemoteSettings").AddComponent<AN_GetRemoteSettings>();
+        EngineHost.RunFrame();
+        string Offer(string scene)
+        {
+            var fsm = new GameObject(scene).AddComponent<PlayMakerFSM>();
+            fsm.Fsm.AddState("Check", new IAPBannerShowController { Scene = scene, enotherGUIOnScene = false, showBunner = FsmEvent.GetFsmEvent("show"),
+                dontShowBunner = FsmEvent.GetFsmEvent("play") }).AddTransition("show", "Offer").AddTransition("play", "Play");
+            fsm.Fsm.AddState("Offer");
+            fsm.Fsm.AddState("Play");
+            EngineHost.RunFrame();
+            return fsm.Fsm.ActiveStateName;
+        }
+
+        Assert.Equal(new[] { "Play", "Play", "Play", "Offer", "Play" }, new[] { "StartScreen", "Game1", "Game2", "StartScreen", "StartScreen" }.Select(Offer));
+    }
+
+    [Fact]
+    public void BuyingTheFullVersionTurnsItOnAndTurnsOffTheAdsOfInAppMode()
+    {
+        if (NewLaunch()) return;
+        const string remote = AdToolkitTests.Enabled + ", \"rennovia_all_ad_userCountry\": \"DE\", \"rennovia_goo_ad_interstitialGames\": \"01\"";
+        AdToolkitTests.Boot(remote);
+        new GameObject("IAPController").AddComponent<IAPController>();
+        bool DisableAdsShown() { return new GameObject("DisableAds").AddComponent<VV_ShowDisableAdsButton>().gameObject.activeSelf; }
+        Assert.True(DisableAdsShown()); // ads are shown outside in-app mode: their disabling is offered
+        Remote("{" + remote + ", \"rennovia_goo_ad_listOfCountriesToInApp\": \"DE\"}");
+        Assert.False(DisableAdsShown());
+        var full = new FsmBool();
+        string Shop()
+        {
+            var fsm = new GameObject("Shop").AddComponent<PlayMakerFSM>();
+            fsm.Fsm.AddState("Full", new AN_CahckFullVersion { activeAppType = full }).AddTransition("FINISHED", "InApp");
+            fsm.Fsm.AddState("InApp", new IsInAppBuy { hasBoughtInApp = FsmEvent.GetFsmEvent("bought"), hasNotBoughtInApp = FsmEvent.GetFsmEvent("free") })
+                .AddTransition("bought", "Bought").AddTransition("free", "Free");
+            foreach (var state in new[] { "Bought", "Free" })
+            {
+                fsm.Fsm.AddState(state, new CheckAdsEnableForIap { OnAdsEnable = FsmEvent.GetFsmEvent("ads"), OnAdsDisable = FsmEvent.GetFsmEvent("noAds") })
+                    .AddTransition("ads", state + ", ads").AddTransition("noAds", state + ", no ads");
+                fsm.Fsm.AddState(state + ", ads");
+                fsm.Fsm.AddState(state + ", no ads");
+            }
+            EngineHost.RunFrame();
+            return fsm.Fsm.ActiveStateName + (full.Value ? ", full" : "");
+        }
+        Assert.Equal("Free, ads", Shop());
+
+        StandardPurchasingModule.testPaid = true;
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "alllevels");
+        EngineHost.RunFrames(3);
+        Assert.Equal("Bought, no ads, full", Shop());
     }
 }

@@ -124,8 +124,7 @@ namespace UnityEngine
         {
             loadedBundles.Remove(this);
             if (unloadAllLoadedObjects)
-                foreach (var asset in made.Values.SelectMany(l => l))
-                    if (!(asset is GameObject go && Resources.IsRegistered(go))) DestroyImmediate(asset);
+                foreach (var asset in made.Values.SelectMany(l => l)) DestroyImmediate(asset);
             made.Clear();
             destroyed = true;
         }

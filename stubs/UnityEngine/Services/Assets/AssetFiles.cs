@@ -1,12 +1,13 @@
 // Stand-in only: how the engine stand-in makes an asset from a file (Resources) or a bundle entry, by its extension.
 //   .asset.json (Resources) / .asset (bundles)  a ScriptableObject of the type asked for, its fields filled by JsonUtility.FromJsonOverwrite;
+//                                                 asked for as a Mesh, a Mesh of the "_vertices" (and "_submeshes") it lists;
+//   .anim                                         an AnimationClip of {"length": s} (the engine reads it from the curves), else 1 s;
 //   .txt .json .xml .bytes .csv .html .htm .yaml  a TextAsset (text and bytes);
 //   .png .jpg .jpeg .tga .psd .bmp .gif           a blank Texture2D (or a Sprite over it) of the PNG's size, or of {"width":W,"height":H}, else 1x1;
 //   .wav .ogg .mp3 .aif .aiff                     a silent AudioClip of the WAV's length, or of {"length":s,"frequency":Hz,"channels":n}, else 1 s;
 //   .mat                                          a Material of the shader named in the file, or of {"shader": name, "_Color": {"r","g","b","a"}, ...}
 //                                                 with those colour properties;
-//   .prefab.json (Resources) / .prefab (bundles)  a prefab: the tree of GameObjects the file holds (format: PrefabFile); in a bundle, a file that holds
-//                                                 a path instead gives the prefab registered with Resources.RegisterPrefab there, else an empty one.
+//   .prefab.json (Resources) / .prefab (bundles)  a prefab: the tree of GameObjects the file holds (format: PrefabFile).
 using System;
 using System.IO;
 using System.Linq;
@@ -35,11 +36,13 @@ namespace UnityEngine
             var name = BaseName(fileName);
             var lower = fileName.ToLowerInvariant();
             var ext = Path.GetExtension(lower);
+            if ((lower.EndsWith(".asset.json") || ext == ".asset") && type == typeof(Mesh)) return MeshAsset(name, data);
             if (lower.EndsWith(".asset.json") || ext == ".asset")
                 return typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(ScriptableObject) && !type.IsAbstract ? Settings(name, data, type) : null;
             if (lower.EndsWith(".prefab.json") || ext == ".prefab") return Accepts(type, typeof(GameObject)) || typeof(Component).IsAssignableFrom(type) ? Prefab(name, data, type, load) : null;
             if (textKinds.Contains(ext)) return Accepts(type, typeof(TextAsset)) ? new TextAsset(data) { name = name } : null;
             if (audioKinds.Contains(ext)) return Accepts(type, typeof(AudioClip)) ? Audio(name, data) : null;
+            if (ext == ".anim") return Accepts(type, typeof(AnimationClip)) ? new AnimationClip { name = name, length = (float?)Descriptor(data)?["length"] ?? 1f } : null;
             if (ext == ".mat") return Accepts(type, typeof(Material)) ? Material(name, data) : null;
             if (!imageKinds.Contains(ext)) return null;
             if (type == typeof(Sprite))
@@ -63,15 +66,17 @@ namespace UnityEngine
             return asset;
         }
 
+        private static Mesh MeshAsset(string name, byte[] data)
+        {
+            var mesh = new Mesh { name = name };
+            JsonUtility.FromJsonOverwrite(Text(data), mesh);
+            mesh.RecalculateBounds();
+            return mesh;
+        }
+
         private static Object Prefab(string name, byte[] data, Type type, Func<string, Type, Object> load)
         {
-            var path = Text(data).Trim();
-            var prefab = path.StartsWith("{") ? PrefabFile.Read(name, path, load) : path.Length > 0 ? Resources.Prefab(path) : null;
-            if (prefab == null)
-            {
-                prefab = new GameObject(name);
-                EngineHost.TakeOutOfScene(prefab);
-            }
+            var prefab = PrefabFile.Read(name, Text(data), load);
             return type.IsAssignableFrom(typeof(GameObject)) ? prefab : (Object)prefab.GetComponent(type);
         }
 
