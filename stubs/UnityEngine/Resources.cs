@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: assets loaded by path from the folder the host sets (Resources.root), prefabs that the host registers in code, and the objects in memory.
+// Stand-in for UnityEngine.Resources: assets loaded by path from the folder the host sets (Resources.root), and the objects in memory.
 // Files under the root: <path>.asset.json is a ScriptableObject (its JSON applied by JsonUtility.FromJsonOverwrite), <path>.txt|.json|.xml|.bytes a TextAsset,
 // <path>.png|.jpg a blank Texture2D or Sprite, <path>.wav|.ogg|.mp3 a silent AudioClip, <path>.mat a Material, <path>.prefab.json a prefab (details: AssetFiles, PrefabFile).
 // A path with no file loads null, as in Unity.
@@ -11,13 +11,12 @@ namespace UnityEngine
 {
     public static partial class Resources
     {
-        private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, List<Object>> loaded = new Dictionary<string, List<Object>>();
         private static string _root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         static Resources()
         {
-            EngineHost.Resetting += () => { prefabs.Clear(); loaded.Clear(); };
+            EngineHost.Resetting += () => loaded.Clear();
         }
 
         /// <summary>Stand-in only: the folder that plays the project's Resources folders (the start sets 002_HutongGames/Resources).</summary>
@@ -27,30 +26,11 @@ namespace UnityEngine
             set { _root = value; loaded.Clear(); }
         }
 
-        /// <summary>Stand-in only: makes a GameObject built in code the prefab at a path. It leaves the scene (no Find, no frames, no Awake: build it
-        /// inactive to keep its Awake from running, it is stored active); Load returns it and Instantiate clones it into the scene. A reset forgets it.</summary>
-        public static void RegisterPrefab(string path, GameObject prefab)
-        {
-            if (prefab.transform.parent != null) prefab.transform.SetParent(null, false);
-            EngineHost.TakeOutOfScene(prefab);
-            prefab.persistent = false;
-            prefab.activeSelf = true;
-            prefabs[Normalize(path)] = prefab;
-        }
-
-        internal static GameObject Prefab(string path) { return prefabs.TryGetValue(Normalize(path), out var p) && p ? p : null; }
-
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            var prefab = Prefab(path);
-            if (prefab != null)
-            {
-                if (systemTypeInstance.IsAssignableFrom(typeof(GameObject))) return prefab;
-                if (typeof(Component).IsAssignableFrom(systemTypeInstance)) return prefab.GetComponent(systemTypeInstance);
-            }
             foreach (var file in Files(Normalize(path)))
             {
                 if (!loaded.TryGetValue(file, out var list)) loaded[file] = list = new List<Object>();

@@ -10,9 +10,9 @@ namespace FullInspector
     public class BaseBehavior<TSerializer> : MonoBehaviour
     {
         /// <summary>
-        /// Full Inspector restores here the state it saved into the scene or prefab. This stand-in has no such
-        /// saved state, so there is nothing to restore: components are added in code (fields hold their initial
-        /// values), and Instantiate copies every serialized field, dictionaries included, before it sends Awake.
+        /// Full Inspector restores here the state it saved into the scene or prefab. Here there is nothing to
+        /// restore: a prefab file's reader fills the serialized fields, dictionaries included, and Instantiate copies
+        /// them, before Awake is sent; components added in code hold their initial values.
         /// Kept virtual because subclasses override it and call base.Awake() first.
         /// </summary>
         protected virtual void Awake() { }
