@@ -8,12 +8,13 @@ using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Host;
 
 public class ActionsTests
 {
     public ActionsTests()
     {
-        EngineHost.Reset();
+        Reset();
     }
 
     [Fact]
@@ -44,9 +45,7 @@ public class ActionsTests
         Resources.root = Directory.CreateTempSubdirectory().FullName;
         Directory.CreateDirectory(Path.Combine(Resources.root, "Sounds"));
         File.WriteAllBytes(Path.Combine(Resources.root, "Sounds", "pop.wav"), new byte[0]);
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
+        var camera = MainCamera();
 
         var cracker = new GameObject("Cracker");
         cracker.AddComponent<BoxCollider>();
@@ -57,7 +56,7 @@ public class ActionsTests
         InputMT.Run();
         EngineHost.RunFrame();
 
-        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), true);
+        Input.SetMouse(At(0), true);
         EngineHost.RunFrames(2);
         Assert.Equal(400f, speed.Value);
         Assert.Null(cracker.GetComponent<Collider>());
@@ -70,20 +69,20 @@ public class ActionsTests
     }
 
     /// <summary>An object with a child and a grandchild, as the food prefabs and their template are built.</summary>
-    private static GameObject ThreeLevels(string name)
+    private static GameObject ThreeLevels(string name, string child = "Art", string last = "Mesh", Transform parent = null)
     {
-        var root = new GameObject(name);
-        var art = new GameObject("Art");
-        art.transform.SetParent(root.transform);
-        new GameObject("Mesh").transform.SetParent(art.transform);
-        return root;
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        var middle = new GameObject(child);
+        middle.transform.SetParent(go.transform, false);
+        new GameObject(last).transform.SetParent(middle.transform, false);
+        return go;
     }
 
     [Fact]
     public void FoodOfTheGameLanguageIsLoadedUnderItsParentWithItsLetter()
     {
-        Resources.root = AdToolkitTests.GameResources();
-        Application.streamingAssetsPath = StreamingAssets();
+        Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
         var foods = new GameObject("Foods").AddComponent<PlayMakerFSM>();
         foods.Fsm.AddState("Load", new DK_LoadFoodByLang { GameLang = "ru", loadFoodCount = 1, foodParentGO = new FsmOwnerDefault(), FsmEtalon = ThreeLevels("Etalon"), NoRandom = true });
 
@@ -142,7 +141,6 @@ public class ActionsTests
     [Fact]
     public void WaterFromTheValveWashesTheDirtOffTheDishItReaches()
     {
-        Resources.root = AdToolkitTests.GameResources();
         var counter = new GameObject("0") { tag = "counter" };
         var valve = new GameObject("Valve").AddComponent<AudioSource>();
         var washing = new GameObject("Washing").AddComponent<AudioSource>();
@@ -204,7 +202,6 @@ public class ActionsTests
     [Fact]
     public void FoodIsTaggedWithItsGenderInTheGameLanguageAndTheFsmStoresIt()
     {
-        Resources.root = AdToolkitTests.GameResources();
         AppState.instance.currentLangStr = "de";
         var banana = new GameObject("Banana");
         banana.AddComponent<SexTagger>().thisGameElement = GameElements.Banana;
@@ -224,11 +221,7 @@ public class ActionsTests
     [Fact]
     public void BuyFormComesFromItsPrefabFileAndItsCloseButtonClosesTheCopy()
     {
-        Resources.root = AdToolkitTests.GameResources();
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
-        InputMT.Run();
+        Touchscreen();
         var shop = new GameObject("Shop").AddComponent<PlayMakerFSM>();
         var form = shop.FsmVariables.Add(new FsmGameObject("form"));
         shop.Fsm.AddState("Open", new RM_LoadBuyFormFromPrefab { parentObj = new FsmOwnerDefault(), newName = "", newPos = new FsmVector3 { UseVariable = true }, storeBuyForm = form });
@@ -240,10 +233,7 @@ public class ActionsTests
         Assert.Same(form.Value, close.UIView);
         Assert.Equal(CyreDorUIViewMode.BuyFullVersionView, close.UIViewMode);
 
-        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), true);
-        EngineHost.RunFrame();
-        Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), false);
-        EngineHost.RunSeconds(0.5f);
+        Tap(At(0), 1, 30);
         Assert.True(form.Value == null);
         var prefab = Resources.Load<GameObject>("Prefabs/BUY_FORM");
         Assert.Same(prefab, prefab.transform.Find("Close").GetComponent<CloseUIView>().UIView);
@@ -252,7 +242,6 @@ public class ActionsTests
     [Fact]
     public void TheCakeColourOneFsmSetsInItsGlobalIsWhatAnotherFsmReads()
     {
-        Resources.root = AdToolkitTests.GameResources();
         var level = new GameObject("Level").AddComponent<PlayMakerFSM>();
         level.Fsm.AddState("Set", new MotherDay_LEVEL_CONTROL { TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.CHOCOLATE, IngrAlgoritm = 1 });
         var cake = new GameObject("Cake").AddComponent<PlayMakerFSM>();
@@ -268,13 +257,9 @@ public class ActionsTests
         Assert.Equal("Chocolate", cake.Fsm.ActiveStateName);
     }
 
-    /// <summary>The game's StreamingAssets, as the player's data folder holds them.</summary>
-    private static string StreamingAssets() { return Path.Combine(AdToolkitTests.GameResources(), "..", "StreamingAssets"); }
-
     [Fact]
     public void HelpHandShowsItsWaveOnTheTapThenFadesAndTakesItAway()
     {
-        Resources.root = AdToolkitTests.GameResources();
         PlayerPrefs.SetInt("FF1/HelpHand", 1);
         var hand = new GameObject("Hand");
         hand.transform.SetParent(new GameObject("HelpHand").transform);
@@ -299,10 +284,8 @@ public class ActionsTests
     [Fact]
     public void FanfaresFlyOutOfTheFanfareBundleWithItsWinSoundAndTheFsmHearsWhenTheyAreGone()
     {
-        Application.streamingAssetsPath = StreamingAssets();
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
+        Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
+        var camera = MainCamera();
         var options = ScriptableObject.CreateInstance<Total_fanfares_Data>();
         options.fanfareList.Add(new Total_fanfares_Data.Fanfare { assets = new[] { new Total_fanfares_Data.NameAndAssetBundle { name = "star" } },
             countFanfares = 3, time = 0.1f, timeMove = 0.3f, timeMoveRC = 0f, distanse = 1f });
@@ -318,13 +301,6 @@ public class ActionsTests
         Assert.True(camera.transform.Find("Audio:win").GetComponent<AudioSource>().isPlaying);
         Assert.True(EngineHost.RunUntil(() => flow.Fsm.ActiveStateName == "Done", 3f));
         Assert.Equal(0, flow.transform.childCount);
-    }
-
-    private static Camera MainCamera()
-    {
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
-        return camera;
     }
 
     private static Animation Animated(string name, string clip, float length)
@@ -413,30 +389,18 @@ public class ActionsTests
         }
     }
 
-    /// <summary>An object with its first child and that child's first child (the last named as given).</summary>
-    private static GameObject ThreeLevels(string name, string last, Transform parent = null)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        var child = new GameObject("BODY");
-        child.transform.SetParent(go.transform, false);
-        new GameObject(last).transform.SetParent(child.transform, false);
-        return go;
-    }
-
     [Fact]
     public void FoodIsLoadedByTheAlphabetLessTheExceptionsAndDrawnFromAllTheHolders()
     {
-        Resources.root = AdToolkitTests.GameResources();
-        Application.streamingAssetsPath = StreamingAssets();
+        Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
         var plate = new GameObject("Plate");
         var names = new GameObject("Names");
-        foreach (var food in new[] { "BANANA", "APPLE_YELLOW" }) ThreeLevels(food, "GOLOVA", names.transform).transform.GetChild(0).GetChild(0).gameObject.AddComponent<SexTagger>();
+        foreach (var food in new[] { "BANANA", "APPLE_YELLOW" }) ThreeLevels(food, "BODY", "GOLOVA", names.transform).transform.GetChild(0).GetChild(0).gameObject.AddComponent<SexTagger>();
         var table = new GameObject("Table");
         var pm = new GameObject("Level").AddComponent<PlayMakerFSM>();
         var exceptions = pm.FsmVariables.Add(new FsmArray("exceptions") { Values = new object[] { "BANANA" } });
         pm.Fsm.AddState("Alphabet", new DK_LoadFoodByLang { GameLang = "", loadFoodCount = 1, NoRandom = true, foodParentGO = Target(plate.transform),
-            FsmEtalon = ThreeLevels("Etalon", "HEAD"), NameExceptions = exceptions }).AddTransition("FINISHED", "Draw");
+            FsmEtalon = ThreeLevels("Etalon", "BODY", "HEAD"), NameExceptions = exceptions }).AddTransition("FINISHED", "Draw");
         pm.Fsm.AddState("Draw", new RZ_FoodsLoad { NamesParent = Target(names.transform), NamesCount = 1, GameObjectsParent = Target(table.transform) })
             .AddTransition("FINISHED", "Loaded");
         pm.Fsm.AddState("Loaded");
@@ -458,7 +422,6 @@ public class ActionsTests
     [Fact]
     public void HelpHandShowsItsHintWithACopyOfAChildlessTweenedFood()
     {
-        Resources.root = AdToolkitTests.GameResources();
         PlayerPrefs.SetInt("FF1/HelpHand", 1);
         var level = new GameObject("Level");
         var food = new GameObject("CANDY");
@@ -480,7 +443,7 @@ public class ActionsTests
     [Fact]
     public void ThrownObjectArcsToItsTargetThenCirclesMovesAtItsSpeedAndDriftsAsABubble()
     {
-        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        MainCamera();
         var pm = new GameObject("Ball").AddComponent<PlayMakerFSM>();
         var flight = pm.FsmVariables.Add(new FsmFloat("flight"));
         var self = new FsmOwnerDefault();
@@ -541,7 +504,7 @@ public class ActionsTests
         var self = new FsmOwnerDefault();
         pm.Fsm.AddState("Look", new GetChildCount { gameObject = self, storeResult = count }, new GetLastChild { gameObject = self, lastChildIndex = lastIndex, store = found[0] },
             new GetChildNumNum { gameObject = self, childIndexes = new FsmInt[] { 7, 0 }, store = found[1] }, new RZ_GetChildNum { gameObject = self, childIndex = 6, store = found[2] },
-            new CaltavelGetNearestChild { gameObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = hand }, ParentGO = shelf, StoreGO = found[3] },
+            new CaltavelGetNearestChild { gameObject = Target(hand.transform), ParentGO = shelf, StoreGO = found[3] },
             new GetRandomChildAndIndex { gameObject = self, storeResult = found[4], storeResultIndex = randomIndex }, new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Pick");
         // An FSM starts and updates in its first frame: Look waits that frame out so that each frame after it picks once.
         pm.Fsm.AddState("Pick", new RZ_GetRandomChild { gameObject = self, noRepeat = true, storeResult = found[5] }, new RandomWithLastRandom { gameObject = self, storeResult = found[6], g = 5 },
@@ -575,16 +538,13 @@ public class ActionsTests
     [Fact]
     public void CameraIsZoomedMeasuredAndTheCornerButtonsAndLorriesFitTheScreensAspect()
     {
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
+        MainCamera();
         GameObject Button(string name)
         {
             var button = new GameObject(name);
             button.AddComponent<BoxCollider2D>().size = new Vector2(2, 1);
             return button;
         }
-        FsmOwnerDefault Specify(GameObject go) => new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = go };
         GameObject back = Button("Back"), sound = Button("Sound"), home = Button("Home"), next = Button("Next");
         var pm = back.AddComponent<PlayMakerFSM>();
         FsmFloat halfWidth = new FsmFloat(), halfHeight = new FsmFloat(), aspect = new FsmFloat();
@@ -594,7 +554,7 @@ public class ActionsTests
         pm.Fsm.AddState("Measure", new GetMainCameraParam { XSize = halfWidth, YSize = halfHeight, aspect = aspect, Pos = new FsmVector3() },
             new RM_CheckAspect { _16on9 = FsmEvent.GetFsmEvent("wide"), _4on3 = FsmEvent.GetFsmEvent("narrow"), saveAspectName = aspectName })
             .AddTransition("wide", "Layout").AddTransition("narrow", "Narrow");
-        pm.Fsm.AddState("Layout", new RM_PositionGUIElements { leftTop = new FsmOwnerDefault(), rightTop = Specify(sound), leftBottom = Specify(home), rightBottom = Specify(next),
+        pm.Fsm.AddState("Layout", new RM_PositionGUIElements { leftTop = new FsmOwnerDefault(), rightTop = Target(sound.transform), leftBottom = Target(home.transform), rightBottom = Target(next.transform),
                 leftTopIndent = 0.5f, rightTopIndent = 0.5f, leftBottomIndent = 0.5f, rightBottomIndent = 0.5f, everyFrame = true },
             new LorrysPos { Level = 1, IndexX = 0, IndexY = 0, LorryPos = lorry, StartLorryPos = lorryStart });
         pm.Fsm.AddState("Narrow");
@@ -624,7 +584,6 @@ public class ActionsTests
     [Fact]
     public void FoodLoadedByNameIsCopiedUnderTheTableThenThinnedAndCleared()
     {
-        Resources.root = AdToolkitTests.GameResources();
         var table = new GameObject("Table").AddComponent<PlayMakerFSM>();
         FsmGameObject pear = new FsmGameObject(), copy = new FsmGameObject(), asset = new FsmGameObject(), loaded = new FsmGameObject();
         table.Fsm.AddState("Load", new RZ_LoadPrefabByName { prefabName = "Prefabs/FOOD1/PEAR", assetName = "food1", isInstantiate = true, storeResult = pear },
@@ -660,9 +619,7 @@ public class ActionsTests
     [Fact]
     public void SwipeAlongTheCutLineSlicesTheQuadIntoPiecesWithTheirSilhouettes()
     {
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
+        MainCamera();
         var pizza = GraphicsTests.Quad("Pizza", 4, 4);
         var cut = pizza.GetComponent<Renderer>().sharedMaterial;
         cut.SetFloat("_Angle", 0);
@@ -706,7 +663,7 @@ public class ActionsTests
     [Fact]
     public void AFanfareTappedInFlightBurstsWithItsSoundAndTheFsmHearsWhenItIsGone()
     {
-        Application.streamingAssetsPath = StreamingAssets();
+        Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
         var camera = MainCamera();
         var options = ScriptableObject.CreateInstance<Total_fanfares_Data>();
         options.fanfareList.Add(new Total_fanfares_Data.Fanfare { assets = new[] { new Total_fanfares_Data.NameAndAssetBundle { name = "star" } },
@@ -731,7 +688,6 @@ public class ActionsTests
     [Fact]
     public void FoodIsMadeClearFadedInToItsColourThenDimmedUnderAnotherShaderAndItsPrefabKeepsItsLook()
     {
-        Resources.root = AdToolkitTests.GameResources();
         var prefab = Resources.Load<GameObject>("Prefabs/FOOD1/LEMON");
         var food = Object.Instantiate(prefab);
         var mesh = food.transform.Find("Model/Mesh").GetComponent<Renderer>();
@@ -790,7 +746,6 @@ public class ActionsTests
     [Fact]
     public void SoundIsAwaitedTheWaterIsHeardAndMutedByNameAndAScoldingVoiceCutsThePraise()
     {
-        Resources.root = AdToolkitTests.GameResources();
         var camera = MainCamera();
         // The language's sound bundle as its download leaves it.
         FsmVariables.GlobalVariables.GetFsmObject("Total/AssetBandleSound").Value =
@@ -859,7 +814,6 @@ public class ActionsTests
     [Fact]
     public void PointerIsReadIntoTheFsmAndALockedScreenKeepsTapsFromTheGameUntilUnlocked()
     {
-        Resources.root = AdToolkitTests.GameResources();
         var camera = MainCamera();
         var shield = camera.gameObject.AddComponent<BoxCollider>();
         shield.center = new Vector3(0, 0, 1);
@@ -876,13 +830,6 @@ public class ActionsTests
         pm.Fsm.AddState("Locked", new RZ_LOCK_SCREEN { Status = RZ_LOCK_SCREEN.StatusEnum.Lock }).AddTransition("unlock", "Unlocked");
         pm.Fsm.AddState("Unlocked", new RZ_LOCK_SCREEN { Status = RZ_LOCK_SCREEN.StatusEnum.Unlock });
         var corner = new Vector3(Screen.width * 0.25f, Screen.height * 0.75f, 0);
-        void Tap()
-        {
-            Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), true);
-            EngineHost.RunFrames(2);
-            Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), false);
-            EngineHost.RunFrame();
-        }
 
         Input.SetMouse(corner, true);
         EngineHost.RunFrame();
@@ -892,11 +839,11 @@ public class ActionsTests
         Assert.False(held.Value);
 
         pm.SendEvent("lock");
-        Tap();
+        Tap(At(0), 2, 1);
         Assert.True(FsmVariables.GlobalVariables.GetFsmBool("FunnyFoods/FreezeFF").Value);
         Assert.NotNull(cracker.GetComponent<Collider>());
         pm.SendEvent("unlock");
-        Tap();
+        Tap(At(0), 2, 1);
         Assert.False(FsmVariables.GlobalVariables.GetFsmBool("FunnyFoods/FreezeFF").Value);
         Assert.Null(cracker.GetComponent<Collider>());
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Beldero.ToolKit.AdMob;
 using Beldero.ToolKit.AdMob.Examples;
@@ -10,30 +9,20 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Host;
 
 public class AdToolkitTests
 {
     internal const string Enabled = "\"rennovia_goo_ad_androidAppID\": \"ca-app-pub-1~2\", \"rennovia_goo_ad_adsEnable\": true, " +
                                    "\"rennovia_goo_ad_interstitialEnable\": true, \"rennovia_goo_ad_rewardEnable\": true";
 
-    internal static string GameResources()
-    {
-        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            if (Directory.Exists(Path.Combine(dir.FullName, "002_HutongGames")))
-                return Path.Combine(dir.FullName, "002_HutongGames", "Resources");
-        throw new DirectoryNotFoundException("002_HutongGames");
-    }
-
     /// <summary>Resets the engine, writes the remote settings file, and boots the toolkit as the game does: RN_InitAds
     /// configures it with the game's adapters 2 s after its Start, then the ad client is made.</summary>
     internal static IAdMobClient Boot(string remote, Action prefs = null)
     {
         AdControllerSingleton<AdvController>.DestroyInstance();
-        EngineHost.Reset();
-        Resources.root = GameResources();
-        var file = Path.Combine(Application.persistentDataPath, "remote.json");
-        File.WriteAllText(file, "{" + remote + "}");
-        RemoteSettings.settingsFile = file;
+        Reset();
+        Remote(remote);
         prefs?.Invoke();
         new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
         EngineHost.RunSeconds(2.1f);
@@ -62,8 +51,7 @@ public class AdToolkitTests
         Assert.Null(MobileAds.AppId);
         Assert.False(ads.InterstitialAdIsLoaded());
 
-        File.WriteAllText(RemoteSettings.settingsFile, "{" + Enabled + "}");
-        RemoteSettings.ForceUpdate();
+        Remote(Enabled);
         EngineHost.RunSeconds(10.5f);
         Assert.Equal("ca-app-pub-1~2", MobileAds.AppId);
         Assert.True(ads.InterstitialAdIsLoaded());
@@ -218,7 +206,7 @@ public class AdToolkitTests
         EngineHost.RunFrames(10);
         ads.ShowRewardVideo();
         EngineHost.RunFrames(10);
-        Assert.Contains("app_goo_InterstitialAd_AdLoaded", Analytics.events.Select(e => e.name));
+        Assert.True(Sent("app_goo_InterstitialAd_AdLoaded"));
         Assert.Equal(new[] { "InterstitialAd_AdOpened", "InterstitialAd_AdClosed", "RewardBasedVideo_AdOpened", "RewardBasedVideo_AdStarted", "RewardBasedVideo_AdRewarded",
             "RewardBasedVideo_AdClosed" }.Select(n => "app_goo_" + n), Analytics.events.Select(e => e.name).Where(n => n.StartsWith("app_") && !n.EndsWith("Loaded")));
     }

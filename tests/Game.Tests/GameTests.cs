@@ -12,6 +12,7 @@ using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 using Xunit;
 using ZalteRex.Services.Push;
+using static Host;
 
 public class GameTests
 {
@@ -19,13 +20,10 @@ public class GameTests
 
     public GameTests()
     {
-        EngineHost.Reset();
-        Messenger.Cleanup();
-        Resources.root = AdToolkitTests.GameResources();
+        Reset();
         RemoteSettings.settingsFile = null;
         Application.systemLanguage = SystemLanguage.English;
-        camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
+        camera = MainCamera();
     }
 
     /// <summary>Launches the start's first scene, built by the start itself, behind the licence check (it is left out).</summary>
@@ -36,18 +34,11 @@ public class GameTests
         EngineHost.RunFrames(3);
     }
 
-    private static void Remote(string json)
-    {
-        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "remote.json");
-        File.WriteAllText(file, "{" + json + "}");
-        RemoteSettings.settingsFile = file;
-    }
-
     /// <summary>A copy of the game's Resources with empty files added (a texture or clip each), for the jobs that load art by name.</summary>
     private static string ResourcesWith(params string[] files)
     {
         var root = Directory.CreateTempSubdirectory().FullName;
-        var game = AdToolkitTests.GameResources();
+        var game = Path.Combine(Game, "Resources");
         foreach (var f in Directory.GetFiles(game, "*", SearchOption.AllDirectories).Select(f => Path.GetRelativePath(game, f)).Concat(files))
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, f)));
@@ -68,19 +59,6 @@ public class GameTests
             flow.Fsm.AddGlobalTransition(e, e);
         }
         return flow;
-    }
-
-    /// <summary>The screen point over world (x, y): the camera is orthographic, 5 units high each side of the middle.</summary>
-    private static Vector3 At(float x, float y = 0) { return new Vector3(Screen.width / 2f + x * Screen.height / 10f, Screen.height / 2f + y * Screen.height / 10f, 0); }
-
-    private static Vector3 At(Transform t) { return At(t.position.x, t.position.y); }
-
-    private static void Tap(Vector3 at)
-    {
-        Input.SetMouse(at, true);
-        EngineHost.RunFrame();
-        Input.SetMouse(at, false);
-        EngineHost.RunFrames(2);
     }
 
     /// <summary>Fingers on the screen for a frame (none: all lifted).</summary>
@@ -129,7 +107,7 @@ public class GameTests
         new GameObject("ES_InitNBO").AddComponent<ES_InitNBO>();
         EngineHost.RunFrames(3);
         Assert.True(EngineHost.QuitRequested);
-        Assert.Equal("NOT_LICENSED", Analytics.events.Single(e => e.name == "rennovia_all_lvl_error").parameters["value"]);
+        Assert.Equal("NOT_LICENSED", Events("rennovia_all_lvl_error").Single()["value"]);
     }
 
     [Fact]
@@ -234,9 +212,7 @@ public class GameTests
         Assert.True(AppState.instance.isShowParentalGate);
         Assert.Equal(0, container.transform.childCount);
         EngineHost.RunFrame();
-        for (var y = 800; y >= 400; y -= 50) Fingers(new Vector3(900, y), new Vector3(1000, y));
-        Fingers();
-        EngineHost.RunFrame();
+        SwipeDown();
         Assert.False(AppState.instance.isShowParentalGate);
         Assert.Null(GameObject.Find("ParentalGateUIView(Clone)"));
         Assert.Equal(1, container.transform.childCount);
@@ -290,7 +266,7 @@ public class GameTests
         Messenger.Broadcast("mg_iapUICommand", IAPAction.Close, string.Empty);
         PlayerPrefs.SetInt("IAP/TryBuy", 1);
         Messenger.Broadcast("mg_iapUICommand", IAPAction.Close, string.Empty);
-        Assert.Equal(new object[] { "restore", "touchClose" }, Analytics.events.Where(e => e.name == "app_goo_ia_clicks").Select(e => e.parameters["action"]));
+        Assert.Equal(new object[] { "restore", "touchClose" }, Events("app_goo_ia_clicks").Select(e => e["action"]));
     }
 
     [Fact]
@@ -335,7 +311,7 @@ public class GameTests
         Boot();
         SceneManager.Register("Menu", () =>
         {
-            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
+            MainCamera();
             Button<CloseUIView>(3, new GameObject("infoUIView").transform);
         });
         SceneManager.LoadScene("Menu");
@@ -492,12 +468,12 @@ public class GameTests
         Boot();
         EngineHost.RunSeconds(2.5f);
 
-        var country = Analytics.events.Single(e => e.name == "rennovia_goo_ad_userCountry").parameters;
+        var country = Events("rennovia_goo_ad_userCountry").Single();
         Assert.Equal(5, country["gameLaunchNumber"]);
         Assert.InRange((int)country["minutesAfterFirstLaunch"], 90, 91);
-        Assert.Equal("possiblyPaying", Analytics.events.Single(e => e.name == "rennovia_goo_ad_userCategory").parameters["category"]);
+        Assert.Equal("possiblyPaying", Events("rennovia_goo_ad_userCategory").Single()["category"]);
         Assert.Equal("5", MgLocalPrefs.instance["CurrentGameLaunchCount"]);
-        Assert.Single(Analytics.events, e => e.name == "exp_rennovia_goo_ot_graphicsAPI");
+        Assert.Single(Events("exp_rennovia_goo_ot_graphicsAPI"));
     }
 
     [Fact]
@@ -627,7 +603,6 @@ public class GameTests
         for (var flag = 0; flag < 2; flag++)
         {
             Remote("\"rennovia_goo_fvs_enable\": " + (flag == 1 ? "true" : "false"));
-            RemoteSettings.ForceUpdate();
             FVTSwitchAppController.Release();
             EngineHost.RunFrame();
             new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
@@ -635,7 +610,7 @@ public class GameTests
             Assert.Equal(flag == 1, EngineHost.QuitRequested);
         }
         Assert.Equal(new[] { "com.example.game" }, Device.openedApps);
-        Assert.Single(Analytics.events, e => e.name == "rennovia_all_fvs_open");
+        Assert.Single(Events("rennovia_all_fvs_open"));
     }
 
     [Fact]
@@ -670,7 +645,7 @@ public class GameTests
         Assert.StartsWith("mailto:support@appstudio.example?subject=Support%20for%3A%20Game&body=", Application.openedUrls[^3]);
         Assert.Contains("BUNDLE%3A%20com.example.game", Application.openedUrls[^3]);
         Assert.Equal(new[] { "https://play.google.com/store/apps/dev?id=DEVELOPER_ID", "http://kidsstudio.example" }, Application.openedUrls.TakeLast(2));
-        Assert.Equal(new object[] { "create", "touch", "open" }, Analytics.events.Where(e => e.name == "DevPageButton").Select(e => e.parameters["action"]));
+        Assert.Equal(new object[] { "create", "touch", "open" }, Events("DevPageButton").Select(e => e["action"]));
 
         Assert.True(app.localAppLink.activeSelf);
         Tap(At(4));
@@ -684,9 +659,7 @@ public class GameTests
         Boot();
         SceneManager.Register("Push", () =>
         {
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
-            camera.AddComponent<MagePushAdaptiveSize>();
+            MainCamera().gameObject.AddComponent<MagePushAdaptiveSize>();
             var banner = new GameObject("Banner");
             banner.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
             banner.AddComponent<MagePushGetTexure>();

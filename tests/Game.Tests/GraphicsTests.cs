@@ -3,13 +3,14 @@ using System.Linq;
 using Beldero.Utils;
 using UnityEngine;
 using Xunit;
+using static Host;
 
 /// <summary>The maker's graphics helpers (Beldero.Utils): pixmap resampling, crop and flood fill; the world-space rounded rectangle and the brand's dialog style; packed meshes.</summary>
 public class GraphicsTests
 {
     public GraphicsTests()
     {
-        EngineHost.Reset();
+        Reset();
     }
 
     /// <summary>A w x h pixmap, left half red and right half blue, inside a transparent border of one pixel.</summary>
@@ -48,7 +49,6 @@ public class GraphicsTests
     [Fact]
     public void RoundRectMeshBuildsItsQuadColliderAndMaterialAndItsDialogTakesTheBrandsStyle()
     {
-        Resources.root = AdToolkitTests.GameResources();
         var dialog = new GameObject("Dialog");
         dialog.SetActive(false);
         var body = new GameObject("body");
@@ -239,9 +239,7 @@ public class GraphicsTests
     [Fact]
     public void DraggedObjectFollowsThePointerUntilItIsReleased()
     {
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
+        MainCamera();
         var toy = new GameObject("Toy");
         toy.AddComponent<BoxCollider>();
         toy.AddComponent<TestDrag>();

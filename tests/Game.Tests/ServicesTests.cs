@@ -20,48 +20,30 @@ using RENNOVIA.Services.DynamicLinks;
 using RENNOVIA.Services.Monetisation;
 using RENNOVIA.Services.ReviewRequest;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Host;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
 /// <summary>The maker's services (issue 4): storage downloads, cross promotion, country, purchases, licence, bug reports, review, localisation.</summary>
 public class ServicesTests : IDisposable
 {
-    private static readonly string game = FindGame();
     private readonly List<IDisposable> servers = new List<IDisposable>();
 
     public ServicesTests()
     {
-        EngineHost.Reset();
-        Messenger.Cleanup();
+        Reset();
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-        Resources.root = Path.Combine(game, "Resources");
-        UnityPurchasing.pricesFile = Path.Combine(game, "Resources", "StorePrices.json");
-        Remote("{}");
+        UnityPurchasing.pricesFile = Path.Combine(Game, "Resources", "StorePrices.json");
+        Remote("");
     }
 
     public void Dispose()
     {
         EngineHost.Reset();
         foreach (var s in servers) s.Dispose();
-    }
-
-    private static string FindGame()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(dir.FullName, "002_HutongGames"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "002_HutongGames");
-    }
-
-    /// <summary>Writes the remote settings file and fetches it, as the service does on an update.</summary>
-    private static void Remote(string json)
-    {
-        RemoteSettings.settingsFile = Path.Combine(Application.persistentDataPath, "remote.json");
-        File.WriteAllText(RemoteSettings.settingsFile, json);
-        RemoteSettings.ForceUpdate();
     }
 
     /// <summary>Starts the storage server on a folder (the shipped data by default) and points both storages at it.</summary>
@@ -89,28 +71,8 @@ public class ServicesTests : IDisposable
         return folder;
     }
 
-    /// <summary>The main camera and the touch input the game reads, for taps in the middle of the screen.</summary>
-    private static void Screen()
-    {
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
-        InputMT.Run();
-    }
-
-    /// <summary>Taps an object (else the middle of the screen) and lets the button's wobble end; the camera is orthographic, 5 units high each side of the middle.</summary>
-    private static void Tap(Transform on = null)
-    {
-        var p = on == null ? Vector3.zero : on.transform.position;
-        var at = new Vector3(UnityEngine.Screen.width / 2f + p.x * UnityEngine.Screen.height / 10f, UnityEngine.Screen.height / 2f + p.y * UnityEngine.Screen.height / 10f, 0);
-        Input.SetMouse(at, true);
-        EngineHost.RunFrames(2);
-        Input.SetMouse(at, false);
-        EngineHost.RunSeconds(1);
-    }
-
-    private static bool Sent(string name) { return Analytics.events.Any(e => e.name == name); }
-    private static IEnumerable<IReadOnlyDictionary<string, object>> Events(string name) { return Analytics.events.Where(e => e.name == name).Select(e => e.parameters); }
+    /// <summary>Taps an object (else the middle of the screen) for two frames and lets the button's wobble end (a second).</summary>
+    private static void Tap(Transform on = null) { Host.Tap(on == null ? At(0) : At(on), 2, 60); }
 
     [Fact]
     public void SoundBundleOfTheLanguageDownloadsWithTheNewerVersionFile()
@@ -122,7 +84,7 @@ public class ServicesTests : IDisposable
         var fsm = new GameObject("Sounds").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Load", new Total_LoadSoundBandle());
         EngineHost.RunFrame();
-        Remote("{\"rennovia_goo_al_configVersion\": 2}");
+        Remote("\"rennovia_goo_al_configVersion\": 2");
         Assert.True(EngineHost.RunUntil(() => sounds.Value != null && AudioLoader.isUpdated, 10));
 
         var bundle = (AssetBundle)sounds.Value;
@@ -145,8 +107,7 @@ public class ServicesTests : IDisposable
         Assert.Null(progress.result);
         Assert.Equal(System.Net.HttpStatusCode.NotFound, progress.responseCode);
         Assert.Equal(1, progress.AttemptsPast);
-        var failed = Analytics.events.Single(e => e.name == "rennovia_goo_al_failed");
-        Assert.Equal(System.Net.HttpStatusCode.NotFound, failed.parameters["last_response_code"]);
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, Events("rennovia_goo_al_failed").Single()["last_response_code"]);
 
         // The server comes back with the bundle at the same address.
         server.Dispose();
@@ -163,8 +124,8 @@ public class ServicesTests : IDisposable
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
         // The country comes from the remote settings: without the bundled ad/country_config, CountryAnalyzer.userCountry throws.
-        Remote("{\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, " +
-            "\"rennovia_all_ad_userCountry\": \"DE\"" + remote + "}");
+        Remote("\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, " +
+            "\"rennovia_all_ad_userCountry\": \"DE\"" + remote);
         whileLoading?.Invoke();
         Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<PromoIconOriginal>()?.isReady == true, 10));
         return CrossManager.instance;
@@ -214,11 +175,11 @@ public class ServicesTests : IDisposable
     {
         if (NewLaunch()) return;
         Storage();
-        Screen();
+        Touchscreen();
         var links = new GameObject("DynamicLinks");
         links.AddComponent<AppsIdentifiersContoller>();
         links.AddComponent<AppsCountriesController>();
-        Remote("{\"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2}");
+        Remote("\"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2");
         var button = new GameObject("AppLink");
         button.AddComponent<BoxCollider>();
         var link = button.AddComponent<OpenAppLinkButton>();
@@ -243,7 +204,7 @@ public class ServicesTests : IDisposable
     /// a tap on the lock opens the store view, which asks for the products.</summary>
     private static List<string> Store(out IAPUILockButton button, out GameObject linked)
     {
-        Screen();
+        Touchscreen();
         AppSettings.instance.iap.enabled = true;
         new GameObject("IAPController").AddComponent<IAPController>();
         var lockObject = new GameObject("Lock");
@@ -301,7 +262,7 @@ public class ServicesTests : IDisposable
     [Fact]
     public void LockButtonOpensTheFullVersionViewWhilePurchasesAreOff()
     {
-        Screen();
+        Touchscreen();
         new GameObject("GFVController").AddComponent<GFVController>();
         var closed = 0;
         Messenger.AddListener("mg_gfvAfterCloseUIView", () => closed++);
@@ -327,8 +288,8 @@ public class ServicesTests : IDisposable
     [Fact]
     public void RateUsPopupOpensTheStoreReviewAndIsNotShownOnceRated()
     {
-        Screen();
-        Remote("{\"rennovia_goo_rw_pg\": 0, \"rennovia_goo_rw_maxShows\": 2}");
+        Touchscreen();
+        Remote("\"rennovia_goo_rw_pg\": 0, \"rennovia_goo_rw_maxShows\": 2");
         new GameObject("UIContainer");
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Rate", new PE_CallSistemRateThisApp());
@@ -408,7 +369,7 @@ public class ServicesTests : IDisposable
             }
             Resources.root = resources;
             Storage();
-            Remote("{\"rennovia_all_ad_configCountryVersion\": 2}");
+            Remote("\"rennovia_all_ad_configCountryVersion\": 2");
             UnityPurchasing.pricesFile = null; // no store currency: the language and the time zone decide
 
             // RN_InitAds asks for the country two seconds after the start.
@@ -432,11 +393,11 @@ public class ServicesTests : IDisposable
         Storage();
         EngineHost.RunFrame();
         AudioLoader.Init();
-        Remote("{\"rennovia_goo_al_configVersion\": 1, \"rennovia_goo_cp_configVersion\": 0}");
+        Remote("\"rennovia_goo_al_configVersion\": 1, \"rennovia_goo_cp_configVersion\": 0");
         new GameObject("CrossPromo").AddComponent<CrossPromoStateController>();
         foreach (var version in new[] { 2, 2, 1 })
         {
-            Remote("{\"rennovia_goo_al_configVersion\": 1, \"rennovia_goo_cp_configVersion\": " + version + "}");
+            Remote("\"rennovia_goo_al_configVersion\": 1, \"rennovia_goo_cp_configVersion\": " + version);
             EngineHost.RunFrames(3);
         }
 
@@ -450,8 +411,8 @@ public class ServicesTests : IDisposable
     [Fact]
     public void RateUsPopupIsShownAtMostTheRemoteNumberOfTimes()
     {
-        Remote("{\"rennovia_goo_rw_maxShows\": 2}");
-        Screen();
+        Remote("\"rennovia_goo_rw_maxShows\": 2");
+        Touchscreen();
         new GameObject("UIContainer");
         var results = Enumerable.Range(0, 3).Select(i => ReviewRequestController.instance.RequestReview()).ToList();
 
@@ -463,7 +424,7 @@ public class ServicesTests : IDisposable
     [Fact]
     public void PriceLabelShowsTheStorePriceAndTheOldPriceByTheRemoteFactor()
     {
-        Remote("{\"ANDROID_IAP_OLD_PRICE_MODE\": \"MUL 2\"}");
+        Remote("\"ANDROID_IAP_OLD_PRICE_MODE\": \"MUL 2\"");
         new GameObject("IAPController").AddComponent<IAPController>();
         EngineHost.RunFrames(2);
         var buy = new GameObject("Buy").AddComponent<IAPUICommandButton>();
@@ -546,8 +507,8 @@ public class ServicesTests : IDisposable
     public void MonetisationCategoryIsSentOnceTheStoreHasStarted()
     {
         if (NewLaunch()) return;
-        Remote("{\"rennovia_all_ad_userCountry\": \"DE\", \"rennovia_all_ad_configMonetisation\": {\"timeX\": 0, \"timeW1\": 0, \"timeW2\": 60, " +
-            "\"countriesConditionallyPoor\": [], \"countriesConditionallyRich\": [], \"countriesRich\": [\"DE\"]}}");
+        Remote("\"rennovia_all_ad_userCountry\": \"DE\", \"rennovia_all_ad_configMonetisation\": {\"timeX\": 0, \"timeW1\": 0, \"timeW2\": 60, " +
+            "\"countriesConditionallyPoor\": [], \"countriesConditionallyRich\": [], \"countriesRich\": [\"DE\"]}");
         GameTests.Boot();
         EngineHost.RunSeconds(2.5f);
 
@@ -590,7 +551,7 @@ public class ServicesTests : IDisposable
     [Fact]
     public void AForcedReviewOpensTheStorePageAndTheNextLaunchDoesNotAskAgain()
     {
-        Screen();
+        Touchscreen();
         var review = new GameObject("Review");
         review.AddComponent<BoxCollider>();
         review.AddComponent<ReviewButton>().widgetSettings.parentalGate = false;
@@ -608,8 +569,8 @@ public class ServicesTests : IDisposable
     [Fact]
     public void BundledRemoteKeysGiveThePrefsAndTheGlobalsTheServerValueOrTheDefaultAndTheRemoteRateUsSwitchHolds()
     {
-        Application.streamingAssetsPath = Path.Combine(game, "StreamingAssets");
-        Remote("{\"app_goo_cp_EnablePlayableCross\": 1, \"enableCustomRateUs\": 0}");
+        Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
+        Remote("\"app_goo_cp_EnablePlayableCross\": 1, \"enableCustomRateUs\": 0");
         new GameObject("RSFill").AddComponent<RSFill>().addToGlobals = true;
         new GameObject("AN_GetRemoteSettings").AddComponent<AN_GetRemoteSettings>();
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
@@ -841,7 +802,7 @@ public class ServicesTests : IDisposable
     [Fact]
     public void RemoteKeysListedInTheStateGoIntoPlayerPrefsByTheirType()
     {
-        Remote("{\"discount\": \"30%\", \"countGames\": 2, \"showRate\": true, \"time\": 1.5}");
+        Remote("\"discount\": \"30%\", \"countGames\": 2, \"showRate\": true, \"time\": 1.5");
         RemoteToPrefsModel Key(string remote, string prefs, KeyType type) { return new RemoteToPrefsModel { RemoteKey = remote, PlayerPrefsKey = prefs, Type = type }; }
         var fsm = new GameObject("Settings").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Copy", new VV_GetRemoteToPlayerPrefs { RemoteToPrefs = new[] {
@@ -907,7 +868,7 @@ public class ServicesTests : IDisposable
         new GameObject("IAPController").AddComponent<IAPController>();
         bool DisableAdsShown() { return new GameObject("DisableAds").AddComponent<VV_ShowDisableAdsButton>().gameObject.activeSelf; }
         Assert.True(DisableAdsShown()); // ads are shown outside in-app mode: their disabling is offered
-        Remote("{" + remote + ", \"rennovia_goo_ad_listOfCountriesToInApp\": \"DE\"}");
+        Remote(remote + ", \"rennovia_goo_ad_listOfCountriesToInApp\": \"DE\"");
         Assert.False(DisableAdsShown());
         var full = new FsmBool();
         string Shop()
