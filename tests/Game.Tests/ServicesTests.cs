@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
 using Assets.Scripts.V.V.V;
 using com.beldero.installreferrer;
 using com.beldero.services.infoshare;
@@ -317,7 +315,7 @@ public class ServicesTests : IDisposable
         form.jiraBaseRestURL = jira.RestUrl;
         void Press(string button) { form.transform.Find("Canvas/" + button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); }
 
-        UnityEngine.Screen.SetResolution(64, 48, true);
+        Screen.SetResolution(64, 48, true);
         Press("Report");
         Assert.True(EngineHost.RunUntil(() => form.loginForm.activeSelf, 5));
         Press("Login/Enter");
