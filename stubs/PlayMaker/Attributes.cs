@@ -8,7 +8,7 @@ namespace HutongGames.PlayMaker
     public enum UIHint { Variable, Animation, FsmBool, Tag, ScriptComponent, Layer }
 
     // In Unity's button order, so (int)button is the index Input takes.
-    public enum MouseButton { Left, Right, Middle }
+    public enum MouseButton { Left }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActionCategoryAttribute : Attribute

@@ -71,7 +71,6 @@ namespace HutongGames.PlayMaker
     public class FsmVector2 : NamedVariable
     {
         public FsmVector2() { }
-        public FsmVector2(string name) : base(name) { }
         public Vector2 Value { get; set; }
         internal override object RawValue { get { return Value; } set { Value = (Vector2)value; } }
         public static implicit operator FsmVector2(Vector2 value) { return new FsmVector2 { Value = value }; }
@@ -80,7 +79,6 @@ namespace HutongGames.PlayMaker
     public class FsmVector3 : NamedVariable
     {
         public FsmVector3() { }
-        public FsmVector3(string name) : base(name) { }
         public Vector3 Value { get; set; }
         internal override object RawValue { get { return Value; } set { Value = (Vector3)value; } }
         public static implicit operator FsmVector3(Vector3 value) { return new FsmVector3 { Value = value }; }
@@ -110,13 +108,11 @@ namespace HutongGames.PlayMaker
         public FsmObject(string name) : base(name) { }
         public Object Value { get; set; }
         internal override object RawValue { get { return Value; } set { Value = (Object)value; } }
-        public static implicit operator FsmObject(Object value) { return new FsmObject { Value = value }; }
     }
 
     public class FsmMaterial : NamedVariable
     {
         public FsmMaterial() { }
-        public FsmMaterial(string name) : base(name) { }
         public Material Value { get; set; }
         internal override object RawValue { get { return Value; } set { Value = (Material)value; } }
         public static implicit operator FsmMaterial(Material value) { return new FsmMaterial { Value = value }; }
@@ -125,10 +121,8 @@ namespace HutongGames.PlayMaker
     public class FsmTexture : NamedVariable
     {
         public FsmTexture() { }
-        public FsmTexture(string name) : base(name) { }
         public Texture Value { get; set; }
         internal override object RawValue { get { return Value; } set { Value = (Texture)value; } }
-        public static implicit operator FsmTexture(Texture value) { return new FsmTexture { Value = value }; }
     }
 
     public class FsmArray : NamedVariable

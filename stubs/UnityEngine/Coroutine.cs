@@ -58,8 +58,6 @@ namespace UnityEngine
     {
         private bool _isDone;
         public bool isDone { get { return _isDone; } internal set { _isDone = value; if (value) completed?.Invoke(this); } }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public int priority { get; set; }
         public event System.Action<AsyncOperation> completed;
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float time { get { return (float)_time; } }
         public static double timeAsDouble { get { return _time; } }
-        public static float unscaledTime { get { return (float)_unscaled; } }
         public static double unscaledTimeAsDouble { get { return _unscaled; } }
         public static float deltaTime { get { return _delta; } }
         public static float unscaledDeltaTime { get { return _unscaledDelta; } }

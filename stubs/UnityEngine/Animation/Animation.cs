@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
     public sealed class AnimationEvent
     {
@@ -149,7 +149,7 @@ namespace UnityEngine
             else if (_playAutomatically && _clip != null) Play();
         }
 
-        // Once (and Default) ends the state at the clip's end (or start, played backwards); Loop, PingPong and ClampForever go on.
+        // Once (and Default) ends the state at the clip's end (or start, played backwards); Loop goes on.
         private void Tick()
         {
             Sync();

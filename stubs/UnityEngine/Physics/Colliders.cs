@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+    public enum RigidbodyType2D { }
 
     public class Rigidbody : Component { }
 
@@ -47,13 +47,10 @@ namespace UnityEngine
     {
         [SerializeField] private Vector3 _center;
         [SerializeField] private float _radius = 0.5f, _height = 2f;
-        [SerializeField] private int _direction = 1;
+        [SerializeField] private int _direction = 1; // 0, 1, 2: the capsule's axis is x, y or z.
         public Vector3 center { get { return _center; } set { _center = value; } }
         public float radius { get { return _radius; } set { _radius = value; } }
         public float height { get { return _height; } set { _height = value; } }
-
-        // 0, 1, 2: the capsule's axis is x, y or z.
-        public int direction { get { return _direction; } set { _direction = value; } }
 
         internal override Bounds localBounds
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Sprite: a rectangle of a texture with a pivot and a pixels-per-unit scale, and the local bounds these give.
+// Stand-in for UnityEngine.Sprite: a rectangle of a texture with a pivot and a pixels-per-unit scale.
 namespace UnityEngine
 {
     public sealed class Sprite : Object
@@ -9,12 +9,6 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
-
-        // Centred on the pivot, one unit per pixelsPerUnit pixels.
-        public Bounds bounds
-        {
-            get { return new Bounds(new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); }
-        }
 
         // pivot is given normalised (0..1 of the rect) and kept in pixels, as the engine does.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)

@@ -9,7 +9,5 @@ namespace UnityEngine
             gameObjects.Remove(go);
             foreach (Transform child in go.transform) TakeOutOfScene(child.gameObject);
         }
-
-        internal static bool InScene(GameObject go) { return gameObjects.Contains(go); }
     }
 }

@@ -1,14 +1,13 @@
-// Stand-in for UnityEngine.Canvas and CanvasRenderer: the canvas's render mode, camera and scale; the renderer keeps the mesh, materials and texture its graphic hands it, nothing is drawn.
+// Stand-in for UnityEngine.Canvas and CanvasRenderer: the canvas's render mode and camera; the renderer keeps the mesh, materials and texture its graphic hands it, nothing is drawn.
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay = 0, WorldSpace = 2 }
 
     [RequireComponent(typeof(RectTransform))]
     public sealed partial class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public sealed partial class CanvasRenderer : Component
@@ -24,7 +23,6 @@ namespace UnityEngine
         }
 
         public void SetMaterial(Material material, int index) { if (index >= 0 && index < m_Materials.Length) m_Materials[index] = material; }
-        public Material GetMaterial(int index = 0) { return index >= 0 && index < m_Materials.Length ? m_Materials[index] : null; }
         public void SetTexture(Texture texture) { m_Texture = texture; }
         public void SetMesh(Mesh mesh) { m_Mesh = mesh; }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Button, Toggle, InputField and Dropdown: their values and the events the host or the code invokes; the host presses a button by invoking its onClick.
+// Stand-in for UnityEngine.UI.Button, Toggle, InputField and Dropdown: their values; the host presses a button by invoking its onClick.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -19,46 +19,17 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Toggle : UIBehaviour
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-
         [SerializeField] private bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
 
-        /// <summary>Setting a new value invokes onValueChanged with it.</summary>
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn { get { return m_IsOn; } set { m_IsOn = value; } }
     }
 
     [RequireComponent(typeof(RectTransform))]
     public class InputField : UIBehaviour
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
         [SerializeField] protected string m_Text = "";
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        /// <summary>Setting a new text invokes onValueChanged with it.</summary>
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                value = value ?? "";
-                if (m_Text == value) return;
-                m_Text = value;
-                m_OnValueChanged.Invoke(value);
-            }
-        }
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -73,28 +44,18 @@ namespace UnityEngine.UI
             public string text { get { return m_Text; } set { m_Text = value; } }
         }
 
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-
         [SerializeField] private Text m_CaptionText;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
-        [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        /// <summary>The label that shows the chosen option's text.</summary>
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
-        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        /// <summary>The index of the chosen option, kept within the options; a new value is shown and invokes onValueChanged.</summary>
+        /// <summary>The index of the chosen option, kept within the options; a new value is shown.</summary>
         public int value
         {
             get { return m_Value; }
             set
             {
-                value = Mathf.Clamp(value, 0, Mathf.Max(0, m_Options.Count - 1));
-                if (m_Value == value) return;
-                m_Value = value;
+                m_Value = Mathf.Clamp(value, 0, Mathf.Max(0, m_Options.Count - 1));
                 RefreshShownValue();
-                m_OnValueChanged.Invoke(m_Value);
             }
         }
 

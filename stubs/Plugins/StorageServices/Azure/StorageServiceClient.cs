@@ -1,6 +1,5 @@
-// Stand-in for the Azure storage library's client: Create(account, key, version) and its BlobService, reading blobs from the address in StorageServicesSettings.azureBlobEndpoint with the x-ms-version header; blob properties as the container listing gives them.
+// Stand-in for the Azure storage library's client: Create(account, key, version) and its BlobService, reading blobs from the address in StorageServicesSettings.azureBlobEndpoint with the x-ms-version header; the listing's blob properties, of which the code reads none.
 using System;
-using System.Xml.Serialization;
 using OVH.StorageServices;
 using RESTClient;
 using StorageServices;
@@ -35,19 +34,5 @@ namespace Azure.StorageServices
     }
 
     [Serializable]
-    public class BlobProperties
-    {
-        [XmlElement("Last-Modified")]
-        public string LastModified;
-
-        public string Etag;
-
-        [XmlElement("Content-Length")]
-        public long ContentLength;
-
-        [XmlElement("Content-Type")]
-        public string ContentType;
-
-        public string BlobType;
-    }
+    public class BlobProperties { }
 }

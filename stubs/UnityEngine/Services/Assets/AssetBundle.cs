@@ -50,9 +50,6 @@ namespace UnityEngine
             return Loaded(name, entries);
         }
 
-        public static AssetBundle LoadFromMemory(byte[] binary) { return LoadFromMemory(binary, 0); }
-        public static AssetBundle LoadFromMemory(byte[] binary, uint crc) { return FromBytes(binary, crc, ""); }
-
         public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return loadedBundles.ToArray(); }
 
         /// <summary>Reads a bundle; null (with the engine's error) when it is no zip, fails its CRC-32 (0: not checked) or is loaded already.</summary>

@@ -38,8 +38,6 @@ namespace UnityEngine
         public bool Equals(Hash128 other) { return u0 == other.u0 && u1 == other.u1 && u2 == other.u2 && u3 == other.u3; }
         public override bool Equals(object obj) { return obj is Hash128 h && Equals(h); }
         public override int GetHashCode() { return (int)(u0 ^ u1 * 31 ^ u2 * 961 ^ u3 * 29791); }
-        public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-        public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
     }
 
     public struct CachedAssetBundle

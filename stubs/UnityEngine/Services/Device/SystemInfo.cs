@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace UnityEngine.Rendering
 {
-    public enum GraphicsDeviceType { Direct3D11 = 2, Null = 4, OpenGLES2 = 8, OpenGLES3 = 11, Metal = 16, OpenGLCore = 17, Vulkan = 21 }
+    public enum GraphicsDeviceType { Null = 4 }
 }
 
 namespace UnityEngine

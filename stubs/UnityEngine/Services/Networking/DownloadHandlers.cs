@@ -100,7 +100,6 @@ namespace UnityEngine.Networking
 
     public static class UnityWebRequestAssetBundle
     {
-        public static UnityWebRequest GetAssetBundle(string uri) { return GetAssetBundle(uri, 0u); }
         public static UnityWebRequest GetAssetBundle(string uri, uint crc) { return Get(uri, new DownloadHandlerAssetBundle(uri, crc)); }
         public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) { return Get(uri, new DownloadHandlerAssetBundle(uri, version, crc)); }
         public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc) { return Get(uri, new DownloadHandlerAssetBundle(uri, hash, crc)); }
@@ -126,5 +125,5 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
+    public enum AudioType { UNKNOWN = 0, AIFF = 2, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 }

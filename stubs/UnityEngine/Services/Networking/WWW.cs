@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public bool isDone { get { return task.IsCompleted; } }
         public override bool keepWaiting { get { return !isDone; } }
-        public string error { get { return isDone ? task.Result.error : null; } }
         public string text { get { return isDone ? Encoding.UTF8.GetString(task.Result.body).TrimStart('\uFEFF') : ""; } }
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -19,8 +19,6 @@ namespace UnityEngine.SceneManagement
         public bool Equals(Scene other) { return handle == other.handle; }
         public override bool Equals(object other) { return other is Scene s && Equals(s); }
         public override int GetHashCode() { return handle; }
-        public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
     }
 
     public static class SceneManager
@@ -29,8 +27,7 @@ namespace UnityEngine.SceneManagement
 
         private static readonly List<KeyValuePair<string, Action>> buildSettings = new List<KeyValuePair<string, Action>>();
         private static readonly Dictionary<int, Entry> loaded = new Dictionary<int, Entry>();
-        private static readonly Dictionary<GameObject, int> rootScenes = new Dictionary<GameObject, int>();
-        private static int lastHandle, activeHandle, dontDestroyHandle;
+        private static int lastHandle, activeHandle;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
@@ -47,14 +44,11 @@ namespace UnityEngine.SceneManagement
         {
             buildSettings.Clear();
             loaded.Clear();
-            rootScenes.Clear();
             sceneLoaded = null;
             sceneUnloaded = null;
             activeSceneChanged = null;
             activeHandle = ++lastHandle;
             loaded[activeHandle] = new Entry { name = "", buildIndex = -1 };
-            dontDestroyHandle = ++lastHandle;
-            loaded[dontDestroyHandle] = new Entry { name = "DontDestroyOnLoad", buildIndex = -1 };
         }
 
         /// <summary>Stand-in only: adds a scene to the build settings (its build index is the order of registration) with the code that creates its objects.</summary>
@@ -99,45 +93,28 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
             {
                 foreach (var root in EngineHost.Roots().Where(r => !r.persistent)) EngineHost.DestroyNow(root);
-                foreach (var handle in loaded.Keys.Where(h => h != dontDestroyHandle).ToArray())
+                foreach (var handle in loaded.Keys.ToArray())
                 {
                     sceneUnloaded?.Invoke(new Scene(handle));
                     loaded.Remove(handle);
                 }
-                rootScenes.Clear();
                 Time.levelLoadTime = Time.timeAsDouble;
             }
             var scene = new Scene(++lastHandle);
             loaded[scene.handle] = new Entry { name = buildSettings[buildIndex].Key, buildIndex = buildIndex };
             if (mode == LoadSceneMode.Single) activeHandle = scene.handle;
-            var before = new HashSet<GameObject>(EngineHost.Roots());
             try { buildSettings[buildIndex].Value?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
-            foreach (var root in EngineHost.Roots()) if (!before.Contains(root) && !root.persistent) rootScenes[root] = scene.handle;
             if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(previous, scene);
             sceneLoaded?.Invoke(scene, mode);
         }
 
         internal static Entry Loaded(int handle) { return loaded.TryGetValue(handle, out var e) ? e : null; }
-
-        /// <summary>The scene an object is in: none for prefabs and destroyed objects, DontDestroyOnLoad for kept roots, else the scene that built its root or the active one.</summary>
-        internal static Scene SceneOf(GameObject go)
-        {
-            if (Object.IsNull(go) || !EngineHost.InScene(go)) return default(Scene);
-            var root = go.transform.root.gameObject;
-            if (root.persistent) return new Scene(dontDestroyHandle);
-            return new Scene(rootScenes.TryGetValue(root, out var h) && loaded.ContainsKey(h) ? h : activeHandle);
-        }
     }
 }
 
 namespace UnityEngine
 {
-    public sealed partial class GameObject
-    {
-        public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.SceneOf(this); } }
-    }
-
     public static partial class Application
     {
         [Obsolete("Use SceneManager.GetActiveScene")]
