@@ -1,4 +1,4 @@
-// Stand-in for PlayMaker's action attributes and enums: editor markers that keep their arguments (the runtime ignores them), and MouseButton.
+// Stand-in for PlayMaker's action attributes and enums: editor markers that the runtime ignores, and MouseButton.
 using System;
 
 namespace HutongGames.PlayMaker
@@ -13,9 +13,8 @@ namespace HutongGames.PlayMaker
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActionCategoryAttribute : Attribute
     {
-        public string Category { get; private set; }
-        public ActionCategoryAttribute(string category) { Category = category; }
-        public ActionCategoryAttribute(ActionCategory category) { Category = category.ToString(); }
+        public ActionCategoryAttribute(string category) { }
+        public ActionCategoryAttribute(ActionCategory category) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -24,52 +23,42 @@ namespace HutongGames.PlayMaker
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class UIHintAttribute : Attribute
     {
-        public UIHint Hint { get; private set; }
-        public UIHintAttribute(UIHint hint) { Hint = hint; }
+        public UIHintAttribute(UIHint hint) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class ActionSectionAttribute : Attribute
     {
-        public string Section { get; private set; }
-        public ActionSectionAttribute(string section) { Section = section; }
+        public ActionSectionAttribute(string section) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HasFloatSliderAttribute : Attribute
     {
-        public float MinValue { get; private set; }
-        public float MaxValue { get; private set; }
-        public HasFloatSliderAttribute(float minValue, float maxValue) { MinValue = minValue; MaxValue = maxValue; }
+        public HasFloatSliderAttribute(float minValue, float maxValue) { }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Field)]
     public sealed class TitleAttribute : Attribute
     {
-        public string Text { get; private set; }
-        public TitleAttribute(string text) { Text = text; }
+        public TitleAttribute(string text) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class ObjectTypeAttribute : Attribute
     {
-        public Type ObjectType { get; private set; }
-        public ObjectTypeAttribute(Type objectType) { ObjectType = objectType; }
+        public ObjectTypeAttribute(Type objectType) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class HelpUrlAttribute : Attribute
     {
-        public string Url { get; private set; }
-        public HelpUrlAttribute(string url) { Url = url; }
+        public HelpUrlAttribute(string url) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class CompoundArrayAttribute : Attribute
     {
-        public string Name { get; private set; }
-        public string FirstArrayName { get; private set; }
-        public string SecondArrayName { get; private set; }
-        public CompoundArrayAttribute(string name, string firstArrayName, string secondArrayName) { Name = name; FirstArrayName = firstArrayName; SecondArrayName = secondArrayName; }
+        public CompoundArrayAttribute(string name, string firstArrayName, string secondArrayName) { }
     }
 }

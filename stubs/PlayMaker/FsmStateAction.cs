@@ -13,7 +13,6 @@ namespace HutongGames.PlayMaker
         public GameObject Owner { get { return Fsm != null ? Fsm.GameObject : null; } }
         public bool Enabled { get; set; }
         public bool Active { get; internal set; }
-        public bool Finished { get; internal set; }
         internal bool Entered { get; set; }
 
         public virtual void Reset() { }
@@ -27,7 +26,6 @@ namespace HutongGames.PlayMaker
         public void Finish()
         {
             Active = false;
-            Finished = true;
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Fsm.Owner.StartCoroutine(routine); }

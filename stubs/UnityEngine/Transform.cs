@@ -17,7 +17,6 @@ namespace UnityEngine
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t._parent != null) t = t._parent; return t; } }
         public int childCount { get { ThrowIfDestroyed(); return children.Count; } }
-        public bool hasChanged { get; set; }
 
         public Transform GetChild(int index) { ThrowIfDestroyed(); return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -64,14 +63,13 @@ namespace UnityEngine
             if (_parent != null) _parent.children.Remove(this);
             _parent = p;
             if (p != null) p.children.Add(this);
-            hasChanged = true;
         }
 
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = Quaternion.Normalized(value); hasChanged = true; } }
-        public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
+        public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
+        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = Quaternion.Normalized(value); } }
+        public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
         public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position

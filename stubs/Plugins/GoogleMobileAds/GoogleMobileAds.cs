@@ -24,13 +24,12 @@ namespace GoogleMobileAds.Api
 
         internal const int LoadFrames = 3;
 
-        internal static void Load(string unitId, Action loaded, Action<string> failed)
+        /// <summary>Fails before Initialize, for an unknown ad unit and without network.</summary>
+        internal static void Load(string unitId, Action loaded, Action failed)
         {
             EngineHost.After(LoadFrames, () =>
             {
-                if (AppId == null) failed("The SDK is not initialized.");
-                else if (string.IsNullOrEmpty(unitId) || unitId == "unknown") failed("Invalid ad unit ID: " + unitId);
-                else if (Application.internetReachability == NetworkReachability.NotReachable) failed("Network Error");
+                if (AppId == null || string.IsNullOrEmpty(unitId) || unitId == "unknown" || Application.internetReachability == NetworkReachability.NotReachable) failed();
                 else loaded();
             });
         }
@@ -53,16 +52,9 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message { get; set; }
-    }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
+    public class Reward : EventArgs { }
 
     /// <summary>Stand-in only: what both ad kinds share (loading and the load events).</summary>
     public abstract class FullScreenAd
@@ -76,7 +68,7 @@ namespace GoogleMobileAds.Api
         {
             MobileAds.Load(adUnitId,
                 () => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); },
-                message => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = message }));
+                () => OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs()));
         }
 
         public bool IsLoaded() { return loaded; }
@@ -128,7 +120,7 @@ namespace GoogleMobileAds.Api
             MobileAds.Raise(
                 () => OnAdOpening?.Invoke(this, EventArgs.Empty),
                 () => OnAdStarted?.Invoke(this, EventArgs.Empty),
-                () => OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 }),
+                () => OnAdRewarded?.Invoke(this, new Reward()),
                 () => OnAdClosed?.Invoke(this, EventArgs.Empty));
         }
     }

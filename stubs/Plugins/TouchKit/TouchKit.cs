@@ -67,7 +67,7 @@ public class TouchKit : MonoBehaviour
     // One TKTouch per finger for as long as it is down, so recognizers see it move.
     private TKTouch Touch(int fingerId, Vector2 position, TouchPhase phase)
     {
-        if (phase == TouchPhase.Began || !_touches.TryGetValue(fingerId, out var touch)) _touches[fingerId] = touch = new TKTouch { fingerId = fingerId };
+        if (phase == TouchPhase.Began || !_touches.TryGetValue(fingerId, out var touch)) _touches[fingerId] = touch = new TKTouch();
         touch.position = position;
         touch.phase = phase;
         return touch;
@@ -77,7 +77,6 @@ public class TouchKit : MonoBehaviour
 /// <summary>A finger on the screen as the recognizers see it, in screen pixels.</summary>
 public class TKTouch
 {
-    public int fingerId;
     public Vector2 position;
     public TouchPhase phase;
 }

@@ -160,7 +160,6 @@ namespace UnityEngine
             foreach (var c in old.children) c._parent = this;
             old.children.Clear();
             old._parent = null;
-            hasChanged = true;
         }
     }
 

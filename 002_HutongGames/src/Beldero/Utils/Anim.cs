@@ -5,16 +5,14 @@ using UnityEngine;
 namespace Beldero.Utils
 {
 	/// <summary>
-	/// What Anim started: the clip's state and its sound, if any.
+	/// What Anim started: its sound, if any.
 	/// </summary>
 	public class AnimBasic
 	{
-		public readonly AnimationState state;
 		public readonly AudioSource sound;
 
-		public AnimBasic( AnimationState state, AudioSource sound )
+		public AnimBasic( AudioSource sound )
 		{
-			this.state = state;
 			this.sound = sound;
 		}
 	}
@@ -48,7 +46,7 @@ namespace Beldero.Utils
 			{
 				source = AudioController.Instance.Play( sound, soundVolume, Mathf.Abs( speed ), loopSound );
 			}
-			return new AnimBasic( state, source );
+			return new AnimBasic( source );
 		}
 	}
 }

@@ -25,23 +25,17 @@ namespace UnityEngine.Analytics
 
         static Analytics()
         {
-            EngineHost.Resetting += () => { sent.Clear(); userId = null; };
+            EngineHost.Resetting += () => sent.Clear();
         }
 
         /// <summary>Stand-in only: the custom events sent since the last reset, oldest first.</summary>
         public static IReadOnlyList<Record> events { get { return sent; } }
 
-        /// <summary>Stand-in only: the user id last set.</summary>
-        public static string userId { get; private set; }
-
         public static AnalyticsResult SetUserId(string userId)
         {
-            Analytics.userId = userId;
             Debug.Log("Analytics.SetUserId " + userId);
             return AnalyticsResult.Ok;
         }
-
-        public static AnalyticsResult CustomEvent(string customEventName) { return CustomEvent(customEventName, null); }
 
         /// <summary>As the service: a name is needed, at most 10 parameters; an event that breaks this is not sent.</summary>
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)

@@ -49,9 +49,7 @@ namespace UnityEngine
 
     public sealed class GUILayoutOption
     {
-        internal readonly string type;
-        internal readonly object value;
-        internal GUILayoutOption(string type, object value) { this.type = type; this.value = value; }
+        internal GUILayoutOption() { }
     }
 
     public static class GUI
@@ -98,8 +96,8 @@ namespace UnityEngine
             else groups.Pop();
         }
 
-        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption("stretchWidth", expand); }
-        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption("stretchHeight", expand); }
+        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
+        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
     }
 
     /// <summary>Legacy full-screen texture element: its colour, pixel inset and enabled state are kept.</summary>

@@ -7,10 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
@@ -95,7 +92,7 @@ namespace UnityEngine.Networking
             var cached = downloadHandler?.FromCache();
             task = cached != null ? Task.FromResult(new WebResponse { code = 200, body = cached })
                 : WebTransfer.Start(method, url ?? "", new Dictionary<string, string>(requestHeaders), uploadHandler?.data, uploadHandler?.contentType, timeout, abort.Token, transfer);
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            operation = new UnityWebRequestAsyncOperation();
             sentFrame = Time.frameCount;
             pending.Add(this);
             return operation;
