@@ -100,9 +100,9 @@ namespace HutongGames.PlayMaker
             }
         }
 
-        public void BroadcastEvent(string fsmEventName, bool excludeSelf = false)
+        public void BroadcastEvent(string fsmEventName)
         {
-            if (!string.IsNullOrEmpty(fsmEventName)) BroadcastEvent(FsmEvent.GetFsmEvent(fsmEventName), excludeSelf);
+            if (!string.IsNullOrEmpty(fsmEventName)) BroadcastEvent(FsmEvent.GetFsmEvent(fsmEventName));
         }
 
         public void BroadcastEvent(FsmEvent fsmEvent, bool excludeSelf = false)

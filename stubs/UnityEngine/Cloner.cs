@@ -25,7 +25,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject original, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(original.name, false) { tag = original.tag, layer = original.layer };
+            var go = new GameObject(original.name) { tag = original.tag, layer = original.layer };
             go.activeSelf = original.activeSelf;
             map[original] = go;
             if (original.transform is RectTransform rect)

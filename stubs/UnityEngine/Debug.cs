@@ -16,7 +16,7 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception, exception.StackTrace); }
 
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color)) { }
 
         private static void Write(LogType type, object message, string stackTrace = "")
         {

@@ -16,14 +16,12 @@ namespace UnityEngine
         private bool _activeSelf = true;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, true) { }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
+        public GameObject(string name, params Type[] components) : this(name)
         {
             foreach (var type in components) AddComponent(type);
         }
 
-        internal GameObject(string name, bool register)
+        public GameObject(string name)
         {
             this.name = name;
             transform = (Transform)CreateComponent(typeof(Transform));
@@ -86,8 +84,8 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 
-        // The object itself is always searched, even inactive; inactive children only with includeInactive (as Unity documents it).
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponents<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault(); }
+        // The object itself is always searched, even inactive; inactive children are not (as Unity documents it).
+        public T GetComponentInChildren<T>() { return GetComponents<T>().Concat(GetComponentsInChildren<T>()).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
@@ -104,13 +102,13 @@ namespace UnityEngine
             foreach (Transform child in go.transform) Collect(child.gameObject, type, includeInactive, found);
         }
 
-        public T GetComponentInParent<T>(bool includeInactive = false) { return GetComponentsInParent<T>(includeInactive).FirstOrDefault(); }
+        public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        public T[] GetComponentsInParent<T>()
         {
             var found = new List<T>();
             for (var t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
+                if (t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
             return found.ToArray();
         }
 

@@ -40,7 +40,7 @@ namespace UnityEngine
 
         private static GameObject Node(JObject json, string name, Transform parent, List<KeyValuePair<Component, JObject>> fields)
         {
-            var go = new GameObject((string)json["name"] ?? name, false) { tag = (string)json["tag"] ?? "Untagged", layer = (int?)json["layer"] ?? 0 };
+            var go = new GameObject((string)json["name"] ?? name) { tag = (string)json["tag"] ?? "Untagged", layer = (int?)json["layer"] ?? 0 };
             go.activeSelf = (bool?)json["active"] ?? true;
             if (parent != null) go.transform.AttachTo(parent);
             foreach (JObject entry in json["components"] ?? new JArray())
