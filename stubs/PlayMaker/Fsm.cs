@@ -100,9 +100,9 @@ namespace HutongGames.PlayMaker
             }
         }
 
-        public void BroadcastEvent(string fsmEventName, bool excludeSelf = false)
+        public void BroadcastEvent(string fsmEventName)
         {
-            if (!string.IsNullOrEmpty(fsmEventName)) BroadcastEvent(FsmEvent.GetFsmEvent(fsmEventName), excludeSelf);
+            if (!string.IsNullOrEmpty(fsmEventName)) BroadcastEvent(FsmEvent.GetFsmEvent(fsmEventName));
         }
 
         public void BroadcastEvent(FsmEvent fsmEvent, bool excludeSelf = false)
@@ -191,7 +191,7 @@ namespace HutongGames.PlayMaker
             var version = stateVersion;
             foreach (var action in to.actions)
             {
-                action.Finished = action.Entered = false;
+                action.Entered = false;
                 action.Active = action.Enabled;
             }
             foreach (var action in to.actions.ToArray())
