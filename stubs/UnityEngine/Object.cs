@@ -17,7 +17,6 @@ namespace UnityEngine
         public virtual string name { get { return _name; } set { _name = value ?? ""; } }
         public HideFlags hideFlags { get; set; }
 
-
         internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
         internal void ThrowIfDestroyed()

@@ -1,7 +1,6 @@
 // Stand-in only: how the engine stand-in makes an asset from a file (Resources) or a bundle entry, by its extension.
 //   .asset.json (Resources) / .asset (bundles)  a ScriptableObject of the type asked for, its fields filled by JsonUtility.FromJsonOverwrite;
 //                                                 asked for as a Mesh, a Mesh of the "_vertices" (and "_submeshes") it lists;
-//   .anim                                         an AnimationClip of {"length": s} (the engine reads it from the curves), else 1 s;
 //   .txt .json .xml .bytes .csv .html .htm .yaml  a TextAsset (text and bytes);
 //   .png .jpg .jpeg .tga .psd .bmp .gif           a blank Texture2D (or a Sprite over it) of the PNG's size, or of {"width":W,"height":H}, else 1x1;
 //   .wav .ogg .mp3 .aif .aiff                     a silent AudioClip of the WAV's length, or of {"length":s,"frequency":Hz,"channels":n}, else 1 s;
