@@ -28,7 +28,8 @@ namespace HutongGames.PlayMaker.Actions
 				if (languages[i].Value == sysLang) {
 					if (!storeValue.IsNone) storeValue.Value=true;
 					Fsm.Event (trueEvent);
-					break;
+					Finish();
+					return;
 				}
 
 
