@@ -812,6 +812,28 @@ public class ActionsTests
     }
 
     [Fact]
+    public void ALanguageMatchSendsItsEventAloneAndTheRewardPollerEndsWithItsState()
+    {
+        AdToolkitTests.Boot(AdToolkitTests.Enabled);
+        Application.systemLanguage = SystemLanguage.English;
+        var pm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Lang", new CheckSystemLanguage { languages = new FsmString[] { "en" }, trueEvent = FsmEvent.GetFsmEvent("yes"), falseEvent = FsmEvent.GetFsmEvent("no") })
+            .AddTransition("yes", "Poll");
+        pm.Fsm.AddState("Poll", new CheckIfRewardEnable { loadedEvent = FsmEvent.GetFsmEvent("loaded") }).AddTransition("away", "Away");
+        pm.Fsm.AddState("Away");
+        pm.Fsm.AddState("Wrong");
+        pm.Fsm.AddGlobalTransition("no", "Wrong");
+        pm.Fsm.AddGlobalTransition("loaded", "Wrong");
+
+        // The reward ad loads a few frames after the boot: the state is left before it.
+        EngineHost.RunFrame();
+        Assert.Equal("Poll", pm.Fsm.ActiveStateName);
+        pm.SendEvent("away");
+        EngineHost.RunSeconds(2);
+        Assert.Equal("Away", pm.Fsm.ActiveStateName);
+    }
+
+    [Fact]
     public void PointerIsReadIntoTheFsmAndALockedScreenKeepsTapsFromTheGameUntilUnlocked()
     {
         var camera = MainCamera();

@@ -43,6 +43,7 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnExit()
         {
+            StopCoroutine(LoadCoroutine);
         }
     }
 }
