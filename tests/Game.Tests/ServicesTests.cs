@@ -874,7 +874,8 @@ public class ServicesTests : IDisposable
             var fsm = new GameObject("Shop").AddComponent<PlayMakerFSM>();
             fsm.Fsm.AddState("Full", new AN_CahckFullVersion { activeAppType = full }).AddTransition("FINISHED", "InApp");
             fsm.Fsm.AddState("InApp", new IsInAppBuy { hasBoughtInApp = FsmEvent.GetFsmEvent("bought"), hasNotBoughtInApp = FsmEvent.GetFsmEvent("free") })
-                .AddTransition("bought", "Bought").AddTransition("free", "Free");
+                .AddTransition("bought", "Bought");
+            fsm.Fsm.AddGlobalTransition("free", "Free"); // from any state: a buyer must not hear it
             foreach (var state in new[] { "Bought", "Free" })
             {
                 fsm.Fsm.AddState(state, new CheckAdsEnableForIap { OnAdsEnable = FsmEvent.GetFsmEvent("ads"), OnAdsDisable = FsmEvent.GetFsmEvent("noAds") })

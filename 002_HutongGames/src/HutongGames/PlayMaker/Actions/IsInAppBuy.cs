@@ -15,9 +15,7 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter() {
 			var inApp = InAppProducts.instance;
 
-			// An unlocked match either fires the bought event or, with no event set, finishes and
-			// returns. After an event the loop keeps going, so the not-bought branch below still
-			// runs too.
+			// An unlocked match fires the bought event, or with no event set finishes, and returns.
 			foreach (var i in inApp.GetAllProductNames(true)) {
 
                 // Only products whose name contains "alllevels" count as a purchase here, and
@@ -29,8 +27,8 @@ namespace HutongGames.PlayMaker.Actions
 						base.Fsm.Event(hasBoughtInApp);
 					} else {
 						base.Finish();
-						return;
 					}
+					return;
 				}
 			}
 			if (hasNotBoughtInApp != null) {
