@@ -836,7 +836,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void InInAppModeThePurchaseOfferShowsOnTheStartScreenOnceTheRemoteNumberOfGamesIsPlayed()
+    public void InInAppModeThePurchaseOfferShowsOnTheStartScreenOnceTheRemoteNumberOfGamesOrMinutesIsPlayed()
     {
         if (NewLaunch()) return;
         AdToolkitTests.Boot(AdToolkitTests.Enabled + ", \"rennovia_all_ad_userCountry\": \"DE\", \"rennovia_goo_ad_listOfCountriesToInApp\": \"DE\", " +
@@ -846,7 +846,7 @@ public class ServicesTests : IDisposable
         string Offer(string scene)
         {
             var fsm = new GameObject(scene).AddComponent<PlayMakerFSM>();
-            fsm.Fsm.AddState("Check", new IAPBannerShowController { Scene = scene, enotherGUIOnScene = false, showBunner = FsmEvent.GetFsmEvent("show"),
+            fsm.Fsm.AddState("Check", new IAPBannerShowController { Scene = scene, playingTime = 60, enotherGUIOnScene = false, showBunner = FsmEvent.GetFsmEvent("show"),
                 dontShowBunner = FsmEvent.GetFsmEvent("play") }).AddTransition("show", "Offer").AddTransition("play", "Play");
             fsm.Fsm.AddState("Offer");
             fsm.Fsm.AddState("Play");
@@ -855,6 +855,11 @@ public class ServicesTests : IDisposable
         }
 
         Assert.Equal(new[] { "Play", "Play", "Play", "Offer", "Play" }, new[] { "StartScreen", "Game1", "Game2", "StartScreen", "StartScreen" }.Select(Offer));
+
+        // Mode 1: each game adds its 60 s of play; the offer waits for 0.1 min.
+        PlayerPrefs.SetInt("showIAPFromMode", 1);
+        PlayerPrefs.SetFloat("playingTime", 0.1f);
+        Assert.Equal(new[] { "Play", "Offer" }, new[] { "Game1", "StartScreen" }.Select(Offer));
     }
 
     [Fact]

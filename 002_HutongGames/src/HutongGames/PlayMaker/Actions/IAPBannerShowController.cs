@@ -31,12 +31,15 @@ namespace HutongGames.PlayMaker.Actions
 			Finish();
 			return;
 		}
-		// Non-start scenes only record progress: mode 2 counts games played, mode 3 appends the
-		// scene name.
+		// Non-start scenes only record progress: mode 1 adds the seconds played, mode 2 counts
+		// games played, mode 3 appends the scene name.
 		if (!Scene.Value.Contains("Start"))
 		{
 			switch (PlayerPrefs.GetInt("showIAPFromMode", 0))
 			{
+				case 1:
+					PlayerPrefs.SetFloat("curPlayingTime", PlayerPrefs.GetFloat("curPlayingTime", 0) + playingTime.Value);
+					break;
 				case 2:
 			    	PlayerPrefs.SetInt("curPlayingGameCount", PlayerPrefs.GetInt("curPlayingGameCount", 0)+1);
 					break;
