@@ -348,6 +348,29 @@ public class ActionsTests
     }
 
     [Fact]
+    public void ASoundStartedAgainTakesItsNewVolumeAndGoesWithItsLoopingState()
+    {
+        Resources.root = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(Resources.root, "Sounds"));
+        foreach (var sound in new[] { "jump", "ding" }) File.WriteAllBytes(Path.Combine(Resources.root, "Sounds", sound + ".wav"), new byte[0]);
+        var camera = MainCamera();
+        var frog = Animated("Frog", "jump", 2f);
+        var pm = frog.gameObject.AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Jump", new RZ_PlayWithSound { gameObject = Target(frog), animName = "jump" }).AddTransition("FINISHED", "Ding");
+        pm.Fsm.AddState("Ding", new RZ_PlayWithSound { gameObject = Target(Animated("Bell", "ding", 2f)), animName = "ding" }).AddTransition("FINISHED", "Again");
+        pm.Fsm.AddState("Again", new RZ_PlayWithSound { gameObject = Target(frog), animName = "jump", audioVolume = 0.5f, LoopMode = true }).AddTransition("stop", "Stop");
+        pm.Fsm.AddState("Stop");
+        AudioSource Sound(string clip) => camera.transform.Find("Audio:" + clip)?.GetComponent<AudioSource>();
+
+        EngineHost.RunFrame();
+        Assert.Equal((0.5f, 1f), (Sound("jump").volume, Sound("ding").volume));
+        pm.SendEvent("stop");
+        EngineHost.RunFrame();
+        Assert.Null(Sound("jump"));
+        Assert.NotNull(Sound("ding"));
+    }
+
+    [Fact]
     public void FlowActionsWaitForTheAnimationTheNextHalfBeatAndTheMiddleOfEachThrow()
     {
         MainCamera();

@@ -12,12 +12,11 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			this.LastAnim = Anim.PlayWithSound(Obj, ClipName, Speed, false, wrapmode, 1f, null, this.LoopMode.Value);
 			this.animstarted = true;
-			// If a source for this clip already sits under the camera, its volume is reused
-			// instead of a second copy being started; the source is assumed to be the last child
-			// of the camera.
+			// If a source for this clip already sits under the camera, it takes this volume
+			// instead of a second copy being started.
 			if (Camera.main.gameObject.transform.Find("Audio:" + this.highLowMedium.Value + ClipName) && this.checkSimilarSounds.Value)
 			{
-				this.audioSourceGO = Camera.main.transform.GetChild(Camera.main.transform.childCount - 1).gameObject;
+				this.audioSourceGO = Camera.main.transform.Find("Audio:" + this.highLowMedium.Value + ClipName).gameObject;
 				this.audioSourceGO.GetComponent<AudioSource>().volume = this.audioVolume.Value;
 				return;
 			}
