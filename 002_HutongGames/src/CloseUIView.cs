@@ -73,6 +73,7 @@ public class CloseUIView : ButtonWidget
 		if (UIView == null)
 			return;
 		
+		AppState.instance.uiViewMode &= ~UIViewMode;
 		if (!fading)
 		{
 			if (beforePrefabCloseEvent != null)

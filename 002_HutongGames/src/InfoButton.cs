@@ -18,8 +18,8 @@ public class InfoButton : ButtonWidget
         public bool customInfoUIView = true;
 
         /// <summary>
-        /// Flag OR-ed into AppState.uiViewMode when the view is created; this class never clears
-        /// it.
+        /// Flag OR-ed into AppState.uiViewMode when the view is created; the view's CloseUIView
+        /// clears it.
         /// </summary>
         [InspectorOrder(2.0f)]
         [InspectorComment(CommentType.Info, "Необходимо сбрасывать значение флага infoUIViewMode при закрытии infoUIView, например скриптом CloseUIView")]

@@ -426,7 +426,7 @@ public class GameTests
     }
 
     [Fact]
-    public void InfoButtonFadesTheScreenOutOpensTheInfoViewAndFadesBackIn()
+    public void InfoButtonFadesTheScreenOutOpensTheInfoViewFadesBackInAndOpensItAgainOnceClosed()
     {
         var container = new GameObject("UIContainer");
         var info = Button<InfoButton>(-3);
@@ -441,6 +441,14 @@ public class GameTests
         EngineHost.RunSeconds(0.6f);
         Assert.False(fader.enabled);
         Assert.Equal(CyreDorUIViewMode.InfoView, AppState.instance.uiViewMode);
+
+        var view = container.transform.Find("InfoUIViewControl");
+        Tap(At(view.Find("close")));
+        EngineHost.RunSeconds(0.4f);
+        Assert.True(view == null);
+        Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
+        Tap(At(-3));
+        Assert.True(EngineHost.RunUntil(() => container.transform.Find("InfoUIViewControl") != null, 2));
     }
 
     [Fact]
