@@ -39,7 +39,7 @@ public class AdAnalytics : IAnalyticsSender
     public void SendPackage(string adType, string state)
     {
         // Builds the key from the ad type and the state, applies SetStore, then passes it to
-        // Creates the key and sends it through AnalyticsService.
+        // Create and sends the result through AnalyticsService.
         AnalyticsService.instance.TrackEvent(AnalyticsKey.Create(new AppAnalyticsKey(adType, state).SetStore()), new System.Collections.Generic.Dictionary<string, object>());
     }
 }
