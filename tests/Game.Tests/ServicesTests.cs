@@ -456,7 +456,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void InstallReferrerLinkIsParsedAndSentToAnalytics()
+    public void InstallReferrerLinkIsParsedAndSentToAnalyticsUnlessOrganic()
     {
         InstallReferrerService.ReferrerLink = "utm_source=cross&utm_medium=APP&utm_campaign=sampleapp";
         InstallReferrerService.ReferrerClickTime = 86400;
@@ -469,6 +469,15 @@ public class ServicesTests : IDisposable
         Assert.Equal(new DateTime(1970, 1, 2, 1, 0, 0, DateTimeKind.Utc), info.InstallTime);
         Assert.Equal("sampleapp", Events("rennovia_goo_air_referrer").Single()["utm_campaign"]);
         Assert.Contains("sampleapp", PlayerPrefs.GetString("AndroidInstallReferrerData"));
+
+        // An organic install's link holds no information: nothing is kept or sent, and the empty entry stops later queries.
+        Reset();
+        InstallReferrerService.ReferrerLink = "utm_source=google-play&utm_medium=organic";
+        GameTests.Boot();
+        EngineHost.RunSeconds(6);
+        Assert.Null(AndroidInstallReferrerService.instance.ReferrerInfo);
+        Assert.False(Sent("rennovia_goo_air_referrer"));
+        Assert.Equal("", PlayerPrefs.GetString("AndroidInstallReferrerData", null));
     }
 
     [Fact]

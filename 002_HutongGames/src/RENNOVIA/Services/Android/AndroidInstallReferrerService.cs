@@ -184,6 +184,7 @@ namespace RENNOVIA.Services.Android
             {
                 Debug.Log("Link is base string. No information.");
                 ReferrerInfo = null;
+                return;
             }
 
             string[] pairs = link.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
