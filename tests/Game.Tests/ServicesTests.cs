@@ -629,10 +629,9 @@ public class ServicesTests : IDisposable
         Assert.Equal("ms-MY", I2.Loc.LocalizationManager.CurrentLanguageCode);
     }
 
-    [Fact]
-    public void PromoIconTakesTheSlotOfTheFirstDigitAndPlaysItsIntro()
+    /// <summary>The promoted app's icon that the menu (PE_LoadCrossPromo) places in its slots by the remote "crossActivePlace".</summary>
+    private PromoIconCopy PlacedIcon(string remote)
     {
-        if (NewLaunch()) return;
         Storage();
         // The menu comes after the ads' boot (the premium check reads the country the toolkit was given).
         new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
@@ -649,14 +648,29 @@ public class ServicesTests : IDisposable
         }
         Assert.Equal("Placed", Menu().Fsm.ActiveStateName); // no icons yet
 
-        // An icon animation not tied to the icon's visibility plays from its Start.
-        PromoteApps(", \"rennovia_goo_cp_iconAnimation\": \"tieToVisibility=false\", \"crossActivePlace\": \"1234\"");
+        PromoteApps(remote + ", \"crossActivePlace\": \"1234\"");
         Menu();
-        var icon = Object.FindObjectOfType<PromoIconCopy>();
-        Assert.Equal("Slot1", icon.transform.parent.name);
         EngineHost.RunFrames(2);
+        return Object.FindObjectOfType<PromoIconCopy>();
+    }
+
+    [Fact]
+    public void PromoIconTakesTheSlotOfTheFirstDigitAndPlaysItsIntro()
+    {
+        if (NewLaunch()) return;
+        // An icon animation not tied to the icon's visibility plays from its Start.
+        var icon = PlacedIcon(", \"rennovia_goo_cp_iconAnimation\": \"tieToVisibility=false\"");
+        Assert.Equal("Slot1", icon.transform.parent.name);
         Assert.True(icon.animationController.isPlaying);
         Assert.True(icon.GetComponentInChildren<Animation>().IsPlaying("intro"));
+    }
+
+    [Fact]
+    public void PromoIconTiedToItsVisibilityPlaysItsIntroOnceShown()
+    {
+        if (NewLaunch()) return;
+        // The shipped settings: a static icon, its animation tied to its visibility by the absent remote switch.
+        Assert.True(PlacedIcon("").GetComponentInChildren<Animation>().IsPlaying("intro"));
     }
 
     [Fact]

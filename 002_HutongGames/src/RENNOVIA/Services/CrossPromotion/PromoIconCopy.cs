@@ -403,9 +403,9 @@ namespace RENNOVIA.Services.CrossPromotion
 				// Time uses realtimeSinceStartup, so time scale and pauses do not shorten the gap.
 				SetAnalyticsVisibOnStartOrEnable(_isVisibleForAnalytics, Time.realtimeSinceStartup - _disabledTime);
 			}
-			// Animation restarts on enable only for moving icons; for others the LateUpdate
+			// Animation restarts on enable only for static icons; for moving ones the LateUpdate
 			// visibility test decides.
-			if (_enableAnimationByVisibility && !_isVisibleForAnimation && _movementType == IconMovementType.Dynamic)
+			if (_enableAnimationByVisibility && !_isVisibleForAnimation && _movementType == IconMovementType.Static)
 			{
 				SetAnimationState(true);
 			}
