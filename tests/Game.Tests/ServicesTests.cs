@@ -456,7 +456,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void InstallReferrerLinkIsParsedAndSentToAnalytics()
+    public void InstallReferrerLinkIsParsedAndSentToAnalyticsUnlessOrganic()
     {
         InstallReferrerService.ReferrerLink = "utm_source=cross&utm_medium=APP&utm_campaign=sampleapp";
         InstallReferrerService.ReferrerClickTime = 86400;
@@ -469,6 +469,15 @@ public class ServicesTests : IDisposable
         Assert.Equal(new DateTime(1970, 1, 2, 1, 0, 0, DateTimeKind.Utc), info.InstallTime);
         Assert.Equal("sampleapp", Events("rennovia_goo_air_referrer").Single()["utm_campaign"]);
         Assert.Contains("sampleapp", PlayerPrefs.GetString("AndroidInstallReferrerData"));
+
+        // An organic install's link holds no information: nothing is kept or sent, and the empty entry stops later queries.
+        Reset();
+        InstallReferrerService.ReferrerLink = "utm_source=google-play&utm_medium=organic";
+        GameTests.Boot();
+        EngineHost.RunSeconds(6);
+        Assert.Null(AndroidInstallReferrerService.instance.ReferrerInfo);
+        Assert.False(Sent("rennovia_goo_air_referrer"));
+        Assert.Equal("", PlayerPrefs.GetString("AndroidInstallReferrerData", null));
     }
 
     [Fact]
@@ -620,10 +629,9 @@ public class ServicesTests : IDisposable
         Assert.Equal("ms-MY", I2.Loc.LocalizationManager.CurrentLanguageCode);
     }
 
-    [Fact]
-    public void PromoIconTakesTheSlotOfTheFirstDigitAndPlaysItsIntro()
+    /// <summary>The promoted app's icon that the menu (PE_LoadCrossPromo) places in its slots by the remote "crossActivePlace".</summary>
+    private PromoIconCopy PlacedIcon(string remote)
     {
-        if (NewLaunch()) return;
         Storage();
         // The menu comes after the ads' boot (the premium check reads the country the toolkit was given).
         new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
@@ -640,14 +648,29 @@ public class ServicesTests : IDisposable
         }
         Assert.Equal("Placed", Menu().Fsm.ActiveStateName); // no icons yet
 
-        // An icon animation not tied to the icon's visibility plays from its Start.
-        PromoteApps(", \"rennovia_goo_cp_iconAnimation\": \"tieToVisibility=false\", \"crossActivePlace\": \"1234\"");
+        PromoteApps(remote + ", \"crossActivePlace\": \"1234\"");
         Menu();
-        var icon = Object.FindObjectOfType<PromoIconCopy>();
-        Assert.Equal("Slot1", icon.transform.parent.name);
         EngineHost.RunFrames(2);
+        return Object.FindObjectOfType<PromoIconCopy>();
+    }
+
+    [Fact]
+    public void PromoIconTakesTheSlotOfTheFirstDigitAndPlaysItsIntro()
+    {
+        if (NewLaunch()) return;
+        // An icon animation not tied to the icon's visibility plays from its Start.
+        var icon = PlacedIcon(", \"rennovia_goo_cp_iconAnimation\": \"tieToVisibility=false\"");
+        Assert.Equal("Slot1", icon.transform.parent.name);
         Assert.True(icon.animationController.isPlaying);
         Assert.True(icon.GetComponentInChildren<Animation>().IsPlaying("intro"));
+    }
+
+    [Fact]
+    public void PromoIconTiedToItsVisibilityPlaysItsIntroOnceShown()
+    {
+        if (NewLaunch()) return;
+        // The shipped settings: a static icon, its animation tied to its visibility by the absent remote switch.
+        Assert.True(PlacedIcon("").GetComponentInChildren<Animation>().IsPlaying("intro"));
     }
 
     [Fact]
