@@ -114,6 +114,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The app goes to the background (true) or comes back (false): the behaviours of active objects hear, as from the player,
+        /// OnApplicationFocus(false) then OnApplicationPause(true), or OnApplicationPause(false) then OnApplicationFocus(true).</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (var message in paused ? new[] { "OnApplicationFocus", "OnApplicationPause" } : new[] { "OnApplicationPause", "OnApplicationFocus" })
+                foreach (var b in Behaviours()) if (b.gameObject.activeInHierarchy) Send(b, message, message == "OnApplicationPause" ? paused : !paused);
+        }
+
         private static void RunInvocations(MonoBehaviour b)
         {
             foreach (var inv in b.invocations.ToArray())

@@ -455,9 +455,9 @@ public class GameTests
     }
 
     [Fact]
-    public void LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryAndPlayTimeDecidesThePlayersCategory()
+    public void LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryPlayTimeDecidesThePlayersCategoryAndEachPauseAddsTheSession()
     {
-        if (Launch.Again(this, nameof(LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryAndPlayTimeDecidesThePlayersCategory))) return;
+        if (Launch.Again(this, nameof(LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryPlayTimeDecidesThePlayersCategoryAndEachPauseAddsTheSession))) return;
         var prefs = MgLocalPrefs.instance;
         prefs.SetInt("CurrentGameLaunchCount", 4);
         prefs.SetInt("TimeFristLaunchInMinutes", (int)(System.DateTime.Now.Ticks / RennoviaSomeAnalytics.TicksToMinutes) - 90);
@@ -474,6 +474,14 @@ public class GameTests
         Assert.Equal("possiblyPaying", Events("rennovia_goo_ad_userCategory").Single()["category"]);
         Assert.Equal("5", MgLocalPrefs.instance["CurrentGameLaunchCount"]);
         Assert.Single(Events("exp_rennovia_goo_ot_graphicsAPI"));
+
+        // The session is timed on the device clock: started 15.5 minutes ago, its whole minutes join the total as the game
+        // goes to the background, and the return starts a new session.
+        typeof(RennoviaSomeAnalytics).GetField("_timeSessionsStart", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, System.DateTime.Now.AddMinutes(-15.5).Ticks);
+        EngineHost.Pause(true);
+        Assert.Equal("65", MgLocalPrefs.instance["TotalGameTimeInMinutes"]);
+        EngineHost.Pause(false);
+        Assert.Equal(65, RennoviaSomeAnalytics.TotalInGameTime);
     }
 
     [Fact]
@@ -611,6 +619,18 @@ public class GameTests
         }
         Assert.Equal(new[] { "com.example.game" }, Device.openedApps);
         Assert.Single(Events("rennovia_all_fvs_open"));
+    }
+
+    [Fact]
+    public void TheFullVersionInstalledWhileTheGameIsAwayTakesOverOnItsReturn()
+    {
+        Remote("\"rennovia_goo_fvs_enable\": true");
+        new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
+        EngineHost.RunFrames(10);
+        EngineHost.Pause(true);
+        Device.installedApps.Add("com.example.game");
+        EngineHost.Pause(false);
+        Assert.Equal(new[] { "com.example.game" }, Device.openedApps);
     }
 
     [Fact]

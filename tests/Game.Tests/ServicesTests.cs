@@ -169,7 +169,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void PromotedAppLinkOpensItsStorePageOrTheInstalledApp()
+    public void PromotedAppLinkOpensItsStorePageOrTheInstalledAppAndTheReturnIsCountedAndAnnounced()
     {
         if (NewLaunch()) return;
         Storage();
@@ -185,10 +185,19 @@ public class ServicesTests : IDisposable
         link.referalsSource = CyreDorReferalsSource.Cross;
         link.storeAppLink = new GameObject("Store");
         EngineHost.RunFrames(3);
+        var returns = 0;
+        AppsIdentifiersContoller.instance.ReturnFromStore += (sender, e) => returns++;
+        string Back()
+        {
+            EngineHost.Pause(true);
+            EngineHost.Pause(false);
+            return (string)Events("rennovia_goo_cp_appLinkButton").Last()["action"];
+        }
 
         Tap();
         Assert.Equal("market://details?id=com.example.sampleapp&referrer=utm_source%3DCross%26utm_medium%3DAPP%26utm_campaign%3Dgame", Application.openedUrls.Last());
         Assert.True(link.storeAppLink.activeSelf);
+        Assert.Equal("comeBackStore", Back());
         Assert.False(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.CN));
         Assert.True(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.DE));
 
@@ -196,6 +205,8 @@ public class ServicesTests : IDisposable
         Tap();
         Assert.Equal("com.example.sampleapp", Device.openedApps.Last());
         Assert.False(link.storeAppLink.activeSelf);
+        Assert.Equal("comeBackApp", Back());
+        Assert.Equal(2, returns);
     }
 
     /// <summary>The store side started at boot, a lock button over paid content with its linked lock, and the answers the store view hears;
