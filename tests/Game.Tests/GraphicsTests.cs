@@ -212,7 +212,7 @@ public class GraphicsTests
     }
 
     [Fact]
-    public void EditorMenusMaskTheChildMaterialsAndReadAndColourAMesh()
+    public void EditorMenusMaskTheChildMaterialsReadAndColourAMeshAndRebuildItsMaterials()
     {
         var window = new GameObject("Window");
         var child = Quad("Picture", 2, 2, window.transform);
@@ -234,6 +234,14 @@ public class GraphicsTests
         Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, tools.tria);
         Assert.Equal(new Vector3(-1, 1), tools.vert[1]);
         Assert.Equal(new[] { Color.red, Color.red, Color.blue, Color.blue }, child.GetComponent<MeshFilter>().sharedMesh.colors);
+
+        // Rebuilt on their shaders, the materials keep their colour alone.
+        var renderer = child.GetComponent<Renderer>();
+        renderer.material = new Material(Shader.Find("Unlit/Color")) { color = Color.green };
+        renderer.material.SetFloat("_Glossiness", 0.7f);
+        tools.FixMaterials();
+        Assert.Equal(Color.green, renderer.material.color);
+        Assert.Equal(0f, renderer.material.GetFloat("_Glossiness"));
     }
 
     [Fact]

@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.Material and Shader: a shader found by name, named properties (colours and vectors as one value, floats, textures) kept per material, and the global shader keywords; nothing is drawn.
+// Stand-in for UnityEngine.Material and Shader: a shader found by name, knowing the property names its materials (and .mat files) give it;
+// named properties (colours and vectors as one value, floats, textures) kept per material, a new material having its shader's at their
+// defaults; the global shader keywords; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +13,9 @@ namespace UnityEngine
         private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         private static readonly List<string> names = new List<string>();
         private static readonly HashSet<string> globalKeywords = new HashSet<string>();
+
+        /// <summary>The names of the properties its materials have been given: a new material of the shader has them.</summary>
+        internal readonly HashSet<string> properties = new HashSet<string>();
 
         private Shader() { }
 
@@ -56,6 +61,7 @@ namespace UnityEngine
         {
             if (shader == null) throw new ArgumentNullException("shader");
             _shader = shader;
+            _properties = shader.properties.Select(n => new Property { name = n }).ToList();
         }
 
         public Material(Material source)
@@ -108,10 +114,11 @@ namespace UnityEngine
         {
             var p = Find(name);
             if (p == null) _properties.Add(p = new Property { name = name });
+            _shader.properties.Add(name);
             return p;
         }
 
-        // A property no one set is one the shader lacks: reading it is an error, as in the engine.
+        // A property that no material of its shader was given is one the shader lacks: reading it is an error, as in the engine.
         private Property Read(string name, string kind)
         {
             var p = Find(name);
