@@ -656,6 +656,7 @@ public class ServicesTests : IDisposable
         Menu();
         var icon = Object.FindObjectOfType<PromoIconCopy>();
         Assert.Equal("Slot1", icon.transform.parent.name);
+        Assert.Equal(0f, icon.GetComponentInChildren<Renderer>().bounds.center.z, 3); // the slot's depth
         EngineHost.RunFrames(2);
         Assert.True(icon.animationController.isPlaying);
         Assert.True(icon.GetComponentInChildren<Animation>().IsPlaying("intro"));
@@ -684,7 +685,9 @@ public class ServicesTests : IDisposable
         var art = banner.Find("CTRL/BANNER_CTRL").GetComponent<Animation>();
         Assert.True(art.IsPlaying("intro"));
         Assert.True(EngineHost.RunUntil(() => art.IsPlaying("wave"), 2));
-        Tap(banner.Find("CTRL/button_open_app_link"));
+        // The store button is laid out under the banner's art: a tap off its centre hits it.
+        var store = banner.Find("CTRL/button_open_app_link").position;
+        Host.Tap(At(store.x + 1, store.y), 2, 60);
         Assert.StartsWith("market://details?id=com.example.sampleapp&referrer=utm_source%3DCross", Application.openedUrls.Last());
         Tap(banner.Find("CTRL/close_comp"));
         Assert.True(banner == null);
