@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Assets.Scripts.V.V.V;
+using Beldero.ToolKit.AdMob;
 using com.beldero.installreferrer;
 using com.beldero.services.infoshare;
 using com.mage.messagesevice;
@@ -905,5 +906,33 @@ public class ServicesTests : IDisposable
         Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "alllevels");
         EngineHost.RunFrames(3);
         Assert.Equal("Bought, no ads, full", Shop());
+    }
+
+    [Fact]
+    public void PremiumBoughtWhileTheGameIsAwayWithTheNboSwitchOnRestartsTheFlowOnItsReturnWithNoInterstitialAndNoPromoIcon()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        PromoteApps(", " + AdToolkitTests.Enabled + ", \"rennovia_goo_nbo_enabled\": true, \"rennovia_goo_ad_showInterMapToGame\": true, " +
+            "\"rennovia_goo_ad_interstitialGames\": \"1\", \"crossActivePlace\": \"11\"");
+        // The ads' boot (2 s after the start) configures the toolkit, which then loads an interstitial.
+        Assert.True(EngineHost.RunUntil(() => Time.time > 2.1f && AdvController.instance.InterstitialAdIsLoaded(), 5));
+        var slot = new GameObject("Slot");
+        var flow = new GameObject("Flow").AddComponent<PlayMakerFSM>();
+        flow.Fsm.AddState("Play");
+        flow.Fsm.AddState("Menu", new PE_LoadCrossPromo { crossPlace = new FsmArray("places") { Values = new object[] { slot } } }, new RN_ShowInterAds { loadScene = "Game0" });
+        flow.Fsm.AddGlobalTransition("Total/NBORestart", "Menu");
+        EngineHost.RunFrame();
+
+        // Bought in the store while the game is away; the licence check refuses meanwhile, so no frame runs after the return.
+        new GameObject("ES_InitNBO").AddComponent<ES_InitNBO>();
+        StandardPurchasingModule.testPaid = true;
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "premium");
+        EngineHost.Pause(true);
+        EngineHost.RunFrame();
+        EngineHost.Pause(false);
+        Assert.Equal("Menu", flow.Fsm.ActiveStateName);
+        Assert.Equal(0, slot.transform.childCount);
+        Assert.True(AdvController.instance.InterstitialAdIsLoaded()); // not shown
     }
 }
