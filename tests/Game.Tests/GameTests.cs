@@ -426,6 +426,20 @@ public class GameTests
     }
 
     [Fact]
+    public void OnTheShippedRemoteSettingsEachLevelButtonChecksItsRewardBadge()
+    {
+        if (Launch.Again(this, nameof(OnTheShippedRemoteSettingsEachLevelButtonChecksItsRewardBadge))) return;
+        RemoteSettings.settingsFile = Path.Combine(Game, "Resources", "RemoteSettings.json");
+        new GameObject("RN_InitAds").AddComponent<RN_InitAds>();
+        EngineHost.RunSeconds(2.1f);
+        var fsm = new GameObject("Check").AddComponent<PlayMakerFSM>();
+        fsm.Fsm.AddState("Check", new RZ_CheckRewardIco { game = new GameObject("L16"), index = 16 }).AddTransition("FINISHED", "Checked");
+        fsm.Fsm.AddState("Checked");
+        EngineHost.RunFrame();
+        Assert.Equal("Checked", fsm.Fsm.ActiveStateName);
+    }
+
+    [Fact]
     public void InfoButtonFadesTheScreenOutOpensTheInfoViewFadesBackInAndOpensItAgainOnceClosed()
     {
         var container = new GameObject("UIContainer");
@@ -463,9 +477,9 @@ public class GameTests
     }
 
     [Fact]
-    public void LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryAndPlayTimeDecidesThePlayersCategory()
+    public void LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryPlayTimeDecidesThePlayersCategoryAndEachPauseAddsTheSession()
     {
-        if (Launch.Again(this, nameof(LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryAndPlayTimeDecidesThePlayersCategory))) return;
+        if (Launch.Again(this, nameof(LaunchCountAndMinutesSinceTheFirstLaunchGoWithTheCountryPlayTimeDecidesThePlayersCategoryAndEachPauseAddsTheSession))) return;
         var prefs = MgLocalPrefs.instance;
         prefs.SetInt("CurrentGameLaunchCount", 4);
         prefs.SetInt("TimeFristLaunchInMinutes", (int)(System.DateTime.Now.Ticks / RennoviaSomeAnalytics.TicksToMinutes) - 90);
@@ -482,6 +496,14 @@ public class GameTests
         Assert.Equal("possiblyPaying", Events("rennovia_goo_ad_userCategory").Single()["category"]);
         Assert.Equal("5", MgLocalPrefs.instance["CurrentGameLaunchCount"]);
         Assert.Single(Events("exp_rennovia_goo_ot_graphicsAPI"));
+
+        // The session is timed on the device clock: started 15.5 minutes ago, its whole minutes join the total as the game
+        // goes to the background, and the return starts a new session.
+        typeof(RennoviaSomeAnalytics).GetField("_timeSessionsStart", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, System.DateTime.Now.AddMinutes(-15.5).Ticks);
+        EngineHost.Pause(true);
+        Assert.Equal("65", MgLocalPrefs.instance["TotalGameTimeInMinutes"]);
+        EngineHost.Pause(false);
+        Assert.Equal(65, RennoviaSomeAnalytics.TotalInGameTime);
     }
 
     [Fact]
@@ -619,6 +641,18 @@ public class GameTests
         }
         Assert.Equal(new[] { "com.example.game" }, Device.openedApps);
         Assert.Single(Events("rennovia_all_fvs_open"));
+    }
+
+    [Fact]
+    public void TheFullVersionInstalledWhileTheGameIsAwayTakesOverOnItsReturn()
+    {
+        Remote("\"rennovia_goo_fvs_enable\": true");
+        new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
+        EngineHost.RunFrames(10);
+        EngineHost.Pause(true);
+        Device.installedApps.Add("com.example.game");
+        EngineHost.Pause(false);
+        Assert.Equal(new[] { "com.example.game" }, Device.openedApps);
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Assets.Scripts.V.V.V;
+using Beldero.ToolKit.AdMob;
 using com.beldero.installreferrer;
 using com.beldero.services.infoshare;
 using com.mage.messagesevice;
@@ -169,7 +170,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void PromotedAppLinkOpensItsStorePageOrTheInstalledApp()
+    public void PromotedAppLinkOpensItsStorePageOrTheInstalledAppAndTheReturnIsCountedAndAnnounced()
     {
         if (NewLaunch()) return;
         Storage();
@@ -185,10 +186,19 @@ public class ServicesTests : IDisposable
         link.referalsSource = CyreDorReferalsSource.Cross;
         link.storeAppLink = new GameObject("Store");
         EngineHost.RunFrames(3);
+        var returns = 0;
+        AppsIdentifiersContoller.instance.ReturnFromStore += (sender, e) => returns++;
+        string Back()
+        {
+            EngineHost.Pause(true);
+            EngineHost.Pause(false);
+            return (string)Events("rennovia_goo_cp_appLinkButton").Last()["action"];
+        }
 
         Tap();
         Assert.Equal("market://details?id=com.example.sampleapp&referrer=utm_source%3DCross%26utm_medium%3DAPP%26utm_campaign%3Dgame", Application.openedUrls.Last());
         Assert.True(link.storeAppLink.activeSelf);
+        Assert.Equal("comeBackStore", Back());
         Assert.False(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.CN));
         Assert.True(AppsCountriesController.instance.IsAvailableInCountry("sampleapp", CyreDorCountryCode.DE));
 
@@ -196,6 +206,8 @@ public class ServicesTests : IDisposable
         Tap();
         Assert.Equal("com.example.sampleapp", Device.openedApps.Last());
         Assert.False(link.storeAppLink.activeSelf);
+        Assert.Equal("comeBackApp", Back());
+        Assert.Equal(2, returns);
     }
 
     /// <summary>The store side started at boot, a lock button over paid content with its linked lock, and the answers the store view hears;
@@ -661,6 +673,7 @@ public class ServicesTests : IDisposable
         // An icon animation not tied to the icon's visibility plays from its Start.
         var icon = PlacedIcon(", \"rennovia_goo_cp_iconAnimation\": \"tieToVisibility=false\"");
         Assert.Equal("Slot1", icon.transform.parent.name);
+        Assert.Equal(0f, icon.GetComponentInChildren<Renderer>().bounds.center.z, 3); // the slot's depth
         Assert.True(icon.animationController.isPlaying);
         Assert.True(icon.GetComponentInChildren<Animation>().IsPlaying("intro"));
     }
@@ -696,7 +709,9 @@ public class ServicesTests : IDisposable
         var art = banner.Find("CTRL/BANNER_CTRL").GetComponent<Animation>();
         Assert.True(art.IsPlaying("intro"));
         Assert.True(EngineHost.RunUntil(() => art.IsPlaying("wave"), 2));
-        Tap(banner.Find("CTRL/button_open_app_link"));
+        // The store button is laid out under the banner's art: a tap off its centre hits it.
+        var store = banner.Find("CTRL/button_open_app_link").position;
+        Host.Tap(At(store.x + 1, store.y), 2, 60);
         Assert.StartsWith("market://details?id=com.example.sampleapp&referrer=utm_source%3DCross", Application.openedUrls.Last());
         Tap(banner.Find("CTRL/close_comp"));
         Assert.True(banner == null);
@@ -920,5 +935,33 @@ public class ServicesTests : IDisposable
         Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "alllevels");
         EngineHost.RunFrames(3);
         Assert.Equal("Bought, no ads, full", Shop());
+    }
+
+    [Fact]
+    public void PremiumBoughtWhileTheGameIsAwayWithTheNboSwitchOnRestartsTheFlowOnItsReturnWithNoInterstitialAndNoPromoIcon()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        PromoteApps(", " + AdToolkitTests.Enabled + ", \"rennovia_goo_nbo_enabled\": true, \"rennovia_goo_ad_showInterMapToGame\": true, " +
+            "\"rennovia_goo_ad_interstitialGames\": \"1\", \"crossActivePlace\": \"11\"");
+        // The ads' boot (2 s after the start) configures the toolkit, which then loads an interstitial.
+        Assert.True(EngineHost.RunUntil(() => Time.time > 2.1f && AdvController.instance.InterstitialAdIsLoaded(), 5));
+        var slot = new GameObject("Slot");
+        var flow = new GameObject("Flow").AddComponent<PlayMakerFSM>();
+        flow.Fsm.AddState("Play");
+        flow.Fsm.AddState("Menu", new PE_LoadCrossPromo { crossPlace = new FsmArray("places") { Values = new object[] { slot } } }, new RN_ShowInterAds { loadScene = "Game0" });
+        flow.Fsm.AddGlobalTransition("Total/NBORestart", "Menu");
+        EngineHost.RunFrame();
+
+        // Bought in the store while the game is away; the licence check refuses meanwhile, so no frame runs after the return.
+        new GameObject("ES_InitNBO").AddComponent<ES_InitNBO>();
+        StandardPurchasingModule.testPaid = true;
+        Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "premium");
+        EngineHost.Pause(true);
+        EngineHost.RunFrame();
+        EngineHost.Pause(false);
+        Assert.Equal("Menu", flow.Fsm.ActiveStateName);
+        Assert.Equal(0, slot.transform.childCount);
+        Assert.True(AdvController.instance.InterstitialAdIsLoaded()); // not shown
     }
 }
