@@ -281,20 +281,28 @@ public class ActionsTests
         Assert.Equal(0f, hand.GetComponent<Renderer>().material.color.a);
     }
 
-    [Fact]
-    public void FanfaresFlyOutOfTheFanfareBundleWithItsWinSoundAndTheFsmHearsWhenTheyAreGone()
+    /// <summary>An FSM whose "Play" state flies the fanfare bundle's star as the fanfare gives, then waits in "Wait" for the fanfares'
+    /// end event and goes to "Done".</summary>
+    private static PlayMakerFSM Fanfares(Total_fanfares_Data.Fanfare fanfare)
     {
         Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
-        var camera = MainCamera();
+        fanfare.assets = new[] { new Total_fanfares_Data.NameAndAssetBundle { name = "star" } };
         var options = ScriptableObject.CreateInstance<Total_fanfares_Data>();
-        options.fanfareList.Add(new Total_fanfares_Data.Fanfare { assets = new[] { new Total_fanfares_Data.NameAndAssetBundle { name = "star" } },
-            countFanfares = 3, time = 0.1f, timeMove = 0.3f, timeMoveRC = 0f, distanse = 1f });
+        options.fanfareList.Add(fanfare);
         var flow = new GameObject("Fanfares").AddComponent<PlayMakerFSM>();
         flow.Fsm.AddState("Play", new Total_fanfares_controller_PM { fanfaresOptions = options, goHasFanContScript = new FsmOwnerDefault(), createFanContScript = true,
             waitEnd = true, randomFanfares = false, conteinerForFanfares = new FsmOwnerDefault(), goFsmFinishEvent = new FsmEventTarget(),
             finishEvent = FsmEvent.GetFsmEvent("Total/FanfaresDone") }).AddTransition("FINISHED", "Wait");
         flow.Fsm.AddState("Wait").AddTransition("Total/FanfaresDone", "Done");
         flow.Fsm.AddState("Done");
+        return flow;
+    }
+
+    [Fact]
+    public void FanfaresFlyOutOfTheFanfareBundleWithItsWinSoundAndTheFsmHearsWhenTheyAreGone()
+    {
+        var camera = MainCamera();
+        var flow = Fanfares(new Total_fanfares_Data.Fanfare { countFanfares = 3, time = 0.1f, timeMove = 0.3f, timeMoveRC = 0f, distanse = 1f });
 
         EngineHost.RunSeconds(0.15f);
         Assert.Equal("star(Clone)", flow.transform.GetChild(0).name);
@@ -686,17 +694,9 @@ public class ActionsTests
     [Fact]
     public void AFanfareTappedInFlightBurstsWithItsSoundAndTheFsmHearsWhenItIsGone()
     {
-        Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
         var camera = MainCamera();
-        var options = ScriptableObject.CreateInstance<Total_fanfares_Data>();
-        options.fanfareList.Add(new Total_fanfares_Data.Fanfare { assets = new[] { new Total_fanfares_Data.NameAndAssetBundle { name = "star" } },
-            countFanfares = 1, time = 0.1f, timeMove = 5f, timeMoveRC = 0f, directionMove = Total_fanfares_Data.TypeMove.centerDownForUp });
-        var flow = new GameObject("Fanfares").AddComponent<PlayMakerFSM>();
-        flow.Fsm.AddState("Play", new Total_fanfares_controller_PM { fanfaresOptions = options, goHasFanContScript = new FsmOwnerDefault(), createFanContScript = true,
-            waitEnd = true, conteinerForFanfares = new FsmOwnerDefault(), goFsmFinishEvent = new FsmEventTarget(), finishEvent = FsmEvent.GetFsmEvent("Total/FanfaresDone") })
-            .AddTransition("FINISHED", "Wait");
-        flow.Fsm.AddState("Wait").AddTransition("Total/FanfaresDone", "Done");
-        flow.Fsm.AddState("Done");
+        var flow = Fanfares(new Total_fanfares_Data.Fanfare { countFanfares = 1, time = 0.1f, timeMove = 5f, timeMoveRC = 0f,
+            directionMove = Total_fanfares_Data.TypeMove.centerDownForUp });
         EngineHost.RunSeconds(0.1f);
         var star = flow.transform.GetChild(0);
 
