@@ -97,14 +97,17 @@ namespace Beldero.ToolKit.AdMob
 
         /// <summary>
         /// Resets the daily and hourly show counters when the stored day or hour differs from now.
-        /// Only the day of month is stored, so the same day number in another month is not treated
-        /// as a new day.
+        /// The full date is stored alongside the day of month, so the same day number in another
+        /// month is treated as a new day; counters saved before the date was stored go by the day
+        /// alone.
         /// </summary>
         public static void CheckDate()
         {
-            if (PlayerPrefs.GetInt("ad/ThisDay") != System.DateTime.Now.Day)
+            var today = System.DateTime.Now.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+            if (PlayerPrefs.GetInt("ad/ThisDay") != System.DateTime.Now.Day || (PlayerPrefs.HasKey("ad/ThisDate") && PlayerPrefs.GetString("ad/ThisDate") != today))
             {
                 PlayerPrefs.SetInt("ad/ThisDay", System.DateTime.Now.Day);
+                PlayerPrefs.SetString("ad/ThisDate", today);
                 PlayerPrefs.SetInt("ad/ThisHour", System.DateTime.Now.Hour);
                 PlayerPrefs.SetInt("ad/ShowsThisDay", 0);
                 PlayerPrefs.SetInt("ad/ShowsThisHour", 0);
