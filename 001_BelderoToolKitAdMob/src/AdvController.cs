@@ -30,6 +30,8 @@ namespace Beldero.ToolKit.AdMob
         private InterstitialAd _interstitialAd;
 
         private bool _adsInited;
+        private bool _interstitialReloaderRunning;
+        private bool _rewardReloaderRunning;
 
         private IAnalyticsSender _analyticsSender;
         private IInAppProductStatus _inAppProductStatus;
@@ -79,6 +81,13 @@ namespace Beldero.ToolKit.AdMob
                 StartCoroutine(LoadRewardAdAfterNeed());
             }
             StartCoroutine(TimeCounter());
+        }
+
+        private void OnDisable()
+        {
+            // Coroutines stop with the object, so the reloaders may start again later.
+            _interstitialReloaderRunning = false;
+            _rewardReloaderRunning = false;
         }
 
         public bool InterstitialAdIsLoaded()
@@ -216,8 +225,8 @@ namespace Beldero.ToolKit.AdMob
                 return false;
             }
 
-            // Times are seconds since midnight, so across midnight now minus last is negative and
-            // the delay reads as not over.
+            // Times are seconds since midnight; DelayIsOver wraps a negative difference across
+            // midnight.
             if (PlayerPrefs.HasKey("ad/SaveLastTimeInstShow") && !DelayIsOver(GetNowTimeInSeconds(),
                     PlayerPrefs.GetInt("ad/SaveLastTimeInstShow"), (int) AdSettings.InterstitialAdDelay))
             {
@@ -258,7 +267,9 @@ namespace Beldero.ToolKit.AdMob
 
         private static bool DelayIsOver(int nowTime, int lastShowTime, int delay)
         {
-            return nowTime - lastShowTime >= delay;
+            var elapsed = nowTime - lastShowTime;
+            if (elapsed < 0) elapsed += 86400;
+            return elapsed >= delay;
         }
 
         private static bool IsHasInternetConnection()
@@ -326,36 +337,46 @@ namespace Beldero.ToolKit.AdMob
         /// </summary>
         private IEnumerator LoadInterstitialAdAfterNeed()
         {
+            if (_interstitialReloaderRunning) yield break;
+            _interstitialReloaderRunning = true;
             while (AdSettings.InstEnable)
             {
                 yield return new WaitForSeconds(AdSettings.TimeoutToReload);
                 
+                if (_interstitialAd == null) continue;
                 if (!_interstitialAd.IsLoaded())
                 {
                     LoadInterstitialAd();
                 }
                 else
                 {
+                    _interstitialReloaderRunning = false;
                     yield break;
                 }
             }
+            _interstitialReloaderRunning = false;
         }
         
         private IEnumerator LoadRewardAdAfterNeed()
         {
+            if (_rewardReloaderRunning) yield break;
+            _rewardReloaderRunning = true;
             while (AdSettings.RewardEnable)
             {
                 yield return new WaitForSeconds(AdSettings.TimeoutToReload);
 
+                if (_rewardVideo == null) continue;
                 if (!_rewardVideo.IsLoaded())
                 {
                     LoadRewardVideo();
                 }
                 else
                 {
+                    _rewardReloaderRunning = false;
                     yield break;
                 }
             }
+            _rewardReloaderRunning = false;
         }
 
         private IEnumerator InitAdAfterOnInternetConnection()
@@ -413,6 +434,7 @@ namespace Beldero.ToolKit.AdMob
         private void HandleOnInterstitialAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
         {
             UnityDispatcher.Dispatch(
+                () => State = AdState.NotLoaded,
                 () => _analyticsSender.SendPackage("InterstitialAd", "AdFailedToLoad"),
                 GetInvokeEventAction(OnInterstitialAdFailedToLoad));
         }
