@@ -26,17 +26,22 @@ namespace Beldero.ToolKit.AdMob
                 }
             }
 
-            foreach (var action in CallQueueCopy)
+            try
             {
-                if (action != null)
+                foreach (var action in CallQueueCopy)
                 {
-                    action();
+                    if (action != null)
+                    {
+                        action();
+                    }
                 }
             }
-            
-            // The copy list is static and reused each frame to avoid allocating; an action that
-            // throws skips this clear and leaves entries behind.
-            CallQueueCopy.Clear();
+            finally
+            {
+                // The copy list is static and reused each frame to avoid allocating; it is
+                // cleared even when an action throws.
+                CallQueueCopy.Clear();
+            }
         }
 
         public static void Dispatch(Action action)
