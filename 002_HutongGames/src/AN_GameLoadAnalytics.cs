@@ -81,9 +81,9 @@ public class AN_GameLoadAnalytics : MonoBehaviour
         string tempSceneName = scene.name.ToUpper();
         MinigameEvent eventType;
 
-        // Loading the same scene as the stored one is a reload; this is checked before the hub
-        // test, so a hub reloading itself also lands here.
-        if (PlayerPrefs.GetString(prefsName).Equals(tempSceneName))
+        // Loading the same scene as the stored one is a reload; a hub reloading itself is left to
+        // the hub test below.
+        if (PlayerPrefs.GetString(prefsName).Equals(tempSceneName) && !NonIncludedScenesCaps.Contains(tempSceneName))
         {
             eventType = MinigameEvent.MinigameReload;
         }
@@ -303,8 +303,14 @@ public class AN_GameLoadAnalytics : MonoBehaviour
             StopCoroutine(timer);
         }
 
-        // Only sceneLoaded is unsubscribed; the other two handlers stay attached after disable.
+        // Only sceneLoaded is unsubscribed; the other two handlers stay attached until destroy.
         SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
+    void OnDestroy()
+    {
+        SceneManager.activeSceneChanged -= ChangedActiveScene;
+        SceneManager.sceneUnloaded -= SceneManager_sceneUnloaded;
     }
 
     public enum MinigameEvent
