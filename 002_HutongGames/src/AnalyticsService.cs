@@ -160,8 +160,8 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService> {
         args.Add("appVersion", _appVersion);
       }
       if (!args.ContainsKey("sendTime")) {
-        // "hh" is a 12-hour clock with no AM/PM marker, so 01:00 and 13:00 look the same.
-        args.Add("sendTime", DateTime.UtcNow.ToString("yy.MM.dd.hh:mm:ss.fff"));
+        // "HH" is a 24-hour clock, so 01:00 and 13:00 stay distinct.
+        args.Add("sendTime", DateTime.UtcNow.ToString("yy.MM.dd.HH:mm:ss.fff"));
       }
     }
   }
@@ -174,7 +174,7 @@ public class AnalyticsService : GlobalSingletonBehaviour<AnalyticsService> {
         args.Add("appVersion", _appVersion);
       }
       if (!args.ContainsKey("sendTime")) {
-        args.Add("sendTime", DateTime.UtcNow.ToString("yy.MM.dd.hh:mm:ss.fff"));
+        args.Add("sendTime", DateTime.UtcNow.ToString("yy.MM.dd.HH:mm:ss.fff"));
       }
     }
   }

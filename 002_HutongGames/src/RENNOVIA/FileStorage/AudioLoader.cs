@@ -145,7 +145,7 @@ namespace RENNOVIA.FileStorage
                 {
                     {"bundle_name", bundleName},
                     {"bundle_version", version},
-                    {"start_time", newDownloadingProgress.StartTimeUTC.ToString("yy.MM.dd.hh:mm:ss") }
+                    {"start_time", newDownloadingProgress.StartTimeUTC.ToString("yy.MM.dd.HH:mm:ss") }
                 });
 
             return newDownloadingProgress;
@@ -274,7 +274,7 @@ namespace RENNOVIA.FileStorage
                     GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent(_event_finish_loading, new Dictionary<string, object>
                     {
                         {"bundle_name", downloadingProgress.name},
-                        {"start_time", downloadingProgress.StartTimeUTC.ToString("yy.MM.dd.hh:mm:ss")},
+                        {"start_time", downloadingProgress.StartTimeUTC.ToString("yy.MM.dd.HH:mm:ss")},
                         {"past_time", downloadingProgress.TimePastInSeconds},
                         {"past_attempts", downloadingProgress.AttemptsPast},
                         {"connection_quality", downloadingProgress.ConnectionQuality}
@@ -288,7 +288,7 @@ namespace RENNOVIA.FileStorage
                 GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent(_event_failed_loading, new Dictionary<string, object>
                 {
                     {"bundle_name", downloadingProgress.name},
-                    {"start_time", downloadingProgress.StartTimeUTC.ToString("yy.MM.dd.hh:mm:ss")},
+                    {"start_time", downloadingProgress.StartTimeUTC.ToString("yy.MM.dd.HH:mm:ss")},
                     {"past_time", downloadingProgress.TimePastInSeconds},
                     {"past_attempts", downloadingProgress.AttemptsPast},
                     {"connection_quality", downloadingProgress.ConnectionQuality},
