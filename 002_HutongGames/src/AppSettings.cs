@@ -449,9 +449,9 @@ public class AppSettings : FullInspector.BaseScriptableObject<FullInspector.Full
                     __InitShortBundlesId();
                 }
 
-                // This condition differs from fullVersionAppId: here freemium is returned only
-                // when lite/full is on and the active edition is freemium.
-                return ((_usingLiteFullModel && _activeAppType == CyreDorType.freemium) ? _shortBundleIds[CyreDorType.freemium] : _shortBundleIds[CyreDorType.paid]);
+                // This condition matches fullVersionAppId: here freemium is returned only
+                // when lite/full is off and the active edition is freemium.
+                return ((!_usingLiteFullModel && _activeAppType == CyreDorType.freemium) ? _shortBundleIds[CyreDorType.freemium] : _shortBundleIds[CyreDorType.paid]);
             }
         }
 
@@ -461,7 +461,7 @@ public class AppSettings : FullInspector.BaseScriptableObject<FullInspector.Full
                     __InitShortBundlesId();
                 }
 
-                return _shortBundleIds[CyreDorType.free];
+                return ((_activeAppType != CyreDorType.freemium) ? _shortBundleIds[CyreDorType.free] : _shortBundleIds[CyreDorType.freemium]);
             }
         }
 
