@@ -45,6 +45,7 @@ namespace Assets.Scripts.V.V.V
 						throw new ArgumentOutOfRangeException();
 				}
 			}
+			Finish();
 		}
 	}
 
