@@ -30,6 +30,9 @@ public class BaseParentalGateController : MonoBehaviour {
 	/// The view-mode flag is cleared before listeners run, so they see the gate as already gone.
 	/// </summary>
 	public void DoAction(bool passParentalGate) {
+		if (_isDestroying) {
+			return;
+		}
 		GlobalSingletonBehaviour<AppState>.instance.uiViewMode &= ~CyreDorUIViewMode.ParentalGateView;
 		if (passParentalGate) {
 			OnParentalGateSuccess(this);

@@ -40,8 +40,8 @@ public class ParentalGateControllerUni : BaseParentalGateController {
 			OnParentalGateReject(this);
 		}
 
-		// Destroy is called without setting _isDestroying; _answerDone blocks repeat answers
-		// instead.
+		// Set before Destroy, so Escape later in this frame cannot raise a second result.
+		_isDestroying = true;
 		UnityEngine.Object.Destroy(gameObject);
 	}
 	#endregion
