@@ -236,14 +236,19 @@ public class ButtonWidget : BaseBehavior
             MgAudioHelper.Click(1f, null);
         }
         
+        bool isEasingBack = _isWidgetTouch;
         _isWidgetTouch = true;
         _isWidgetTouchComplete = false;
         __countTouchInProcess++;
 
         if (widgetSettings.isTouchEffect)
         {
-            // Captures the scale at tap time, overriding the value from RefreshWidgetScale.
-            _initialScale = widgetSettings.widget.transform.localScale;
+            // Captures the scale at tap time, overriding the value from RefreshWidgetScale,
+            // unless the widget is still easing back from the previous tap.
+            if (!isEasingBack)
+            {
+                _initialScale = widgetSettings.widget.transform.localScale;
+            }
             _startTime = Time.time;
             _isReaction = true;
 
