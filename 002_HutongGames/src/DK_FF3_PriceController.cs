@@ -68,7 +68,7 @@ public class DK_FF3_PriceController : MonoBehaviour {
 				Debug.Log(firstElement);
 				// Uses the second word of the mode as the multiplier. A price of 2.99 with factor
 				// 2 gives "5.98".
-				float num = (float)System.Convert.ToDouble(array[1]);
+				float num = (float)System.Convert.ToDouble(array[1], CultureInfo.InvariantCulture);
 				string priceString = InAppProducts.instance.GetProductData(IAP_GO.GetComponent<IAPUICommandButton>().productName).priceString;
 				string priceValute = GetPriceValute(priceString);
 				float num2 = GetPrice(priceString);
