@@ -15,9 +15,8 @@ public class Dirka : MonoBehaviour {
 	void Start () {
 		
 		part = PS.GetComponent<ParticleSystem>();
-		// The buffer is sized by the particle count at Start, so particles born later are not
-		// read.
-		p = new ParticleSystem.Particle[part.particleCount];
+		// The buffer is sized by the maximum particle count, so every live particle can be read.
+		p = new ParticleSystem.Particle[part.main.maxParticles];
 	}
 
 	void OnParticleCollision(GameObject collider){
@@ -28,11 +27,11 @@ public class Dirka : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if (col) {
-			part.GetParticles (p);
-			for (int i = 0; i < p.Length; i++) {
+			int count = part.GetParticles (p);
+			for (int i = 0; i < count; i++) {
 				Vector3 globalV3 = PS.transform.TransformPoint (p [i].position);
-				if (Mathf.Abs (globalV3.y) - Mathf.Abs(gameObject.transform.position.y) < 0.0001) {
-					part.SetParticles (p, p.Length);
+				if (Mathf.Abs (globalV3.y - gameObject.transform.position.y) < 0.0001) {
+					part.SetParticles (p, count);
 				}
 			}
 		}

@@ -167,7 +167,7 @@ public class ActionsTests
         var held = stream.particleCount;
 
         Assert.True(EngineHost.RunUntil(() => counter.name != "0", 1.5f));
-        Assert.Equal(held, stream.particleCount);
+        Assert.True(stream.particleCount > held);
         Assert.True(splash.activeSelf);
         Assert.False(valve.enabled);
         EngineHost.RunSeconds(0.5f);

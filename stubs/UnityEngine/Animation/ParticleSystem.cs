@@ -21,9 +21,11 @@ namespace UnityEngine
         {
             internal ParticleSystem system;
             public bool useUnscaledTime { get { return system._useUnscaledTime; } set { system._useUnscaledTime = value; } }
+            public int maxParticles { get { return system._maxParticles; } set { system._maxParticles = value; } }
         }
 
         [SerializeField] private float _duration = 5f, _startLifetime = 5f, _startSpeed = 5f, _startSize = 1f, _emissionRate = 10f;
+        [SerializeField] private int _maxParticles = 1000;
         [SerializeField] private bool _loop = true, _playOnAwake = true, _useUnscaledTime, _collision;
         private readonly List<Particle> particles = new List<Particle>();
         private bool playing, wasActive;
@@ -105,7 +107,7 @@ namespace UnityEngine
             time += dt;
             toEmit += _emissionRate * dt;
             for (; toEmit >= 1f; toEmit -= 1f)
-                particles.Add(new Particle { position = Vector3.zero, remainingLifetime = _startLifetime });
+                if (particles.Count < _maxParticles) particles.Add(new Particle { position = Vector3.zero, remainingLifetime = _startLifetime });
             if (!_loop && time >= _duration) playing = false;
         }
     }
