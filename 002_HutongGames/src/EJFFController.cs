@@ -252,6 +252,7 @@ public class EJFFController : MonoBehaviour
         screen_image.Apply();
 
         byte[] image_bytes = screen_image.EncodeToPNG();
+        Destroy(screen_image);
 
         File.WriteAllBytes(Application.persistentDataPath + path, image_bytes);
 
