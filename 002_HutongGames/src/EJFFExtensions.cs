@@ -92,6 +92,8 @@ public static class EJFFExtensions
 
             Debug.Log("[EasyJira] " + request.responseCode + " - " + request.downloadHandler.text);
 
+            request.Dispose();
+
         }
 
         else
@@ -105,6 +107,8 @@ public static class EJFFExtensions
             JsonData data = JsonMapper.ToObject(request.downloadHandler.text);
 
             string issueKey = data["key"].ToString();
+
+            request.Dispose();
 
 
 
@@ -153,6 +157,8 @@ public static class EJFFExtensions
 
                 }
 
+                attachmentRequest.Dispose();
+
             }
 
 
@@ -198,6 +204,8 @@ public static class EJFFExtensions
 
                 }
 
+                attachmentRequest.Dispose();
+
             }
 
 
@@ -242,6 +250,8 @@ public static class EJFFExtensions
                     Debug.Log("[EasyJira] LogFile Attach complete!");
 
                 }
+
+                attachmentRequest.Dispose();
 
             }
 
