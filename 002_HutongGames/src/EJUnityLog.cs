@@ -52,18 +52,24 @@ public class EJUnityLog
 
 				// Errors, exceptions and asserts get a banner line plus the stack trace; warnings
 				// match no case and are dropped.
+				lock (content)
+				{
 				content.AppendLine ("!!! " + type.ToString().ToUpper() + " !!!".PadLeft (150, '~'));
 
 				// Substring(0, 3) gives tags such as ERR, EXC and ASS.
 				content.AppendLine (DateTime.Now.ToString ("HH:mm:ss") + "[" + type.ToString().ToUpper().Substring (0, 3) + "] >>> " + condition);
 
 				content.AppendLine (stackTrace);
+				}
 
 				break;
 
 			case LogType.Log:
 
-				content.AppendLine (DateTime.Now.ToString ("HH:mm:ss") + "[" + type.ToString ().ToUpper ().Substring (0, 3) + "] >>> " + condition);
+				lock (content)
+				{
+					content.AppendLine (DateTime.Now.ToString ("HH:mm:ss") + "[" + type.ToString ().ToUpper ().Substring (0, 3) + "] >>> " + condition);
+				}
 
 				break;
 
@@ -79,7 +85,10 @@ public class EJUnityLog
 
 	{
 
-		return content.ToString();
+		lock (content)
+		{
+			return content.ToString();
+		}
 
 	}
 
