@@ -58,7 +58,8 @@ public class EJProjData
 
 
 
-        UnityWebRequest request = new UnityWebRequest(jiraProjectURL, UnityWebRequest.kHttpVerbGET);
+        using (UnityWebRequest request = new UnityWebRequest(jiraProjectURL, UnityWebRequest.kHttpVerbGET))
+        {
 
         request.downloadHandler = new DownloadHandlerBuffer();
 
@@ -139,6 +140,7 @@ public class EJProjData
 
 
 
+        }
         }
 
     }
