@@ -16,9 +16,9 @@ public class FVTSwitchAppController : GlobalSingletonBehaviour<FVTSwitchAppContr
     string RS_key = string.Empty; 
 
     /// <summary>
-    /// Waits a few frames after startup so a push notification that launched the app can arrive
-    /// first. If one did, it waits 10 more frames and then skips opening, so the push is handled in
-    /// this app. _lockAsyncTap stops two runs from overlapping.
+    /// Waits a few frames after startup or resume so a push notification that opened the app can
+    /// arrive first. If one did, it waits 10 more frames and then skips opening, so the push is
+    /// handled in this app. _lockAsyncTap stops two runs from overlapping.
     /// </summary>
     IEnumerator AsyncTrackApp(int waitFrames) {
 
@@ -105,7 +105,7 @@ public class FVTSwitchAppController : GlobalSingletonBehaviour<FVTSwitchAppContr
     {
         if (!pauseStatus)
         {
-            DoOpenApp();
+            StartCoroutine(AsyncTrackApp(frameWaitAsync));
         }
     }
 

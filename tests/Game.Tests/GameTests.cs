@@ -652,6 +652,7 @@ public class GameTests
         EngineHost.Pause(true);
         Device.installedApps.Add("com.example.game");
         EngineHost.Pause(false);
+        EngineHost.RunFrames(10);
         Assert.Equal(new[] { "com.example.game" }, Device.openedApps);
     }
 
