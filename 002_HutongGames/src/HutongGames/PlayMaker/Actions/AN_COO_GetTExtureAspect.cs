@@ -38,12 +38,12 @@ namespace HutongGames.PlayMaker.Actions
 
                 // Sizes come from the mesh's local bounds, so the object's scale does not change
                 // the ratio.
-                hhh = _go.GetComponent<MeshFilter>().mesh.bounds.size.y;
+                hhh = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y;
 
             float www;
 
 
-                www = _go.GetComponent<MeshFilter>().mesh.bounds.size.x;
+                www = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
          
 
 
@@ -64,16 +64,16 @@ namespace HutongGames.PlayMaker.Actions
                             // top of the hair in world space. For example, a head of 2 and a span
                             // of 3 give a delta of 0.5.
                             hhh = hair.GetComponent<Renderer>().bounds.max.y - _go.GetComponent<Renderer>().bounds.min.y;
-                            headDeltaSize.Value = (hhh - _go.GetComponent<MeshFilter>().mesh.bounds.size.y) / 2;
+                            headDeltaSize.Value = (hhh - _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y) / 2;
 
                             // Width is the larger of the hair and head mesh widths.
-                            if (hair.GetComponent<MeshFilter>().mesh.bounds.size.x > _go.GetComponent<MeshFilter>().mesh.bounds.size.x)
+                            if (hair.GetComponent<MeshFilter>().sharedMesh.bounds.size.x > _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.x)
                             {
-                                www = hair.GetComponent<MeshFilter>().mesh.bounds.size.x;
+                                www = hair.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
                             }
                             else
                             {
-                                www = _go.GetComponent<MeshFilter>().mesh.bounds.size.x;
+                                www = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
                             }
                         }
                         else
@@ -104,8 +104,9 @@ namespace HutongGames.PlayMaker.Actions
             {
                 currAspect = (www / hhh);
             }
-            // The log reads the grandparent's name, so the owner needs two ancestors here.
-            Debug.Log(_go.transform.parent.parent.name + " " + currAspect + " " + _go.GetComponent<MeshFilter>().mesh.bounds.size.y + " " + hhh + " ");
+            // The log reads the grandparent's name, so it is written only when the owner has two ancestors.
+            if (_go.transform.parent != null && _go.transform.parent.parent != null)
+                Debug.Log(_go.transform.parent.parent.name + " " + currAspect + " " + _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y + " " + hhh + " ");
             if (currAspect >= aspect.Value)
             {
                 headDeltaSize.Value = 0;

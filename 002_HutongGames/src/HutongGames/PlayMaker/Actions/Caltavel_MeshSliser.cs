@@ -59,7 +59,7 @@ namespace HutongGames.PlayMaker.Actions
 
             // min and max are read before ArrayCreator and Creator, which both map 0..1 points
             // onto these mesh bounds through vert.
-            Bounds b = mf.mesh.bounds;
+            Bounds b = mf.sharedMesh.bounds;
             min = b.min;
             max = b.max;
             //min - нижняя левая точка, наша нулевая точка

@@ -29,7 +29,7 @@ namespace HutongGames.PlayMaker.Actions
             float angle = (mat.GetFloat("_Angle")) % 180;
             alpha.Value = angle;
 
-            Mesh mesh = go.GetComponent<MeshFilter>().mesh;
+            Mesh mesh = go.GetComponent<MeshFilter>().sharedMesh;
             Vector2 min = mesh.bounds.min;
             Vector2 max = mesh.bounds.max;
             //Горизонт

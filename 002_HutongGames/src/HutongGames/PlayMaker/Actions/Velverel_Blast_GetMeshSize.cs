@@ -10,7 +10,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter ()
 		{
-			Bounds electedMeshFilter = Owner.GetComponent<MeshFilter>().mesh.bounds;
+			Bounds electedMeshFilter = Owner.GetComponent<MeshFilter>().sharedMesh.bounds;
 			// Example: bounds 3 high and 2 wide give a ratio of 1.5, so the result is Middle.
 			if(electedMeshFilter.size.y/electedMeshFilter.size.x >= 1.5f)
 			{
