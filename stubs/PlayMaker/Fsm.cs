@@ -191,7 +191,7 @@ namespace HutongGames.PlayMaker
             var version = stateVersion;
             foreach (var action in to.actions)
             {
-                action.Entered = false;
+                action.Entered = action.Finished = false;
                 action.Active = action.Enabled;
             }
             foreach (var action in to.actions.ToArray())

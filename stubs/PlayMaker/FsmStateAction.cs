@@ -14,6 +14,7 @@ namespace HutongGames.PlayMaker
         public bool Enabled { get; set; }
         public bool Active { get; internal set; }
         internal bool Entered { get; set; }
+        public bool Finished { get; internal set; }
 
         public virtual void Reset() { }
         public virtual void OnEnter() { }
@@ -26,6 +27,7 @@ namespace HutongGames.PlayMaker
         public void Finish()
         {
             Active = false;
+            Finished = true;
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Fsm.Owner.StartCoroutine(routine); }

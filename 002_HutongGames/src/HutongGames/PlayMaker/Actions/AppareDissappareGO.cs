@@ -51,7 +51,6 @@ namespace HutongGames.PlayMaker.Actions
 			for (int i = 0; i < gameObj.transform.childCount; i++)
 			{
 				GameObject gameObjOfTransform = gameObj.transform.GetChild(i).gameObject;
-				this.SetAlpha(gameObjOfTransform);
 				this.RecursiveSetAlpha(gameObjOfTransform);
 			}
 		}
@@ -80,7 +79,7 @@ namespace HutongGames.PlayMaker.Actions
 						{
 							this.currentI = 0f;
 						}
-						bool flag4 = this.currentI <= 0f;
+						bool flag4 = this.currentI <= 0f && !base.Finished;
 						if (flag4)
 						{
 							material.color = new Color(material.color.r, material.color.g, material.color.b, 0f);
@@ -100,7 +99,7 @@ namespace HutongGames.PlayMaker.Actions
 					{
 						this.i += Time.deltaTime;
 						this.currentI = this.i / (this.timeToFinish.Value * (float)this.childCount);
-						bool flag6 = this.currentI >= 1f;
+						bool flag6 = this.currentI >= 1f && !base.Finished;
 						if (flag6)
 						{
 							material.color = new Color(material.color.r, material.color.g, material.color.b, 1f);
