@@ -14,6 +14,7 @@ namespace UnityEngine
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception, exception.StackTrace); }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color)) { }

@@ -71,7 +71,7 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			catch (System.Exception e)
 			{
-				Debug.Log(go.name + " " + go.GetComponent<Animation>());
+				Debug.LogError("Caltavel_SetAnimTime: could not set time of clip '" + name + "': " + e, go);
 			}
 		}
 
