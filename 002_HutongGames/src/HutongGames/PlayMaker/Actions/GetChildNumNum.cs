@@ -1,7 +1,7 @@
 /*
  * Walks down a chain of children from the owner or a chosen object, using one index per level, and
- * stores the object it ends on. Any exception during the walk is caught, the store keeps its old
- * value, and the action still finishes.
+ * stores the object it ends on. Any exception during the walk is caught and logged, the store
+ * keeps its old value, and the action still finishes.
  */
 using UnityEngine;
 
@@ -31,12 +31,13 @@ namespace HutongGames.PlayMaker.Actions
             try
             {
                 // An object with no children makes the modulo below divide by zero. That exception
-                // lands in the empty catch.
+                // lands in the catch, which logs it.
                 go2 = DoGetChildNum(Fsm.GetOwnerDefaultTarget(gameObject));
                 store.Value = go2;
             }
-            catch
+            catch (System.Exception e)
             {
+                LogError(e.Message);
             }
             Finish();
         }
