@@ -13,11 +13,19 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				SetParam (objs [i].Value.gameObject);
 			}
-			// everyFrame is checked but there is no OnUpdate here, so values are only read on
-			// entry.
+			// When everyFrame is checked the action keeps running and OnUpdate reads the values
+			// again each frame.
 			if (!everyFrame.Value)
 			{
 				Finish();
+			}
+		}
+
+		public override void OnUpdate()
+		{
+			for (int i = 0; i < objs.Length; i++)
+			{
+				SetParam (objs [i].Value.gameObject);
 			}
 		}
 
