@@ -39,11 +39,11 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			if (obj.GetComponent<MeshFilter>() != null)
 			{
-				obj2.GetComponent<MeshFilter>().mesh = obj.GetComponent<MeshFilter>().mesh;
+				obj2.GetComponent<MeshFilter>().sharedMesh = obj.GetComponent<MeshFilter>().sharedMesh;
 			}
 			if (obj.GetComponent<MeshRenderer>() != null)
 			{
-				obj2.GetComponent<MeshRenderer>().material = obj.GetComponent<MeshRenderer>().material;
+				obj2.GetComponent<MeshRenderer>().sharedMaterial = obj.GetComponent<MeshRenderer>().sharedMaterial;
 			}
 			for (int i = 0; i < obj.transform.childCount; i++)
 			{
