@@ -146,6 +146,8 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				stringVariable.Value = "en";
 			} 
+
+			Finish();
 		}
 	}
 
@@ -307,9 +309,8 @@ namespace HutongGames.PlayMaker.Actions
 		// Update is called once per frame
 		public override void OnUpdate()
 		{
-			// waitForEnd relies on audioSource having been set. If the clip was missing,
-			// audioSource stays null here.
-			if (waitForEnd.Value && !audioSource.isPlaying)
+			// If the clip was missing, audioSource stays null here and the wait ends at once.
+			if (waitForEnd.Value && (audioSource == null || !audioSource.isPlaying))
 			{
 				Finish();
 			}
@@ -374,8 +375,8 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			// A listener is added on every entry and never removed, so repeated entries stack more
-			// listeners. Finish runs when any UI view closes.
+			// A listener is added on every entry and removed on exit. Finish runs when any UI view
+			// closes.
 			Messenger.AddListener<CyreDorUIViewMode>("CyreDorUIViewEvent.CloseUIView", OnCloseUIView);
             var BannerAvailable = GlobalSingletonBehaviour<RENNOVIA.Services.CrossPromotion.CrossManager>.instance.GetInappBannerCopy();
 
@@ -389,6 +390,12 @@ namespace HutongGames.PlayMaker.Actions
                 BanerIsView.Value = true;
             } 
 		}
+
+        public override void OnExit()
+        {
+            if (Messenger.eventTable.ContainsKey("CyreDorUIViewEvent.CloseUIView"))
+                Messenger.RemoveListener<CyreDorUIViewMode>("CyreDorUIViewEvent.CloseUIView", OnCloseUIView);
+        }
 
         public void OnCloseUIView(CyreDorUIViewMode mode)
         {
