@@ -61,7 +61,7 @@ namespace HutongGames.PlayMaker.Actions
 		}
 
 		/// <summary>
-		/// The camera keeps the render texture as its target after this returns; the depth texture
+		/// The camera's target texture is cleared after this returns; the depth texture
 		/// mode is reset to None.
 		/// </summary>
 		private Texture2D GettingPicture(){
@@ -82,7 +82,9 @@ namespace HutongGames.PlayMaker.Actions
 			// before this call.
 			screenShot.ReadPixels(new Rect(0, 0, _width, _height), 0, 0);
 			screenShot.Apply();
-			UnityEngine.Object.Destroy(RenderTexture.active);
+			_cameraForScreenShot.targetTexture = null;
+			RenderTexture.active = null;
+			UnityEngine.Object.Destroy(renderTexture);
  			GL.Clear(true, true, Color.clear, 24.0f);
 			_cameraForScreenShot.depthTextureMode = DepthTextureMode.None;
 			return screenShot;
