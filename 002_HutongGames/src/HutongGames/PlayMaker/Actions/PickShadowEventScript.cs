@@ -1,7 +1,7 @@
 /*
  * Searches ParentShadow's children for ones that share ParentGO's name and lie within Distance of
  * the owner. For each match it stores the child and sends CorrectShadowFounded. Not is sent after
- * the loop.
+ * the loop only when no child matched.
  */
 using UnityEngine;
 
@@ -25,6 +25,7 @@ namespace HutongGames.PlayMaker.Actions
         {
             GameObject player = Fsm.GetOwnerDefaultTarget(gameObject);
             GameObject ParentShadowGO = ParentShadow.Value;
+            bool found = false;
 
                 for (int i = 0; i < ParentShadowGO.transform.childCount; i++)
                 {
@@ -37,10 +38,12 @@ namespace HutongGames.PlayMaker.Actions
                         // Every match overwrites store, so after the loop it holds the last
                         // matching child in sibling order.
                         store.Value = shadow;                        
+                        found = true;
                         Fsm.Event(CorrectShadowFounded);
                     }
                 }
-			Fsm.Event (Not);
+			if (!found)
+				Fsm.Event (Not);
             Finish();
         }
         /// <summary>
