@@ -148,6 +148,7 @@ namespace HutongGames.PlayMaker.Actions
             if (go == null || anim == null)
             {
                 Finish();
+                return;
             }
 
             // Because animstarted is only set by StartClip, this fires once the clip this action
