@@ -35,6 +35,7 @@ namespace HutongGames.PlayMaker.Actions
 					base.Fsm.Event(fsmStringEventPair.EventVar);
 				}
 			}
+			base.Finish();
 		}
 	}
 }
