@@ -15,6 +15,7 @@ namespace HutongGames.PlayMaker.Actions
 		private float _startZ;
 		private Transform _transfGO;
 		private Vector3 _delta;
+		private bool _scaled;
 
 		public RM_FollowMouse()
 		{
@@ -30,6 +31,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			this._transfGO = base.Fsm.GetOwnerDefaultTarget(this.movementGO).transform;
 			this._startZ = this._transfGO.position.z;
+			this._scaled = false;
 			bool flag = this.scaleMultiplier.Value < 1f;
 			if (flag)
 			{
@@ -50,9 +52,10 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnUpdate()
 		{
 			bool mouseButtonDown = InputMT.GetMouseButtonDown(0);
-			if (mouseButtonDown)
+			if (mouseButtonDown && !this._scaled)
 			{
 				this._transfGO.localScale *= this.scaleMultiplier.Value;
+				this._scaled = true;
 			}
 			bool mouseButton = InputMT.GetMouseButton(0);
 			if (mouseButton)
@@ -74,7 +77,11 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnExit()
 		{
-			this._transfGO.localScale /= this.scaleMultiplier.Value;
+			if (this._scaled)
+			{
+				this._transfGO.localScale /= this.scaleMultiplier.Value;
+				this._scaled = false;
+			}
 		}
 	}
 }
