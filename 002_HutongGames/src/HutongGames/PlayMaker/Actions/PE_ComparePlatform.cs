@@ -56,14 +56,14 @@ namespace HutongGames.PlayMaker.Actions
 		GameObject o2;
 
 		/// <summary>
-		/// o1 must resolve to a GameObject. The comparison is exact and case-sensitive on
-		/// GameObject.name.
+		/// An o1 that resolves to nothing never matches. The comparison is exact and case-sensitive
+		/// on GameObject.name.
 		/// </summary>
 		private void DoCompare()
 		{
 			if (o2 != null)
 			{
-				if (o1.name == o2.name)
+				if (o1 != null && o1.name == o2.name)
 				{
 					if (!storeResult.IsNone)
 					{
@@ -81,7 +81,7 @@ namespace HutongGames.PlayMaker.Actions
 				}
 			} else if (!string.IsNullOrEmpty(strCompare.Value))
 			{
-				if (o1.name == strCompare.Value)
+				if (o1 != null && o1.name == strCompare.Value)
 				{
 					if (!storeResult.IsNone)
 					{

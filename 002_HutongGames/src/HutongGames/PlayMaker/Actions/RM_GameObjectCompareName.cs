@@ -26,7 +26,7 @@ namespace HutongGames.PlayMaker.Actions
         /// </summary>
         private void DoCompare()
         {
-            if (o1.name == o2.name)
+            if (o1 != null && o2 != null && o1.name == o2.name)
             {
                 if (!storeResult.IsNone)
                 {
