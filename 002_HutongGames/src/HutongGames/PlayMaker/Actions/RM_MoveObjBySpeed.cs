@@ -86,6 +86,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				Fsm.Event(finishEvent);
 				Finish();
+				return;
 			}
 			_go.transform.position += new Vector3(_xSpeed/100f,_ySpeed/100f,0);
 		}
