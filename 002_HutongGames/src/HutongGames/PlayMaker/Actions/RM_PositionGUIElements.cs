@@ -224,10 +224,9 @@ namespace HutongGames.PlayMaker.Actions
                         _leftBottomColliderSize = (Vector3)_leftBottom.GetComponent<BoxCollider2D>().size * _leftBottom.transform.localScale.x;
                     }
 
-                    // The bottom-left element subtracts SpecifyIntent where the other corners use
-                    // it as an inset, so it is pushed outward instead. The bottom corners never
-                    // get the 80% pull-in.
-                    _leftBottom.transform.localPosition = new Vector3(-_width + _leftBottomColliderSize.x / 2f + (!setIntent ? leftBottomIndent.Value : -SpecifyIntent.Value), -_height + _leftBottomColliderSize.y / 2f + leftBottomIndent.Value, 0f);
+                    // The bottom-left element uses SpecifyIntent as an inset, like the other
+                    // corners. The bottom corners never get the 80% pull-in.
+                    _leftBottom.transform.localPosition = new Vector3(-_width + _leftBottomColliderSize.x / 2f + (!setIntent ? leftBottomIndent.Value : SpecifyIntent.Value), -_height + _leftBottomColliderSize.y / 2f + leftBottomIndent.Value, 0f);
                 }
             }
 
