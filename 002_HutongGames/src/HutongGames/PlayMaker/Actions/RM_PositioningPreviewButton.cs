@@ -67,7 +67,7 @@ namespace HutongGames.PlayMaker.Actions
                 // X is capped by maxWidth. When the half-width is below maxWidth, the button is
                 // placed against the screen edge; otherwise it is placed against maxWidth. Both
                 // cases subtract rightIndentX.
-                base.Owner.transform.localPosition = new Vector3(_width - _rightTopColliderSize.x < maxWidth.Value - _rightTopColliderSize.x ? posX : maxWidth.Value - _rightTopColliderSize.x - rightIndentX.Value, _height - _rightTopColliderSize.y / 2f - (!aspectTop ? topIndentY_LOW_Aspect.Value : topIndentY_TOP_Aspect.Value), base.Owner.transform.position.z);
+                base.Owner.transform.localPosition = new Vector3(_width - _rightTopColliderSize.x < maxWidth.Value - _rightTopColliderSize.x ? posX : maxWidth.Value - _rightTopColliderSize.x - rightIndentX.Value, _height - _rightTopColliderSize.y / 2f - (!aspectTop ? topIndentY_LOW_Aspect.Value : topIndentY_TOP_Aspect.Value), base.Owner.transform.localPosition.z);
             }
 
             base.Finish();
