@@ -71,6 +71,8 @@ namespace HutongGames.PlayMaker.Actions
             }
             catch
             {
+                base.Finish();
+                return;
             }
 
             if (!everyFrame.Value)
