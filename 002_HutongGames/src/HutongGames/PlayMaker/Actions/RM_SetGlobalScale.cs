@@ -56,8 +56,8 @@ namespace HutongGames.PlayMaker.Actions
                 return;
             }
 
-            // Axes left as None keep the object's current local scale.
-            scale = vector.IsNone ? _go.transform.localScale : vector.Value;
+            // Axes left as None keep the object's current world scale.
+            scale = vector.IsNone ? _go.transform.lossyScale : vector.Value;
 
             if (!x.IsNone)
             {
