@@ -26,6 +26,7 @@ namespace HutongGames.PlayMaker.Actions
 				particles[i].remainingLifetime = lifetime.Value;
 			
 			_ps.SetParticles (particles,particles.Length);
+			Finish();
 		}
 	}
 }
