@@ -48,10 +48,11 @@ namespace HutongGames.PlayMaker.Actions
 		
 		void DoResetAnimations()
 		{
-			if (animTime.Value < 0f) animTime = 0f;
+			if (animTime.Value < 0f) animTime.Value = 0f;
 			
 			Animation anim = null;
 			try { anim =  go.GetComponent<Animation>(); } catch { }
+			if (anim == null) return;
 			
 			foreach (AnimationState state in anim)
 			{
