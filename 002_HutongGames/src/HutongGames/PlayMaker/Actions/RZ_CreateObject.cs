@@ -112,11 +112,12 @@ namespace HutongGames.PlayMaker.Actions
 					foreach (var renderer in renderers) {
 						// Reassigns each shader by name so copies use the shader found at runtime;
 						// a name that cannot be found leaves a null shader and is logged.
-						var OrigShader = Shader.Find (renderer.material.shader.name);
+						var shaderName = renderer.material.shader.name;
+						var OrigShader = Shader.Find (shaderName);
 						renderer.material.shader = OrigShader;
 						
 						if (OrigShader == null) {
-							Debug.Log (renderer.gameObject.name + " meshName " + renderer.material.shader.name);		
+							Debug.Log (renderer.gameObject.name + " meshName " + shaderName);		
 						} 
 					}
 				}
