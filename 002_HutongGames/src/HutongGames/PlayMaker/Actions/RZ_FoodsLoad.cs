@@ -3,8 +3,9 @@
  * each one's model from the prefab in Resources/Prefabs/FOOD1 that carries the holder's name. A
  * draw is repeated until the holder's SexTagger element is found in the current language's food
  * table, which falls back to ru. With noRepeatColor set, a draw is also repeated while the
- * holder's tag already occurs in the collected tags. The prefab model's mesh and material go onto
- * the holder's innermost head, and its other parts are cloned under that head.
+ * holder's tag already occurs in the collected tags and some remaining holder's tag does not. The
+ * prefab model's mesh and material go onto the holder's innermost head, and its other parts are
+ * cloned under that head.
  */
 using FunnyFoods;
 using System;
@@ -97,7 +98,7 @@ namespace HutongGames.PlayMaker.Actions
 				{
 					GetFood();
 				}
-				while (foodColor.Contains(ContainerFood.gameObject.tag));
+				while (foodColor.Contains(ContainerFood.gameObject.tag) && HasUnusedTag());
 				foodColor += ContainerFood.gameObject.tag;
 			}
 			else
@@ -162,6 +163,16 @@ namespace HutongGames.PlayMaker.Actions
 			ContainerFood.parent = this._gameObjectsParent.transform;
 		}
 
+		private bool HasUnusedTag()
+		{
+			for (int k = 0; k < _namesParent.transform.childCount; k++)
+			{
+				if (!foodColor.Contains(_namesParent.transform.GetChild(k).gameObject.tag))
+					return true;
+			}
+			return false;
+		}
+
 		void GetFood()
 		{
 			childCount = _namesParent.transform.childCount;
@@ -169,6 +180,7 @@ namespace HutongGames.PlayMaker.Actions
 			// lookup in SetFoodName succeeds.
 			do
 			{
+				isHaveSexTagger = false;
 				tempGO = ContainerFood = this._namesParent.transform.GetChild(UnityEngine.Random.Range(0, childCount));
 
 				obj = Resources.Load("Prefabs/FOOD1/" + ContainerFood.name) as GameObject;
