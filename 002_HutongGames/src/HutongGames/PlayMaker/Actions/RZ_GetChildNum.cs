@@ -12,10 +12,11 @@ namespace HutongGames.PlayMaker.Actions
             this.store = null;
         }
         /// <summary>
-        /// Exceptions from a missing target are swallowed, leaving store unchanged.
+        /// A missing target stores null.
         /// </summary>
         public override void OnEnter()
         {
+            this.i = 0;
             try
             {
                 this.store.Value = this.DoGetChildNum(base.Fsm.GetOwnerDefaultTarget(this.gameObject));
@@ -23,20 +24,26 @@ namespace HutongGames.PlayMaker.Actions
             catch
             {
             }
-            base.Finish();
+            if (!this.WaitAnyFrames.Value)
+            {
+                base.Finish();
+            }
         }
         private GameObject DoGetChildNum(GameObject go)
         {
-            // With no children, a NoChildren event is sent if one is set; otherwise the action
-            // just finishes. Either way null is stored.
+            // With no children, a NoChildren event is sent if one is set. Either way null is
+            // stored.
+            if (go == null)
+            {
+                return null;
+            }
             if (go.transform.childCount == 0)
             {
-                if (this.NoChildren.Name != string.Empty)
+                if (this.NoChildren != null && this.NoChildren.Name != string.Empty)
                 {
                     base.Fsm.Event(this.NoChildren);
                     return null;
                 }
-                base.Finish();
                 return null;
             }
             else
@@ -51,9 +58,8 @@ namespace HutongGames.PlayMaker.Actions
             }
         }
         /// <summary>
-        /// When WaitAnyFrames is set, the lookup runs once more on the fifth update, for children
-        /// that appear after entry. The counter is never reset, so a re-entered state does not
-        /// repeat this.
+        /// When WaitAnyFrames is set, the lookup runs once more on the fifth update after each entry,
+        /// for children that appear after entry, and the action then finishes.
         /// </summary>
         public override void OnUpdate()
         {
@@ -63,6 +69,7 @@ namespace HutongGames.PlayMaker.Actions
                 if (this.i == 5)
                 {
                     this.store.Value = this.DoGetChildNum(base.Fsm.GetOwnerDefaultTarget(this.gameObject));
+                    base.Finish();
                 }
             }
         }
