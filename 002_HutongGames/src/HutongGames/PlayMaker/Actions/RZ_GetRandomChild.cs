@@ -37,8 +37,12 @@ namespace HutongGames.PlayMaker.Actions
             }
             else
             {
-                // Retries until an unused index turns up. Once every index is in tempInt this loop
-                // never ends, so with noRepeat the calls must not exceed the child count.
+                // Retries until an unused index turns up. Once every index has been used, the
+                // record is cleared so a new round of picks can begin.
+                if (tempInt.Count >= ownerDefaultTarget.transform.childCount)
+                {
+                    tempInt.Clear();
+                }
                 do
                 {
                     index = UnityEngine.Random.Range(0, ownerDefaultTarget.transform.childCount);
