@@ -13,16 +13,16 @@ namespace HutongGames.PlayMaker.Actions
 		private string temp = string.Empty;
 
 		/// <summary>
-		/// With noRepeat, a pick is retried while its name is a substring of all earlier names
-		/// joined; after 500 tries the last pick is used anyway.
+		/// With noRepeat, a pick is retried while its name matches an earlier picked name;
+		/// after 500 tries the last pick is used anyway.
 		/// </summary>
 		public override void OnEnter()
 		{
 			if (noRepeat.Value == false)
 			{
 				resultMaterial.Value = materials[UnityEngine.Random.Range (0, materials.Length)].Value;
-				// Names are joined with no separator, so "Red" also blocks "Re" and "ed".
-				temp += resultMaterial.Value.name;
+				// Each name is wrapped in separators so only whole names match.
+				temp += "\0" + resultMaterial.Value.name + "\0";
 			}
 			else
 			{
@@ -31,8 +31,8 @@ namespace HutongGames.PlayMaker.Actions
 					resultMaterial.Value = materials[UnityEngine.Random.Range (0, materials.Length)].Value;
 					index++;
 				}
-				while(temp.Contains (resultMaterial.Value.name) && index < 500);
-				temp += resultMaterial.Value.name;
+				while(temp.Contains ("\0" + resultMaterial.Value.name + "\0") && index < 500);
+				temp += "\0" + resultMaterial.Value.name + "\0";
 				// Resets the attempt counter for the next entry.
 				index = 0;
 			}
