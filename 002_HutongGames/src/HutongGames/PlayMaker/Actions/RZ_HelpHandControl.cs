@@ -29,7 +29,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				// A zero appearanceTime means no fade and no clone, so the hand is not moved onto
 				// the original.
-				if (appearanceTime.Value != 0f)	
+				if (appearanceTime.Value != 0f && OriginalGO.Value != null)	
 					GO.transform.position = new Vector3 (OriginalGO.Value.transform.position.x, OriginalGO.Value.transform.position.y, moveTo.Value.z);				
 				startScale = GO.transform.localScale;
 				startRotation = GO.transform.localEulerAngles;
@@ -46,6 +46,7 @@ namespace HutongGames.PlayMaker.Actions
             if (OriginalGO.Value == null && appearanceTime.Value != 0f)
             {
                 CustomFinish();
+                return;
             }
 
             updateCount++;
@@ -343,6 +344,7 @@ namespace HutongGames.PlayMaker.Actions
 							RM_SetAlpha.alpha = 0f;
 							// Sets the whole hand hierarchy transparent for the next run.
 							RM_SetAlpha.RecursiveSetAlpha(GO.transform);
+							Action = string.Empty;
 						    CustomFinish();
 						}
 					}
@@ -384,7 +386,7 @@ namespace HutongGames.PlayMaker.Actions
 		private GameObject CloneGO;
 		private float i;
 		private float currentI;
-        private float currentWait;
+        private float currentWait = float.NaN;
 
         private int childCount;
 		private int updateCount;
