@@ -23,13 +23,16 @@ namespace HutongGames.PlayMaker.Actions
 					foreach (MeshRenderer meshRenderer in componentsInChildren)
 					{
 						// Re-looks up each renderer's shader by name so the instance binds to a
-						// shader from the running build; if none is found the null is still
-						// assigned and only a log line follows.
+						// shader from the running build; if none is found the original shader is
+						// kept and only a log line follows.
 						Shader shader = Shader.Find(meshRenderer.material.shader.name);
-						meshRenderer.material.shader = shader;
 						if (shader == null)
 						{
 							Debug.Log(meshRenderer.gameObject.name + " meshName " + meshRenderer.material.shader.name);
+						}
+						else
+						{
+							meshRenderer.material.shader = shader;
 						}
 					}
 				}
