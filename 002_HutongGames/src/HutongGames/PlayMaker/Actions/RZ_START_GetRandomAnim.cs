@@ -25,12 +25,16 @@ namespace HutongGames.PlayMaker.Actions
                 float rightX = camera.transform.position.x + camera.orthographicSize * camera.aspect;
                
                 // Picks a random child that lies inside the camera view and differs from the last
-                // three picks, or from fewer when there are fewer earlier picks. Each loop repeats
-                // until a pick qualifies, so it never ends if no child can qualify.
-                switch (randIndexes.Count)
+                // three picks, or from fewer when there are fewer earlier picks or no child in view
+                // differs from all of them. With no child in view the previous pick (at first, the
+                // first child) is taken again.
+                int recent = Math.Min(randIndexes.Count, 3);
+                while (recent > 0 && !HasOtherVisibleChild(recent, leftX, rightX))
+                    recent--;
+                switch (recent)
                 {
                     case 0:
-                    while (true)
+                    while (HasOtherVisibleChild(0, leftX, rightX))
                     {
                         // The upper bound of the integer Range is exclusive, so the last two
                         // children are never picked.
@@ -92,12 +96,26 @@ namespace HutongGames.PlayMaker.Actions
                 
                         
             }
-            catch (Exception)
+            catch (Exception e)
             {   
+                gameObject.Value = null;
+                name.Value = string.Empty;
+                Debug.LogException(e);
                 Finish();
             }
             Finish();
 
+        }
+
+        private bool HasOtherVisibleChild(int recent, float leftX, float rightX)
+        {
+            for (int i = 0; i < Owner.transform.childCount - 2; i++)
+            {
+                float x = Owner.transform.GetChild(i).position.x;
+                if (randIndexes.LastIndexOf(i) < randIndexes.Count - recent && x > leftX && x < rightX)
+                    return true;
+            }
+            return false;
         }
     }
 }
