@@ -66,12 +66,12 @@ namespace HutongGames.PlayMaker.Actions
 				if (storeResultIndex1.Value != storeResultIndex3.Value)
 				{
 					do {
-						// With a single child this loop can never exit, because only index 0
-						// exists. The three-way loops need at least four distinct choices to be
-						// sure of finishing.
+						// With a single child only index 0 exists, so it is accepted even if it
+						// repeats; likewise a three-way loop accepts a repeat when no index is free
+						// of the other three slots.
 						storeResultIndex2.Value = UnityEngine.Random.Range(0, childCount);
 
-						if (storeResultIndex2.Value != storeResultIndex1.Value)
+						if (storeResultIndex2.Value != storeResultIndex1.Value || childCount == 1)
 						{
 							break;
 						}
@@ -92,9 +92,10 @@ namespace HutongGames.PlayMaker.Actions
 					do {
 						storeResultIndex2.Value = UnityEngine.Random.Range(0, childCount);
 
-						if (storeResultIndex2.Value != storeResultIndex1.Value &&
+						if ((storeResultIndex2.Value != storeResultIndex1.Value &&
 						    storeResultIndex2.Value != storeResultIndex4.Value  &&
-						    storeResultIndex2.Value != storeResultIndex3.Value)
+						    storeResultIndex2.Value != storeResultIndex3.Value) ||
+						    !HasFreeIndex(childCount, storeResultIndex1.Value, storeResultIndex3.Value, storeResultIndex4.Value))
 						{
 							break;
 						}
@@ -117,7 +118,7 @@ namespace HutongGames.PlayMaker.Actions
 					do {
 						storeResultIndex3.Value = UnityEngine.Random.Range(0, childCount);
 
-						if (storeResultIndex3.Value != storeResultIndex2.Value)
+						if (storeResultIndex3.Value != storeResultIndex2.Value || childCount == 1)
 						{
 							break;
 						}
@@ -136,9 +137,10 @@ namespace HutongGames.PlayMaker.Actions
 					do {
 						storeResultIndex3.Value = UnityEngine.Random.Range(0, childCount);
 
-						if (storeResultIndex3.Value != storeResultIndex1.Value  &&
+						if ((storeResultIndex3.Value != storeResultIndex1.Value  &&
 						    storeResultIndex3.Value != storeResultIndex2.Value &&
-						    storeResultIndex3.Value != storeResultIndex4.Value)
+						    storeResultIndex3.Value != storeResultIndex4.Value) ||
+						    !HasFreeIndex(childCount, storeResultIndex1.Value, storeResultIndex2.Value, storeResultIndex4.Value))
 						{
 							break;
 						}
@@ -161,7 +163,7 @@ namespace HutongGames.PlayMaker.Actions
 					do {
 						storeResultIndex4.Value = UnityEngine.Random.Range(0, childCount);
 
-						if (storeResultIndex4.Value != storeResultIndex3.Value)
+						if (storeResultIndex4.Value != storeResultIndex3.Value || childCount == 1)
 						{
 							break;
 						}
@@ -180,9 +182,10 @@ namespace HutongGames.PlayMaker.Actions
 					do {
 						storeResultIndex4.Value = UnityEngine.Random.Range(0, childCount);
 
-						if (storeResultIndex4.Value != storeResultIndex1.Value &&
+						if ((storeResultIndex4.Value != storeResultIndex1.Value &&
 						    storeResultIndex4.Value != storeResultIndex2.Value &&
-						    storeResultIndex4.Value != storeResultIndex3.Value)
+						    storeResultIndex4.Value != storeResultIndex3.Value) ||
+						    !HasFreeIndex(childCount, storeResultIndex1.Value, storeResultIndex2.Value, storeResultIndex3.Value))
 						{
 							break;
 						}
@@ -205,7 +208,7 @@ namespace HutongGames.PlayMaker.Actions
 					do {
 						storeResultIndex1.Value = UnityEngine.Random.Range(0, childCount);
 
-						if (storeResultIndex1.Value != storeResultIndex4.Value)
+						if (storeResultIndex1.Value != storeResultIndex4.Value || childCount == 1)
 						{
 							break;
 						}
@@ -224,9 +227,10 @@ namespace HutongGames.PlayMaker.Actions
 					do {
 						storeResultIndex1.Value = UnityEngine.Random.Range(0, childCount);
 
-						if (storeResultIndex1.Value != storeResultIndex2.Value  &&
+						if ((storeResultIndex1.Value != storeResultIndex2.Value  &&
 						    storeResultIndex1.Value != storeResultIndex3.Value &&
-						    storeResultIndex1.Value != storeResultIndex4.Value)
+						    storeResultIndex1.Value != storeResultIndex4.Value) ||
+						    !HasFreeIndex(childCount, storeResultIndex2.Value, storeResultIndex3.Value, storeResultIndex4.Value))
 						{
 							break;
 						}
@@ -250,6 +254,18 @@ namespace HutongGames.PlayMaker.Actions
 				storeResult.Value = storeResult.Value = go.transform.GetChild(storeResultIndex1.Value).gameObject;
 				g.Value = 2;
 			}
+		}
+
+		private static bool HasFreeIndex(int count, int a, int b, int c)
+		{
+			for (var i = 0; i < count; i++)
+			{
+				if (i != a && i != b && i != c)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 	}
