@@ -167,7 +167,7 @@ namespace HutongGames.PlayMaker.Actions
 
                         // Finishing is triggered from inside the per-renderer loop. The loop still
                         // visits the remaining renderers in that frame.
-                        if (lerpTime >= 1)
+                        if (lerpTime >= 1 && !Finished)
                         {
 	                        CustomFinish ();
                         }
