@@ -24,6 +24,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				Debug.LogError("Bandle is empty");
 				Finish();
+				return;
 			}
 
 			// Keys use the lowercase bundle path for the current language, for example
@@ -41,10 +42,11 @@ namespace HutongGames.PlayMaker.Actions
 				Debug.Log("No clip: " + soundPath);
 				Finish();
 			}
-			if (clip == null)
+			if (clip.Value == null)
 			{
 				Debug.Log(clip);
 				Finish();
+				return;
 			}
 			Finish();
 		}
