@@ -25,6 +25,10 @@ namespace HutongGames.PlayMaker.Actions
             // download runs.
             FsmVariables.GlobalVariables.GetFsmObject("Total/AssetBandleSound").Value = null;
 			loadTime =0;
+            if (timer != null)
+            {
+                StopCoroutine(timer);
+            }
             timer = StartCoroutine(Timer(loadTime, 30));
 			try
 			{
@@ -38,10 +42,15 @@ namespace HutongGames.PlayMaker.Actions
 					// already finished.
 					OnLoadComplete(downloadingProgress);
 				}
+				else
+				{
+					StopCoroutine(timer);
+				}
 			}
 			catch (Exception exception)
 			{
                 Debug.Log(exception.Data);
+                StopCoroutine(timer);
 			}
             Finish();
         }
@@ -52,6 +61,10 @@ namespace HutongGames.PlayMaker.Actions
             {
                 Debug.Log(downloadingProgress.responseCode);
                 FsmVariables.GlobalVariables.GetFsmObject("Total/AssetBandleSound").Value = null;
+                if (downloadingProgress.isDone)
+                {
+                    StopCoroutine(timer);
+                }
             }
             else
             {
@@ -127,8 +140,8 @@ namespace HutongGames.PlayMaker.Actions
         {
             while (true)
             {
-				loadTime += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
+				loadTime += Time.deltaTime;
             }
         }
     }
