@@ -47,6 +47,8 @@ namespace HutongGames.PlayMaker.Actions{
             // Settings must be copied before PlayFanfare so the controller plays with this
             // action's data, container and finish target.
             SetStartParam();
+            if (!fanCont.fanfaresOptions)
+                return;
             fanCont.PlayFanfare(); 
             Finish();
         }
