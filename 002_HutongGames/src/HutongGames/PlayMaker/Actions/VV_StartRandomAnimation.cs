@@ -43,8 +43,13 @@ namespace HutongGames.PlayMaker.Actions
         {
             var randomChoosen = Random.Range(0, Levels.Count);
             
-            // Never ends if every level index is already in the queue, that is, if there are no
-            // more levels than the queue limit of 10.
+            // If every level index is already in the queue, the oldest one is released first so
+            // that the loop below can always find a free index.
+            while (LastAnimatedIconsIndex.Count > 0 && LastAnimatedIconsIndex.Count >= Levels.Count)
+            {
+                Levels[LastAnimatedIconsIndex.Dequeue()].CanAnimate = true;
+            }
+
             while (LastAnimatedIconsIndex.Contains(randomChoosen))
             {
                 randomChoosen = Random.Range(0, Levels.Count);
