@@ -56,9 +56,9 @@ public static class AN_SoundLoader
 
 				foreach(string itemName in audioBundle.GetAllAssetNames())
 				{
-					// Asset names are matched in lower case with a trailing dot, so "Jump" matches
-					// ".../jump.wav" but not ".../jump2.wav".
-					if(itemName.Contains(_soundName.ToLower()+"."))
+					// Asset names are matched in lower case between a slash and a dot, so "Jump"
+					// matches ".../jump.wav" but not ".../jump2.wav" or ".../bigjump.wav".
+					if(("/"+itemName).Contains("/"+_soundName.ToLower()+"."))
 					{
 						audioclip = audioBundle.LoadAsset<AudioClip>(itemName);
 						if(audioclip)

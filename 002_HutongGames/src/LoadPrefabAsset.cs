@@ -42,7 +42,8 @@ public static class LoadPrefabAsset
             	
                 // Matches on lowercase names ending in ".prefab", because bundle asset names are
                 // lowercase paths. For example, "Prefabs/Apple" matches ".../apple.prefab".
-                if (assetname.Contains(path.Replace("Prefabs/", string.Empty).ToLower() + ".prefab"))
+                string wanted = path.Replace("Prefabs/", string.Empty).ToLower() + ".prefab";
+                if (assetname == wanted || assetname.EndsWith("/" + wanted))
                 {
 					path3D = assetname;
                     break;

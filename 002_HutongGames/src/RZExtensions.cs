@@ -230,10 +230,9 @@ public static class RZExtensions
 		}
 		foreach (string text in allAssetNames)
 		{
-			// Asset names in a bundle are lower-case paths; the trailing "." makes the match end
-			// at the extension, so "cat" won't match "cat2.wav", though "bigcat.wav" still
-			// contains "cat.".
-			if (text.Contains(fileName.ToLower() + "."))
+			// Asset names in a bundle are lower-case paths; the leading "/" and trailing "." make
+			// the match the whole file name, so "cat" matches neither "cat2.wav" nor "bigcat.wav".
+			if (("/" + text).Contains("/" + fileName.ToLower() + "."))
 			{
 				audioClip = assetBundle.LoadAsset<AudioClip>(text);
 				if (audioClip)
