@@ -68,7 +68,9 @@ public static class MeshUnParser {
             );
 
             if (ta.mirror) {
-                newMesh = MirrorMesh(newMesh);
+                Mesh quad = newMesh;
+                newMesh = MirrorMesh(quad);
+                Object.Destroy(quad);
             }
 
             SetMesh(transform, newMesh);
@@ -85,9 +87,12 @@ public static class MeshUnParser {
                 out newMesh,
                 blink.optimalAngle
             );
+            Object.Destroy(mesh);
 
             if (ta.mirror) {
-                newMesh = MirrorMesh(newMesh);
+                Mesh quad = newMesh;
+                newMesh = MirrorMesh(quad);
+                Object.Destroy(quad);
             }
 
             SetMesh(transform, newMesh);
@@ -99,7 +104,9 @@ public static class MeshUnParser {
     private static void GenerateNotRenderMesh(BytesLinkContainer blink, Transform transform, LinkHash ta) {
         Mesh localMesh = BytesConvertToMesh(blink);
         if (ta.mirror) {
-            localMesh = MirrorMesh(localMesh);
+            Mesh unmirrored = localMesh;
+            localMesh = MirrorMesh(unmirrored);
+            Object.Destroy(unmirrored);
         }
 
         SetMesh(transform, localMesh);
@@ -209,7 +216,7 @@ public static class MeshUnParser {
         int boneCountBits = (int) Mathf.Log(skinLength - 1, 2) + 1;
 
         // create mesh - vertex count and then colldown count
-        int totalVertexCount = (short)(bytes[bIndex + 1] << 8 | bytes[bIndex]);
+        int totalVertexCount = (ushort)(bytes[bIndex + 1] << 8 | bytes[bIndex]);
         bIndex += 2;
         int colDown = (short)(bytes[bIndex + 1] << 8 | bytes[bIndex]);
         bIndex += 2;
@@ -371,7 +378,7 @@ public static class MeshUnParser {
 
         // Depth is one byte per part, giving z from 0 to -2.55 in steps of 0.01.
         float z = -baseStream[bIndex++] / 100f;
-        int vertexG = (short)(baseStream[bIndex + 1] << 8 | baseStream[bIndex]);
+        int vertexG = (ushort)(baseStream[bIndex + 1] << 8 | baseStream[bIndex]);
         bIndex += 2;
         int indexCount = currIndex + vertexG;
 
@@ -533,6 +540,12 @@ public static class MeshUnParser {
             newMesh.colors = origCol;
         }
 
+        BoneWeight[] origWeights = orig.boneWeights;
+        if (origWeights.Length > 0) {
+            newMesh.boneWeights = origWeights;
+            newMesh.bindposes = orig.bindposes;
+        }
+
         return newMesh;
     }
 
@@ -595,7 +608,7 @@ public static class MeshUnParser {
         public override int GetHashCode() {
             // render is left out of the hash, so entries differing only in render collide but are
             // kept apart by Equals.
-            return text.GetHashCode() + (mirror ? 1 : 0);
+            return (text == null ? 0 : text.GetHashCode()) + (mirror ? 1 : 0);
         }
     }
 
