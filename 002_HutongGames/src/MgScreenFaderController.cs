@@ -76,6 +76,10 @@ public class MgScreenFaderController : GlobalSingletonBehaviour<MgScreenFaderCon
         {
             // The duration override persists in the shared params and applies to later fades too.
             if (duration>0)ctrl.fadingParams.duration=duration;
+            if (!ctrl.fadingParams.isAutoSetUIViewMode && AppSettings.instance.effect.fading.isAutoSetUIViewMode)
+            {
+                GlobalSingletonBehaviour<AppState>.instance.uiViewMode &= ~CyreDorUIViewMode.FadingView;
+            }
             ctrl.OnFading(mode);
         }
         else
