@@ -56,7 +56,7 @@ public class MgTransparentEffect : MonoBehaviour
 
         // Steps by one fixed timestep per Update; with a 0.02 s step and 0.5 s, alpha moves 0.04
         // each frame.
-        this._delta = Time.fixedDeltaTime * speed/this._duration;
+        this._delta = Time.fixedDeltaTime/this._duration;
 
         if (this._startAlpha > this._endAlpha) this._delta *= -1f;
     }
