@@ -3,7 +3,7 @@ using UnityEngine;
 namespace MileNor.Anim
 {
 	/// <summary>
-	/// Runs in edit mode, so with useSharedMaterial the shared asset itself is changed.
+	/// Runs in edit mode; there, as with useSharedMaterial, the shared asset itself is changed.
 	/// </summary>
 	[ExecuteInEditMode]
 	[DisallowMultipleComponent]
@@ -36,7 +36,7 @@ namespace MileNor.Anim
             
             // Renderer.material creates a per-renderer copy; sharedMaterial changes everything
             // using that asset.
-            var material = (useSharedMaterial ? _rnd.sharedMaterial : _rnd.material);
+            var material = ((useSharedMaterial || !Application.isPlaying) ? _rnd.sharedMaterial : _rnd.material);
             if (material == null)
                 return;
             
