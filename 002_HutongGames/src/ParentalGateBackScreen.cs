@@ -1,10 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The parent's RequireComponent names Material, which is not a component type; the code below
+/// The class's RequireComponent names Renderer; the code below
 /// still copes with no Renderer.
 /// </summary>
-[RequireComponent(typeof(Material))]
+[RequireComponent(typeof(Renderer))]
 [DisallowMultipleComponent]
 public class ParentalGateBackScreen : MonoBehaviour {
 	private void Awake() {
