@@ -95,12 +95,14 @@ public class PrjSettings : BaseScriptableObject<FullSerializerSerializer> {
     [InspectorDivider]
 
     public PrjPlatformSettings activePlatformSettings{
-        // Indexes the dictionary directly. If the current platform has no entry, or
-        // _platformSettings is still null, this getter throws instead of falling back to
-        // _defaultSettings.
+        // Looks up the current platform. If it has no entry, or _platformSettings is still
+        // null, this getter falls back to _defaultSettings.
         get {
             CyreDorPlatform platform = MgUnityHelper.platform;
-            return _platformSettings[platform];
+            PrjPlatformSettings settings;
+            if (_platformSettings != null && _platformSettings.TryGetValue(platform, out settings))
+                return settings;
+            return _defaultSettings;
         }
         private set {
             CyreDorPlatform key = MgUnityHelper.platform;
