@@ -158,7 +158,7 @@ namespace RENNOVIA.FileStorage
                 // Names go into download paths as "name_version", so only path-safe characters are
                 // allowed.
                 if (Regex.IsMatch(str, @"^[a-zA-Z0-9_]+$")) return string.Empty;
-                return "'str' Name must contain only letters, numbers and '_'";
+                return "'" + str + "' Name must contain only letters, numbers and '_'";
             }
 
             private bool hasCopy(string name, int start_index)
