@@ -1,7 +1,7 @@
 /*
  * Identifies a bundle by its name and folder subpath, storing null as empty. The constructor and
- * setters cache each string's hash in a field. Equality and GetHashCode work from these cached
- * hashes, so two instances match when their combined codes are equal.
+ * setters cache each string's hash in a field. GetHashCode works from these cached hashes, while
+ * two instances are equal when both their names and their subpaths match.
  */
 using UnityEngine;
 using System;
@@ -61,7 +61,7 @@ namespace RENNOVIA.FileStorage
                 return false;
             }
 
-            return GetHashCode() == bundle.GetHashCode();
+            return string.Equals(name, bundle.name) && string.Equals(subpath, bundle.subpath);
         }
 
         public override int GetHashCode()
