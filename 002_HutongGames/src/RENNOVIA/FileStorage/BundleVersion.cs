@@ -1,7 +1,7 @@
 /*
  * Extends the bundle identity with a serialized content hash string and CRC value, and caches a
  * hash code for each of the four fields. GetHashCode combines all four by XOR and recomputes them
- * when any is zero. Equals matches only other BundleVersion instances with the same combined code.
+ * when any is zero. Equals matches only other BundleVersion instances with the same four field values.
  * GetHash128 turns the hash string into the Hash128 that DownloadingProgress passes to Unity's
  * bundle cache check.
  */
@@ -71,7 +71,7 @@ namespace RENNOVIA.FileStorage
                 return false;
             }
 
-            return GetHashCode() == bundle.GetHashCode();
+            return Equals(bundle);
         }
 
         public bool Equals(BundleVersion obj)
@@ -81,7 +81,7 @@ namespace RENNOVIA.FileStorage
                 return false;
             }
 
-            return GetHashCode() == obj.GetHashCode();
+            return name == obj.name && subpath == obj.subpath && hash == obj.hash && crc == obj.crc;
         }
 
         public override int GetHashCode()
