@@ -133,7 +133,7 @@ namespace RENNOVIA.FileStorage
         /// <summary>
         /// Gets the download progress.
         /// </summary>
-        public float progress { get { return restRequest.Request.downloadProgress; } }
+        public float progress { get { return restRequest == null || restRequest.Request == null ? (isDone ? 1f : 0f) : restRequest.Request.downloadProgress; } }
 
         /// <summary>
         /// Gets the response code.
@@ -341,6 +341,7 @@ namespace RENNOVIA.FileStorage
                             OnRetry(this);
                         }
 
+                        restRequest.Dispose();
                         restRequest = newRestRequest;
 
                         // The new request is sent only after AttemptsDelay seconds, from a
