@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 namespace RENNOVIA.Services.CrossPromotion
@@ -76,7 +77,7 @@ namespace RENNOVIA.Services.CrossPromotion
 				float minTime = 0;
 
 				// minTime is not range checked, so negative values are stored as given.
-				if (keysArr.ContainsKey(curKey) && float.TryParse(keysArr[curKey], out minTime))
+				if (keysArr.ContainsKey(curKey) && float.TryParse(keysArr[curKey], NumberStyles.Float, CultureInfo.InvariantCulture, out minTime))
 				{
 					visibilityMinTime = minTime;
 				}
