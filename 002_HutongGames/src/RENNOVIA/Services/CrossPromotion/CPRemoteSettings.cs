@@ -221,9 +221,9 @@ namespace RENNOVIA.Services.CrossPromotion
 					continue;
 				}
 
-				// Spaces are removed from key and value; a duplicate key makes Dictionary.Add
-				// throw and abort the whole parse.
-				result.Add(keyValue[0].Replace(" ", string.Empty), keyValue[1].Replace(" ", string.Empty));
+				// Spaces are removed from key and value; a later duplicate key overwrites the
+				// earlier value.
+				result[keyValue[0].Replace(" ", string.Empty)] = keyValue[1].Replace(" ", string.Empty);
 			}
 
 			return result;
