@@ -288,7 +288,7 @@ namespace RENNOVIA.Services.CrossPromotion
 			if (pause) {
 				// Keeps elapsed time so far; the resume branch restarts the clock and the
 				// completion handler adds this value back.
-				_savedTime = Time.realtimeSinceStartup - _startTime;
+				_savedTime += Time.realtimeSinceStartup - _startTime;
 			} else {
 				_startTime = Time.realtimeSinceStartup;
 			}
