@@ -158,7 +158,7 @@ namespace RENNOVIA.Services.CrossPromotion
       // The first failed attempt switches to RepeatedDownload. Failure handlers fire once and are
       // cleared. Success handlers stay queued for the retry.
       _bundles[eventArgs.bundleName].state = BundleState.RepeatedDownload;
-      SendFailureEventsToSubscribers(eventArgs.bundleName, false);
+      SendFailureEventsToSubscribers(eventArgs.bundleName, true);
     }
 
     private void AddCallbacks(string bundleName, Action<PromoPrefabLoadEventArgs> successHandler, Action<PromoPrefabLoadEventArgs> failureHandler)
