@@ -36,7 +36,7 @@ namespace RENNOVIA.Services.CrossPromotion
 			{
 				appList = GlobalSingletonBehaviour<CrossPromoStateController>.instance.GetInappAppList(lang);
 				appCounter = -1;
-				inProgress = true;
+				inProgress = false;
 				banner = null;
 			}
 
@@ -212,6 +212,12 @@ namespace RENNOVIA.Services.CrossPromotion
         return;
       }
 
+      if (_loadingData[lang].inProgress)
+      {
+        Log("Loading process for ", lang, " language is already waiting for a banner download.");
+        return;
+      }
+
       AppBundleInfo appInfo = _loadingData[lang].GetNextApp();
       if (appInfo == null) {
         Log("Loading process for ", lang, " failed. Reached end of apps list and did not find any suitable banner");
@@ -219,6 +225,7 @@ namespace RENNOVIA.Services.CrossPromotion
       }
 
 			Log("Start loading process for ", lang, ". Request banner for ", appInfo.appTag);
+      _loadingData[lang].inProgress = true;
       GlobalSingletonBehaviour<CrossManager>.instance.bundleManager.GetPrefabAsync(appInfo.GetBannerAssetBundleName(lang), OnBannerDownload, OnBannerDownloadFailure);
     }
     
@@ -241,6 +248,7 @@ namespace RENNOVIA.Services.CrossPromotion
       banner.appTag = tag;
       banner.bundleRevision = StringUtils.GetBundleRevisionFromBundleName(args.bundleName);
       _loadingData[lang].banner = banner;
+      _loadingData[lang].inProgress = false;
 
       Log("Successfully downloaded banner ", tag, " for ", lang, " language");
     }
@@ -252,6 +260,7 @@ namespace RENNOVIA.Services.CrossPromotion
 
       Log("Failed to download banner ", tag, " for ", lang, " language");
       // A failed app moves the walk on to the next uninstalled app for the same language.
+      _loadingData[lang].inProgress = false;
       LoadBanner(lang);
     }
     
