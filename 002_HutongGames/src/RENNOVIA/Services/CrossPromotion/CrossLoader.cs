@@ -111,16 +111,17 @@ namespace RENNOVIA.Services.CrossPromotion
             CrossUtils.SetParent(args.prefab.transform, parentObj.transform, true);
             PromoIconOriginal lCtrlComp = CrossUtils.SafeAddComponent<PromoIconOriginal>(parentObj);
             lCtrlComp.Init(appTag, appLang, StringUtils.GetBundleRevisionFromBundleName(args.bundleName));
-            // Raised before the counters change; with no subscriber the event is null and this
-            // call throws, which leaves the in-flight flag set and stalls the loader for this
-            // language.
-            DownloadedIconEvent(lCtrlComp);
+            // Raised before the counters change; skipped when there is no subscriber.
+            if (DownloadedIconEvent != null)
+                DownloadedIconEvent(lCtrlComp);
 
             // notify che loader has completed playbacking !
-            _requestedLangsPlacesState[appLang] += 1;
+            if (_requestedLangsPlacesState.ContainsKey(appLang))
+                _requestedLangsPlacesState[appLang] += 1;
             // Clearing the flag releases the WaitWhile in LoadAllPromosConsequentially, which then
             // tries the next app.
-            _requestedLangsLoaderState[appLang] = false;
+            if (_requestedLangsLoaderState.ContainsKey(appLang))
+                _requestedLangsLoaderState[appLang] = false;
 
             // prepare banner only if it is loaded currently
             LoadBanner(appLang, appTag);
@@ -131,9 +132,10 @@ namespace RENNOVIA.Services.CrossPromotion
             CyreDorUILang appLang = StringUtils.GetLangFromBundleName(args.bundleName);
             // An incomplete download still uses up a place, so repeated failures cannot keep the
             // loader requesting forever; a completed but failed load does not count.
-            if (args.completed == false)
+            if (args.completed == false && _requestedLangsPlacesState.ContainsKey(appLang))
                 _requestedLangsPlacesState[appLang] += 1;
-            _requestedLangsLoaderState[appLang] = false;
+            if (_requestedLangsLoaderState.ContainsKey(appLang))
+                _requestedLangsLoaderState[appLang] = false;
         }
 
         /// <summary>
