@@ -107,9 +107,9 @@ namespace RENNOVIA.Services.CrossPromotion
         {
             try
             {
-                // The list is created non-null here, so the root's own renderer is never added;
-                // only descendants count.
-                List<Renderer> list = new List<Renderer>();
+                // The list starts null, so the root's own renderer is added along with the
+                // accepted descendants.
+                List<Renderer> list = null;
                 GetAllAcceptableRenderers(obj.transform, ref list);
                 return GetBoundsOfObjectGroup(list);
             }
@@ -257,9 +257,13 @@ namespace RENNOVIA.Services.CrossPromotion
 
         public static void SetLastFrameOfAnimation(Animation animation, string clipName)
         {
-            // Throws outside the try if the clip is missing, because the indexer is used before
-            // SampleAnimation.
-            SampleAnimation(animation, clipName, animation[clipName].length);
+            // A missing clip makes the indexer return null before SampleAnimation, so it is
+            // caught here.
+            try
+            {
+                SampleAnimation(animation, clipName, animation[clipName].length);
+            }
+            catch (Exception ex) { if (Debug.isDebugBuild) { Debug.LogError("SetLastFrameOfAnimation() failed! " + ex + " At " + Time.time); } }
         }
 
         /// <summary>
