@@ -121,11 +121,11 @@ namespace RENNOVIA.Services.CrossPromotion
                 _settings = new PromoAnimationSettings();
             }
 
-            // Increments first so that a setup which ends Disabled can take the same count back
-            // off.
+            // Increments first so that a setup which does not end playing can take the same count
+            // back off.
             RegisterAnimationPlayback(true);
             GetAnimationComponent();
-            if (_state == State.Disabled)
+            if (_state != State.Play)
                 RegisterAnimationPlayback(false);
         }
 
@@ -373,6 +373,8 @@ namespace RENNOVIA.Services.CrossPromotion
                 _introAnimation.Stop();
             if (_settings.useBckg)
                 _bckgAnimation.Stop();
+            if (_state == State.Play)
+                RegisterAnimationPlayback(false);
             _state = State.Stop;
         }
 
@@ -538,6 +540,7 @@ namespace RENNOVIA.Services.CrossPromotion
         private IEnumerator PlayAnimationSequenceAsync()
         {
             _state = State.Play;
+            RegisterAnimationPlayback(true);
 
             if (!_firstAnimationSequencePlaybackStarted)
             {
