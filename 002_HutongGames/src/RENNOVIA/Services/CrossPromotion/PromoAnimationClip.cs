@@ -58,7 +58,7 @@ namespace RENNOVIA.Services.CrossPromotion {
             // Stops only when this clip is the one playing, so other clips on the same component
             // are left running.
             if (_animation.IsPlaying(_clipName)) {
-                _animation.Stop();
+                _animation.Stop(_clipName);
             }
         }
 
