@@ -176,12 +176,15 @@ namespace RENNOVIA.Services.CrossPromotion
 					}
 					// If neither the prefab nor close_comp gave a CloseUIViewBanner,
 					// closeUIViewBanner is still null at this point.
-					closeUIViewBanner.widgetSettings = new ButtonWidget.ButtonWidgetSettings();
-					closeUIViewBanner.enabled = true;
-					closeUIViewBanner.isHookEsc = true;
-					closeUIViewBanner.UIView = _prefabRealRootObj;
-					closeUIViewBanner.UIViewMode = CyreDorUIViewMode.CrossPromotionView;
-					closeUIViewBanner.widgetSettings.widget = _prefabRealRootObj.FindChild("btn_close_widget");
+					if (closeUIViewBanner != null)
+					{
+						closeUIViewBanner.widgetSettings = new ButtonWidget.ButtonWidgetSettings();
+						closeUIViewBanner.enabled = true;
+						closeUIViewBanner.isHookEsc = true;
+						closeUIViewBanner.UIView = _prefabRealRootObj;
+						closeUIViewBanner.UIViewMode = CyreDorUIViewMode.CrossPromotionView;
+						closeUIViewBanner.widgetSettings.widget = _prefabRealRootObj.FindChild("btn_close_widget");
+					}
 				}
 				else
 				{
