@@ -122,7 +122,7 @@ public class ServicesTests : IDisposable
         GameTests.Boot();
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
-        // The country comes from the remote settings: without the bundled ad/country_config, CountryAnalyzer.userCountry throws.
+        // The country comes from the remote settings: without the bundled ad/country_config, CountryAnalyzer.userCountry is UN.
         Remote("\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, " +
             "\"rennovia_all_ad_userCountry\": \"DE\"" + remote);
         whileLoading?.Invoke();

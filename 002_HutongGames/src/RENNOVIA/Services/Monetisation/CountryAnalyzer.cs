@@ -189,9 +189,9 @@ namespace RENNOVIA.Services.Monetisation
                 currentConfigCC = JsonUtility.FromJson<CountryChecker>(configJson);
             }catch { }
 
-            // A stored config that is missing or unparsable blocks the download, since
+            // A stored config that is missing or unparsable is replaced by the download, since
             // currentConfigCC stays null.
-            if(currentConfigCC != null && confugIntHash > currentConfigCC.version) {
+            if(currentConfigCC == null || confugIntHash > currentConfigCC.version) {
                 string fileUrl = Client.AppConfigContainer + "/release/country_config.json";
                 FileLoader.GetTextBlob(FileLoader.LoadSet.release, LoaderCallback, fileUrl);
             }
@@ -255,13 +255,17 @@ namespace RENNOVIA.Services.Monetisation
 
             CountryChecker cc = null;
             try {
-                // With no stored config countriesJson is null and cc may be null, so the loop
-                // below would throw.
+                // With no stored config countriesJson is null and cc may be null, which gives UN
+                // below.
                 cc = JsonUtility.FromJson<CountryChecker>(countriesJson);
             } catch (Exception ex)
             {
                 _country = CyreDorCountryCode.UN;
                 _paramsForAnalytics.Add("badParseJson", ex.Message);
+                return;
+            }
+            if (cc == null) {
+                _country = CyreDorCountryCode.UN;
                 return;
             }
 
