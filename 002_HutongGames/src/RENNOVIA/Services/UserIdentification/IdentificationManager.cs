@@ -130,13 +130,13 @@ namespace RENNOVIA.Services.UserIdentification
 		}
 
 		/// <summary>
-		/// Only whether advertisingId is empty decides the branch. trackingEnabled and error are
+		/// advertisingId is used only when it is not empty and trackingEnabled is true. error is
 		/// not read.
 		/// </summary>
 		private static void OnAndroidAID(string advertisingId, bool trackingEnabled, string error)
 		{
 			string userID = string.Empty;
-			if(!string.IsNullOrEmpty(advertisingId))
+			if(trackingEnabled && !string.IsNullOrEmpty(advertisingId))
 			{
 				MgLocalPrefs.instance.SetValue(USER_ID_KEY, advertisingId);
 				MgLocalPrefs.instance.Save(true);
