@@ -37,7 +37,7 @@ public class RM_AndroidBackButtonEvent : MonoBehaviour {
                 else if (go = GameObject.Find("closeButton"))
                 {
 
-                    GetComponent<PlayMakerFSM>().SendEvent("FunnyFoods/Pause");
+                    go.GetComponent<PlayMakerFSM>().SendEvent("FunnyFoods/Pause");
                 }
                 else if (go = GameObject.Find("back"))
                 {
