@@ -152,7 +152,7 @@ public class RSFill : MonoBehaviour {
                     }
                     else
                     {
-                        PlayerPrefs.SetFloat(name, float.Parse(rskey.Value));
+                        PlayerPrefs.SetFloat(name, float.Parse(rskey.Value, System.Globalization.CultureInfo.InvariantCulture));
                     }
             }
                 typeRs = VariableTypeRS.FloatType;
@@ -188,6 +188,10 @@ public class RSFill : MonoBehaviour {
         try
         {
             string path = Path.Combine(Application.streamingAssetsPath, fileName);
+            if (!path.Contains("://"))
+            {
+                path = "file://" + path;
+            }
             WWW www = new WWW(path);
 
             while (!www.isDone) { }

@@ -279,6 +279,10 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				path = Path.Combine(Application.streamingAssetsPath, "all_FoodAlphabet.json");
 			}
+			if (!path.Contains("://"))
+			{
+				path = "file://" + path;
+			}
 			var www = new WWW(path);
 			// Spins until the request finishes, so the JSON is fully read before parsing and the
 			// frame is held until then.
