@@ -20,7 +20,9 @@ public class RZ_RenderTexture:MonoBehaviour{
 
 			if( (bool)obj.GetComponent<Renderer>()){ 
 				// Clamping stops the texture edges from wrapping onto the baked image.
-				obj.transform.GetComponent<Renderer>().material.mainTexture.wrapMode = TextureWrapMode.Clamp; 
+				if(obj.GetComponent<Renderer>().material != null && obj.GetComponent<Renderer>().material.mainTexture != null){ 
+					obj.transform.GetComponent<Renderer>().material.mainTexture.wrapMode = TextureWrapMode.Clamp; 
+				} 
 				Bounds rend =  obj.GetComponent<Renderer>().bounds;
 				if(bounS.max.x< rend.max.x){ 
 					bounS.SetMinMax(new Vector3(bounS.min.x, bounS.min.y,bounS.min.z),new Vector3(rend.max.x, bounS.max.y,bounS.max.z)); 
@@ -72,6 +74,7 @@ public class RZ_RenderTexture:MonoBehaviour{
 		if(RenderLayer == null){ 
 			RenderLayer = "RendTex"; 
 		} 
+		bounS = new Bounds(); 
 		RecursiveGetBounds(gameObject); 
 		layerIndex = gameObject.layer; 
 		// Only an object named "GOLOVA" moves its children onto the render layer too; otherwise
@@ -114,6 +117,10 @@ public class RZ_RenderTexture:MonoBehaviour{
         // Reads from RenderTexture.active, which is still renT at this point.
         screenShot.ReadPixels(new Rect(0, 0, cam.targetTexture.width, cam.targetTexture.height), 0, 0, false);
         screenShot.Apply();
+        RenderTexture.active = null;
+        cam.targetTexture = null;
+        renT.Release();
+        Destroy(renT);
 
         Destroy(cam.gameObject);
         MeshRenderer mRend = this.gameObject.GetComponent<MeshRenderer>();

@@ -160,5 +160,8 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
+
+        // Frees what the texture holds; it stays usable, blank, as the engine creates it again on use.
+        public void Release() { Allocate(width, height); }
     }
 }
