@@ -76,9 +76,12 @@ public class Total_fanfares_controller : MonoBehaviour {
 	bool rotateFanfare;
 	private void Awake() {
 		instance = this;
-		// The handler is never removed, so a destroyed controller stays subscribed to every later
-		// scene load.
+		// The handler is removed again in OnDestroy.
 		SceneManager.sceneLoaded += OnSceneLoaded;
+	}
+
+	private void OnDestroy() {
+		SceneManager.sceneLoaded -= OnSceneLoaded;
 	}
 
 	private void OnSceneLoaded(Scene arg, LoadSceneMode args) {
@@ -117,9 +120,11 @@ public class Total_fanfares_controller : MonoBehaviour {
 	/// Play animation
 	/// </summary>
 	public void PlayFanfare() {
-		// Finish from CheckParam does not stop the play, and SetStartParam then reads
-		// fanfaresOptions even when it is null.
+		// Without fanfaresOptions, CheckParam sends Finish and the play stops here.
 		CheckParam();
+		if (!fanfaresOptions) {
+			return;
+		}
 		SetStartParam();
 		if (fanfareResours != null) {
 			// Errors thrown while loading happen before this check, so the error and Finish below
@@ -169,6 +174,9 @@ public class Total_fanfares_controller : MonoBehaviour {
 		}
 	}
 	void LoadSound() {
+		if (!bundle) {
+			return;
+		}
 		var listName = bundle.GetAllAssetNames();
 		var needSoundName = "win";
 		for (int i = 0; i < listName.Length; i++) {
@@ -189,13 +197,13 @@ public class Total_fanfares_controller : MonoBehaviour {
 		// "star_big" looks for "star.wav" or "star.ogg".
 		var sound = name.Split('_')[0];
 		for (int i = 0; i < names.Length; i++) {
-			// Contains on the full path, so "star.prefab" also matches "bigstar.prefab". The first
-			// match in bundle order wins.
-			if (names[i].Contains(name.ToLower() + ".prefab") && !go) {
+			// The whole file name is matched, so "star.prefab" does not match "bigstar.prefab". The
+			// first match in bundle order wins.
+			if (("/" + names[i]).Contains("/" + name.ToLower() + ".prefab") && !go) {
 				go = (GameObject)asset.LoadAsset<GameObject>(names[i]);
 			}
 
-			if (names[i].Contains(sound.ToLower() + ".wav") || names[i].Contains(sound.ToLower() + ".ogg")) {
+			if (("/" + names[i]).Contains("/" + sound.ToLower() + ".wav") || ("/" + names[i]).Contains("/" + sound.ToLower() + ".ogg")) {
 				if (!clip) {
 					clip = (AudioClip)asset.LoadAsset<AudioClip>(names[i]);
 				}
@@ -315,7 +323,7 @@ public class Total_fanfares_controller : MonoBehaviour {
 		// Bubble sets play only clips with "bubble" in the name. All other sets play only the
 		// clips without it.
 		var bubble = false;
-		for (int i = 0; i < fanfareResours.Length; i++) {
+		for (int i = 0; fanfareResours != null && i < fanfareResours.Length; i++) {
 			if (fanfareResours[i].fanfareGO.name.ToLower().Contains("bubble")) {
 				bubble = true;
 				break;
@@ -347,14 +355,15 @@ public class Total_fanfares_controller : MonoBehaviour {
 		#region get fanfare
 		if (randomFanfares) {
 			var index = UnityEngine.Random.Range(0, countFanfares);
-			// Random mode here can give the same set twice in a row. In order mode indexOldFanfare
-			// cycles 0..count-1 and wraps.
+			// Random mode here avoids the same set twice in a row when there are several. In order
+			// mode indexOldFanfare cycles 0..count-1 and wraps.
 			if (indexOldFanfare == index) {
-				indexOldFanfare++;
+				index++;
 			}
-			if (indexOldFanfare > countFanfares) {
+			if (index >= countFanfares) {
 				index = 0;
 			}
+			indexOldFanfare = index;
 			fanfareClass = fanfaresOptions.fanfareList[index];
 		} else {
 			if (indexOldFanfare >= countFanfares) {

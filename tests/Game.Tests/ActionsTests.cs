@@ -177,7 +177,7 @@ public class ActionsTests
     }
 
     [Fact]
-    public void FanfaresOfTheSceneGoOnItsLoadAndAControllerOfAnUnloadedSceneFailsWithoutStoppingThePlayer()
+    public void FanfaresOfTheSceneGoOnItsLoadAndAControllerOfAnUnloadedSceneHearsNoLaterLoad()
     {
         SceneManager.Register("Game", () => new GameObject("Star").transform.SetParent(new GameObject("Fanfares").AddComponent<Total_fanfares_controller>().transform));
         SceneManager.Register("Menu", () => new GameObject("Menu"));
@@ -193,7 +193,7 @@ public class ActionsTests
             new GameObject("Balloon").transform.SetParent(fanfares);
             SceneManager.LoadScene("Menu");
             Assert.True(Task.Run(() => EngineHost.RunFrames(2)).Wait(10000));
-            Assert.StartsWith("MissingReferenceException", Assert.Single(errors));
+            Assert.Empty(errors);
             Assert.NotNull(GameObject.Find("Menu"));
         }
         finally { Application.logMessageReceived -= log; }
