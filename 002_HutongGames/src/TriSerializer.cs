@@ -104,6 +104,15 @@ public static class TriSerializer
         // Previous vertex id and vertex counter for delta encoding
         int vr0 = 0;
         int n = 0;
+        if (id_remap == null)
+        {
+            int maxId = -1;
+            foreach (int t in triangles)
+            {
+                maxId = Math.Max(maxId, t);
+            }
+            id_remap = new int[maxId + 1];
+        }
         for (int i = 0; i < id_remap.Length; ++i)
         {
             id_remap[i] = -1;
@@ -228,9 +237,9 @@ public static class TriSerializer
     public static ushort[] Read(byte[] bytes, ref int bIndex)
     {
         //read header
-        int num_hq = (short)((bytes[bIndex+1]<<8) | bytes[bIndex]);
+        int num_hq = (ushort)((bytes[bIndex+1]<<8) | bytes[bIndex]);
         bIndex += 2;
-        int num_tr = (short)((bytes[bIndex+1]<<8) | bytes[bIndex]);
+        int num_tr = (ushort)((bytes[bIndex+1]<<8) | bytes[bIndex]);
         bIndex += 2;
         byte v_bits = bytes[bIndex++];
         int v_bit_depth = (v_bits & 31);
@@ -242,7 +251,7 @@ public static class TriSerializer
         }
         else
         {
-            v_id_min = 1-(short)((bytes[bIndex+1]<<8) | bytes[bIndex]);
+            v_id_min = 1-(ushort)((bytes[bIndex+1]<<8) | bytes[bIndex]);
             bIndex += 2;
         }
 
@@ -250,7 +259,7 @@ public static class TriSerializer
         int max_pos = 0;
         if (!no_id_breaks)
         {
-            max_pos = (short)((bytes[bIndex+1]<<8) | bytes[bIndex]);
+            max_pos = (ushort)((bytes[bIndex+1]<<8) | bytes[bIndex]);
             bIndex += 2;
         }
 
