@@ -25,9 +25,9 @@ public class UniversalBrandStyleSwitcher : MonoBehaviour
 	{
 		// Uses the serialized references when they are set, otherwise looks up children by these
 		// fixed names.
-		Transform _BodyT = Body ?? transform.Find ("body"); 
-		Transform _CloseButtonT = CloseButton ?? transform.Find ("closeButton"); 
-		Transform _BodyStrokeT = BodyStroke ?? transform.Find ("bodyStroke"); 
+		Transform _BodyT = Body != null ? Body : transform.Find ("body"); 
+		Transform _CloseButtonT = CloseButton != null ? CloseButton : transform.Find ("closeButton"); 
+		Transform _BodyStrokeT = BodyStroke != null ? BodyStroke : transform.Find ("bodyStroke"); 
 
 		RoundRectMesh _BodyC = null;
 		switch (_brand) 
