@@ -25,11 +25,12 @@ public class fpsFixer : MonoBehaviour {
 
 	}
 
-	IEnumerable Start ()
+	IEnumerator Start ()
 	{
 		AsyncOperation unloading = Resources.UnloadUnusedAssets();
 		while (!unloading.isDone)
 		{
+			yield return null;
 		}
 		yield break;
 	}
