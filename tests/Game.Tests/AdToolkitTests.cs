@@ -78,6 +78,17 @@ public class AdToolkitTests
     }
 
     [Fact]
+    public void AFailingHandlerOfTheClosedAdCountsTheShowOnce()
+    {
+        var ads = Boot(Enabled);
+        ads.OnInterstitialAdClosed += (s, e) => throw new InvalidOperationException("handler failed");
+        EngineHost.RunFrames(10);
+        ads.ShowInterstitialAd();
+        EngineHost.RunFrames(10);
+        Assert.Equal(1, PlayerPrefs.GetInt("ad/ShowsThisDay"));
+    }
+
+    [Fact]
     public void InterstitialIsNotShownOnceAProductIsBought()
     {
         if (Launch.Again(this, nameof(InterstitialIsNotShownOnceAProductIsBought))) return;
@@ -121,6 +132,16 @@ public class AdToolkitTests
         EngineHost.RunFrames(20);
         Assert.False(ads.InterstitialAdIsLoaded());
         Assert.Equal(1, PlayerPrefs.GetInt("ad/ShowsThisDay"));
+    }
+
+    [Fact]
+    public void ReloadersWaitingForTheFirstAdLoadItOnce()
+    {
+        var ads = Boot(Enabled + ", \"rennovia_goo_ad_enableReloaders\": true, \"rennovia_goo_ad_timeoutToReload\": 10, " +
+            "\"rennovia_goo_ad_minutesToShowFirstInterstitialAd\": 1");
+        EngineHost.RunSeconds(75);
+        Assert.True(ads.InterstitialAdIsLoaded());
+        Assert.Single(Analytics.events, e => e.name == "app_goo_InterstitialAd_AdLoaded");
     }
 
     [Fact]
