@@ -843,11 +843,13 @@ public class ServicesTests : IDisposable
         var fsm = new GameObject("Settings").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Copy", new VV_GetRemoteToPlayerPrefs { RemoteToPrefs = new[] {
             Key("discount", "Discount", KeyType.String), Key("countGames", "CountGames", KeyType.Int), Key("showRate", "ShowRate", KeyType.Bool),
-            Key("time", "Time", KeyType.Float), Key("discount", "None", KeyType.None) } });
+            Key("time", "Time", KeyType.Float), Key("discount", "None", KeyType.None) } }).AddTransition("FINISHED", "Done");
+        fsm.Fsm.AddState("Done");
         EngineHost.RunFrame();
 
         Assert.Equal(("30%", 2, "True", 1.5f), (PlayerPrefs.GetString("Discount"), PlayerPrefs.GetInt("CountGames"), PlayerPrefs.GetString("ShowRate"), PlayerPrefs.GetFloat("Time")));
         Assert.False(PlayerPrefs.HasKey("None"));
+        Assert.Equal("Done", fsm.Fsm.ActiveStateName);
     }
 
     [Fact]
