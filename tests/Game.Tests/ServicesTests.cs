@@ -152,6 +152,14 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void CrossPromotionTakesRemoteSettingsThatNameAKeyTwice()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        Assert.Equal(1, PromoteApps(", \"rennovia_goo_cp_iconAnimation\": \"intro=0, intro=1\"").CountIconsForCurrentLanguage());
+    }
+
+    [Fact]
     public void PromoBundleWithoutAnswerIsRequestedAgainAfterTheRemoteDelay()
     {
         if (NewLaunch()) return;
