@@ -761,6 +761,29 @@ public class ServicesTests : IDisposable
         Assert.Null(CrossManager.instance.GetInappBannerCopy());
     }
 
+    [Fact]
+    public void APurchaseWhileTheInAppPromoBannerLoadsLeavesTheBannerToTheNextOffer()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        StandardPurchasingModule.testPaid = true;
+        var shown = new FsmBool();
+        // Bought as the banner loader starts (a second after the promotion), so the shop's offer comes before the banner is in.
+        PromoteApps("", () =>
+        {
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CrossInAppBannerLoader>() != null, 2));
+            var shop = new GameObject("Shop");
+            shop.AddComponent<IAPPurchaseSuccess>();
+            var fsm = shop.AddComponent<PlayMakerFSM>();
+            fsm.enabled = false;
+            fsm.Fsm.AddState("Offer", new ShowCrossForm { BanerIsView = shown });
+            Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "alllevels");
+            EngineHost.RunFrame();
+        });
+        Assert.False(shown.Value);
+        Assert.NotNull(CrossManager.instance.GetInappBannerCopy());
+    }
+
     /// <summary>A scene object's serialized field, as the scene sets it.</summary>
     private static void Set(object component, string field, object value)
     {
