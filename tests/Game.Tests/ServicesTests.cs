@@ -464,6 +464,34 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void OnAPhoneWithCommaDecimalsTheOldPriceFactorKeepsItsPoint()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Remote("\"ANDROID_IAP_OLD_PRICE_MODE\": \"MUL 1.5\"");
+            new GameObject("IAPController").AddComponent<IAPController>();
+            EngineHost.RunFrames(2);
+            var buy = new GameObject("Buy").AddComponent<IAPUICommandButton>();
+            buy.productName = "level1";
+            var controller = new GameObject("Price").AddComponent<DK_FF3_PriceController>();
+            controller.gameObject.AddComponent<TMPro.TextMeshPro>();
+            controller.IAP_GO = buy.gameObject;
+            controller.labelObjects = new GameObject[0];
+            controller.OldPrice = new GameObject("OldPrice");
+            var oldPrice = controller.OldPrice.AddComponent<TMPro.TextMeshPro>();
+            EngineHost.RunFrame();
+
+            Assert.Equal("3,75$", oldPrice.text);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void StoreCurrencyUsedByOneCountryDecidesTheCountry()
     {
         if (NewLaunch()) return;
