@@ -184,6 +184,22 @@ public class GraphicsTests
     }
 
     [Fact]
+    public void AHeadOfPlainColouredPartsWithNoRendererOfItsOwnIsBakedWhereItStood()
+    {
+        var head = new GameObject("GOLOVA");
+        head.SetActive(false);
+        head.transform.position = new Vector3(10, 5, 0);
+        Quad("Eye", 2, 2, head.transform).GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("BelderoUber/RGBA/Color"));
+        head.AddComponent<RZ_RenderTexture>();
+        head.SetActive(true);
+        EngineHost.RunFrame();
+
+        var texture = head.GetComponent<Renderer>().material.mainTexture;
+        Assert.Equal((2, 2), (texture.width, texture.height));
+        Assert.Equal(new Vector3(10, 5, 0), head.transform.position);
+    }
+
+    [Fact]
     public void KeySSavesANumberedScreenshotInThePicturesFolder()
     {
         var home = Directory.CreateTempSubdirectory().FullName;
