@@ -248,13 +248,21 @@ public class ActionsTests
         cake.Fsm.AddState("Wait").AddTransition("FINISHED", "Choose");
         var pairs = new[] { "VANILLA", "CHOCOLATE" }.Select(c => new FsmStringEventPair { StringVar = c, EventVar = FsmEvent.GetFsmEvent(c) }).ToArray();
         cake.Fsm.AddState("Choose", new RM_ChooseRightString { mainString = new FsmString("Velverel_motherDay_TortColor"), pairs = pairs })
-            .AddTransition("VANILLA", "Vanilla").AddTransition("CHOCOLATE", "Chocolate");
+            .AddTransition("VANILLA", "Vanilla").AddTransition("CHOCOLATE", "Chocolate").AddTransition("FINISHED", "Plain");
         cake.Fsm.AddState("Vanilla");
         cake.Fsm.AddState("Chocolate");
+        cake.Fsm.AddState("Plain");
+        cake.Fsm.AddGlobalTransition("again", "Choose");
         Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
 
         EngineHost.RunFrames(3);
         Assert.Equal("Chocolate", cake.Fsm.ActiveStateName);
+
+        // A colour that no pair names still ends the choice.
+        FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value = "STRAWBERRY";
+        cake.SendEvent("again");
+        EngineHost.RunFrame();
+        Assert.Equal("Plain", cake.Fsm.ActiveStateName);
     }
 
     [Fact]
