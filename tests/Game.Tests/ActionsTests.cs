@@ -891,6 +891,19 @@ public class ActionsTests
         EngineHost.RunFrame();
         Assert.False(held.Value);
 
+        // A toy picked up while the finger is already down is dropped at its own size.
+        var toy = new GameObject("Toy").AddComponent<PlayMakerFSM>();
+        toy.Fsm.AddState("Idle").AddTransition("grab", "Drag");
+        toy.Fsm.AddState("Drag", new RM_FollowMouse { movementGO = new FsmOwnerDefault(), scaleMultiplier = 1.25f, onMouseUp = FsmEvent.GetFsmEvent("drop") })
+            .AddTransition("drop", "Idle");
+        Input.SetMouse(corner, true);
+        EngineHost.RunFrame();
+        toy.SendEvent("grab");
+        EngineHost.RunFrame();
+        Input.SetMouse(corner, false);
+        EngineHost.RunFrame();
+        Assert.Equal(("Idle", Vector3.one), (toy.Fsm.ActiveStateName, toy.transform.localScale));
+
         pm.SendEvent("lock");
         Tap(At(0), 2, 1);
         Assert.True(FsmVariables.GlobalVariables.GetFsmBool("FunnyFoods/FreezeFF").Value);
