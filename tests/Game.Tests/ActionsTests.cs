@@ -459,6 +459,28 @@ public class ActionsTests
     }
 
     [Fact]
+    public void FoodsOfOneColourAreAllDrawnOnceNoOtherColourIsLeft()
+    {
+        Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
+        var names = new GameObject("Names");
+        foreach (var food in new[] { "BANANA", "APPLE_YELLOW" })
+        {
+            var holder = ThreeLevels(food, "BODY", "GOLOVA", names.transform);
+            holder.tag = "Yellow";
+            holder.transform.GetChild(0).GetChild(0).gameObject.AddComponent<SexTagger>();
+        }
+        var table = new GameObject("Table");
+        var pm = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Draw", new RZ_FoodsLoad { NamesParent = Target(names.transform), NamesCount = 2, GameObjectsParent = Target(table.transform), noRepeatColor = true })
+            .AddTransition("FINISHED", "Loaded");
+        pm.Fsm.AddState("Loaded");
+
+        Assert.True(Task.Run(() => EngineHost.RunFrame()).Wait(10000));
+        Assert.Equal("Loaded", pm.Fsm.ActiveStateName);
+        Assert.Equal(new[] { "APPLE_YELLOW", "BANANA" }, table.transform.Cast<Transform>().Select(t => t.name).OrderBy(n => n));
+    }
+
+    [Fact]
     public void HelpHandShowsItsHintWithACopyOfAChildlessTweenedFood()
     {
         PlayerPrefs.SetInt("FF1/HelpHand", 1);
@@ -572,6 +594,27 @@ public class ActionsTests
         Assert.Equal(fruits.OrderBy(f => f.name), picks.Select(p => p.pick).OrderBy(f => f.name));
         Assert.Equal(5, picks.Select(p => p.colour).Distinct().Count());
         Assert.All(picks.Zip(picks.Skip(1)), p => Assert.NotSame(p.First.recent, p.Second.recent));
+    }
+
+    [Fact]
+    public void ALoneChildIsPickedOnEveryEntryAndTwoIconsInViewInTurn()
+    {
+        MainCamera();
+        var shelf = new GameObject("Shelf");
+        var fruit = ThreeLevels("Fruit", parent: shelf.transform);
+        var menu = new GameObject("Menu");
+        foreach (var name in new[] { "L0", "L1", "Back", "Next" }) ThreeLevels(name, "MASK", "Icon", menu.transform);
+        FsmGameObject child = new FsmGameObject(), recent = new FsmGameObject(), icon = new FsmGameObject();
+        shelf.AddComponent<PlayMakerFSM>().Fsm.AddState("Pick", new RZ_GetRandomChild { gameObject = new FsmOwnerDefault(), noRepeat = true, storeResult = child },
+            new RandomWithLastRandom { gameObject = new FsmOwnerDefault(), storeResult = recent, g = 5 }, new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Pick");
+        menu.AddComponent<PlayMakerFSM>().Fsm.AddState("Animate", new RZ_START_GetRandomAnim { gameObject = icon, name = new FsmString() }, new RM_WaitFrames { frames = 1 })
+            .AddTransition("FINISHED", "Animate");
+
+        // A pick each frame: the lone fruit each time, the two icons in view (the menu's last two children are not icons) in turn.
+        var icons = new List<GameObject>();
+        Assert.True(Task.Run(() => { for (var i = 0; i < 8; i++) { EngineHost.RunFrame(); icons.Add(icon.Value); } }).Wait(10000));
+        Assert.Equal((fruit, fruit), (child.Value, recent.Value));
+        Assert.All(icons.Zip(icons.Skip(1)), p => Assert.NotSame(p.First, p.Second));
     }
 
     [Fact]

@@ -426,6 +426,22 @@ public class GameTests
     }
 
     [Fact]
+    public void TheMapKeepsStartingTheAnimationsOfItsTwoLevels()
+    {
+        if (Launch.Again(this, nameof(TheMapKeepsStartingTheAnimationsOfItsTwoLevels))) return;
+        var map = new GameObject("Levels");
+        map.SetActive(false);
+        var levels = map.AddComponent<VV_RewardOrLockChecker>().Levels;
+        levels.AddRange(new[] { Level("L0"), Level("L1") });
+        map.SetActive(true);
+        map.AddComponent<VV_StartRandomAnimation>();
+
+        // Each level plays its 1 s clip once on its own; the map starts one every 0.5 s, so its third start, at 1 s, plays one again.
+        Assert.True(System.Threading.Tasks.Task.Run(() => EngineHost.RunSeconds(1.2f)).Wait(10000));
+        Assert.Contains(levels, l => l.IsPlaying);
+    }
+
+    [Fact]
     public void OnTheShippedRemoteSettingsEachLevelButtonChecksItsRewardBadge()
     {
         if (Launch.Again(this, nameof(OnTheShippedRemoteSettingsEachLevelButtonChecksItsRewardBadge))) return;
