@@ -405,6 +405,19 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void AnUnreadableStoredCountryConfigIsReplacedByTheDownload()
+    {
+        if (NewLaunch()) return;
+        MgLocalPrefs.instance.SetValue("userCountryJson", "{\"version\": 1, \"countries\": [");
+        Storage();
+        Remote("\"rennovia_all_ad_configCountryVersion\": 2");
+        GameTests.Boot();
+        EngineHost.RunSeconds(2.5f);
+
+        Assert.Contains("\"version\": 2", MgLocalPrefs.instance["userCountryJson"]);
+    }
+
+    [Fact]
     public void ConfigsDownloadOnlyForANewerOrOtherValidVersion()
     {
         if (NewLaunch()) return;
