@@ -167,7 +167,7 @@ public class ActionsTests
         var held = stream.particleCount;
 
         Assert.True(EngineHost.RunUntil(() => counter.name != "0", 1.5f));
-        Assert.Equal(held, stream.particleCount);
+        Assert.True(stream.particleCount > held);
         Assert.True(splash.activeSelf);
         Assert.False(valve.enabled);
         EngineHost.RunSeconds(0.5f);
@@ -177,7 +177,7 @@ public class ActionsTests
     }
 
     [Fact]
-    public void FanfaresOfTheSceneGoOnItsLoadAndAControllerOfAnUnloadedSceneFailsWithoutStoppingThePlayer()
+    public void FanfaresOfTheSceneGoOnItsLoadAndAControllerOfAnUnloadedSceneHearsNoLaterLoad()
     {
         SceneManager.Register("Game", () => new GameObject("Star").transform.SetParent(new GameObject("Fanfares").AddComponent<Total_fanfares_controller>().transform));
         SceneManager.Register("Menu", () => new GameObject("Menu"));
@@ -193,7 +193,7 @@ public class ActionsTests
             new GameObject("Balloon").transform.SetParent(fanfares);
             SceneManager.LoadScene("Menu");
             Assert.True(Task.Run(() => EngineHost.RunFrames(2)).Wait(10000));
-            Assert.StartsWith("MissingReferenceException", Assert.Single(errors));
+            Assert.Empty(errors);
             Assert.NotNull(GameObject.Find("Menu"));
         }
         finally { Application.logMessageReceived -= log; }
@@ -248,13 +248,21 @@ public class ActionsTests
         cake.Fsm.AddState("Wait").AddTransition("FINISHED", "Choose");
         var pairs = new[] { "VANILLA", "CHOCOLATE" }.Select(c => new FsmStringEventPair { StringVar = c, EventVar = FsmEvent.GetFsmEvent(c) }).ToArray();
         cake.Fsm.AddState("Choose", new RM_ChooseRightString { mainString = new FsmString("Velverel_motherDay_TortColor"), pairs = pairs })
-            .AddTransition("VANILLA", "Vanilla").AddTransition("CHOCOLATE", "Chocolate");
+            .AddTransition("VANILLA", "Vanilla").AddTransition("CHOCOLATE", "Chocolate").AddTransition("FINISHED", "Plain");
         cake.Fsm.AddState("Vanilla");
         cake.Fsm.AddState("Chocolate");
+        cake.Fsm.AddState("Plain");
+        cake.Fsm.AddGlobalTransition("again", "Choose");
         Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
 
         EngineHost.RunFrames(3);
         Assert.Equal("Chocolate", cake.Fsm.ActiveStateName);
+
+        // A colour that no pair names still ends the choice.
+        FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value = "STRAWBERRY";
+        cake.SendEvent("again");
+        EngineHost.RunFrame();
+        Assert.Equal("Plain", cake.Fsm.ActiveStateName);
     }
 
     [Fact]
@@ -451,6 +459,28 @@ public class ActionsTests
     }
 
     [Fact]
+    public void FoodsOfOneColourAreAllDrawnOnceNoOtherColourIsLeft()
+    {
+        Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
+        var names = new GameObject("Names");
+        foreach (var food in new[] { "BANANA", "APPLE_YELLOW" })
+        {
+            var holder = ThreeLevels(food, "BODY", "GOLOVA", names.transform);
+            holder.tag = "Yellow";
+            holder.transform.GetChild(0).GetChild(0).gameObject.AddComponent<SexTagger>();
+        }
+        var table = new GameObject("Table");
+        var pm = new GameObject("Level").AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Draw", new RZ_FoodsLoad { NamesParent = Target(names.transform), NamesCount = 2, GameObjectsParent = Target(table.transform), noRepeatColor = true })
+            .AddTransition("FINISHED", "Loaded");
+        pm.Fsm.AddState("Loaded");
+
+        Assert.True(Task.Run(() => EngineHost.RunFrame()).Wait(10000));
+        Assert.Equal("Loaded", pm.Fsm.ActiveStateName);
+        Assert.Equal(new[] { "APPLE_YELLOW", "BANANA" }, table.transform.Cast<Transform>().Select(t => t.name).OrderBy(n => n));
+    }
+
+    [Fact]
     public void HelpHandShowsItsHintWithACopyOfAChildlessTweenedFood()
     {
         PlayerPrefs.SetInt("FF1/HelpHand", 1);
@@ -564,6 +594,27 @@ public class ActionsTests
         Assert.Equal(fruits.OrderBy(f => f.name), picks.Select(p => p.pick).OrderBy(f => f.name));
         Assert.Equal(5, picks.Select(p => p.colour).Distinct().Count());
         Assert.All(picks.Zip(picks.Skip(1)), p => Assert.NotSame(p.First.recent, p.Second.recent));
+    }
+
+    [Fact]
+    public void ALoneChildIsPickedOnEveryEntryAndTwoIconsInViewInTurn()
+    {
+        MainCamera();
+        var shelf = new GameObject("Shelf");
+        var fruit = ThreeLevels("Fruit", parent: shelf.transform);
+        var menu = new GameObject("Menu");
+        foreach (var name in new[] { "L0", "L1", "Back", "Next" }) ThreeLevels(name, "MASK", "Icon", menu.transform);
+        FsmGameObject child = new FsmGameObject(), recent = new FsmGameObject(), icon = new FsmGameObject();
+        shelf.AddComponent<PlayMakerFSM>().Fsm.AddState("Pick", new RZ_GetRandomChild { gameObject = new FsmOwnerDefault(), noRepeat = true, storeResult = child },
+            new RandomWithLastRandom { gameObject = new FsmOwnerDefault(), storeResult = recent, g = 5 }, new RM_WaitFrames { frames = 1 }).AddTransition("FINISHED", "Pick");
+        menu.AddComponent<PlayMakerFSM>().Fsm.AddState("Animate", new RZ_START_GetRandomAnim { gameObject = icon, name = new FsmString() }, new RM_WaitFrames { frames = 1 })
+            .AddTransition("FINISHED", "Animate");
+
+        // A pick each frame: the lone fruit each time, the two icons in view (the menu's last two children are not icons) in turn.
+        var icons = new List<GameObject>();
+        Assert.True(Task.Run(() => { for (var i = 0; i < 8; i++) { EngineHost.RunFrame(); icons.Add(icon.Value); } }).Wait(10000));
+        Assert.Equal((fruit, fruit), (child.Value, recent.Value));
+        Assert.All(icons.Zip(icons.Skip(1)), p => Assert.NotSame(p.First, p.Second));
     }
 
     [Fact]
@@ -882,6 +933,19 @@ public class ActionsTests
         Input.SetMouse(corner, false);
         EngineHost.RunFrame();
         Assert.False(held.Value);
+
+        // A toy picked up while the finger is already down is dropped at its own size.
+        var toy = new GameObject("Toy").AddComponent<PlayMakerFSM>();
+        toy.Fsm.AddState("Idle").AddTransition("grab", "Drag");
+        toy.Fsm.AddState("Drag", new RM_FollowMouse { movementGO = new FsmOwnerDefault(), scaleMultiplier = 1.25f, onMouseUp = FsmEvent.GetFsmEvent("drop") })
+            .AddTransition("drop", "Idle");
+        Input.SetMouse(corner, true);
+        EngineHost.RunFrame();
+        toy.SendEvent("grab");
+        EngineHost.RunFrame();
+        Input.SetMouse(corner, false);
+        EngineHost.RunFrame();
+        Assert.Equal(("Idle", Vector3.one), (toy.Fsm.ActiveStateName, toy.transform.localScale));
 
         pm.SendEvent("lock");
         Tap(At(0), 2, 1);

@@ -122,7 +122,7 @@ public class ServicesTests : IDisposable
         GameTests.Boot();
         var fsm = new GameObject("Menu").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Promo", new PE_RunnCrossPromo());
-        // The country comes from the remote settings: without the bundled ad/country_config, CountryAnalyzer.userCountry throws.
+        // The country comes from the remote settings: without the bundled ad/country_config, CountryAnalyzer.userCountry is UN.
         Remote("\"rennovia_goo_cp_configVersion\": 2, \"rennovia_all_ac_configVersion\": 2, \"rennovia_all_ai_configVersion\": 2, " +
             "\"rennovia_all_ad_userCountry\": \"DE\"" + remote);
         whileLoading?.Invoke();
@@ -149,6 +149,14 @@ public class ServicesTests : IDisposable
         Assert.True(icon.gameObject.activeInHierarchy);
         Assert.NotNull(icon.GetComponentInChildren<OpenUIViewPromo>());
         Assert.Equal(new[] { "request 1", "success 1" }, BundleStages("sampleapp-ico-1-1-en"));
+    }
+
+    [Fact]
+    public void CrossPromotionTakesRemoteSettingsThatNameAKeyTwice()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        Assert.Equal(1, PromoteApps(", \"rennovia_goo_cp_iconAnimation\": \"intro=0, intro=1\"").CountIconsForCurrentLanguage());
     }
 
     [Fact]
@@ -397,6 +405,19 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void AnUnreadableStoredCountryConfigIsReplacedByTheDownload()
+    {
+        if (NewLaunch()) return;
+        MgLocalPrefs.instance.SetValue("userCountryJson", "{\"version\": 1, \"countries\": [");
+        Storage();
+        Remote("\"rennovia_all_ad_configCountryVersion\": 2");
+        GameTests.Boot();
+        EngineHost.RunSeconds(2.5f);
+
+        Assert.Contains("\"version\": 2", MgLocalPrefs.instance["userCountryJson"]);
+    }
+
+    [Fact]
     public void ConfigsDownloadOnlyForANewerOrOtherValidVersion()
     {
         if (NewLaunch()) return;
@@ -453,6 +474,34 @@ public class ServicesTests : IDisposable
         Assert.Equal("$2.50", price.text);
         Assert.Equal("5$", oldPrice.text);
         Assert.True(controller.labelObjects[0].activeSelf && controller.OldPrice.activeSelf);
+    }
+
+    [Fact]
+    public void OnAPhoneWithCommaDecimalsTheOldPriceFactorKeepsItsPoint()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Remote("\"ANDROID_IAP_OLD_PRICE_MODE\": \"MUL 1.5\"");
+            new GameObject("IAPController").AddComponent<IAPController>();
+            EngineHost.RunFrames(2);
+            var buy = new GameObject("Buy").AddComponent<IAPUICommandButton>();
+            buy.productName = "level1";
+            var controller = new GameObject("Price").AddComponent<DK_FF3_PriceController>();
+            controller.gameObject.AddComponent<TMPro.TextMeshPro>();
+            controller.IAP_GO = buy.gameObject;
+            controller.labelObjects = new GameObject[0];
+            controller.OldPrice = new GameObject("OldPrice");
+            var oldPrice = controller.OldPrice.AddComponent<TMPro.TextMeshPro>();
+            EngineHost.RunFrame();
+
+            Assert.Equal("3,75$", oldPrice.text);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -753,6 +802,29 @@ public class ServicesTests : IDisposable
         Assert.Null(CrossManager.instance.GetInappBannerCopy());
     }
 
+    [Fact]
+    public void APurchaseWhileTheInAppPromoBannerLoadsLeavesTheBannerToTheNextOffer()
+    {
+        if (NewLaunch()) return;
+        Storage();
+        StandardPurchasingModule.testPaid = true;
+        var shown = new FsmBool();
+        // Bought as the banner loader starts (a second after the promotion), so the shop's offer comes before the banner is in.
+        PromoteApps("", () =>
+        {
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CrossInAppBannerLoader>() != null, 2));
+            var shop = new GameObject("Shop");
+            shop.AddComponent<IAPPurchaseSuccess>();
+            var fsm = shop.AddComponent<PlayMakerFSM>();
+            fsm.enabled = false;
+            fsm.Fsm.AddState("Offer", new ShowCrossForm { BanerIsView = shown });
+            Messenger.Broadcast<IAPAction, string>("mg_iapAction", IAPAction.Purchase, "alllevels");
+            EngineHost.RunFrame();
+        });
+        Assert.False(shown.Value);
+        Assert.NotNull(CrossManager.instance.GetInappBannerCopy());
+    }
+
     /// <summary>A scene object's serialized field, as the scene sets it.</summary>
     private static void Set(object component, string field, object value)
     {
@@ -843,11 +915,13 @@ public class ServicesTests : IDisposable
         var fsm = new GameObject("Settings").AddComponent<PlayMakerFSM>();
         fsm.Fsm.AddState("Copy", new VV_GetRemoteToPlayerPrefs { RemoteToPrefs = new[] {
             Key("discount", "Discount", KeyType.String), Key("countGames", "CountGames", KeyType.Int), Key("showRate", "ShowRate", KeyType.Bool),
-            Key("time", "Time", KeyType.Float), Key("discount", "None", KeyType.None) } });
+            Key("time", "Time", KeyType.Float), Key("discount", "None", KeyType.None) } }).AddTransition("FINISHED", "Done");
+        fsm.Fsm.AddState("Done");
         EngineHost.RunFrame();
 
         Assert.Equal(("30%", 2, "True", 1.5f), (PlayerPrefs.GetString("Discount"), PlayerPrefs.GetInt("CountGames"), PlayerPrefs.GetString("ShowRate"), PlayerPrefs.GetFloat("Time")));
         Assert.False(PlayerPrefs.HasKey("None"));
+        Assert.Equal("Done", fsm.Fsm.ActiveStateName);
     }
 
     [Fact]
