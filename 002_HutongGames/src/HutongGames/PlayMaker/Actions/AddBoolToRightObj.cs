@@ -16,8 +16,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				num = 10;
 			}
-			bool flag = num == this.CorrectNum.Value;
-			if (flag)
+			if (num == this.CorrectNum.Value)
 			{
 				// The R/N prefix marks the result; entering this state again stacks prefixes and
 				// breaks parsing.

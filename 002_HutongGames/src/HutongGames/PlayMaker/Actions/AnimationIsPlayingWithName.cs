@@ -16,18 +16,14 @@ namespace HutongGames.PlayMaker.Actions
 
 		public AnimationIsPlayingWithName()
 		{
-			FsmBool expr_0E = new FsmBool();
-			expr_0E.UseVariable = true;
-			this.isPlaying = expr_0E;
+			this.isPlaying = new FsmBool { UseVariable = true };
 		}
 
 		public void DoCheckIsAnimationPlaying()
 		{
-			bool flag = this._animation != null;
-			if (flag)
+			if (this._animation != null)
 			{
-				bool flag2 = this.AnimName.Value != string.Empty;
-				if (flag2)
+				if (this.AnimName.Value != string.Empty)
 				{
 					this.isPlaying.Value = this._animation.IsPlaying(this.AnimName.Value);
 				}
@@ -44,8 +40,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			bool flag = this.animObj != null;
-			if (flag)
+			if (this.animObj != null)
 			{
 				this._go = base.Fsm.GetOwnerDefaultTarget(this.animObj);
 				this._animation = this._go.GetComponent<Animation>();
@@ -56,8 +51,7 @@ namespace HutongGames.PlayMaker.Actions
 				base.Finish();
 			}
 			this.DoCheckIsAnimationPlaying();
-			bool flag2 = !this.everyFrame.Value;
-			if (flag2)
+			if (!this.everyFrame.Value)
 			{
 				base.Finish();
 			}

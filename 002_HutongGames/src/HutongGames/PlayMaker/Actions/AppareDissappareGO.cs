@@ -21,8 +21,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			this.i = 0f;
 			this.currentI = 0f;
-			bool flag = (this.appare.Value && this.dissappare.Value) || (!this.appare.Value && !this.dissappare.Value);
-			if (flag)
+			if ((this.appare.Value && this.dissappare.Value) || (!this.appare.Value && !this.dissappare.Value))
 			{
 				Debug.LogError("Ты уже как-то определись!");
 			}
@@ -33,8 +32,7 @@ namespace HutongGames.PlayMaker.Actions
 			this.updateCount++;
 			for (int i = 0; i < this.objs.Length; i++)
 			{
-				bool value = this.recursive.Value;
-				if (value)
+				if (this.recursive.Value)
 				{
 					this.RecursiveSetAlpha(base.Fsm.GetOwnerDefaultTarget(this.objs[i]));
 				}
@@ -58,34 +56,28 @@ namespace HutongGames.PlayMaker.Actions
 		private void SetAlpha(GameObject GameObj)
 		{
 			Renderer component = GameObj.GetComponent<MeshRenderer>();
-			bool flag = component != null && component.material.HasProperty("_Color");
-			if (flag)
+			if (component != null && component.material.HasProperty("_Color"))
 			{
-				bool flag2 = this.updateCount == 1;
-				if (flag2)
+				if (this.updateCount == 1)
 				{
 					this.childCount++;
 				}
 				else
 				{
 					Material material = GameObj.GetComponent<Renderer>().material;
-					bool value = this.dissappare.Value;
-					if (value)
+					if (this.dissappare.Value)
 					{
 						this.i += Time.deltaTime;
 						this.currentI = 1f - this.i / (this.timeToFinish.Value * (float)this.childCount);
-						bool flag3 = this.currentI < 0f;
-						if (flag3)
+						if (this.currentI < 0f)
 						{
 							this.currentI = 0f;
 						}
-						bool flag4 = this.currentI <= 0f && !base.Finished;
-						if (flag4)
+						if (this.currentI <= 0f && !base.Finished)
 						{
 							material.color = new Color(material.color.r, material.color.g, material.color.b, 0f);
 							base.Finish();
-							bool flag5 = this.finishEvent != null;
-							if (flag5)
+							if (this.finishEvent != null)
 							{
 								base.Fsm.Event(this.finishEvent);
 							}
@@ -94,18 +86,15 @@ namespace HutongGames.PlayMaker.Actions
 						color.a = this.currentI;
 						GameObj.GetComponent<Renderer>().material.color = color;
 					}
-					bool value2 = this.appare.Value;
-					if (value2)
+					if (this.appare.Value)
 					{
 						this.i += Time.deltaTime;
 						this.currentI = this.i / (this.timeToFinish.Value * (float)this.childCount);
-						bool flag6 = this.currentI >= 1f && !base.Finished;
-						if (flag6)
+						if (this.currentI >= 1f && !base.Finished)
 						{
 							material.color = new Color(material.color.r, material.color.g, material.color.b, 1f);
 							base.Finish();
-							bool flag7 = this.finishEvent != null;
-							if (flag7)
+							if (this.finishEvent != null)
 							{
 								base.Fsm.Event(this.finishEvent);
 							}

@@ -63,12 +63,10 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnUpdate()
 		{
 			this.time += Time.deltaTime;
-			bool flag = this.time > this.t;
-			if (flag)
+			if (this.time > this.t)
 			{
 				this.go.transform.position = this.TargetPosition.Value;
-				bool flag2 = this.FinishEvent != null;
-				if (flag2)
+				if (this.FinishEvent != null)
 				{
 					base.Fsm.Event(this.FinishEvent);
 				}

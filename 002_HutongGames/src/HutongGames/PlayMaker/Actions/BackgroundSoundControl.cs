@@ -8,11 +8,9 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			bool flag = FsmVariables.GlobalVariables.GetFsmGameObject("BackgroundSound").Value != null;
-			if (flag)
+			if (FsmVariables.GlobalVariables.GetFsmGameObject("BackgroundSound").Value != null)
 			{
-				bool flag2 = this.OnOff == Status.OFF;
-				if (flag2)
+				if (this.OnOff == Status.OFF)
 				{
 					FsmVariables.GlobalVariables.GetFsmGameObject("BackgroundSound").Value.SetActive(false);
 				}

@@ -27,8 +27,7 @@ namespace HutongGames.PlayMaker.Actions
 			this.deltaPos = this.endPos - this.startPos;
 			this.direct = this.deltaPos / this.deltaPos.magnitude;
 			this.t = 0f;
-			bool flag6 = this.numOfHalfs.Value % 2 == 1;
-			if (flag6)
+			if (this.numOfHalfs.Value % 2 == 1)
 			{
 				Vector3 vector = -this.direct * this.radius.Value;
 				this.startPos += vector;
@@ -47,8 +46,7 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnUpdate()
 		{
 			this.t += Time.deltaTime;
-			bool flag = this.t < this.time.Value;
-			if (flag)
+			if (this.t < this.time.Value)
 			{
 				this.pos = this.startPos + this.deltaPos * this.t / this.time.Value;
 				this.alpha += Time.deltaTime / this.time.Value * (float)this.numOfHalfs.Value * 3.14159274f;
@@ -65,8 +63,7 @@ namespace HutongGames.PlayMaker.Actions
 		public float alp(Vector2 dir)
 		{
 			float num = Mathf.Acos(dir.x);
-			bool flag = dir.y < 0f;
-			if (flag)
+			if (dir.y < 0f)
 			{
 				num = 6.28318548f - num;
 			}
