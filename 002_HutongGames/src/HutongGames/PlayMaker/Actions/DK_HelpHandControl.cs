@@ -839,7 +839,7 @@ namespace HutongGames.PlayMaker.Actions
             bool _skillDesreased = false;
             // Tapping for 20 s without a success counts as struggling; this deadline is pushed
             // back on success, on returning from AFK, and while SkillManagerSwitch is off.
-            System.DateTime _skillDecreasedTime = System.DateTime.Now.AddSeconds((double)20);
+            System.DateTime _skillDecreasedTime = System.DateTime.Now.AddSeconds(20);
             _skillDecreasedTimeDebug = _skillDecreasedTime;
 
             bool _childIsAFK = false;
@@ -854,7 +854,7 @@ namespace HutongGames.PlayMaker.Actions
                 yield return null;
 
                 if(!SkillManagerSwitch.Value)
-                    _skillDecreasedTime = System.DateTime.Now.AddSeconds((double)20);
+                    _skillDecreasedTime = System.DateTime.Now.AddSeconds(20);
 
                 if (Input.touchCount > 0)
                 {
@@ -864,7 +864,7 @@ namespace HutongGames.PlayMaker.Actions
                     if (_childIsAFK)
                     {
                         _childIsAFK = false;
-                        _skillDecreasedTime = System.DateTime.Now.AddSeconds((double)20);
+                        _skillDecreasedTime = System.DateTime.Now.AddSeconds(20);
 
                         _ChildAFKDebug = _childIsAFK;
                         _skillDecreasedTimeDebug = _skillDecreasedTime;
@@ -882,7 +882,7 @@ namespace HutongGames.PlayMaker.Actions
 
                         PlayerPrefs.SetInt("Total/" + _levelName + "_HandMode", _levelHandMode);
 
-                        _skillDecreasedTime = System.DateTime.Now.AddSeconds((double)20);
+                        _skillDecreasedTime = System.DateTime.Now.AddSeconds(20);
                         _skillDecreasedTimeDebug = _skillDecreasedTime;
                     }
                 }
@@ -910,7 +910,7 @@ namespace HutongGames.PlayMaker.Actions
 
                     Success.Value = false;
                     _skillDesreased = false;
-                    _skillDecreasedTime = System.DateTime.Now.AddSeconds((double)20);
+                    _skillDecreasedTime = System.DateTime.Now.AddSeconds(20);
                     _skillDecreasedTimeDebug = _skillDecreasedTime;
 
                     // Two successes within 5 s raise the mode by one, up to 3. The first success

@@ -396,7 +396,7 @@ namespace HutongGames.PlayMaker.Actions
 			// FoodName must match the prefab name exactly.
 			var prefab = LoadPrefabAsset.LoadPrefabFromBundle(string.Format("Prefabs/FOOD1/{0}", foodName), "food1", false);
 
-			var newItem = GameObject.Instantiate(prefab) as GameObject;
+			var newItem = GameObject.Instantiate(prefab);
 			// For webGL
 			foreach (var meshRendererComp in newItem.GetComponentsInChildren<MeshRenderer>(true)) {
 				// Reading .material gives each renderer its own material instance before the
@@ -443,7 +443,7 @@ namespace HutongGames.PlayMaker.Actions
 				// Destroy is deferred to the end of the frame, so the polygon collider still
 				// exists while the box is added. The 3D branches below remove it at once instead.
 				Object.Destroy(collider);
-				BoxCollider2D newCollider = newItem.AddComponent<BoxCollider2D>() as BoxCollider2D;
+				BoxCollider2D newCollider = newItem.AddComponent<BoxCollider2D>();
 				newCollider.size = new Vector2(x,y);
 				newCollider.offset = offset;
 				if (currentFsmChild.GetComponent<Collider>() != null)
@@ -454,7 +454,7 @@ namespace HutongGames.PlayMaker.Actions
 			else if (loadCollider == colliders.BoxCollider)
 			{
 				Object.DestroyImmediate(collider);
-				BoxCollider newCollider = newItem.AddComponent<BoxCollider>() as BoxCollider;
+				BoxCollider newCollider = newItem.AddComponent<BoxCollider>();
 				newCollider.size = new Vector3(x, y, 1);
 				// Depth is fixed at -30 for every 3D collider made here, whatever the item's own
 				// depth.
@@ -467,7 +467,7 @@ namespace HutongGames.PlayMaker.Actions
 			else if (loadCollider == colliders.CapsuleCollider)
 			{
 				Object.DestroyImmediate(collider);
-				CapsuleCollider newCollider = newItem.AddComponent<CapsuleCollider>() as CapsuleCollider;
+				CapsuleCollider newCollider = newItem.AddComponent<CapsuleCollider>();
 				// Capsule width is the diameter, so the radius is half the bounds width. Height
 				// takes the full bounds height.
 				newCollider.radius = x/2;
@@ -481,7 +481,7 @@ namespace HutongGames.PlayMaker.Actions
 			else if (loadCollider == colliders.SphereCollider)
 			{
 				Object.DestroyImmediate(collider);
-				SphereCollider newCollider = newItem.AddComponent<SphereCollider>() as SphereCollider;
+				SphereCollider newCollider = newItem.AddComponent<SphereCollider>();
 				newCollider.radius = x;
 				newCollider.center = new Vector3(offset.x, offset.y, -30);
 				if (currentFsmChild.GetComponent<Collider>() != null)
@@ -522,7 +522,7 @@ namespace HutongGames.PlayMaker.Actions
 					if (fsm != null)
 					{
 						fsmTemplate = fsm.FsmTemplate;
-						PlayMakerFSM neoFSM = currentChild.gameObject.AddComponent<PlayMakerFSM>() as PlayMakerFSM;
+						PlayMakerFSM neoFSM = currentChild.gameObject.AddComponent<PlayMakerFSM>();
 						neoFSM.FsmName = fsm.FsmName;
 						neoFSM.SetFsmTemplate(fsmTemplate);
 					}
@@ -968,7 +968,7 @@ namespace HutongGames.PlayMaker.Actions
 				{
 				}
 			}
-			return copy as T;
+			return copy;
 		}
 	}
 }
