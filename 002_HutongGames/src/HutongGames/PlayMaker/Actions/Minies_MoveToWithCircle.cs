@@ -49,7 +49,7 @@ namespace HutongGames.PlayMaker.Actions
 			if (this.t < this.time.Value)
 			{
 				this.pos = this.startPos + this.deltaPos * this.t / this.time.Value;
-				this.alpha += Time.deltaTime / this.time.Value * (float)this.numOfHalfs.Value * 3.14159274f;
+				this.alpha += Time.deltaTime / this.time.Value * (float)this.numOfHalfs.Value * Mathf.PI;
 				this.pos += new Vector3(this.radius.Value * Mathf.Cos(this.alpha), this.radius.Value * Mathf.Sin(this.alpha), 0f);
 				this.go.transform.position = this.pos;
 			}
@@ -65,7 +65,7 @@ namespace HutongGames.PlayMaker.Actions
 			float num = Mathf.Acos(dir.x);
 			if (dir.y < 0f)
 			{
-				num = 6.28318548f - num;
+				num = 2f * Mathf.PI - num;
 			}
 			return num;
 		}
