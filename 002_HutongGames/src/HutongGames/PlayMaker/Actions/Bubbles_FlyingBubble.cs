@@ -29,8 +29,7 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnUpdate()
         {
             pos = go.transform.position;
-            float deltaTime = Time.deltaTime;
-            t += deltaTime;
+            t += Time.deltaTime;
             // Removes last frame's wobble before adding the new one, so the wobble never
             // accumulates as drift.
             pos -= sinPos;

@@ -90,8 +90,7 @@ namespace HutongGames.PlayMaker.Actions
                 newMesh.AddComponent<MeshRenderer>();
                 siluet.AddComponent<MeshRenderer>();
 
-                Material mat = null;
-                mat = new Material(Shader.Find("BelderoUber/RGBA/TC/Blend: Alpha"));
+                Material mat = new Material(Shader.Find("BelderoUber/RGBA/TC/Blend: Alpha"));
                 mat.mainTexture = ObjSpeaker.GetComponent<Renderer>().material.mainTexture;
                 newMesh.GetComponent<Renderer>().material = mat;
                 newMesh.GetComponent<Renderer>().receiveShadows = false;

@@ -580,13 +580,11 @@ namespace HutongGames.PlayMaker.Actions
 				Object.Destroy(_to.transform.GetComponent<BoxCollider>());
 
 				{
-					colliders coll = loadCollider;
-
 					// A new collider goes on the wrapper only if the template's parent had a
 					// BoxCollider. It copies the one just built on the item.
 					if (FsmEtalon.Value.transform.parent.GetComponent<BoxCollider>() != null)//и закрепляем новый бокс_коллайдер
 					{
-						switch (coll)
+						switch (loadCollider)
 						{ 
 							case colliders.BoxCollider:
 								var coll1 = _to.AddComponent<BoxCollider>();

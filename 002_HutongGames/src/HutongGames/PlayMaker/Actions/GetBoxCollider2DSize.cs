@@ -65,8 +65,7 @@ namespace HutongGames.PlayMaker.Actions
 					// Only x and y are scaled, and z always ends up 0.
 					if (considerScale.Value)
 					{
-						Vector3 lScale = new Vector3();
-						lScale = _go.transform.localScale;
+						Vector3 lScale = _go.transform.localScale;
 
 						// Example: collider size (2, 1) with local scale (3, 0.5, 1) gives (6,
 						// 0.5, 0).
