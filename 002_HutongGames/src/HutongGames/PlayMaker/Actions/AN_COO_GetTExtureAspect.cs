@@ -33,17 +33,17 @@ namespace HutongGames.PlayMaker.Actions
             _go = Fsm.GetOwnerDefaultTarget(owner);
 
 
-            float hhh;
+            float boxHeight;
 
 
                 // Sizes come from the mesh's local bounds, so the object's scale does not change
                 // the ratio.
-                hhh = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y;
+                boxHeight = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y;
 
-            float www;
+            float boxWidth;
 
 
-                www = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
+                boxWidth = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
          
 
 
@@ -63,17 +63,17 @@ namespace HutongGames.PlayMaker.Actions
                             // Height becomes the span from the bottom of the head renderer to the
                             // top of the hair in world space. For example, a head of 2 and a span
                             // of 3 give a delta of 0.5.
-                            hhh = hair.GetComponent<Renderer>().bounds.max.y - _go.GetComponent<Renderer>().bounds.min.y;
-                            headDeltaSize.Value = (hhh - _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y) / 2;
+                            boxHeight = hair.GetComponent<Renderer>().bounds.max.y - _go.GetComponent<Renderer>().bounds.min.y;
+                            headDeltaSize.Value = (boxHeight - _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y) / 2;
 
                             // Width is the larger of the hair and head mesh widths.
                             if (hair.GetComponent<MeshFilter>().sharedMesh.bounds.size.x > _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.x)
                             {
-                                www = hair.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
+                                boxWidth = hair.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
                             }
                             else
                             {
-                                www = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
+                                boxWidth = _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
                             }
                         }
                         else
@@ -96,17 +96,17 @@ namespace HutongGames.PlayMaker.Actions
             float currAspect;
             if (!reverse.Value)
             {
-                // With hhh 4 and www 2 the ratio is 2, or 0.5 when reversed. A ratio at or above
-                // aspect sends height and zeroes the delta.
-                currAspect = (hhh / www);
+                // With boxHeight 4 and boxWidth 2 the ratio is 2, or 0.5 when reversed. A ratio at or
+                // above aspect sends height and zeroes the delta.
+                currAspect = (boxHeight / boxWidth);
             }
             else
             {
-                currAspect = (www / hhh);
+                currAspect = (boxWidth / boxHeight);
             }
             // The log reads the grandparent's name, so it is written only when the owner has two ancestors.
             if (_go.transform.parent != null && _go.transform.parent.parent != null)
-                Debug.Log(_go.transform.parent.parent.name + " " + currAspect + " " + _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y + " " + hhh + " ");
+                Debug.Log(_go.transform.parent.parent.name + " " + currAspect + " " + _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y + " " + boxHeight + " ");
             if (currAspect >= aspect.Value)
             {
                 headDeltaSize.Value = 0;

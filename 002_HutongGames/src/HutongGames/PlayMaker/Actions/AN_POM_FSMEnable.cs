@@ -26,17 +26,17 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			else
 			{
-				foreach (PlayMakerFSM playMakerFSM2 in ownerDefaultTarget.GetComponents<PlayMakerFSM>())
+				foreach (PlayMakerFSM playMakerFSM in ownerDefaultTarget.GetComponents<PlayMakerFSM>())
 				{
 					// " FSM2" has a leading space, so it matches only an FSM whose name has that
 					// space too.
-					if (playMakerFSM2.FsmName == "FSM1" || playMakerFSM2.FsmName == " FSM2")
+					if (playMakerFSM.FsmName == "FSM1" || playMakerFSM.FsmName == " FSM2")
 					{
-						playMakerFSM2.enabled = true;
+						playMakerFSM.enabled = true;
 					}
 					else
 					{
-						playMakerFSM2.enabled = false;
+						playMakerFSM.enabled = false;
 					}
 				}
 			}

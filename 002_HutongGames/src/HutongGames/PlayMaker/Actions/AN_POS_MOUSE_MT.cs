@@ -28,16 +28,16 @@ namespace HutongGames.PlayMaker.Actions
 			// Both variables must be set; if either is unset, neither is written.
 			if (this.storeResultX != null && this.storeResultY != null)
 			{
-				float num = InputMT.mousePosition.y;
-				float num2 = InputMT.mousePosition.x;
+				float mouseY = InputMT.mousePosition.y;
+				float mouseX = InputMT.mousePosition.x;
 				// Normalising divides by the screen size, e.g. x 480 on a width of 960 gives 0.5.
 				if (this.normalize)
 				{
-					num /= (float)Screen.height;
-					num2 /= (float)Screen.width;
+					mouseY /= (float)Screen.height;
+					mouseX /= (float)Screen.width;
 				}
-				this.storeResultY.Value = num;
-				this.storeResultX.Value = num2;
+				this.storeResultY.Value = mouseY;
+				this.storeResultX.Value = mouseX;
 			}
 		}
 

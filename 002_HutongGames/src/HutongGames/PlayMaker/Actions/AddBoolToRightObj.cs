@@ -11,12 +11,12 @@ namespace HutongGames.PlayMaker.Actions
 			GameObject ownerDefaultTarget = base.Fsm.GetOwnerDefaultTarget(this.gameObject);
 			// Reads the number from the name's first character; a second character of '0' makes it
 			// 10, e.g. "10apple". A non-digit first character throws.
-			int num = int.Parse(string.Empty + ownerDefaultTarget.name[0]);
+			int number = int.Parse(string.Empty + ownerDefaultTarget.name[0]);
 			if (ownerDefaultTarget.name[1] == '0')
 			{
-				num = 10;
+				number = 10;
 			}
-			if (num == this.CorrectNum.Value)
+			if (number == this.CorrectNum.Value)
 			{
 				// The R/N prefix marks the result; entering this state again stacks prefixes and
 				// breaks parsing.

@@ -55,8 +55,8 @@ namespace HutongGames.PlayMaker.Actions
 
 		private void SetAlpha(GameObject GameObj)
 		{
-			Renderer component = GameObj.GetComponent<MeshRenderer>();
-			if (component != null && component.material.HasProperty("_Color"))
+			Renderer meshRenderer = GameObj.GetComponent<MeshRenderer>();
+			if (meshRenderer != null && meshRenderer.material.HasProperty("_Color"))
 			{
 				if (this.updateCount == 1)
 				{
@@ -99,9 +99,9 @@ namespace HutongGames.PlayMaker.Actions
 								base.Fsm.Event(this.finishEvent);
 							}
 						}
-						Color color2 = GameObj.GetComponent<Renderer>().material.color;
-						color2.a = this.currentI;
-						GameObj.GetComponent<Renderer>().material.color = color2;
+						Color color = GameObj.GetComponent<Renderer>().material.color;
+						color.a = this.currentI;
+						GameObj.GetComponent<Renderer>().material.color = color;
 					}
 				}
 			}

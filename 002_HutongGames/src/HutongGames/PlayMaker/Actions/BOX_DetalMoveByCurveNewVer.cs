@@ -39,13 +39,13 @@ namespace HutongGames.PlayMaker.Actions
 			this.time = 0f;
 			this.go = base.Fsm.GetOwnerDefaultTarget(this.gameObject);
 			Vector3 position = this.go.transform.position;
-			Vector3 value = this.TargetPosition.Value;
+			Vector3 target = this.TargetPosition.Value;
 			this.x1 = position.x;
-			this.x2 = value.x;
+			this.x2 = target.x;
 			this.y1 = position.y;
-			this.y2 = value.y;
+			this.y2 = target.y;
 			this.z = position.z;
-			float num = Camera.main.orthographicSize + Camera.main.transform.position.y;
+			float cameraTopY = Camera.main.orthographicSize + Camera.main.transform.position.y;
 			this.ym = Mathf.Max(this.y1, this.y2) + this.arcHeight.Value;
 			this.h = Mathf.Abs(this.ym - this.y1);
 			this.dh = Mathf.Abs(this.ym - this.y2);

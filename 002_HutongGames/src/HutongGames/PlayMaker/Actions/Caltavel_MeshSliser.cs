@@ -235,8 +235,8 @@ namespace HutongGames.PlayMaker.Actions
         private Vector3 vert(Vector2 point)
         {
             // Scales a 0..1 point into the mesh's local bounds; (0.5,0.5) gives the bounds centre.
-            Vector2 vector = new Vector2(min.x + (max - min).x * point.x, min.y + (max - min).y * point.y);
-            return new Vector3(vector.x, vector.y, 0);
+            Vector2 boundsPoint = new Vector2(min.x + (max - min).x * point.x, min.y + (max - min).y * point.y);
+            return new Vector3(boundsPoint.x, boundsPoint.y, 0);
         }
 
         public void Creator(Vector2 one, Vector2 two, Vector2 center, GameObject go, GameObject sil)

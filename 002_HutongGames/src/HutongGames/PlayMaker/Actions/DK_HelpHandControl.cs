@@ -888,10 +888,10 @@ namespace HutongGames.PlayMaker.Actions
                 }
 
                 {
-                    System.TimeSpan value = System.DateTime.Now - _lastClickTime;
+                    System.TimeSpan sinceLastClick = System.DateTime.Now - _lastClickTime;
                     // Seconds is only the seconds part of the span (0–59), not the total, so this
                     // is true only while that part is 30 or more.
-                    if (value.Seconds >= 30 && !_childIsAFK)
+                    if (sinceLastClick.Seconds >= 30 && !_childIsAFK)
                     {
                         _childIsAFK = true;
 

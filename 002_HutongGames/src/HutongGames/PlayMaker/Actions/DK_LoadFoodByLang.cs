@@ -587,9 +587,9 @@ namespace HutongGames.PlayMaker.Actions
 						switch (loadCollider)
 						{ 
 							case colliders.BoxCollider:
-								var coll1 = _to.AddComponent<BoxCollider>();
-								coll1.size = _from.GetComponent<BoxCollider>().size;
-								coll1.center = _from.GetComponent<BoxCollider>().center;
+								var boxCollider = _to.AddComponent<BoxCollider>();
+								boxCollider.size = _from.GetComponent<BoxCollider>().size;
+								boxCollider.center = _from.GetComponent<BoxCollider>().center;
 								break;
 
 							case colliders.BoxCollider2D:
@@ -599,9 +599,9 @@ namespace HutongGames.PlayMaker.Actions
 								Copy<CapsuleCollider>();
 								break;
 							case colliders.PolygonCollider2D:
-								var coll2= _to.AddComponent<PolygonCollider2D>();
+								var polygonCollider= _to.AddComponent<PolygonCollider2D>();
 								// Only the first path of the polygon is copied.
-								coll2.SetPath(0, _from.GetComponent<PolygonCollider2D>().GetPath(0));
+								polygonCollider.SetPath(0, _from.GetComponent<PolygonCollider2D>().GetPath(0));
 								break;
 							case colliders.SphereCollider:
 								Copy<SphereCollider>();
@@ -711,10 +711,10 @@ namespace HutongGames.PlayMaker.Actions
 					{ "RADISH_PINK", 60 } //bnc No. #60
 				};
 			}
-			int value;
-			if (bnc.TryGetValue(name, out value))
+			int foodNumber;
+			if (bnc.TryGetValue(name, out foodNumber))
 			{
-				switch (value)
+				switch (foodNumber)
 				{
 					case 0:
 						tag = "YEL";
@@ -902,14 +902,14 @@ namespace HutongGames.PlayMaker.Actions
         /// </summary>
         void Copy<T>() where T : Component
         {
-            T[] list = _from.GetComponents<T>();
-            if (list.Length > 0)
+            T[] components = _from.GetComponents<T>();
+            if (components.Length > 0)
             {
-                for (int index = 0; index < list.Length; index++)
+                for (int index = 0; index < components.Length; index++)
                 {
-                    if (list[index] != null && (list[index] as PlayMakerFSM) == null)
+                    if (components[index] != null && (components[index] as PlayMakerFSM) == null)
                     {
-                        CopyComponent<T>(list[index], _to);
+                        CopyComponent<T>(components[index], _to);
                     }
                 }
             }

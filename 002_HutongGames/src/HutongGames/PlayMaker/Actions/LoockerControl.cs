@@ -22,8 +22,8 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{	
 			go = Fsm.GetOwnerDefaultTarget (gameObject);
-			Looker[] ar = Vedro.Value.GetComponentsInChildren<Looker> ();
-			foreach (Looker l in ar)
+			Looker[] lookers = Vedro.Value.GetComponentsInChildren<Looker> ();
+			foreach (Looker l in lookers)
 				l.lookObject = go.transform;
 			Finish();
 		}

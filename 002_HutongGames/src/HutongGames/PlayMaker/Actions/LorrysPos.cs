@@ -32,15 +32,15 @@ namespace HutongGames.PlayMaker.Actions {
                 var tempIndexty = IndexY.Value + 1;
                 // With aspect as the width ratio, aspect * orthographicSize * 2 is the full
                 // visible width in world units. For example, size 5 and aspect 2 give 20.
-                var tresX = width * height * 2;
-                var cashY = height * 2;
+                var viewWidth = width * height * 2;
+                var viewHeight = height * 2;
                 // The start x lies one orthographicSize beyond the left edge, so the lorry begins
                 // off screen.
                 var xKoef = Camera.main.transform.position.x - (height * width) - height;
-                var x2Koef = Camera.main.transform.position.x + (height * width) - tresX / 10 - tresX / 4 * tempIndextx;
+                var x2Koef = Camera.main.transform.position.x + (height * width) - viewWidth / 10 - viewWidth / 4 * tempIndextx;
                 // Rows start a quarter of the view height above the bottom edge and step up by a
                 // twelfth of the view height per row.
-                var yKoef = Camera.main.transform.position.y - height + cashY / 4 + cashY / 12 * tempIndexty;
+                var yKoef = Camera.main.transform.position.y - height + viewHeight / 4 + viewHeight / 12 * tempIndexty;
                 LorryPos.Value = new Vector3(x2Koef, yKoef, -300 + tempIndextx * -100);
                 StartLorryPos.Value = new Vector3(xKoef, yKoef, -300 + tempIndextx * -100);
             }
@@ -52,13 +52,13 @@ namespace HutongGames.PlayMaker.Actions {
                 var width = Camera.main.aspect;
                 var tempIndextx = IndexX.Value + 1;
                 var tempIndexty = IndexY.Value + 1;
-                var tresX = width * height * 2;
-                var cashY = height * 2;
+                var viewWidth = width * height * 2;
+                var viewHeight = height * 2;
                 // The start x lies one orthographicSize beyond the right edge, so the lorry begins
                 // off screen on that side.
                 var xKoef = Camera.main.transform.position.x + height * width + height;
-                var x2Koef = Camera.main.transform.position.x - (height * width) + tresX / 2.5f * tempIndextx;
-                var yKoef = Camera.main.transform.position.y - height + cashY / 4 + cashY / 12 * tempIndexty;
+                var x2Koef = Camera.main.transform.position.x - (height * width) + viewWidth / 2.5f * tempIndextx;
+                var yKoef = Camera.main.transform.position.y - height + viewHeight / 4 + viewHeight / 12 * tempIndexty;
                 LorryPos.Value = new Vector3(x2Koef, yKoef, -300 + tempIndextx * -100);
                 StartLorryPos.Value = new Vector3(xKoef, yKoef, -300 + tempIndextx * -100);
             }

@@ -27,15 +27,15 @@ namespace HutongGames.PlayMaker.Actions {
                 var width = Camera.main.aspect;
                 var tempIndextx = IndexXR.Value + 1;
                 var tempIndexty = IndexYR.Value + 1;
-                var tresX = width * height * 2;
-                var cashY = height * 2;
+                var viewWidth = width * height * 2;
+                var viewHeight = height * 2;
                 // On level 3 this start position lies beyond the right edge, the opposite side
                 // from LorrysPos.
                 var xKoef = Camera.main.transform.position.x + (height * width) + height;
                 // On level 3 target x steps rightward by a quarter of the view width per column,
                 // from an eighth of the width past the left edge.
-                var x2Koef = Camera.main.transform.position.x - (height * width) + tresX / 8 + tresX / 4 * tempIndextx;
-                var yKoef = Camera.main.transform.position.y - height + cashY / 4 + cashY / 12 * tempIndexty;
+                var x2Koef = Camera.main.transform.position.x - (height * width) + viewWidth / 8 + viewWidth / 4 * tempIndextx;
+                var yKoef = Camera.main.transform.position.y - height + viewHeight / 4 + viewHeight / 12 * tempIndexty;
                 LorryPosR.Value = new Vector3(x2Koef, yKoef, -300 + tempIndextx * -100);
                 StartLorryPosR.Value = new Vector3(xKoef, yKoef, -300 + tempIndextx * -100);
             }
@@ -47,11 +47,11 @@ namespace HutongGames.PlayMaker.Actions {
                 var width = Camera.main.aspect;
                 var tempIndextx = IndexXR.Value + 1;
                 var tempIndexty = IndexYR.Value + 1;
-                var tresX = width * height * 2;
-                var cashY = height * 2;
+                var viewWidth = width * height * 2;
+                var viewHeight = height * 2;
                 var xKoef = Camera.main.transform.position.x + height * width + height;
-                var x2Koef = Camera.main.transform.position.x - (height * width) + tresX / 2.5f * tempIndextx;
-                var yKoef = Camera.main.transform.position.y - height + cashY / 4 + cashY / 12 * tempIndexty;
+                var x2Koef = Camera.main.transform.position.x - (height * width) + viewWidth / 2.5f * tempIndextx;
+                var yKoef = Camera.main.transform.position.y - height + viewHeight / 4 + viewHeight / 12 * tempIndexty;
                 LorryPosR.Value = new Vector3(x2Koef, yKoef, -300 + tempIndextx * -100);
                 StartLorryPosR.Value = new Vector3(xKoef, yKoef, -300 + tempIndextx * -100);
             }

@@ -29,16 +29,16 @@ namespace HutongGames.PlayMaker.Actions
 			this.t = 0f;
 			if (this.numOfHalfs.Value % 2 == 1)
 			{
-				Vector3 vector = -this.direct * this.radius.Value;
-				this.startPos += vector;
-				this.endPos -= vector;
+				Vector3 radiusOffset = -this.direct * this.radius.Value;
+				this.startPos += radiusOffset;
+				this.endPos -= radiusOffset;
 				this.deltaPos = this.endPos - this.startPos;
 			}
 			else
 			{
-				Vector3 vector2 = -this.direct * this.radius.Value;
-				this.startPos += vector2;
-				this.endPos += vector2;
+				Vector3 radiusOffset = -this.direct * this.radius.Value;
+				this.startPos += radiusOffset;
+				this.endPos += radiusOffset;
 			}
 			this.alpha = this.alp(this.direct);
 		}
@@ -62,12 +62,12 @@ namespace HutongGames.PlayMaker.Actions
 
 		public float alp(Vector2 dir)
 		{
-			float num = Mathf.Acos(dir.x);
+			float angle = Mathf.Acos(dir.x);
 			if (dir.y < 0f)
 			{
-				num = 2f * Mathf.PI - num;
+				angle = 2f * Mathf.PI - angle;
 			}
-			return num;
+			return angle;
 		}
 	}
 }
