@@ -30,7 +30,7 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
-            GameObject ObjSpeaker = Fsm.GetOwnerDefaultTarget(fromGameObject);
+            GameObject ObjToSlice = Fsm.GetOwnerDefaultTarget(fromGameObject);
 
             // Two parents keep pieces and silhouettes apart so silhouettes can be switched off
             // together with OffSiluet.
@@ -38,8 +38,8 @@ namespace HutongGames.PlayMaker.Actions
             GameObject MySiluetParent = new GameObject();
             MyParent.name = NameStartForGO.Value + "Parent";
             MySiluetParent.name = NameStartForGO.Value + "Siluette_Parent";
-            MyParent.transform.parent = ObjSpeaker.transform;
-            MySiluetParent.transform.parent = ObjSpeaker.transform;
+            MyParent.transform.parent = ObjToSlice.transform;
+            MySiluetParent.transform.parent = ObjToSlice.transform;
             MyParent.transform.localPosition = Vector3.zero;
             MySiluetParent.transform.localPosition = Vector3.zero;
             if (OffSiluet.Value == true) { MySiluetParent.SetActive(false); }
@@ -52,9 +52,9 @@ namespace HutongGames.PlayMaker.Actions
             // with a template set.
             FsmTemplate fsmtemp = GOWithFSMTemplate.Value.GetComponent<PlayMakerFSM>().FsmTemplate;
 
-            MeshFilter mf = ObjSpeaker.GetComponent<MeshFilter>();
+            MeshFilter mf = ObjToSlice.GetComponent<MeshFilter>();
 
-            tex = ObjSpeaker.GetComponent<Renderer>().material.mainTexture;
+            tex = ObjToSlice.GetComponent<Renderer>().material.mainTexture;
             siluette = Shader.Find("BelderoUber/RGBA/TC/Blend: Alpha");
 
             // min and max are read before ArrayCreator and Creator, which both map 0..1 points
@@ -78,31 +78,31 @@ namespace HutongGames.PlayMaker.Actions
                 newMesh.name = NameStartForGO.Value + (i + 1);
                 // Vector3.back puts pieces one unit nearer the camera than their silhouettes,
                 // which stay at the owner's depth.
-                newMesh.transform.position = ObjSpeaker.transform.position + Vector3.back;
+                newMesh.transform.position = ObjToSlice.transform.position + Vector3.back;
                 PlayMakerFSM actPMF = newMesh.AddComponent<PlayMakerFSM>();
                 actPMF.SetFsmTemplate(fsmtemp);
                 // The template must declare a GameObject variable named varName, or the lookup has
                 // nothing to set.
                 actPMF.FsmVariables.GetFsmGameObject(varName.Value).Value = siluet;
                 siluet.name = NameStartForGO.Value + (i + 1) + "_siluette";
-                siluet.transform.position = ObjSpeaker.transform.position;
+                siluet.transform.position = ObjToSlice.transform.position;
 
                 newMesh.AddComponent<MeshRenderer>();
                 siluet.AddComponent<MeshRenderer>();
 
                 Material mat = new Material(Shader.Find("BelderoUber/RGBA/TC/Blend: Alpha"));
-                mat.mainTexture = ObjSpeaker.GetComponent<Renderer>().material.mainTexture;
+                mat.mainTexture = ObjToSlice.GetComponent<Renderer>().material.mainTexture;
                 newMesh.GetComponent<Renderer>().material = mat;
                 newMesh.GetComponent<Renderer>().receiveShadows = false;
                 newMesh.GetComponent<Renderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                 Material newMat = new Material(siluette);
-                newMat.mainTexture = ObjSpeaker.GetComponent<Renderer>().material.mainTexture;
+                newMat.mainTexture = ObjToSlice.GetComponent<Renderer>().material.mainTexture;
                 siluet.GetComponent<Renderer>().material = newMat;
                 // Neighbouring points plus the wrap back to the first give one piece per point,
                 // together covering the whole perimeter.
                 Creator(Points[i], Points[(i + 1) % Points.Length], center.Value, newMesh, siluet);
             }
-            ObjSpeaker.GetComponent<Renderer>().enabled = false;
+            ObjToSlice.GetComponent<Renderer>().enabled = false;
             Finish();
         }
 

@@ -563,11 +563,11 @@ namespace HutongGames.PlayMaker.Actions
 				// Runs before the rename below, so newItem.name still ends in
 				// "_PERS_CONTROL(Clone)" when that suffix is stripped.
 				_to.name = newItem.name.Replace("_PERS_CONTROL(Clone)", string.Empty);
-				var children = _to.transform.GetChild(0).gameObject;
+				var templateCopy = _to.transform.GetChild(0).gameObject;
 				// Detached before Destroy, which runs at end of frame, so the wrapper has only the
 				// new item as a child straight away.
-				children.transform.SetParent(null);
-				Object.Destroy(children);
+				templateCopy.transform.SetParent(null);
+				Object.Destroy(templateCopy);
 				_to.transform.parent = _foodParent.Value.transform;
 				_to.tag = "Untagged";
 
@@ -953,14 +953,14 @@ namespace HutongGames.PlayMaker.Actions
         {
 			System.Type type = original.GetType();
 			var copy = destination.AddComponent(type) as T;
-			// Copied fields can be restricted with BindingFlags
+			// Copied properties can be restricted with BindingFlags
 			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly;
-			System.Reflection.PropertyInfo[] fields = type.GetProperties(flags);
-			foreach (var field in fields)
+			System.Reflection.PropertyInfo[] properties = type.GetProperties(flags);
+			foreach (var property in properties)
 			{
 				try
 				{
-					field.SetValue(copy, field.GetValue(original, null), null);
+					property.SetValue(copy, property.GetValue(original, null), null);
 				}
 				catch (Exception)
 				{

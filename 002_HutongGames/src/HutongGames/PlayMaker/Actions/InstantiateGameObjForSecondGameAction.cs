@@ -30,15 +30,15 @@ namespace HutongGames.PlayMaker.Actions
 			if (Counter.Value>0) {
 				// Counter counts down. Starting at 3 with z at 0, copies land at z 0, 20 and 40,
 				// and the fourth entry sends LastInstantiate.
-				GameObject goPrefab=Object.Instantiate(go);
-				goPrefab.transform.position=StartPosition.Value;
-				goPrefab.SetActive(true);
+				GameObject copy=Object.Instantiate(go);
+				copy.transform.position=StartPosition.Value;
+				copy.SetActive(true);
 				Counter.Value-=1;
 				Vector3 v=StartPosition.Value;
 				v.z+=20;
 				StartPosition.Value=v;
 				// Assigning the parent keeps the world position set above.
-				goPrefab.transform.parent=parentGO.transform;
+				copy.transform.parent=parentGO.transform;
 			}else{
 				Fsm.Event (LastInstantiate);				
 			}

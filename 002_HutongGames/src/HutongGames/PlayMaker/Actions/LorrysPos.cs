@@ -24,23 +24,23 @@ namespace HutongGames.PlayMaker.Actions {
             {
                 LorryPos.Value = Vector3.zero;
                 StartLorryPos.Value = Vector3.zero;
-                var height = Camera.main.orthographicSize;
-                var width = Camera.main.aspect;
+                var halfHeight = Camera.main.orthographicSize;
+                var aspect = Camera.main.aspect;
                 // Indices are shifted by one so index 0 still gets a non-zero offset. For example,
                 // IndexX 0 becomes 1, giving a z of -300 + 1 * -100 = -400.
                 var tempIndextx = IndexX.Value + 1;
                 var tempIndexty = IndexY.Value + 1;
                 // With aspect as the width ratio, aspect * orthographicSize * 2 is the full
                 // visible width in world units. For example, size 5 and aspect 2 give 20.
-                var viewWidth = width * height * 2;
-                var viewHeight = height * 2;
+                var viewWidth = aspect * halfHeight * 2;
+                var viewHeight = halfHeight * 2;
                 // The start x lies one orthographicSize beyond the left edge, so the lorry begins
                 // off screen.
-                var xKoef = Camera.main.transform.position.x - (height * width) - height;
-                var x2Koef = Camera.main.transform.position.x + (height * width) - viewWidth / 10 - viewWidth / 4 * tempIndextx;
+                var xKoef = Camera.main.transform.position.x - (halfHeight * aspect) - halfHeight;
+                var x2Koef = Camera.main.transform.position.x + (halfHeight * aspect) - viewWidth / 10 - viewWidth / 4 * tempIndextx;
                 // Rows start a quarter of the view height above the bottom edge and step up by a
                 // twelfth of the view height per row.
-                var yKoef = Camera.main.transform.position.y - height + viewHeight / 4 + viewHeight / 12 * tempIndexty;
+                var yKoef = Camera.main.transform.position.y - halfHeight + viewHeight / 4 + viewHeight / 12 * tempIndexty;
                 LorryPos.Value = new Vector3(x2Koef, yKoef, -300 + tempIndextx * -100);
                 StartLorryPos.Value = new Vector3(xKoef, yKoef, -300 + tempIndextx * -100);
             }
@@ -48,17 +48,17 @@ namespace HutongGames.PlayMaker.Actions {
             {
                 LorryPos.Value = Vector3.zero;
                 StartLorryPos.Value = Vector3.zero;
-                var height = Camera.main.orthographicSize;
-                var width = Camera.main.aspect;
+                var halfHeight = Camera.main.orthographicSize;
+                var aspect = Camera.main.aspect;
                 var tempIndextx = IndexX.Value + 1;
                 var tempIndexty = IndexY.Value + 1;
-                var viewWidth = width * height * 2;
-                var viewHeight = height * 2;
+                var viewWidth = aspect * halfHeight * 2;
+                var viewHeight = halfHeight * 2;
                 // The start x lies one orthographicSize beyond the right edge, so the lorry begins
                 // off screen on that side.
-                var xKoef = Camera.main.transform.position.x + height * width + height;
-                var x2Koef = Camera.main.transform.position.x - (height * width) + viewWidth / 2.5f * tempIndextx;
-                var yKoef = Camera.main.transform.position.y - height + viewHeight / 4 + viewHeight / 12 * tempIndexty;
+                var xKoef = Camera.main.transform.position.x + halfHeight * aspect + halfHeight;
+                var x2Koef = Camera.main.transform.position.x - (halfHeight * aspect) + viewWidth / 2.5f * tempIndextx;
+                var yKoef = Camera.main.transform.position.y - halfHeight + viewHeight / 4 + viewHeight / 12 * tempIndexty;
                 LorryPos.Value = new Vector3(x2Koef, yKoef, -300 + tempIndextx * -100);
                 StartLorryPos.Value = new Vector3(xKoef, yKoef, -300 + tempIndextx * -100);
             }
