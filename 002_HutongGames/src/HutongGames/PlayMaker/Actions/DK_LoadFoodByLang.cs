@@ -396,7 +396,7 @@ namespace HutongGames.PlayMaker.Actions
 			// FoodName must match the prefab name exactly.
 			var prefab = LoadPrefabAsset.LoadPrefabFromBundle(string.Format("Prefabs/FOOD1/{0}", foodName), "food1", false);
 
-			var newItem = GameObject.Instantiate(prefab) as GameObject;
+			var newItem = GameObject.Instantiate(prefab);
 			// For webGL
 			foreach (var meshRendererComp in newItem.GetComponentsInChildren<MeshRenderer>(true)) {
 				// Reading .material gives each renderer its own material instance before the
@@ -443,7 +443,7 @@ namespace HutongGames.PlayMaker.Actions
 				// Destroy is deferred to the end of the frame, so the polygon collider still
 				// exists while the box is added. The 3D branches below remove it at once instead.
 				Object.Destroy(collider);
-				BoxCollider2D newCollider = newItem.AddComponent<BoxCollider2D>() as BoxCollider2D;
+				BoxCollider2D newCollider = newItem.AddComponent<BoxCollider2D>();
 				newCollider.size = new Vector2(x,y);
 				newCollider.offset = offset;
 				if (currentFsmChild.GetComponent<Collider>() != null)
@@ -454,7 +454,7 @@ namespace HutongGames.PlayMaker.Actions
 			else if (loadCollider == colliders.BoxCollider)
 			{
 				Object.DestroyImmediate(collider);
-				BoxCollider newCollider = newItem.AddComponent<BoxCollider>() as BoxCollider;
+				BoxCollider newCollider = newItem.AddComponent<BoxCollider>();
 				newCollider.size = new Vector3(x, y, 1);
 				// Depth is fixed at -30 for every 3D collider made here, whatever the item's own
 				// depth.
@@ -467,7 +467,7 @@ namespace HutongGames.PlayMaker.Actions
 			else if (loadCollider == colliders.CapsuleCollider)
 			{
 				Object.DestroyImmediate(collider);
-				CapsuleCollider newCollider = newItem.AddComponent<CapsuleCollider>() as CapsuleCollider;
+				CapsuleCollider newCollider = newItem.AddComponent<CapsuleCollider>();
 				// Capsule width is the diameter, so the radius is half the bounds width. Height
 				// takes the full bounds height.
 				newCollider.radius = x/2;
@@ -481,7 +481,7 @@ namespace HutongGames.PlayMaker.Actions
 			else if (loadCollider == colliders.SphereCollider)
 			{
 				Object.DestroyImmediate(collider);
-				SphereCollider newCollider = newItem.AddComponent<SphereCollider>() as SphereCollider;
+				SphereCollider newCollider = newItem.AddComponent<SphereCollider>();
 				newCollider.radius = x;
 				newCollider.center = new Vector3(offset.x, offset.y, -30);
 				if (currentFsmChild.GetComponent<Collider>() != null)
@@ -522,7 +522,7 @@ namespace HutongGames.PlayMaker.Actions
 					if (fsm != null)
 					{
 						fsmTemplate = fsm.FsmTemplate;
-						PlayMakerFSM neoFSM = currentChild.gameObject.AddComponent<PlayMakerFSM>() as PlayMakerFSM;
+						PlayMakerFSM neoFSM = currentChild.gameObject.AddComponent<PlayMakerFSM>();
 						neoFSM.FsmName = fsm.FsmName;
 						neoFSM.SetFsmTemplate(fsmTemplate);
 					}
@@ -563,11 +563,11 @@ namespace HutongGames.PlayMaker.Actions
 				// Runs before the rename below, so newItem.name still ends in
 				// "_PERS_CONTROL(Clone)" when that suffix is stripped.
 				_to.name = newItem.name.Replace("_PERS_CONTROL(Clone)", string.Empty);
-				var children = _to.transform.GetChild(0).gameObject;
+				var templateCopy = _to.transform.GetChild(0).gameObject;
 				// Detached before Destroy, which runs at end of frame, so the wrapper has only the
 				// new item as a child straight away.
-				children.transform.SetParent(null);
-				Object.Destroy(children);
+				templateCopy.transform.SetParent(null);
+				Object.Destroy(templateCopy);
 				_to.transform.parent = _foodParent.Value.transform;
 				_to.tag = "Untagged";
 
@@ -580,18 +580,16 @@ namespace HutongGames.PlayMaker.Actions
 				Object.Destroy(_to.transform.GetComponent<BoxCollider>());
 
 				{
-					colliders coll = loadCollider;
-
 					// A new collider goes on the wrapper only if the template's parent had a
 					// BoxCollider. It copies the one just built on the item.
 					if (FsmEtalon.Value.transform.parent.GetComponent<BoxCollider>() != null)//и закрепляем новый бокс_коллайдер
 					{
-						switch (coll)
+						switch (loadCollider)
 						{ 
 							case colliders.BoxCollider:
-								var coll1 = _to.AddComponent<BoxCollider>();
-								coll1.size = _from.GetComponent<BoxCollider>().size;
-								coll1.center = _from.GetComponent<BoxCollider>().center;
+								var boxCollider = _to.AddComponent<BoxCollider>();
+								boxCollider.size = _from.GetComponent<BoxCollider>().size;
+								boxCollider.center = _from.GetComponent<BoxCollider>().center;
 								break;
 
 							case colliders.BoxCollider2D:
@@ -601,9 +599,9 @@ namespace HutongGames.PlayMaker.Actions
 								Copy<CapsuleCollider>();
 								break;
 							case colliders.PolygonCollider2D:
-								var coll2= _to.AddComponent<PolygonCollider2D>();
+								var polygonCollider= _to.AddComponent<PolygonCollider2D>();
 								// Only the first path of the polygon is copied.
-								coll2.SetPath(0, _from.GetComponent<PolygonCollider2D>().GetPath(0));
+								polygonCollider.SetPath(0, _from.GetComponent<PolygonCollider2D>().GetPath(0));
 								break;
 							case colliders.SphereCollider:
 								Copy<SphereCollider>();
@@ -713,10 +711,10 @@ namespace HutongGames.PlayMaker.Actions
 					{ "RADISH_PINK", 60 } //bnc No. #60
 				};
 			}
-			int value;
-			if (bnc.TryGetValue(name, out value))
+			int foodNumber;
+			if (bnc.TryGetValue(name, out foodNumber))
 			{
-				switch (value)
+				switch (foodNumber)
 				{
 					case 0:
 						tag = "YEL";
@@ -904,14 +902,14 @@ namespace HutongGames.PlayMaker.Actions
         /// </summary>
         void Copy<T>() where T : Component
         {
-            T[] list = _from.GetComponents<T>();
-            if (list.Length > 0)
+            T[] components = _from.GetComponents<T>();
+            if (components.Length > 0)
             {
-                for (int index = 0; index < list.Length; index++)
+                for (int index = 0; index < components.Length; index++)
                 {
-                    if (list[index] != null && (list[index] as PlayMakerFSM) == null)
+                    if (components[index] != null && (components[index] as PlayMakerFSM) == null)
                     {
-                        CopyComponent<T>(list[index], _to);
+                        CopyComponent<T>(components[index], _to);
                     }
                 }
             }
@@ -955,20 +953,20 @@ namespace HutongGames.PlayMaker.Actions
         {
 			System.Type type = original.GetType();
 			var copy = destination.AddComponent(type) as T;
-			// Copied fields can be restricted with BindingFlags
+			// Copied properties can be restricted with BindingFlags
 			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly;
-			System.Reflection.PropertyInfo[] fields = type.GetProperties(flags);
-			foreach (var field in fields)
+			System.Reflection.PropertyInfo[] properties = type.GetProperties(flags);
+			foreach (var property in properties)
 			{
 				try
 				{
-					field.SetValue(copy, field.GetValue(original, null), null);
+					property.SetValue(copy, property.GetValue(original, null), null);
 				}
 				catch (Exception)
 				{
 				}
 			}
-			return copy as T;
+			return copy;
 		}
 	}
 }

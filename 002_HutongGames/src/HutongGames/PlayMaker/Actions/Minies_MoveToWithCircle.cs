@@ -27,19 +27,18 @@ namespace HutongGames.PlayMaker.Actions
 			this.deltaPos = this.endPos - this.startPos;
 			this.direct = this.deltaPos / this.deltaPos.magnitude;
 			this.t = 0f;
-			bool flag6 = this.numOfHalfs.Value % 2 == 1;
-			if (flag6)
+			if (this.numOfHalfs.Value % 2 == 1)
 			{
-				Vector3 vector = -this.direct * this.radius.Value;
-				this.startPos += vector;
-				this.endPos -= vector;
+				Vector3 radiusOffset = -this.direct * this.radius.Value;
+				this.startPos += radiusOffset;
+				this.endPos -= radiusOffset;
 				this.deltaPos = this.endPos - this.startPos;
 			}
 			else
 			{
-				Vector3 vector2 = -this.direct * this.radius.Value;
-				this.startPos += vector2;
-				this.endPos += vector2;
+				Vector3 radiusOffset = -this.direct * this.radius.Value;
+				this.startPos += radiusOffset;
+				this.endPos += radiusOffset;
 			}
 			this.alpha = this.alp(this.direct);
 		}
@@ -47,11 +46,10 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnUpdate()
 		{
 			this.t += Time.deltaTime;
-			bool flag = this.t < this.time.Value;
-			if (flag)
+			if (this.t < this.time.Value)
 			{
 				this.pos = this.startPos + this.deltaPos * this.t / this.time.Value;
-				this.alpha += Time.deltaTime / this.time.Value * (float)this.numOfHalfs.Value * 3.14159274f;
+				this.alpha += Time.deltaTime / this.time.Value * (float)this.numOfHalfs.Value * Mathf.PI;
 				this.pos += new Vector3(this.radius.Value * Mathf.Cos(this.alpha), this.radius.Value * Mathf.Sin(this.alpha), 0f);
 				this.go.transform.position = this.pos;
 			}
@@ -64,13 +62,12 @@ namespace HutongGames.PlayMaker.Actions
 
 		public float alp(Vector2 dir)
 		{
-			float num = Mathf.Acos(dir.x);
-			bool flag = dir.y < 0f;
-			if (flag)
+			float angle = Mathf.Acos(dir.x);
+			if (dir.y < 0f)
 			{
-				num = 6.28318548f - num;
+				angle = 2f * Mathf.PI - angle;
 			}
-			return num;
+			return angle;
 		}
 	}
 }
