@@ -18,8 +18,7 @@ namespace HutongGames.PlayMaker.Actions
 			this.storeResult.Value = true;
 			for (int i = 0; i < this._parent.childCount; i++)
 			{
-				bool flag = !this.CheckDistance(this._go.position, this._parent.GetChild(i).position);
-				if (flag)
+				if (!this.CheckDistance(this._go.position, this._parent.GetChild(i).position))
 				{
 					this.storeResult.Value = false;
 					break;
@@ -31,9 +30,8 @@ namespace HutongGames.PlayMaker.Actions
 		private bool CheckDistance(Vector3 from, Vector3 to)
 		{
 			float num = Mathf.Sqrt(Mathf.Pow(to.x - from.x, 2f) + Mathf.Pow(to.y - from.y, 2f));
-			bool flag = num < this.permissibleDistance.Value;
 			bool result;
-			if (flag)
+			if (num < this.permissibleDistance.Value)
 			{
 				result = false;
 			}

@@ -29,8 +29,7 @@ namespace HutongGames.PlayMaker.Actions
 			for (int i = 0; i < array.Length; i++)
 			{
 				FsmStringEventPair fsmStringEventPair = array[i];
-				bool flag = fsmStringEventPair.StringVar.Value == this.mainString.Value;
-				if (flag)
+				if (fsmStringEventPair.StringVar.Value == this.mainString.Value)
 				{
 					base.Fsm.Event(fsmStringEventPair.EventVar);
 				}

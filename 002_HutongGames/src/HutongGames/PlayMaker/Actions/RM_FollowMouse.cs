@@ -32,13 +32,11 @@ namespace HutongGames.PlayMaker.Actions
 			this._transfGO = base.Fsm.GetOwnerDefaultTarget(this.movementGO).transform;
 			this._startZ = this._transfGO.position.z;
 			this._scaled = false;
-			bool flag = this.scaleMultiplier.Value < 1f;
-			if (flag)
+			if (this.scaleMultiplier.Value < 1f)
 			{
 				this.scaleMultiplier.Value = 1f;
 			}
-			bool flag2 = this.calcDeltaAboutThisPos.IsNone || this.calcDeltaAboutThisPos == null;
-			if (flag2)
+			if (this.calcDeltaAboutThisPos.IsNone || this.calcDeltaAboutThisPos == null)
 			{
 				this._delta = Camera.main.ScreenPointToRay(InputMT.mousePosition).origin - this._transfGO.position;
 			}
@@ -51,23 +49,19 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnUpdate()
 		{
-			bool mouseButtonDown = InputMT.GetMouseButtonDown(0);
-			if (mouseButtonDown && !this._scaled)
+			if (InputMT.GetMouseButtonDown(0) && !this._scaled)
 			{
 				this._transfGO.localScale *= this.scaleMultiplier.Value;
 				this._scaled = true;
 			}
-			bool mouseButton = InputMT.GetMouseButton(0);
-			if (mouseButton)
+			if (InputMT.GetMouseButton(0))
 			{
 				this._transfGO.position = Camera.main.ScreenPointToRay(InputMT.mousePosition).origin - this._delta;
 				this._transfGO.position = new Vector3(this._transfGO.position.x, this._transfGO.position.y, (!this.z.IsNone) ? (this.z.Value + this._startZ) : this._startZ);
 			}
-			bool mouseButtonUp = InputMT.GetMouseButtonUp(0);
-			if (mouseButtonUp)
+			if (InputMT.GetMouseButtonUp(0))
 			{
-				bool value = this.resetZ.Value;
-				if (value)
+				if (this.resetZ.Value)
 				{
 					this._transfGO.position = new Vector3(this._transfGO.position.x, this._transfGO.position.y, this._startZ);
 				}

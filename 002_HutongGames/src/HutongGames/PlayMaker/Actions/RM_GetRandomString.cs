@@ -17,8 +17,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			bool flag = this.strings.Length > 0;
-			if (flag)
+			if (this.strings.Length > 0)
 			{
 				int num = UnityEngine.Random.Range(0, this.strings.Length);
 				this.storeResult.Value = this.strings[num].Value;

@@ -22,43 +22,35 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			bool flag = this.sideToLook.Value == "RS";
-			if (flag)
+			if (this.sideToLook.Value == "RS")
 			{
 				this.storeNewFinishPos.Value = new Vector3(this.finishPos.Value.x + this.dX.Value, this.finishPos.Value.y, this.finishPos.Value.z);
 			}
-			bool flag2 = this.sideToLook.Value == "LS";
-			if (flag2)
+			if (this.sideToLook.Value == "LS")
 			{
 				this.storeNewFinishPos.Value = new Vector3(this.finishPos.Value.x - this.dX.Value, this.finishPos.Value.y, this.finishPos.Value.z);
 			}
-			bool flag3 = this.sideToLook.Value == "TS";
-			if (flag3)
+			if (this.sideToLook.Value == "TS")
 			{
 				this.storeNewFinishPos.Value = new Vector3(this.finishPos.Value.x, this.finishPos.Value.y + this.dY.Value, this.finishPos.Value.z);
 			}
-			bool flag4 = this.sideToLook.Value == "BS";
-			if (flag4)
+			if (this.sideToLook.Value == "BS")
 			{
 				this.storeNewFinishPos.Value = new Vector3(this.finishPos.Value.x, this.finishPos.Value.y - this.dY.Value, this.finishPos.Value.z);
 			}
-			bool flag5 = this.sideToLook.Value == "TR";
-			if (flag5)
+			if (this.sideToLook.Value == "TR")
 			{
 				this.storeNewFinishPos.Value = new Vector3(this.finishPos.Value.x + this.dX.Value, this.finishPos.Value.y + this.dY.Value, this.finishPos.Value.z);
 			}
-			bool flag6 = this.sideToLook.Value == "TL";
-			if (flag6)
+			if (this.sideToLook.Value == "TL")
 			{
 				this.storeNewFinishPos.Value = new Vector3(this.finishPos.Value.x - this.dX.Value, this.finishPos.Value.y + this.dY.Value, this.finishPos.Value.z);
 			}
-			bool flag7 = this.sideToLook.Value == "BR";
-			if (flag7)
+			if (this.sideToLook.Value == "BR")
 			{
 				this.storeNewFinishPos.Value = new Vector3(this.finishPos.Value.x + this.dX.Value, this.finishPos.Value.y - this.dY.Value, this.finishPos.Value.z);
 			}
-			bool flag8 = this.sideToLook.Value == "BL";
-			if (flag8)
+			if (this.sideToLook.Value == "BL")
 			{
 				this.storeNewFinishPos.Value = new Vector3(this.finishPos.Value.x - this.dX.Value, this.finishPos.Value.y - this.dY.Value, this.finishPos.Value.z);
 			}

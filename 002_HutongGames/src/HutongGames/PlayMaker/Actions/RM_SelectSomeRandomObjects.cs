@@ -24,17 +24,13 @@ namespace HutongGames.PlayMaker.Actions
 
 		private void DoSelectRandomGameObject()
 		{
-			bool flag = this.gameObjects == null;
-			if (!flag)
+			if (this.gameObjects != null)
 			{
-				bool flag2 = this.gameObjects.Length == 0;
-				if (!flag2)
+				if (this.gameObjects.Length != 0)
 				{
-					bool flag3 = this.storeGameObjects == null;
-					if (!flag3)
+					if (this.storeGameObjects != null)
 					{
-						bool flag4 = this.storeGameObjects.Length == 0;
-						if (!flag4)
+						if (this.storeGameObjects.Length != 0)
 						{
 							if (this.storeGameObjects.Length > this.gameObjects.Length)
 							{
@@ -47,14 +43,12 @@ namespace HutongGames.PlayMaker.Actions
 								int num = UnityEngine.Random.Range(0, this.gameObjects.Length);
 								for (int i = 0; i < list.Count; i++)
 								{
-									bool flag6 = list[i] == num;
-									if (flag6)
+									if (list[i] == num)
 									{
 										flag5 = false;
 									}
 								}
-								bool flag7 = flag5;
-								if (flag7)
+								if (flag5)
 								{
 									list.Add(num);
 								}

@@ -16,8 +16,7 @@ namespace HutongGames.PlayMaker.Actions
 			for (int i = 0; i < this._thisP.childCount; i++)
 			{
 				Transform child = this._thisP.GetChild(i);
-				bool flag = child.name != this._this.name && child.tag == "MisteryPos";
-				if (flag)
+				if (child.name != this._this.name && child.tag == "MisteryPos")
 				{
 					this.isSecondery.Value = true;
 					break;

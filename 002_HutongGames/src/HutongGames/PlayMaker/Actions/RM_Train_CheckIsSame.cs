@@ -19,8 +19,7 @@ namespace HutongGames.PlayMaker.Actions
 			string name = base.Owner.transform.GetChild(0).name;
 			for (int i = 1; i < base.Owner.transform.childCount; i++)
 			{
-				bool flag = name != base.Owner.transform.GetChild(i).name;
-				if (flag)
+				if (name != base.Owner.transform.GetChild(i).name)
 				{
 					value = false;
 					break;

@@ -15,8 +15,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			bool value = this.useAlphaMap.Value;
-			if (value)
+			if (this.useAlphaMap.Value)
 			{
 				Shader.EnableKeyword("USE_SEPARATE_ALPHA_MAP");
 			}
