@@ -18,9 +18,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public RM_ChooseRightString()
 		{
-			FsmString expr_0D = new FsmString();
-			expr_0D.UseVariable = true;
-			this.mainString = expr_0D;
+			this.mainString = new FsmString { UseVariable = true };
 		}
 
 		public override void OnEnter()

@@ -19,12 +19,8 @@ namespace HutongGames.PlayMaker.Actions
 
 		public RM_FollowMouse()
 		{
-			FsmFloat expr_0E = new FsmFloat();
-			expr_0E.UseVariable = true;
-			this.z = expr_0E;
-			FsmVector3 expr_1A = new FsmVector3();
-			expr_1A.UseVariable = true;
-			this.calcDeltaAboutThisPos = expr_1A;
+			this.z = new FsmFloat { UseVariable = true };
+			this.calcDeltaAboutThisPos = new FsmVector3 { UseVariable = true };
 		}
 
 		public override void OnEnter()

@@ -10,9 +10,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public RM_GetRandomString()
 		{
-			FsmString expr_0E = new FsmString();
-			expr_0E.UseVariable = true;
-			this.storeResult = expr_0E;
+			this.storeResult = new FsmString { UseVariable = true };
 		}
 
 		public override void OnEnter()

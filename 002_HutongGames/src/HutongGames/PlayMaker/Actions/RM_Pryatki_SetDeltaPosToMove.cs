@@ -12,12 +12,8 @@ namespace HutongGames.PlayMaker.Actions
 
 		public RM_Pryatki_SetDeltaPosToMove()
 		{
-			FsmVector3 expr_0E = new FsmVector3();
-			expr_0E.UseVariable = true;
-			this.finishPos = expr_0E;
-			FsmVector3 expr_1A = new FsmVector3();
-			expr_1A.UseVariable = true;
-			this.storeNewFinishPos = expr_1A;
+			this.finishPos = new FsmVector3 { UseVariable = true };
+			this.storeNewFinishPos = new FsmVector3 { UseVariable = true };
 		}
 
 		public override void OnEnter()

@@ -8,9 +8,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public RM_Train_CheckIsSame()
 		{
-			FsmBool expr_0E = new FsmBool();
-			expr_0E.UseVariable = true;
-			this.isSame = expr_0E;
+			this.isSame = new FsmBool { UseVariable = true };
 		}
 
 		public override void OnEnter()

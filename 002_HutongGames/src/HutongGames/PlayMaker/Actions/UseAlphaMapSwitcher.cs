@@ -8,9 +8,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public UseAlphaMapSwitcher()
 		{
-			FsmBool expr_0E = new FsmBool();
-			expr_0E.UseVariable = false;
-			this.useAlphaMap = expr_0E;
+			this.useAlphaMap = new FsmBool { UseVariable = false };
 		}
 
 		public override void OnEnter()
