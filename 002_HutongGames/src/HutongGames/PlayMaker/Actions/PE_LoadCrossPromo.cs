@@ -27,28 +27,28 @@ namespace HutongGames.PlayMaker.Actions
 			GameObject gameObject = base.Fsm.GetOwnerDefaultTarget(this.crossContainer);
 
 
-			int num = 0;
+			int digitCount = 0;
 
 			// The saved PlayerPrefs value comes first. RemoteSettings is used only when it is
 			// empty.
-			char[] __chars = PlayerPrefs.GetString("crossActivePlace", string.Empty).ToCharArray();
-			if (__chars.Length == 0)
+			char[] slotDigits = PlayerPrefs.GetString("crossActivePlace", string.Empty).ToCharArray();
+			if (slotDigits.Length == 0)
 			{
-				__chars = RemoteSettings.GetString ("crossActivePlace").ToCharArray ();
+				slotDigits = RemoteSettings.GetString ("crossActivePlace").ToCharArray ();
 			}
 
 			Debug.Log("CROOSS::" + PlayerPrefs.GetString("crossActivePlace", string.Empty));
-			num = __chars.Length;
+			digitCount = slotDigits.Length;
 
 			int appDecrement = 1;
 
 			if (startIndex.Value >= 0)
 			{
-				if (num >= 0)
+				if (digitCount >= 0)
 				{
 					// The loop starts at 1, so the first character is skipped. Each digit d picks
 					// slot d-1 in crossPlace.
-					for (int i = 1; i < num; i++)
+					for (int i = 1; i < digitCount; i++)
 					{
 						if (i == 1 && !string.IsNullOrEmpty(playableCross.Value) && (PlayerPrefs.GetInt("cp_EnablePlayableCross") == 1))
 						{
@@ -58,7 +58,7 @@ namespace HutongGames.PlayMaker.Actions
 								{
 
 										GameObject playablePlace =				LoadPrefabAsset.LoadPrefabFromBundle(playableCross.Value, "cross", true);
-									gameObject = ((GameObject)crossPlace.Get((int)char.GetNumericValue(__chars[i]) -1));
+									gameObject = ((GameObject)crossPlace.Get((int)char.GetNumericValue(slotDigits[i]) -1));
 									gameObject.SetActive(true);
 									playablePlace.transform.SetParent(gameObject.transform);
 									playablePlace.transform.localPosition = new Vector3(0f, 0f, -1f);
@@ -91,7 +91,7 @@ namespace HutongGames.PlayMaker.Actions
 							}
 							try
 							{
-								gameObject = (GameObject)crossPlace.Get((int)char.GetNumericValue(__chars[i]) - 1);
+								gameObject = (GameObject)crossPlace.Get((int)char.GetNumericValue(slotDigits[i]) - 1);
 							}
 							catch (Exception)
 							{
@@ -133,7 +133,7 @@ namespace HutongGames.PlayMaker.Actions
 				if (iconCopyByIndex2)
 				{
 					Debug.Log("CROSS:: hasicon");
-					gameObject = (GameObject)crossPlace.Get((int)char.GetNumericValue(__chars[0]) - 1);
+					gameObject = (GameObject)crossPlace.Get((int)char.GetNumericValue(slotDigits[0]) - 1);
 					iconCopyByIndex2.SetParent(gameObject.transform, this.resetToParent.Value);
 					if (!this.resetToParent.Value && this.position != null)
 					{

@@ -8,8 +8,8 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{
 			// Asks for four promos, then starts loading for the current language.
-			int num = 4;
-			GlobalSingletonBehaviour<CrossManager>.instance.SetNumberOfPromosForLanguage(CyreDorUILang.none, num);
+			int promoCount = 4;
+			GlobalSingletonBehaviour<CrossManager>.instance.SetNumberOfPromosForLanguage(CyreDorUILang.none, promoCount);
 			Debug.Log("Loader: "+this.Owner.gameObject.name);
 			GlobalSingletonBehaviour<CrossManager>.instance.LoadPromoForCurrentLanguage();
             

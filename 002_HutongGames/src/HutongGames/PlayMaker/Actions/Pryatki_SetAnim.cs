@@ -14,7 +14,7 @@ namespace HutongGames.PlayMaker.Actions
 		public FsmBool boolBottom;
 		public FsmBool boolRight;
         public FsmString storeAnimName;
-        private int num;
+        private int animIndex;
 
 		public override void OnEnter()
 		{
@@ -29,23 +29,23 @@ namespace HutongGames.PlayMaker.Actions
                 boolRight.Value = Random.value > 0.5f;
                 if (boolRight.Value)
                 {
-                    num = 0;
+                    animIndex = 0;
                 }
                 else
                 {
-                    num = 1;
+                    animIndex = 1;
                 }
             }
             else if (boolRight.Value)
             {
-                num = 2;
+                animIndex = 2;
             }
             else
             {
-                num = 3;
+                animIndex = 3;
             }
 
-            storeAnimName.Value = anims[num].Value;
+            storeAnimName.Value = anims[animIndex].Value;
         }
     }
 }

@@ -29,9 +29,9 @@ namespace HutongGames.PlayMaker.Actions
 
 		private bool CheckDistance(Vector3 from, Vector3 to)
 		{
-			float num = Mathf.Sqrt(Mathf.Pow(to.x - from.x, 2f) + Mathf.Pow(to.y - from.y, 2f));
+			float distance = Mathf.Sqrt(Mathf.Pow(to.x - from.x, 2f) + Mathf.Pow(to.y - from.y, 2f));
 			bool result;
-			if (num < this.permissibleDistance.Value)
+			if (distance < this.permissibleDistance.Value)
 			{
 				result = false;
 			}

@@ -23,10 +23,10 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			FsmStringEventPair[] array = this.pairs;
-			for (int i = 0; i < array.Length; i++)
+			FsmStringEventPair[] eventPairs = this.pairs;
+			for (int i = 0; i < eventPairs.Length; i++)
 			{
-				FsmStringEventPair fsmStringEventPair = array[i];
+				FsmStringEventPair fsmStringEventPair = eventPairs[i];
 				if (fsmStringEventPair.StringVar.Value == this.mainString.Value)
 				{
 					base.Fsm.Event(fsmStringEventPair.EventVar);

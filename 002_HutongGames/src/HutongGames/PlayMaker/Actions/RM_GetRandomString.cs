@@ -17,8 +17,8 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			if (this.strings.Length > 0)
 			{
-				int num = UnityEngine.Random.Range(0, this.strings.Length);
-				this.storeResult.Value = this.strings[num].Value;
+				int index = UnityEngine.Random.Range(0, this.strings.Length);
+				this.storeResult.Value = this.strings[index].Value;
 			}
 			base.Finish();
 		}

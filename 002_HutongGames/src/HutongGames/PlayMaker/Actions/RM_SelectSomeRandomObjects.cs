@@ -36,27 +36,27 @@ namespace HutongGames.PlayMaker.Actions
 							{
 								return;
 							}
-							List<int> list = new List<int>();
+							List<int> indices = new List<int>();
 							do
 							{
-								bool flag5 = true;
-								int num = UnityEngine.Random.Range(0, this.gameObjects.Length);
-								for (int i = 0; i < list.Count; i++)
+								bool isNew = true;
+								int index = UnityEngine.Random.Range(0, this.gameObjects.Length);
+								for (int i = 0; i < indices.Count; i++)
 								{
-									if (list[i] == num)
+									if (indices[i] == index)
 									{
-										flag5 = false;
+										isNew = false;
 									}
 								}
-								if (flag5)
+								if (isNew)
 								{
-									list.Add(num);
+									indices.Add(index);
 								}
 							}
-							while (list.Count < this.storeGameObjects.Length);
+							while (indices.Count < this.storeGameObjects.Length);
 							for (int j = 0; j < this.storeGameObjects.Length; j++)
 							{
-								this.storeGameObjects[j].Value = this.gameObjects[list[j]].Value;
+								this.storeGameObjects[j].Value = this.gameObjects[indices[j]].Value;
 							}
 							base.Finish();
 						}

@@ -13,17 +13,17 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			bool value = true;
+			bool allSame = true;
 			string name = base.Owner.transform.GetChild(0).name;
 			for (int i = 1; i < base.Owner.transform.childCount; i++)
 			{
 				if (name != base.Owner.transform.GetChild(i).name)
 				{
-					value = false;
+					allSame = false;
 					break;
 				}
 			}
-			this.isSame.Value = value;
+			this.isSame.Value = allSame;
 			base.Finish();
 		}
 	}

@@ -28,7 +28,7 @@ namespace HutongGames.PlayMaker.Actions
 		private string foodColor = string.Empty;
 		private GameObject _namesParent;
 		private GameObject _gameObjectsParent;
-		private GameObject obj;
+		private GameObject foodPrefab;
 		private Transform tempGO;
 		private Transform ContainerFood;
 		private bool isHaveSexTagger;
@@ -111,9 +111,9 @@ namespace HutongGames.PlayMaker.Actions
 			Vector3 goScale = ContainerFood.localScale;
 			ContainerFood.localScale = Vector3.one;
 
-			obj = Resources.Load("Prefabs/FOOD1/" + ContainerFood.name) as GameObject;
-			ContainerFood.name = obj.name;
-			if (obj == null)
+			foodPrefab = Resources.Load("Prefabs/FOOD1/" + ContainerFood.name) as GameObject;
+			ContainerFood.name = foodPrefab.name;
+			if (foodPrefab == null)
 			{
 				return;
 			}
@@ -129,13 +129,13 @@ namespace HutongGames.PlayMaker.Actions
 				holder = ContainerFood.GetChild(0).GetChild(0);
 			}
 
-			holder.name = obj.transform.GetChild(0).gameObject.name;
-			obj = obj.transform.GetChild(0).gameObject;
+			holder.name = foodPrefab.transform.GetChild(0).gameObject.name;
+			foodPrefab = foodPrefab.transform.GetChild(0).gameObject;
 			// The prefab's first child holds the model. That child's own first child supplies the
 			// shared mesh and material, which are added as new components on the holder's first
 			// child.
-			Material material = obj.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
-			Mesh mesh = obj.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
+			Material material = foodPrefab.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
+			Mesh mesh = foodPrefab.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
 
 			MeshRenderer meshRenderer = holder.GetChild(0).gameObject.AddComponent<MeshRenderer>();
 
@@ -147,14 +147,14 @@ namespace HutongGames.PlayMaker.Actions
 
 			// Children from index 1 onward are cloned under the holder with the prefab's local
 			// position, local scale and name. Index 0 is the mesh source already used above.
-			for (int j = 1; j < obj.transform.childCount; j++)
+			for (int j = 1; j < foodPrefab.transform.childCount; j++)
 			{
-				string name = obj.transform.GetChild(j).name;
-				newGO = UnityEngine.Object.Instantiate(obj.transform.GetChild(j).gameObject);
+				string name = foodPrefab.transform.GetChild(j).name;
+				newGO = UnityEngine.Object.Instantiate(foodPrefab.transform.GetChild(j).gameObject);
 
 				newGO.transform.parent = holder;
-				newGO.transform.localScale = obj.transform.GetChild(j).transform.localScale;
-				newGO.transform.localPosition = obj.transform.GetChild(j).transform.localPosition;
+				newGO.transform.localScale = foodPrefab.transform.GetChild(j).transform.localScale;
+				newGO.transform.localPosition = foodPrefab.transform.GetChild(j).transform.localPosition;
 				newGO.name = name;
 
 			}
@@ -183,7 +183,7 @@ namespace HutongGames.PlayMaker.Actions
 				isHaveSexTagger = false;
 				tempGO = ContainerFood = this._namesParent.transform.GetChild(UnityEngine.Random.Range(0, childCount));
 
-				obj = Resources.Load("Prefabs/FOOD1/" + ContainerFood.name) as GameObject;
+				foodPrefab = Resources.Load("Prefabs/FOOD1/" + ContainerFood.name) as GameObject;
 
 				// Walks down the chain of first children, tagging each level with the element from
 				// the prefab's first grandchild, until it reaches a node with no children.
@@ -191,12 +191,12 @@ namespace HutongGames.PlayMaker.Actions
 				{
 					if (tempGO.gameObject)
 					{
-						SetFoodName(tempGO.gameObject, obj.transform.GetChild(0).GetChild(0).gameObject.GetComponent<SexTagger>().thisGameElement);
+						SetFoodName(tempGO.gameObject, foodPrefab.transform.GetChild(0).GetChild(0).gameObject.GetComponent<SexTagger>().thisGameElement);
 						//если у "головы" есть дочерний объект, в ыхходим на "голову" ниже и проверяем на наличие тегера
 						if (tempGO.childCount > 0)
 						{
 							tempGO = tempGO.GetChild(0);
-							SetFoodName(tempGO.gameObject, obj.transform.GetChild(0).GetChild(0).gameObject.GetComponent<SexTagger>().thisGameElement);
+							SetFoodName(tempGO.gameObject, foodPrefab.transform.GetChild(0).GetChild(0).gameObject.GetComponent<SexTagger>().thisGameElement);
 						}
                     }
                     //повторяем той момента, пока не дойдем до последней головы и проверим, есть ли на ней тэггер

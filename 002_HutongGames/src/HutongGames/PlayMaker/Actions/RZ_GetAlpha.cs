@@ -11,12 +11,12 @@ namespace HutongGames.PlayMaker.Actions
                 // Any exception, such as a missing target, is swallowed and alpha keeps its
                 // previous value.
                 Transform transform = base.Fsm.GetOwnerDefaultTarget(this.owner).transform;
-                Renderer component = transform.GetComponent<MeshRenderer>();
+                Renderer renderer = transform.GetComponent<MeshRenderer>();
                 // Only a MeshRenderer whose material has _Color is read; otherwise alpha is left
                 // unchanged.
-                if (component != null && component.material.HasProperty("_Color"))
+                if (renderer != null && renderer.material.HasProperty("_Color"))
                 {
-                    this.alpha.Value = component.material.color.a;
+                    this.alpha.Value = renderer.material.color.a;
                 }
             }
             catch

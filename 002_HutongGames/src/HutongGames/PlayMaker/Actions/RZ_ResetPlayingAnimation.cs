@@ -17,21 +17,21 @@ namespace HutongGames.PlayMaker.Actions
 
 		public void ResetAnimation(GameObject go)
 		{
-			Animation component;
-			if ((component = go.GetComponent<Animation>()) != null)
+			Animation animation;
+			if ((animation = go.GetComponent<Animation>()) != null)
 			{
-				foreach (object obj in component)
+				foreach (object obj in animation)
 				{
 					AnimationState animationState = (AnimationState)obj;
 					string name = animationState.name;
-					if (component.IsPlaying(name))
+					if (animation.IsPlaying(name))
 					{
 						// Sampling with the state enabled puts the pose at time 0; disabling it
 						// afterwards stops playback.
-						component[name].time = 0f;
-						component[name].enabled = true;
-						component.Sample();
-						component[name].enabled = false;
+						animation[name].time = 0f;
+						animation[name].enabled = true;
+						animation.Sample();
+						animation[name].enabled = false;
 					}
 				}
 			}

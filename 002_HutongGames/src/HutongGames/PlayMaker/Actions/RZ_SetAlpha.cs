@@ -11,22 +11,22 @@ namespace HutongGames.PlayMaker.Actions
 		/// </summary>
 		private void SetAlpha(Transform trans)
 		{
-			MeshRenderer component = trans.GetComponent<MeshRenderer>();
-			if (component != null)
+			MeshRenderer meshRenderer = trans.GetComponent<MeshRenderer>();
+			if (meshRenderer != null)
 			{
-				if (!component.material.HasProperty("_Color"))
+				if (!meshRenderer.material.HasProperty("_Color"))
 				{
-					component.material.shader = Shader.Find("Unlit/AlphaSelfIllumWithFade");
+					meshRenderer.material.shader = Shader.Find("Unlit/AlphaSelfIllumWithFade");
 				}
-				if (!component.material.HasProperty("_Color"))
+				if (!meshRenderer.material.HasProperty("_Color"))
 				{
 					// The second fallback is tried only when the first shader is missing or also
 					// lacks _Color.
-					component.material.shader = Shader.Find("BelderoUber/RGB+A/TC/Blend: Alpha");
+					meshRenderer.material.shader = Shader.Find("BelderoUber/RGB+A/TC/Blend: Alpha");
 				}
-				Color color = component.material.color;
+				Color color = meshRenderer.material.color;
 				color.a = this.alpha.Value;
-				component.material.color = color;
+				meshRenderer.material.color = color;
 			}
 		}
 
