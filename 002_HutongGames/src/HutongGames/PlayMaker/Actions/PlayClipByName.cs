@@ -67,7 +67,7 @@ namespace HutongGames.PlayMaker.Actions
 			// The wait compares against the clip's stored length whatever the speed. For example,
 			// a 2-second clip ends the wait on the first frame past 2 seconds of game time.
 			this.time += Time.deltaTime;
-			if ((double)this.time > (double)this.length)
+			if (this.time > this.length)
 			{
                 if (finishEvent != null)
                 {

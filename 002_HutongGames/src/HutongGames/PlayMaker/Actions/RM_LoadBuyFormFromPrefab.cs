@@ -23,7 +23,7 @@ namespace HutongGames.PlayMaker.Actions
             // The prefab is loaded from Resources by a fixed path, so it must stay at
             // Resources/Prefabs/BUY_FORM.
             GameObject go_bf = Resources.Load("Prefabs/BUY_FORM") as GameObject;
-            storeBuyForm.Value = (GameObject)GameObject.Instantiate(go_bf);
+            storeBuyForm.Value = GameObject.Instantiate(go_bf);
             if (_parentObj != null)
             {
                 // Setting the parent keeps the world position, so newPos below is applied after

@@ -20,9 +20,8 @@ namespace HutongGames.PlayMaker.Actions
 			Animation animation;
 			if ((animation = go.GetComponent<Animation>()) != null)
 			{
-				foreach (object obj in animation)
+				foreach (AnimationState animationState in animation)
 				{
-					AnimationState animationState = (AnimationState)obj;
 					string name = animationState.name;
 					if (animation.IsPlaying(name))
 					{
