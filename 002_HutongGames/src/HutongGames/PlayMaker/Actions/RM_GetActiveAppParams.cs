@@ -22,14 +22,13 @@ namespace HutongGames.PlayMaker.Actions
             if (!activeLang.IsNone)
             {
                 string[] allCurrentLanguages = Enum.GetNames(typeof(ReadyLanguages));
-                string[] array = allCurrentLanguages;
 
                 string currLang = GlobalSingletonBehaviour<AppState>.instance.currentLangStr;
 
                 bool isFoundLanguage = false;
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < allCurrentLanguages.Length; i++)
                 {
-                    if (currLang == array[i])
+                    if (currLang == allCurrentLanguages[i])
                     {
                         activeLang.Value = currLang;
                         isFoundLanguage = true;
