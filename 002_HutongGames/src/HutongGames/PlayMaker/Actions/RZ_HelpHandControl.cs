@@ -256,11 +256,11 @@ namespace HutongGames.PlayMaker.Actions
 					{
 						if (thisSceneName == "PryatkiScene" && CloneGO != null)
 						{
-							Transform transform3;
-							if ((transform3 = CloneGO.transform.GetChild (0)) != null)
+							Transform cloneChild;
+							if ((cloneChild = CloneGO.transform.GetChild (0)) != null)
 							{
 								CloneGO.transform.localPosition = new Vector3 (0f, 0f, 20f);
-								transform3.localEulerAngles = Vector3.zero;
+								cloneChild.localEulerAngles = Vector3.zero;
 							}
 						}
 						if (appearanceTime.Value != 0f)
