@@ -18,8 +18,7 @@ namespace HutongGames.PlayMaker.Actions
 			this.storeResult.Value = true;
 			for (int i = 0; i < this._parent.childCount; i++)
 			{
-				bool flag = !this.CheckDistance(this._go.position, this._parent.GetChild(i).position);
-				if (flag)
+				if (!this.CheckDistance(this._go.position, this._parent.GetChild(i).position))
 				{
 					this.storeResult.Value = false;
 					break;
@@ -30,10 +29,9 @@ namespace HutongGames.PlayMaker.Actions
 
 		private bool CheckDistance(Vector3 from, Vector3 to)
 		{
-			float num = Mathf.Sqrt(Mathf.Pow(to.x - from.x, 2f) + Mathf.Pow(to.y - from.y, 2f));
-			bool flag = num < this.permissibleDistance.Value;
+			float distance = Mathf.Sqrt(Mathf.Pow(to.x - from.x, 2f) + Mathf.Pow(to.y - from.y, 2f));
 			bool result;
-			if (flag)
+			if (distance < this.permissibleDistance.Value)
 			{
 				result = false;
 			}

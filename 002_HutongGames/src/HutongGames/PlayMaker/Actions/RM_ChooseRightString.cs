@@ -18,19 +18,16 @@ namespace HutongGames.PlayMaker.Actions
 
 		public RM_ChooseRightString()
 		{
-			FsmString expr_0D = new FsmString();
-			expr_0D.UseVariable = true;
-			this.mainString = expr_0D;
+			this.mainString = new FsmString { UseVariable = true };
 		}
 
 		public override void OnEnter()
 		{
-			FsmStringEventPair[] array = this.pairs;
-			for (int i = 0; i < array.Length; i++)
+			FsmStringEventPair[] eventPairs = this.pairs;
+			for (int i = 0; i < eventPairs.Length; i++)
 			{
-				FsmStringEventPair fsmStringEventPair = array[i];
-				bool flag = fsmStringEventPair.StringVar.Value == this.mainString.Value;
-				if (flag)
+				FsmStringEventPair fsmStringEventPair = eventPairs[i];
+				if (fsmStringEventPair.StringVar.Value == this.mainString.Value)
 				{
 					base.Fsm.Event(fsmStringEventPair.EventVar);
 				}

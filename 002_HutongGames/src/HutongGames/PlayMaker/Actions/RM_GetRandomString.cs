@@ -10,18 +10,15 @@ namespace HutongGames.PlayMaker.Actions
 
 		public RM_GetRandomString()
 		{
-			FsmString expr_0E = new FsmString();
-			expr_0E.UseVariable = true;
-			this.storeResult = expr_0E;
+			this.storeResult = new FsmString { UseVariable = true };
 		}
 
 		public override void OnEnter()
 		{
-			bool flag = this.strings.Length > 0;
-			if (flag)
+			if (this.strings.Length > 0)
 			{
-				int num = UnityEngine.Random.Range(0, this.strings.Length);
-				this.storeResult.Value = this.strings[num].Value;
+				int index = UnityEngine.Random.Range(0, this.strings.Length);
+				this.storeResult.Value = this.strings[index].Value;
 			}
 			base.Finish();
 		}

@@ -24,45 +24,39 @@ namespace HutongGames.PlayMaker.Actions
 
 		private void DoSelectRandomGameObject()
 		{
-			bool flag = this.gameObjects == null;
-			if (!flag)
+			if (this.gameObjects != null)
 			{
-				bool flag2 = this.gameObjects.Length == 0;
-				if (!flag2)
+				if (this.gameObjects.Length != 0)
 				{
-					bool flag3 = this.storeGameObjects == null;
-					if (!flag3)
+					if (this.storeGameObjects != null)
 					{
-						bool flag4 = this.storeGameObjects.Length == 0;
-						if (!flag4)
+						if (this.storeGameObjects.Length != 0)
 						{
 							if (this.storeGameObjects.Length > this.gameObjects.Length)
 							{
 								return;
 							}
-							List<int> list = new List<int>();
+							List<int> indices = new List<int>();
 							do
 							{
-								bool flag5 = true;
-								int num = UnityEngine.Random.Range(0, this.gameObjects.Length);
-								for (int i = 0; i < list.Count; i++)
+								bool isNew = true;
+								int index = UnityEngine.Random.Range(0, this.gameObjects.Length);
+								for (int i = 0; i < indices.Count; i++)
 								{
-									bool flag6 = list[i] == num;
-									if (flag6)
+									if (indices[i] == index)
 									{
-										flag5 = false;
+										isNew = false;
 									}
 								}
-								bool flag7 = flag5;
-								if (flag7)
+								if (isNew)
 								{
-									list.Add(num);
+									indices.Add(index);
 								}
 							}
-							while (list.Count < this.storeGameObjects.Length);
+							while (indices.Count < this.storeGameObjects.Length);
 							for (int j = 0; j < this.storeGameObjects.Length; j++)
 							{
-								this.storeGameObjects[j].Value = this.gameObjects[list[j]].Value;
+								this.storeGameObjects[j].Value = this.gameObjects[indices[j]].Value;
 							}
 							base.Finish();
 						}

@@ -8,25 +8,22 @@ namespace HutongGames.PlayMaker.Actions
 
 		public RM_Train_CheckIsSame()
 		{
-			FsmBool expr_0E = new FsmBool();
-			expr_0E.UseVariable = true;
-			this.isSame = expr_0E;
+			this.isSame = new FsmBool { UseVariable = true };
 		}
 
 		public override void OnEnter()
 		{
-			bool value = true;
+			bool allSame = true;
 			string name = base.Owner.transform.GetChild(0).name;
 			for (int i = 1; i < base.Owner.transform.childCount; i++)
 			{
-				bool flag = name != base.Owner.transform.GetChild(i).name;
-				if (flag)
+				if (name != base.Owner.transform.GetChild(i).name)
 				{
-					value = false;
+					allSame = false;
 					break;
 				}
 			}
-			this.isSame.Value = value;
+			this.isSame.Value = allSame;
 			base.Finish();
 		}
 	}

@@ -8,15 +8,12 @@ namespace HutongGames.PlayMaker.Actions
 
 		public UseAlphaMapSwitcher()
 		{
-			FsmBool expr_0E = new FsmBool();
-			expr_0E.UseVariable = false;
-			this.useAlphaMap = expr_0E;
+			this.useAlphaMap = new FsmBool { UseVariable = false };
 		}
 
 		public override void OnEnter()
 		{
-			bool value = this.useAlphaMap.Value;
-			if (value)
+			if (this.useAlphaMap.Value)
 			{
 				Shader.EnableKeyword("USE_SEPARATE_ALPHA_MAP");
 			}
