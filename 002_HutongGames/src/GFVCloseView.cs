@@ -10,10 +10,9 @@ public class GFVCloseView : ButtonWidget {
 	public bool callUnloadAssets;
 
 	protected override bool DoBreakTouch() {
-		bool flag = base.DoBreakTouch();
 		// While the controller is already closing the view, further touches are broken off so the
 		// close broadcast is not repeated.
-		return	flag || GlobalSingletonBehaviour<GFVController>.instance.isClosingView;
+		return base.DoBreakTouch() || GlobalSingletonBehaviour<GFVController>.instance.isClosingView;
 	}
 
 	protected override void DoTouch() {

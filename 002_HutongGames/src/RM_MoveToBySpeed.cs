@@ -23,8 +23,7 @@ public class RM_MoveToBySpeed : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = Time.deltaTime * this.speed < Vector3.Distance(this.destinationPosition, base.transform.position);
-		if (flag)
+		if (Time.deltaTime * this.speed < Vector3.Distance(this.destinationPosition, base.transform.position))
 		{
 			base.transform.position += this.direction * this.speed * Time.deltaTime;
 			RZExtensions.SetGlobalScale(base.transform.gameObject, base.transform.lossyScale + this.scaleDirection * this.scaleSpeed * Time.deltaTime);
@@ -33,8 +32,7 @@ public class RM_MoveToBySpeed : MonoBehaviour
 		{
 			base.transform.position = this.destinationPosition;
 			RZExtensions.SetGlobalScale(base.transform.gameObject, this.destiantionScale);
-			bool flag2 = this.finishEvent.Length > 0;
-			if (flag2)
+			if (this.finishEvent.Length > 0)
 			{
 				PlayMakerFSM.BroadcastEvent(this.finishEvent);
 			}
