@@ -56,20 +56,19 @@ public static class RZExtensions
 	/// </summary>
 	public static bool IsAnimationPlaying(this GameObject go, string name = "", bool isRecursive = false)
 	{
-		bool flag = false;
-		flag = RZExtensions.IsAnimationPlay(go, name);
-		if (flag)
+		bool isPlaying = RZExtensions.IsAnimationPlay(go, name);
+		if (isPlaying)
 		{
-			return flag;
+			return isPlaying;
 		}
 		if (isRecursive)
 		{
 			for (int i = 0; i < go.transform.childCount; i++)
 			{
-				flag = go.transform.GetChild(i).gameObject.IsAnimationPlaying(name, true);
-				if (flag)
+				isPlaying = go.transform.GetChild(i).gameObject.IsAnimationPlaying(name, true);
+				if (isPlaying)
 				{
-					return flag;
+					return isPlaying;
 				}
 			}
 		}
@@ -129,9 +128,8 @@ public static class RZExtensions
 			Animation component;
 			if ((component = go.GetComponent<Animation>()) != null)
 			{
-				foreach (object obj in component)
+				foreach (AnimationState animationState in component)
 				{
-					AnimationState animationState = (AnimationState)obj;
 					string name = animationState.name;
 					if (component.IsPlaying(name))
 					{
@@ -197,14 +195,13 @@ public static class RZExtensions
 		{
 			return null;
 		}
-		foreach (object obj in go.transform)
+		foreach (Transform child in go.transform)
 		{
-			Transform transform = (Transform)obj;
-			if (!string.IsNullOrEmpty(name) && transform.name == name)
+			if (!string.IsNullOrEmpty(name) && child.name == name)
 			{
-				return transform.gameObject;
+				return child.gameObject;
 			}
-			GameObject childByName = transform.gameObject.GetChildByName(name);
+			GameObject childByName = child.gameObject.GetChildByName(name);
 			if (childByName != null)
 			{
 				return childByName;
@@ -228,13 +225,13 @@ public static class RZExtensions
 			Debug.LogError("Bandle is empty");
 			return null;
 		}
-		foreach (string text in allAssetNames)
+		foreach (string assetName in allAssetNames)
 		{
 			// Asset names in a bundle are lower-case paths; the leading "/" and trailing "." make
 			// the match the whole file name, so "cat" matches neither "cat2.wav" nor "bigcat.wav".
-			if (("/" + text).Contains("/" + fileName.ToLower() + "."))
+			if (("/" + assetName).Contains("/" + fileName.ToLower() + "."))
 			{
-				audioClip = assetBundle.LoadAsset<AudioClip>(text);
+				audioClip = assetBundle.LoadAsset<AudioClip>(assetName);
 				if (audioClip)
 				{
 					return audioClip;
