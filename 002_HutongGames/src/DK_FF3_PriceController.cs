@@ -33,7 +33,7 @@ public class DK_FF3_PriceController : MonoBehaviour {
 			for (int i = 0; i < labelObjects.Length; i++) {
 				labelObjects [i].SetActive (true);
 			}
-			string[] array = firstElement.Split(new char[]
+			string[] modeWords = firstElement.Split(new char[]
 				{
 					' '
 				});
@@ -68,13 +68,13 @@ public class DK_FF3_PriceController : MonoBehaviour {
 				Debug.Log(firstElement);
 				// Uses the second word of the mode as the multiplier. A price of 2.99 with factor
 				// 2 gives "5.98".
-				float num = (float)System.Convert.ToDouble(array[1], CultureInfo.InvariantCulture);
+				float factor = (float)System.Convert.ToDouble(modeWords[1], CultureInfo.InvariantCulture);
 				string priceString = InAppProducts.instance.GetProductData(IAP_GO.GetComponent<IAPUICommandButton>().productName).priceString;
 				string priceValute = GetPriceValute(priceString);
-				float num2 = GetPrice(priceString);
-				float num3 = num2 * num;
-				string text2 = num3.ToString("#.##");
-				OldPrice.transform.GetComponent<TextMeshPro>().text = text2 + priceValute;
+				float price = GetPrice(priceString);
+				float oldPriceValue = price * factor;
+				string oldPriceText = oldPriceValue.ToString("#.##");
+				OldPrice.transform.GetComponent<TextMeshPro>().text = oldPriceText + priceValute;
 				OldPrice.SetActive(true);
 			}
 		}
@@ -95,16 +95,16 @@ public class DK_FF3_PriceController : MonoBehaviour {
 		return float.Parse(priceNumberText.Substring(0, priceNumberText.IndexOf(',') + 1)) + float.Parse(priceNumberText.Substring(priceNumberText.IndexOf(','))) / 100f;
 	}
 
-	string GetPriceValute(string text)
+	string GetPriceValute(string priceText)
 	{
-		string text2 = string.Empty;
-		foreach (char c in text)
+		string valute = string.Empty;
+		foreach (char c in priceText)
 		{
 			if (!char.IsDigit(c) && !char.IsPunctuation(c) && c != ' ')
 			{
-				text2 += c;
+				valute += c;
 			}
 		}
-		return text2;
+		return valute;
 	}
 }

@@ -59,12 +59,12 @@ public static class MgAudioHelper {
     /// lookup before playing.
     /// </summary>
     public static void Click(float volume = 1f, GameObject audioObject = null){
-        bool flag = true;
+        bool hasSource = true;
         if (!_audioSourceClick) {
-            flag = InitAudioClick(audioObject);
+            hasSource = InitAudioClick(audioObject);
         }
 
-        if (flag) {
+        if (hasSource) {
             _audioSourceClick.volume = volume;
             _audioSourceClick.Play();
         }

@@ -13,18 +13,18 @@ public class ScreenShot : MonoBehaviour
 			}
 			// Screenshots go to the user's Pictures folder.
 			string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
-			string text = folderPath + "/" + this.filename + ".png";
+			string path = folderPath + "/" + this.filename + ".png";
 			if (this.autoNumber)
 			{
 				// The counter never resets, so numbering continues past files that were deleted.
-				while (System.IO.File.Exists(text))
+				while (System.IO.File.Exists(path))
 				{
 					this.screenshotCount++;
-					text = string.Concat(new object[] { folderPath, "/", this.filename, this.screenshotCount, ".png" });
+					path = string.Concat(new object[] { folderPath, "/", this.filename, this.screenshotCount, ".png" });
 				}
 			}
 			// superSize multiplies the resolution, e.g. 4 on a 1920×1080 screen gives 7680×4320.
-			ScreenCapture.CaptureScreenshot(text, this.superSize);
+			ScreenCapture.CaptureScreenshot(path, this.superSize);
 		}
 	}
 
