@@ -43,7 +43,7 @@ public class GFVController : GlobalSingletonBehaviour<GFVController> {
         _senderEvent = sender;
         
         // Without a parent, the view stays at the scene root with its instantiated transform.
-        if ((bool)parentUIView)   
+        if (parentUIView)   
         {
             _gfvUIViewInstance.transform.parent = parentUIView.transform;
             _gfvUIViewInstance.transform.localPosition = obj.transform.localPosition;

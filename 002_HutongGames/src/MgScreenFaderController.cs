@@ -101,7 +101,7 @@ public class MgScreenFaderController : GlobalSingletonBehaviour<MgScreenFaderCon
         {
             var srcF = Resources.Load<GameObject>("UI/MgScreenFader");
             if (srcF != null)
-                _hFader = (GameObject)Instantiate(srcF);
+                _hFader = Instantiate(srcF);
 
             // If the prefab is missing, every call tries to load it again.
             if (_hFader == null) return;

@@ -137,7 +137,7 @@ public class OpenUIView : ButtonWidget
 
 		if (isShowUIView)
 		{
-			GameObject goUIView = (GameObject)Instantiate(_handleView);
+			GameObject goUIView = Instantiate(_handleView);
 
 			if (UIContainer)
 			{

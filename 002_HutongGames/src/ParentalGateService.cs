@@ -79,7 +79,7 @@ public class ParentalGateService : IParentalGateService {
 		}
 
 		if (_uiView != null) {
-			_uiView = (GameObject)GameObject.Instantiate(_uiView);
+			_uiView = GameObject.Instantiate(_uiView);
 			// One unit in front of the main camera; Camera.main must exist or this throws.
 			_uiView.transform.position = camera.transform.position + Vector3.forward;
 			// Only X and Y are scaled by the camera factor; Z keeps the prefab's own scale because
@@ -113,7 +113,7 @@ public class ParentalGateService : IParentalGateService {
 		}
 
 		if (_uiView != null) {
-			_uiView = (GameObject)GameObject.Instantiate(_uiView);
+			_uiView = GameObject.Instantiate(_uiView);
 			// Caller-supplied world position; scale is left as the prefab's, unlike the
 			// camera-based overload.
 			_uiView.transform.position = positionUIView;
@@ -141,7 +141,7 @@ public class ParentalGateService : IParentalGateService {
 		}
 
 		if (_uiView != null) {
-			_uiView = (GameObject)GameObject.Instantiate(_uiView);
+			_uiView = GameObject.Instantiate(_uiView);
 			_uiView.transform.position = positionUIView;
 			_uiView.transform.localScale = localScaleUIView;
 			_uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
@@ -174,7 +174,7 @@ public class ParentalGateService : IParentalGateService {
 		}
 
 		if (_uiView != null) {
-			_uiView = (GameObject)GameObject.Instantiate(_uiView);
+			_uiView = GameObject.Instantiate(_uiView);
 			_uiView.transform.position = camera.transform.position + Vector3.forward;
 			_uiView.transform.localScale = Vector3.Scale(MgCommonUtils.ScaleUnitToPoint(camera) * (Vector3.right + Vector3.up) + Vector3.forward, _uiView.transform.localScale);
 			_uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
@@ -211,7 +211,7 @@ public class ParentalGateService : IParentalGateService {
 		}
 
 		if (_uiView != null) {
-			_uiView = (GameObject)GameObject.Instantiate(_uiView);
+			_uiView = GameObject.Instantiate(_uiView);
 			_uiView.transform.position = camera.transform.position + Vector3.forward;
 			_uiView.transform.localScale = Vector3.Scale(MgCommonUtils.ScaleUnitToPoint(camera) * (Vector3.right + Vector3.up) + Vector3.forward, _uiView.transform.localScale);
 			_uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
@@ -244,7 +244,7 @@ public class ParentalGateService : IParentalGateService {
 		}
 
 		if (_uiView != null) {
-			_uiView = (GameObject)GameObject.Instantiate(_uiView);
+			_uiView = GameObject.Instantiate(_uiView);
 			_uiView.transform.position = positionUIView;
 			_uiView.transform.localScale = localScaleUIView;
 			_uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent += parentalGateSuccess;
@@ -280,7 +280,7 @@ public class ParentalGateService : IParentalGateService {
 		}
 
 		if (_uiView != null) {
-			_uiView = (GameObject)GameObject.Instantiate(_uiView);
+			_uiView = GameObject.Instantiate(_uiView);
 			// Parented before position and scale are set; position is still a world coordinate,
 			// scale is local to the parent.
 			_uiView.transform.parent = parentUIView.transform;

@@ -18,7 +18,7 @@ public class RZ_RenderTexture:MonoBehaviour{
 	/// </summary>
 	void GetBounds(GameObject obj){ 
 
-			if( (bool)obj.GetComponent<Renderer>()){ 
+			if( obj.GetComponent<Renderer>()){ 
 				// Clamping stops the texture edges from wrapping onto the baked image.
 				if(obj.GetComponent<Renderer>().material != null && obj.GetComponent<Renderer>().material.mainTexture != null){ 
 					obj.transform.GetComponent<Renderer>().material.mainTexture.wrapMode = TextureWrapMode.Clamp; 

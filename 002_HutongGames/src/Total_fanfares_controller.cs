@@ -200,12 +200,12 @@ public class Total_fanfares_controller : MonoBehaviour {
 			// The whole file name is matched, so "star.prefab" does not match "bigstar.prefab". The
 			// first match in bundle order wins.
 			if (("/" + names[i]).Contains("/" + name.ToLower() + ".prefab") && !go) {
-				go = (GameObject)asset.LoadAsset<GameObject>(names[i]);
+				go = asset.LoadAsset<GameObject>(names[i]);
 			}
 
 			if (("/" + names[i]).Contains("/" + sound.ToLower() + ".wav") || ("/" + names[i]).Contains("/" + sound.ToLower() + ".ogg")) {
 				if (!clip) {
-					clip = (AudioClip)asset.LoadAsset<AudioClip>(names[i]);
+					clip = asset.LoadAsset<AudioClip>(names[i]);
 				}
 			}
 			if (clip && go) {
