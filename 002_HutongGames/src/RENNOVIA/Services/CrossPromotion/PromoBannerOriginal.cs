@@ -99,31 +99,25 @@ namespace RENNOVIA.Services.CrossPromotion
 		{
 			// Layout is measured only when the banner has a store-link button; otherwise size,
 			// centerShift and extraShift keep their default zero values.
-			GameObject gameObject = _prefabRealRootObj.FindChild("button_open_app_link");
-			if (gameObject == null)
+			GameObject storeButton = _prefabRealRootObj.FindChild("button_open_app_link");
+			if (storeButton == null)
 			{
 				return;
 			}
-			Bounds boundsOfFilteredObjectGroup = CrossUtils.GetBoundsOfFilteredObjectGroup(_prefabRealRootObj);
-			Bounds boundsOfFilteredObjectGroup2 = CrossUtils.GetBoundsOfFilteredObjectGroup(gameObject);
-			Vector3 min = boundsOfFilteredObjectGroup.min;
-			float x = min.x;
-			Vector3 min2 = boundsOfFilteredObjectGroup2.min;
-			float y = min2.y;
-			Vector3 min3 = boundsOfFilteredObjectGroup.min;
+			Bounds bannerBounds = CrossUtils.GetBoundsOfFilteredObjectGroup(_prefabRealRootObj);
+			Bounds buttonBounds = CrossUtils.GetBoundsOfFilteredObjectGroup(storeButton);
 			// The banner's measured box keeps its own left edge but starts at the store button's
 			// bottom, and reaches 3 units further back in z.
-			boundsOfFilteredObjectGroup.min = new Vector3(x, y, min3.z - 3f);
-			Vector3 vector = extraShift;
-			Vector3 center = boundsOfFilteredObjectGroup2.center;
+			bannerBounds.min = new Vector3(bannerBounds.min.x, buttonBounds.min.y, bannerBounds.min.z - 3f);
+			Vector3 shift = extraShift;
 			// Only x is updated: the horizontal distance from the banner box centre to the button
 			// centre.
-			vector.x = center.x - boundsOfFilteredObjectGroup.center.x;
-			extraShift = vector;
-			size = boundsOfFilteredObjectGroup.size;
+			shift.x = buttonBounds.center.x - bannerBounds.center.x;
+			extraShift = shift;
+			size = bannerBounds.size;
 			// Offset of the box centre from the root's position, so z positions can later be taken
 			// from the root.
-			centerShift = boundsOfFilteredObjectGroup.center - _prefabRealRootObj.transform.position;
+			centerShift = bannerBounds.center - _prefabRealRootObj.transform.position;
 		}
 
 		protected override void AddTouchComponents()
@@ -136,38 +130,26 @@ namespace RENNOVIA.Services.CrossPromotion
 				{
 					CrossUtils.SetParent(prefab.transform, _prefabRealRootObj.transform, Vector3.forward, Vector3.one);
 					Vector3 position = prefab.transform.position;
-					Vector3 position2 = base.transform.position;
-					float z = position2.z;
-					Vector3 vector = centerShift;
-					float num = z + vector.z;
-					float num2 = 0.5f;
-					Vector3 vector2 = size;
 					// The close control is placed one unit beyond the front z face of the measured
 					// box (centre plus half depth), using this object's z.
-					position.z = num + num2 * vector2.z + 1f;
+					position.z = base.transform.position.z + centerShift.z + 0.5f * size.z + 1f;
 					prefab.transform.position = position;
-					GameObject gameObject = prefab.FindChild("CLOSE_BTN_CTRL");
-					if (gameObject != null)
+					GameObject closeButton = prefab.FindChild("CLOSE_BTN_CTRL");
+					if (closeButton != null)
 					{
-						position = gameObject.transform.position;
-						Vector3 position3 = _prefabRealRootObj.transform.position;
-						float z2 = position3.z;
-						Vector3 vector3 = centerShift;
-						float num3 = z2 + vector3.z;
-						float num4 = 0.5f;
-						Vector3 vector4 = size;
+						position = closeButton.transform.position;
 						// The close button itself goes to the opposite z face (centre minus half
 						// depth) plus one, measured from the prefab root.
-						position.z = num3 - num4 * vector4.z + 1f;
-						gameObject.transform.position = position;
+						position.z = _prefabRealRootObj.transform.position.z + centerShift.z - 0.5f * size.z + 1f;
+						closeButton.transform.position = position;
 					}
 					CloseUIViewBanner closeUIViewBanner = prefab.GetComponentInChildren<CloseUIViewBanner>();
 					if (closeUIViewBanner == null)
 					{
-						GameObject gameObject2 = _prefabRealRootObj.FindChild("close_comp");
-						if (gameObject2 != null)
+						GameObject closeComp = _prefabRealRootObj.FindChild("close_comp");
+						if (closeComp != null)
 						{
-							closeUIViewBanner = gameObject2.AddComponent<CloseUIViewBanner>();
+							closeUIViewBanner = closeComp.AddComponent<CloseUIViewBanner>();
 						}
 						else
 						{

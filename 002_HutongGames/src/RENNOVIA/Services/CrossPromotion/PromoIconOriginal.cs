@@ -48,10 +48,10 @@ namespace RENNOVIA.Services.CrossPromotion
 			{
 				if (_banner == null)
 				{
-					Transform transform = GlobalSingletonBehaviour<CrossManager>.instance.transform.Find(StringUtils.GetBannerObjName(appTag, language));
-					if (transform != null)
+					Transform bannerTransform = GlobalSingletonBehaviour<CrossManager>.instance.transform.Find(StringUtils.GetBannerObjName(appTag, language));
+					if (bannerTransform != null)
 					{
-						_banner = transform.GetComponentInChildren<PromoBannerOriginal>();
+						_banner = bannerTransform.GetComponentInChildren<PromoBannerOriginal>();
 					}
 				}
 				// Returns null until the banner exists and reports isReady. The lookup is done
@@ -161,27 +161,27 @@ namespace RENNOVIA.Services.CrossPromotion
 			Transform child = base.transform.GetChild(0);
 			if (!(child == null))
 			{
-				GameObject gameObject = new GameObject(base.gameObject.name);
+				GameObject root = new GameObject(base.gameObject.name);
 				// A new root with the same name is placed between this object and its first child,
 				// and the child becomes TOUCH_CTRL under it.
-				CrossUtils.SetParent(gameObject.transform, base.transform, true);
-				CrossUtils.SetParent(child, gameObject.transform, false);
+				CrossUtils.SetParent(root.transform, base.transform, true);
+				CrossUtils.SetParent(child, root.transform, false);
 				child.name = "TOUCH_CTRL";
 			}
 		}
 
 		protected override void ScalePrefabAtStart()
 		{
-			Transform transform = _prefabRealRootObj.transform.Find("TOUCH_CTRL/CTRL");
-			if (transform == null)
+			Transform ctrl = _prefabRealRootObj.transform.Find("TOUCH_CTRL/CTRL");
+			if (ctrl == null)
 			{
 				return;
 			}
-			Transform transform2 = transform.transform.Find("Bounds/left_top");
-			Transform transform3 = transform.transform.Find("Bounds/right_bottom");
-			if (!(transform2 == null) && !(transform3 == null))
+			Transform leftTop = ctrl.transform.Find("Bounds/left_top");
+			Transform rightBottom = ctrl.transform.Find("Bounds/right_bottom");
+			if (!(leftTop == null) && !(rightBottom == null))
 			{
-				Vector3 extent = transform3.position - transform2.position;
+				Vector3 extent = rightBottom.position - leftTop.position;
 				extent.x = Mathf.Abs(extent.x);
 				extent.y = Mathf.Abs(extent.y);
 				// Marker spans under 0.01 would give a huge scale, so scaling is skipped.
@@ -201,34 +201,34 @@ namespace RENNOVIA.Services.CrossPromotion
 						// Depth may only shrink to fit icoBaseSize.z, never grow.
 						scale.z = 1f;
 					}
-					Vector3 vector = 0.5f * (transform3.position + transform2.position);
+					Vector3 markerCenter = 0.5f * (rightBottom.position + leftTop.position);
 					// Moves the content so the marker centre sits at this object's origin, using
 					// the scaled local offset.
-					transform.localPosition = -1f * Vector3.Scale(base.transform.InverseTransformPoint(new Vector3(vector.x, vector.y, boundsOfFilteredObjectGroup.center.z)), scale);
-					transform.localScale = scale;
+					ctrl.localPosition = -1f * Vector3.Scale(base.transform.InverseTransformPoint(new Vector3(markerCenter.x, markerCenter.y, boundsOfFilteredObjectGroup.center.z)), scale);
+					ctrl.localScale = scale;
 					CPIconRemoteSettings.ParseAnalyticsKey();
-					bool flag = CPIconRemoteSettings.enableVisibilityAnalytics && CPIconRemoteSettings.visibilityBoundsType == CPIconRemoteSettings.BoundsType.Visual;
-					bool flag2 = CPAnimRemoteSettings.tieIconAnimToVisibility && AppSettings.instance.promo.iconAnimationControlType == IconAnimationControlType.Auto;
+					bool analyticsByVisualBounds = CPIconRemoteSettings.enableVisibilityAnalytics && CPIconRemoteSettings.visibilityBoundsType == CPIconRemoteSettings.BoundsType.Visual;
+					bool animationByVisibility = CPAnimRemoteSettings.tieIconAnimToVisibility && AppSettings.instance.promo.iconAnimationControlType == IconAnimationControlType.Auto;
 					Bounds bounds;
-					if (flag || flag2)
+					if (analyticsByVisualBounds || animationByVisibility)
 					{
 						bounds = CrossUtils.GetBoundsOfFilteredObjectGroup(_prefabRealRootObj);
-						if (flag)
+						if (analyticsByVisualBounds)
 						{
 							// Visual bounds are measured after scaling, so they match the final
 							// size.
 							boundsForAnalytics = new PromoIconBounds(bounds, _prefabRealRootObj, CPIconRemoteSettings.visibilityProportion, 1f - CPIconRemoteSettings.visibilityProportion);
 						}
-						if (flag2)
+						if (animationByVisibility)
 						{
 							boundsForAnimation = new PromoIconBounds(bounds, _prefabRealRootObj, CPAnimRemoteSettings.visibilityProportion, 1f);
 						}
 					}
-					Transform transform4 = _prefabRealRootObj.transform.Find("TOUCH_CTRL/(tech)serverMarker");
-					if (!(transform4 == null))
+					Transform serverMarker = _prefabRealRootObj.transform.Find("TOUCH_CTRL/(tech)serverMarker");
+					if (!(serverMarker == null))
 					{
-						transform4.position = new Vector3(transform3.position.x, transform2.position.y, transform4.position.z);
-						transform4.gameObject.SetActive(true);
+						serverMarker.position = new Vector3(rightBottom.position.x, leftTop.position.y, serverMarker.position.z);
+						serverMarker.gameObject.SetActive(true);
 					}
 				}
 			}
@@ -236,27 +236,23 @@ namespace RENNOVIA.Services.CrossPromotion
 
 		protected override void AddTouchComponents()
 		{
-			Transform transform = _prefabRealRootObj.transform.Find("TOUCH_CTRL");
-			if (transform == null)
+			Transform touchCtrl = _prefabRealRootObj.transform.Find("TOUCH_CTRL");
+			if (touchCtrl == null)
 			{
 				return;
 			}
-			BoxCollider boxCollider = transform.gameObject.AddComponent<BoxCollider>();
+			BoxCollider boxCollider = touchCtrl.gameObject.AddComponent<BoxCollider>();
 			boxCollider.center = Vector3.zero;
-			BoxCollider boxCollider2 = boxCollider;
-			Vector3 icoBaseSize = CrossConstants.icoBaseSize;
-			BoxCollider boxCollider3 = boxCollider2;
-			Vector3 icoBaseSize2 = CrossConstants.icoBaseSize;
-			boxCollider3.size = new Vector3(icoBaseSize.x, icoBaseSize2.y, 1f);
+			boxCollider.size = new Vector3(CrossConstants.icoBaseSize.x, CrossConstants.icoBaseSize.y, 1f);
 			if (CPIconRemoteSettings.enableVisibilityAnalytics && CPIconRemoteSettings.visibilityBoundsType == CPIconRemoteSettings.BoundsType.Touch)
 			{
 				// Touch bounds type uses the collider box and replaces any bounds set earlier.
-				boundsForAnalytics = new PromoIconBounds(new Bounds(transform.position, boxCollider.size), _prefabRealRootObj, CPIconRemoteSettings.visibilityProportion, 1f - CPIconRemoteSettings.visibilityProportion);
+				boundsForAnalytics = new PromoIconBounds(new Bounds(touchCtrl.position, boxCollider.size), _prefabRealRootObj, CPIconRemoteSettings.visibilityProportion, 1f - CPIconRemoteSettings.visibilityProportion);
 			}
-			OpenUIViewPromo openUIViewPromo = transform.gameObject.GetComponent<OpenUIViewPromo>();
+			OpenUIViewPromo openUIViewPromo = touchCtrl.gameObject.GetComponent<OpenUIViewPromo>();
 			if (openUIViewPromo == null)
 			{
-				openUIViewPromo = transform.gameObject.AddComponent<OpenUIViewPromo>();
+				openUIViewPromo = touchCtrl.gameObject.AddComponent<OpenUIViewPromo>();
 				openUIViewPromo.widgetSettings = new ButtonWidget.ButtonWidgetSettings();
 				openUIViewPromo.enabled = true;
 			}
