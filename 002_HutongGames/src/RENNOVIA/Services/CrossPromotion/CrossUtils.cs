@@ -157,10 +157,10 @@ namespace RENNOVIA.Services.CrossPromotion
         {
             try
             {
-                float num = Mathf.Min(targetSize.x / baseSize.x, targetSize.y / baseSize.y);
+                float planeScale = Mathf.Min(targetSize.x / baseSize.x, targetSize.y / baseSize.y);
                 // The target is a world size, so the scale is passed as non-local and converted
                 // from lossy scale.
-                SetScale(objTr, new Vector3(num, num, targetSize.z / baseSize.z), false);
+                SetScale(objTr, new Vector3(planeScale, planeScale, targetSize.z / baseSize.z), false);
             }
             catch (Exception ex)
             {
@@ -177,23 +177,22 @@ namespace RENNOVIA.Services.CrossPromotion
             {
                 // For a world target the local scale is multiplied by target over lossy scale.
                 // E.g. local 1, lossy 2 and target 4 give local 2.
-                Vector3 vector = objTr.localScale;
+                Vector3 scale = objTr.localScale;
                 if (!scaleIsLocal)
                 {
                     Vector3 lossyScale = objTr.lossyScale;
-                    Vector3 vector2 = new Vector3(targetScale.x / lossyScale.x, targetScale.y / lossyScale.y, targetScale.z / lossyScale.z);
-                    vector = Vector3.Scale(objTr.localScale, vector2);
+                    scale = Vector3.Scale(objTr.localScale, new Vector3(targetScale.x / lossyScale.x, targetScale.y / lossyScale.y, targetScale.z / lossyScale.z));
                 }
                 else
                 {
-                    vector = targetScale;
+                    scale = targetScale;
                 }
                 // Local Z is capped at 1 in both modes.
-                if (vector.z > 1f)
+                if (scale.z > 1f)
                 {
-                    vector.z = 1f;
+                    scale.z = 1f;
                 }
-                objTr.localScale = vector;
+                objTr.localScale = scale;
             }
             catch (Exception ex)
             {
@@ -292,27 +291,27 @@ namespace RENNOVIA.Services.CrossPromotion
                 if (list == null)
                 {
                     list = new List<Renderer>();
-                    Renderer component = parent.GetComponent<Renderer>();
-                    if (component != null)
+                    Renderer rootRenderer = parent.GetComponent<Renderer>();
+                    if (rootRenderer != null)
                     {
-                        list.Add(component);
+                        list.Add(rootRenderer);
                     }
                 }
-                foreach (Transform parent2 in parent)
+                foreach (Transform child in parent)
                 {
                     // "_exclgr" skips the child and its whole subtree. "_excl" skips only that
                     // child's renderer, and its children are still searched.
-                    if (!parent2.name.EndsWith("_exclgr", StringComparison.OrdinalIgnoreCase))
+                    if (!child.name.EndsWith("_exclgr", StringComparison.OrdinalIgnoreCase))
                     {
-                        if (!parent2.name.EndsWith("_excl", StringComparison.OrdinalIgnoreCase))
+                        if (!child.name.EndsWith("_excl", StringComparison.OrdinalIgnoreCase))
                         {
-                            Renderer component2 = parent2.GetComponent<Renderer>();
-                            if (component2 != null)
+                            Renderer childRenderer = child.GetComponent<Renderer>();
+                            if (childRenderer != null)
                             {
-                                list.Add(component2);
+                                list.Add(childRenderer);
                             }
                         }
-                        GetAllAcceptableRenderers(parent2, ref list);
+                        GetAllAcceptableRenderers(child, ref list);
                     }
                 }
             }

@@ -423,14 +423,14 @@ namespace RENNOVIA.Services.CrossPromotion
 				_boundsForAnalytics.SetCamera(_renderCamera);
 				// Old keys without a language suffix are deleted once, so only per-language keys
 				// are read.
-				string text = CPMgLocalPrefs.CreateKey("icon.destroyTime." + appTag);
-				if (CPMgLocalPrefs.HasKey(text))
+				string key = CPMgLocalPrefs.CreateKey("icon.destroyTime." + appTag);
+				if (CPMgLocalPrefs.HasKey(key))
 				{
-					CPMgLocalPrefs.DeleteKey(text);
-					text = CPMgLocalPrefs.CreateKey("icon.destroyState." + appTag);
-					if (CPMgLocalPrefs.HasKey(text))
+					CPMgLocalPrefs.DeleteKey(key);
+					key = CPMgLocalPrefs.CreateKey("icon.destroyState." + appTag);
+					if (CPMgLocalPrefs.HasKey(key))
 					{
-						CPMgLocalPrefs.DeleteKey(text);
+						CPMgLocalPrefs.DeleteKey(key);
 					}
 					CPMgLocalPrefs.TriggerSaveToFile();
 				}
@@ -477,10 +477,10 @@ namespace RENNOVIA.Services.CrossPromotion
 				{
 					// The test uses the pending state, not the confirmed one, so a change already
 					// waiting isn't queued again.
-					bool flag = TestBoundsVisibility(_boundsForAnalytics, _newAnalyticsVisibState);
-					if (_newAnalyticsVisibState != flag)
+					bool visible = TestBoundsVisibility(_boundsForAnalytics, _newAnalyticsVisibState);
+					if (_newAnalyticsVisibState != visible)
 					{
-						ChangeAnalyticsVisibStateAsync(flag);
+						ChangeAnalyticsVisibStateAsync(visible);
 					}
 					if (_analyticsLog.drawIconBoundingBox || CPIconRemoteSettings.enableTestDrawBounds)
 					{
@@ -497,10 +497,10 @@ namespace RENNOVIA.Services.CrossPromotion
 				}
 				if (_enableAnimationByVisibility)
 				{
-					bool flag2 = TestBoundsVisibility(_boundsForAnimation, _isVisibleForAnimation);
-					if (_isVisibleForAnimation != flag2)
+					bool visible = TestBoundsVisibility(_boundsForAnimation, _isVisibleForAnimation);
+					if (_isVisibleForAnimation != visible)
 					{
-						SetAnimationState(flag2);
+						SetAnimationState(visible);
 					}
 					if (_animationLog.drawIconBoundingBox)
 					{

@@ -25,7 +25,7 @@ namespace RENNOVIA.Services.CrossPromotion
             // The search is case-insensitive and uses the first "prefab-". Without it the tag
             // starts at 0.
             int index = LastLetterInWordIndex(fullBundleName, _prefabBundlePrefix);
-            int num = ((index != -1) ? index : 0);
+            int start = ((index != -1) ? index : 0);
             // The -1 drops the separator in front of "ico". If "ico" is missing the result is -2,
             // so the check below falls back to "banner".
             index = fullBundleName.IndexOf("ico", StringComparison.OrdinalIgnoreCase) - 1;
@@ -34,8 +34,8 @@ namespace RENNOVIA.Services.CrossPromotion
                 index = fullBundleName.IndexOf("banner", StringComparison.OrdinalIgnoreCase) - 1;
             }
             // If neither marker is found, the tag runs to the end of the name.
-            int num2 = ((index > -1) ? index : fullBundleName.Length);
-            return fullBundleName.Substring(num, num2 - num);
+            int end = ((index > -1) ? index : fullBundleName.Length);
+            return fullBundleName.Substring(start, end - start);
         }
 
         public static string GetBundleLoaderGObjName(string fullBundleName)
@@ -69,23 +69,22 @@ namespace RENNOVIA.Services.CrossPromotion
             {
                 return CyreDorUILang.none;
             }
-            int num = bundleName.IndexOf(".unity3d", StringComparison.OrdinalIgnoreCase);
-            if (num == -1)
+            int end = bundleName.IndexOf(".unity3d", StringComparison.OrdinalIgnoreCase);
+            if (end == -1)
             {
-                num = bundleName.Length;
+                end = bundleName.Length;
             }
             // The language is the text after the last '-' and up to ".unity3d", or the end. An
             // unknown value parses to none instead of throwing.
-            int num2 = bundleName.LastIndexOf("-", StringComparison.OrdinalIgnoreCase);
-            if (num2 == -1)
+            int lastDash = bundleName.LastIndexOf("-", StringComparison.OrdinalIgnoreCase);
+            if (lastDash == -1)
             {
                 return CyreDorUILang.none;
             }
-            string value = bundleName.Substring(num2 + 1, num - num2 - 1);
+            string value = bundleName.Substring(lastDash + 1, end - lastDash - 1);
             try
             {
-                CyreDorUILang result = (CyreDorUILang)Enum.Parse(typeof(CyreDorUILang), value, true);
-                return result;
+                return (CyreDorUILang)Enum.Parse(typeof(CyreDorUILang), value, true);
             }
             catch
             {
@@ -101,8 +100,8 @@ namespace RENNOVIA.Services.CrossPromotion
             }
             // This keeps everything after "prefab-", including type, code and language.
             int index = LastLetterInWordIndex(fullBundleName, _prefabBundlePrefix);
-            int num = ((index != -1) ? index : 0);
-            return fullBundleName.Substring(num, fullBundleName.Length - num);
+            int start = ((index != -1) ? index : 0);
+            return fullBundleName.Substring(start, fullBundleName.Length - start);
         }
 
         public static int LastLetterInWordIndex(string sentence, string word)
@@ -111,8 +110,8 @@ namespace RENNOVIA.Services.CrossPromotion
             {
                 return -1;
             }
-            int num = sentence.IndexOf(word, StringComparison.OrdinalIgnoreCase);
-            return (num != -1) ? (num + word.Length) : (-1);
+            int wordIndex = sentence.IndexOf(word, StringComparison.OrdinalIgnoreCase);
+            return (wordIndex != -1) ? (wordIndex + word.Length) : (-1);
         }
 
         public static int GetBundleRevisionFromBundleName(string fullBundleName)
@@ -126,13 +125,13 @@ namespace RENNOVIA.Services.CrossPromotion
         /// </summary>
         public static int GetBundleRevisionFromBundleCode(string bundleCode)
         {
-            string[] array = bundleCode.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-            if (array.Length < 2)
+            string[] fields = bundleCode.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+            if (fields.Length < 2)
             {
                 return -1;
             }
             int result = -1;
-            int.TryParse(array[1], out result);
+            int.TryParse(fields[1], out result);
             return result;
         }
 
@@ -159,10 +158,9 @@ namespace RENNOVIA.Services.CrossPromotion
             {
                 return string.Empty;
             }
-            int num = index;
             // Throws if the last '-' comes before startIndex, for example when there is no code
             // after the type.
-            return fullBundleName.Substring(startIndex, num - startIndex);
+            return fullBundleName.Substring(startIndex, index - startIndex);
         }
 
         /// <summary>
@@ -175,14 +173,14 @@ namespace RENNOVIA.Services.CrossPromotion
                 return string.Empty;
             }
             int index = LastLetterInWordIndex(fullBundleName, _prefabBundlePrefix);
-            int num = ((index != -1) ? index : 0);
+            int start = ((index != -1) ? index : 0);
             index = LastLetterInWordIndex(fullBundleName, "ico");
             if (index == -1)
             {
                 index = LastLetterInWordIndex(fullBundleName, "banner");
             }
-            int num2 = ((index != -1) ? index : fullBundleName.Length);
-            return fullBundleName.Substring(num, num2 - num);
+            int end = ((index != -1) ? index : fullBundleName.Length);
+            return fullBundleName.Substring(start, end - start);
         }
 
         private static string GetBundleLoaderGObjName(string bundleAppAndType, CyreDorUILang lang)
