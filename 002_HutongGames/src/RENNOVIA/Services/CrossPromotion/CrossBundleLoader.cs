@@ -332,7 +332,7 @@ namespace RENNOVIA.Services.CrossPromotion
 				if (textType == typeof(double))
 					updatedText [i + 4] = System.Math.Round ((double)text [i], 2, System.MidpointRounding.AwayFromZero);
 				else if (textType == typeof(float))
-					updatedText [i + 4] = System.Math.Round((double)System.Convert.ToDouble(text [i]), 2, System.MidpointRounding.AwayFromZero);
+					updatedText [i + 4] = System.Math.Round(System.Convert.ToDouble(text [i]), 2, System.MidpointRounding.AwayFromZero);
 				else 
 					updatedText [i + 4] = text [i];
 			}
