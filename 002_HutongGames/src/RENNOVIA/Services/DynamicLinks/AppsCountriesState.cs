@@ -61,7 +61,7 @@ namespace RENNOVIA.Services.DynamicLinks
                 string result = default(string);
                 if ((result = __assetName) == null)
                 {
-                    result = (__assetName = "appscountriesstate-" + 1.ToString());
+                    result = (__assetName = "appscountriesstate-" + _revision.ToString());
                 }
                 return result;
             }
@@ -70,19 +70,19 @@ namespace RENNOVIA.Services.DynamicLinks
         public static AppsCountriesState CreateInstanceFromSavedData()
         {
             AppsCountriesState appsCountriesState = null;
-            string text = localUri;
-            if (!string.IsNullOrEmpty(text))
+            string path = localUri;
+            if (!string.IsNullOrEmpty(path))
             {
-                if (System.IO.File.Exists(text))
+                if (System.IO.File.Exists(path))
                 {
-                    appsCountriesState = MgBaseJSONData<AppsCountriesState>.CreateFromFile(text);
+                    appsCountriesState = MgBaseJSONData<AppsCountriesState>.CreateFromFile(path);
                 }
             }
             if (appsCountriesState == null)
             {
                 // The Resources path has no ".json" extension, as Resources.Load expects.
-                text = "svc-dynamic-links/" + _assetName;
-                TextAsset textAsset = Resources.Load<TextAsset>(text);
+                path = "svc-dynamic-links/" + _assetName;
+                TextAsset textAsset = Resources.Load<TextAsset>(path);
                 if (textAsset != null && !string.IsNullOrEmpty(textAsset.text))
                 {
                     appsCountriesState = MgBaseJSONData<AppsCountriesState>.CreateFromString(textAsset.text);
@@ -93,8 +93,8 @@ namespace RENNOVIA.Services.DynamicLinks
                 CrossLogger.LogErrorMsg("AppsCountriesState", "can not find source file; init empty instance, v 0");
                 return new AppsCountriesState();
             }
-            // text shows which source won, the saved file or the resource.
-            AppsCountriesController.Log("init v ", appsCountriesState.codeVersion, " from ", text);
+            // path shows which source won, the saved file or the resource.
+            AppsCountriesController.Log("init v ", appsCountriesState.codeVersion, " from ", path);
             return appsCountriesState;
         }
 

@@ -63,7 +63,7 @@ namespace RENNOVIA.Services.DynamicLinks
                 string result = default(string);
                 if ((result = __assetName) == null)
                 {
-                    result = (__assetName = "appsidentifiersstate-" + 2.ToString());
+                    result = (__assetName = "appsidentifiersstate-" + _revision.ToString());
                 }
                 return result;
             }
@@ -72,20 +72,20 @@ namespace RENNOVIA.Services.DynamicLinks
         public static AppsIdentifiersState CreateInstanceFromSavedData()
         {
             AppsIdentifiersState appsIdentifiersState = null;
-            string text = localUri;
-            if (!string.IsNullOrEmpty(text))
+            string path = localUri;
+            if (!string.IsNullOrEmpty(path))
             {
-                if (System.IO.File.Exists(text))
+                if (System.IO.File.Exists(path))
                 {
-                    appsIdentifiersState = MgBaseJSONData<AppsIdentifiersState>.CreateFromFile(text);
+                    appsIdentifiersState = MgBaseJSONData<AppsIdentifiersState>.CreateFromFile(path);
                 }
             }
             if (appsIdentifiersState == null)
             {
                 // This is the Resources path without its extension; the loader falls back to it
                 // when the saved file is absent or fails to parse.
-                text = "svc-dynamic-links/" + _assetName;
-                TextAsset textAsset = Resources.Load<TextAsset>(text);
+                path = "svc-dynamic-links/" + _assetName;
+                TextAsset textAsset = Resources.Load<TextAsset>(path);
                 if (textAsset != null && !string.IsNullOrEmpty(textAsset.text))
                 {
                     appsIdentifiersState = MgBaseJSONData<AppsIdentifiersState>.CreateFromString(textAsset.text);
@@ -96,7 +96,7 @@ namespace RENNOVIA.Services.DynamicLinks
                 CrossLogger.LogErrorMsg("AppsIdentifiersState", "can not find source file; init empty instance, v 0");
                 return new AppsIdentifiersState();
             }
-            AppsIdentifiersContoller.Log("init v ", appsIdentifiersState.codeVersion, " from ", text);
+            AppsIdentifiersContoller.Log("init v ", appsIdentifiersState.codeVersion, " from ", path);
             return appsIdentifiersState;
         }
 
