@@ -41,8 +41,8 @@ namespace RENNOVIA.FileStorage
         public string ErrorCheck()
         {
             // App versions are checked first so later loops can rely on every AppVersion parsing.
-            string str = CheckAppVersions();
-            if (!string.IsNullOrEmpty(str)) return str;
+            string error = CheckAppVersions();
+            if (!string.IsNullOrEmpty(error)) return error;
 
             // A null array passes CheckAppVersions, so the empty case is only reported here.
             if (VersionsInfo == null || VersionsInfo.Length < 1)
@@ -61,8 +61,8 @@ namespace RENNOVIA.FileStorage
 
             foreach (var verInfo in VersionsInfo)
             {
-                str = verInfo.CheckBundleNames();
-                if (!string.IsNullOrEmpty(str)) return str;
+                error = verInfo.CheckBundleNames();
+                if (!string.IsNullOrEmpty(error)) return error;
             }
 
             return string.Empty;
@@ -138,14 +138,14 @@ namespace RENNOVIA.FileStorage
             /// </summary>
             public string CheckBundleNames()
             {
-                string str = string.Empty;
+                string error = string.Empty;
                 // Throws if BundleVersions is null; ErrorCheck tests for that before calling here.
                 for (int i = 0; i < BundleVersions.Length; i++)
                 {
                     if (string.IsNullOrEmpty(BundleVersions[i].Name))
                         return "Empty bundle name!";
-                    str = checkChars(BundleVersions[i].Name);
-                    if (!string.IsNullOrEmpty(str)) return str;
+                    error = checkChars(BundleVersions[i].Name);
+                    if (!string.IsNullOrEmpty(error)) return error;
                     if ((i < BundleVersions.Length - 1) && hasCopy(BundleVersions[i].Name, (i + 1)))
                         return "Bundle with name '" + BundleVersions[i].Name + "' has copy!";
                 }
