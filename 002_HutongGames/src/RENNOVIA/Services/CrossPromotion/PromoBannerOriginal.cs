@@ -177,10 +177,10 @@ namespace RENNOVIA.Services.CrossPromotion
 			{
 				Debug.LogError(base.gameObject.name + ": Can not load 'UI/cp_banner_close_ctrl' prefab. Won't add close banner component. At " + Time.time);
 			}
-			GameObject gameObject3 = _prefabRealRootObj.FindChild("button_open_app_link");
-			if (!(gameObject3 == null))
+			GameObject storeButton = _prefabRealRootObj.FindChild("button_open_app_link");
+			if (!(storeButton == null))
 			{
-				OpenAppLinkButton openAppLinkButton = gameObject3.AddComponent<OpenAppLinkButton>();
+				OpenAppLinkButton openAppLinkButton = storeButton.AddComponent<OpenAppLinkButton>();
 				if (openAppLinkButton != null)
 				{
 					openAppLinkButton.referalsSource = CyreDorReferalsSource.Cross;

@@ -66,17 +66,17 @@ namespace RENNOVIA.Services.DynamicLinks
 
         private void Init()
         {
-            string[] array = null;
+            string[] codes = null;
             // Only the Google country list is read; the Amazon and Apple lists are ignored.
-            array = _google;
+            codes = _google;
             // A missing or empty list means the app is available in all countries.
-            if (array == null || array.Length == 0)
+            if (codes == null || codes.Length == 0)
             {
                 _countryListUsageMode = CountryListUsageMode.All;
                 return;
             }
             _countries = new List<CyreDorCountryCode>();
-            foreach (string aCode in array.Distinct())
+            foreach (string aCode in codes.Distinct())
             {
                 CyreDorCountryCode validatedCountryCode = CyreDorCountryCode.UN;
                 // Codes that fail to parse are dropped silently, and duplicates were already

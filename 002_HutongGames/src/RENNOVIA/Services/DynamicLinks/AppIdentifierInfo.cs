@@ -89,10 +89,10 @@ namespace RENNOVIA.Services.DynamicLinks
             {
                 if (_itemType == ItemType.Unknown && !string.IsNullOrEmpty(_tag))
                 {
-                    string[] array = _tag.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] fields = _tag.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
                     // A tag whose last '-' field is exactly "bundle" (case-sensitive) is a Bundle;
                     // anything else is an App.
-                    _itemType = ((array.Length <= 0 || !(array[array.Length - 1] == "bundle")) ? ItemType.App : ItemType.Bundle);
+                    _itemType = ((fields.Length <= 0 || !(fields[fields.Length - 1] == "bundle")) ? ItemType.App : ItemType.Bundle);
                 }
                 return _itemType;
             }
