@@ -26,7 +26,7 @@ using static Host;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
-/// <summary>The maker's services (issue 4): storage downloads, cross promotion, country, purchases, licence, bug reports, review, localisation.</summary>
+/// <summary>The maker's services: storage downloads, cross promotion, country, purchases, licence, bug reports, review, localisation.</summary>
 public class ServicesTests : IDisposable
 {
     private readonly List<IDisposable> servers = new List<IDisposable>();
