@@ -440,9 +440,9 @@ namespace RENNOVIA.Services.CrossPromotion
 				{
 					// If the stored time can't be read, the default lies visibilityMinTime+10 s in
 					// the past, which always counts as too old to keep the visible state.
-					DateTimeOffset dateTimeOffset = DateTimeOffset.Now.AddSeconds(-1.0 * ((double)CPIconRemoteSettings.visibilityMinTime + 10.0));
-					DateTimeOffset timeOffset = CPMgLocalPrefs.GetTimeOffset(_destroyedTimePrefsKey, dateTimeOffset);
-					double totalSeconds = DateTimeOffset.UtcNow.Subtract(timeOffset).TotalSeconds;
+					DateTimeOffset fallbackTime = DateTimeOffset.Now.AddSeconds(-1.0 * ((double)CPIconRemoteSettings.visibilityMinTime + 10.0));
+					DateTimeOffset destroyedTime = CPMgLocalPrefs.GetTimeOffset(_destroyedTimePrefsKey, fallbackTime);
+					double totalSeconds = DateTimeOffset.UtcNow.Subtract(destroyedTime).TotalSeconds;
 					bool savedStateIsVisible = CPMgLocalPrefs.GetBool(_destroyedVisibilityStatePrefsKey);
 					SetAnalyticsVisibOnStartOrEnable(savedStateIsVisible, (float)totalSeconds);
 					// Saved state is used only once; the keys are deleted right after reading.
