@@ -54,12 +54,12 @@ public class EJUnityLog
 				// match no case and are dropped.
 				lock (content)
 				{
-				content.AppendLine ("!!! " + type.ToString().ToUpper() + " !!!".PadLeft (150, '~'));
+					content.AppendLine ("!!! " + type.ToString().ToUpper() + " !!!".PadLeft (150, '~'));
 
-				// Substring(0, 3) gives tags such as ERR, EXC and ASS.
-				content.AppendLine (DateTime.Now.ToString ("HH:mm:ss") + "[" + type.ToString().ToUpper().Substring (0, 3) + "] >>> " + condition);
+					// Substring(0, 3) gives tags such as ERR, EXC and ASS.
+					content.AppendLine (DateTime.Now.ToString ("HH:mm:ss") + "[" + type.ToString().ToUpper().Substring (0, 3) + "] >>> " + condition);
 
-				content.AppendLine (stackTrace);
+					content.AppendLine (stackTrace);
 				}
 
 				break;

@@ -61,82 +61,82 @@ public class EJProjData
         using (UnityWebRequest request = new UnityWebRequest(jiraProjectURL, UnityWebRequest.kHttpVerbGET))
         {
 
-        request.downloadHandler = new DownloadHandlerBuffer();
+            request.downloadHandler = new DownloadHandlerBuffer();
 
-        request.SetRequestHeader("Authorization", "Basic " + encodedCredentials);
+            request.SetRequestHeader("Authorization", "Basic " + encodedCredentials);
 
-        request.SetRequestHeader("Content-Type", "application/json");
-
-
-
-        yield return request.Send();
-
-        if (request.isNetworkError || request.isHttpError)
-
-        {
-
-            Debug.Log("[EasyJira] " + request.responseCode + " - " + request.downloadHandler.text);
-
-        }
-
-        else
-
-        {
-
-            // Cleared only after a successful response, so a failed reload never empties the list.
-            Versions.Clear();
+            request.SetRequestHeader("Content-Type", "application/json");
 
 
 
-            JsonData data = JsonMapper.ToObject (request.downloadHandler.text);
+            yield return request.Send();
 
-            JsonData versions = data ["versions"];
-
-            if (versions != null)
+            if (request.isNetworkError || request.isHttpError)
 
             {
 
-                for (int i = 0; i < versions.Count; i++)
+                Debug.Log("[EasyJira] " + request.responseCode + " - " + request.downloadHandler.text);
+
+            }
+
+            else
+
+            {
+
+                // Cleared only after a successful response, so a failed reload never empties the list.
+                Versions.Clear();
+
+
+
+                JsonData data = JsonMapper.ToObject (request.downloadHandler.text);
+
+                JsonData versions = data ["versions"];
+
+                if (versions != null)
 
                 {
 
-                    // A version entry missing "released", "id" or "name", or with a released value
-                    // bool.Parse rejects, is skipped on its own rather than ending the loop.
-                    try
+                    for (int i = 0; i < versions.Count; i++)
 
                     {
 
-                        bool released = bool.Parse(versions[i]["released"].ToString());
+                        // A version entry missing "released", "id" or "name", or with a released value
+                        // bool.Parse rejects, is skipped on its own rather than ending the loop.
+                        try
 
-                        // Only unreleased versions are offered to the player.
-                        if (!released)
+                        {
 
-                            Versions.Add(new EJProjVersionData (versions[i]["id"].ToString(), versions[i]["name"].ToString()));
+                            bool released = bool.Parse(versions[i]["released"].ToString());
+
+                            // Only unreleased versions are offered to the player.
+                            if (!released)
+
+                                Versions.Add(new EJProjVersionData (versions[i]["id"].ToString(), versions[i]["name"].ToString()));
 
 
+
+                        }
+
+                        catch { }
 
                     }
 
-                    catch { }
-
                 }
-
-            }
 
 
 
             
 
-            // A response without a name shows "[NULL]" instead of throwing.
-            try {
+                // A response without a name shows "[NULL]" instead of throwing.
+                try {
 
-                Name = data ["name"].ToString ();
+                    Name = data ["name"].ToString ();
 
-            } catch {
+                } catch {
 
-                Name = "[NULL]";
+                    Name = "[NULL]";
 
-            }
+                }
 
 
 
