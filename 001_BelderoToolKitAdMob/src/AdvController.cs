@@ -350,8 +350,7 @@ namespace Beldero.ToolKit.AdMob
                 }
                 else
                 {
-                    _interstitialReloaderRunning = false;
-                    yield break;
+                    break;
                 }
             }
             _interstitialReloaderRunning = false;
@@ -372,8 +371,7 @@ namespace Beldero.ToolKit.AdMob
                 }
                 else
                 {
-                    _rewardReloaderRunning = false;
-                    yield break;
+                    break;
                 }
             }
             _rewardReloaderRunning = false;
