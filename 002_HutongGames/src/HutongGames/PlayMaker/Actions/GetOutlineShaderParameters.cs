@@ -7,12 +7,7 @@ namespace HutongGames.PlayMaker.Actions
 	{
 		public override void OnEnter()
 		{
-			// Every object writes the same outputs, so only the last object with a MeshRenderer is
-			// kept.
-			for (int i = 0; i < objs.Length; i++) 
-			{
-				SetParam (objs [i].Value.gameObject);
-			}
+			SetParams();
 			// When everyFrame is checked the action keeps running and OnUpdate reads the values
 			// again each frame.
 			if (!everyFrame.Value)
@@ -23,7 +18,14 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnUpdate()
 		{
-			for (int i = 0; i < objs.Length; i++)
+			SetParams();
+		}
+
+		private void SetParams()
+		{
+			// Every object writes the same outputs, so only the last object with a MeshRenderer is
+			// kept.
+			for (int i = 0; i < objs.Length; i++) 
 			{
 				SetParam (objs [i].Value.gameObject);
 			}
