@@ -68,9 +68,7 @@ public static class MeshUnParser {
             );
 
             if (ta.mirror) {
-                Mesh quad = newMesh;
-                newMesh = MirrorMesh(quad);
-                Object.Destroy(quad);
+                newMesh = MirrorAndDestroy(newMesh);
             }
 
             SetMesh(transform, newMesh);
@@ -90,9 +88,7 @@ public static class MeshUnParser {
             Object.Destroy(mesh);
 
             if (ta.mirror) {
-                Mesh quad = newMesh;
-                newMesh = MirrorMesh(quad);
-                Object.Destroy(quad);
+                newMesh = MirrorAndDestroy(newMesh);
             }
 
             SetMesh(transform, newMesh);
@@ -104,9 +100,7 @@ public static class MeshUnParser {
     private static void GenerateNotRenderMesh(BytesLinkContainer blink, Transform transform, LinkHash ta) {
         Mesh localMesh = BytesConvertToMesh(blink);
         if (ta.mirror) {
-            Mesh unmirrored = localMesh;
-            localMesh = MirrorMesh(unmirrored);
-            Object.Destroy(unmirrored);
+            localMesh = MirrorAndDestroy(localMesh);
         }
 
         SetMesh(transform, localMesh);
@@ -492,6 +486,13 @@ public static class MeshUnParser {
 
         return tri;
 
+    }
+
+    // Mirrors a mesh made here and destroys the unmirrored one, which nothing else holds.
+    private static Mesh MirrorAndDestroy(Mesh mesh) {
+        Mesh mirrored = MirrorMesh(mesh);
+        Object.Destroy(mesh);
+        return mirrored;
     }
 
     public static Mesh MirrorMesh(Mesh orig) {
