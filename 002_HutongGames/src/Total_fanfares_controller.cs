@@ -197,13 +197,14 @@ public class Total_fanfares_controller : MonoBehaviour {
 		// "star_big" looks for "star.wav" or "star.ogg".
 		var sound = name.Split('_')[0];
 		for (int i = 0; i < names.Length; i++) {
+			var path = "/" + names[i];
 			// The whole file name is matched, so "star.prefab" does not match "bigstar.prefab". The
 			// first match in bundle order wins.
-			if (("/" + names[i]).Contains("/" + name.ToLower() + ".prefab") && !go) {
+			if (path.Contains("/" + name.ToLower() + ".prefab") && !go) {
 				go = asset.LoadAsset<GameObject>(names[i]);
 			}
 
-			if (("/" + names[i]).Contains("/" + sound.ToLower() + ".wav") || ("/" + names[i]).Contains("/" + sound.ToLower() + ".ogg")) {
+			if (path.Contains("/" + sound.ToLower() + ".wav") || path.Contains("/" + sound.ToLower() + ".ogg")) {
 				if (!clip) {
 					clip = asset.LoadAsset<AudioClip>(names[i]);
 				}
