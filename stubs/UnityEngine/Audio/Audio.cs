@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         [SerializeField] private int _samples, _frequency = 44100;
 
-        public AudioClip() { }
+        private AudioClip() { }
 
         public float length { get { return _frequency > 0 ? (float)_samples / _frequency : 0f; } }
 

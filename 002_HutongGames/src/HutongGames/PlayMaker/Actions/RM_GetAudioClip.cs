@@ -26,7 +26,7 @@ namespace HutongGames.PlayMaker.Actions
             AudioClip temp = AN_SoundLoader.GetAudioclip(clipName.Value);
             // When the loader returns null, an empty AudioClip is stored instead, so the variable
             // never holds null.
-            storeClip.Value = (temp != null) ? temp : (Object)new AudioClip();
+            storeClip.Value = (temp != null) ? temp : AudioClip.Create(string.Empty, 1, 1, 44100, false);
             base.Finish();
         }
     }
