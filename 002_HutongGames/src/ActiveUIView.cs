@@ -120,12 +120,11 @@ public class ActiveUIView : ButtonWidget
 				r => {
 					if (makeActive)
 					{
-						// The cancel event is only raised, and the bit only rolled back, when
-						// someone listens for it; otherwise the mode bit stays set after a
-						// cancelled gate.
+						// The bit is always rolled back; the cancel event is only raised when
+						// someone listens for it.
+						_appState.uiViewMode &= ~modeUIView;
 						if (Messenger.eventTable.ContainsKey("CyreDorUIViewEvent.CancelCreateUIView"))
 						{
-							_appState.uiViewMode &= ~modeUIView;
 							Messenger.Broadcast("CyreDorUIViewEvent.CancelCreateUIView", modeUIView);
 						}
 					}

@@ -236,6 +236,26 @@ public class GameTests
     }
 
     [Fact]
+    public void ActiveUIViewBehindARejectedGateWithNobodyListeningLeavesItsViewHiddenAndItsModeClear()
+    {
+        var view = new GameObject("settingsUIView");
+        view.SetActive(false);
+        var show = Button<ActiveUIView>(-3);
+        show.modeUIView = CyreDorUIViewMode.InfoView;
+        show.UIView = view;
+        Tap(At(-3));
+        EngineHost.RunSeconds(0.4f);
+        Assert.True(AppState.instance.isShowParentalGate);
+        EngineHost.RunFrame();
+        Fingers(new Vector3(500, 500));
+        Fingers();
+        EngineHost.RunFrame();
+        Assert.Null(GameObject.Find("ParentalGateUIView(Clone)"));
+        Assert.False(view.activeSelf);
+        Assert.Equal(CyreDorUIViewMode.None, AppState.instance.uiViewMode);
+    }
+
+    [Fact]
     public void ButtonsIgnoreAFingerOnAnotherButtonWhileATapIsInProgress()
     {
         InputMT.Run();
