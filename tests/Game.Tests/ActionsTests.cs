@@ -80,16 +80,20 @@ public class ActionsTests
     }
 
     [Fact]
-    public void FoodOfTheGameLanguageIsLoadedUnderItsParentWithItsLetter()
+    public void FoodOfTheGameLanguageIsLoadedUnderItsParentWithItsLetterAndCollider()
     {
         Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
         var foods = new GameObject("Foods").AddComponent<PlayMakerFSM>();
-        foods.Fsm.AddState("Load", new DK_LoadFoodByLang { GameLang = "ru", loadFoodCount = 1, foodParentGO = new FsmOwnerDefault(), FsmEtalon = ThreeLevels("Etalon"), NoRandom = true });
+        foods.Fsm.AddState("Load", new DK_LoadFoodByLang { GameLang = "ru", loadFoodCount = 1, foodParentGO = new FsmOwnerDefault(), FsmEtalon = ThreeLevels("Etalon"), NoRandom = true,
+            loadCollider = DK_LoadFoodByLang.colliders.SphereCollider });
 
         EngineHost.RunFrame();
-        var letter = foods.transform.Find("WATERMELON").GetComponent<FoodLangManager>();
+        var watermelon = foods.transform.Find("WATERMELON");
+        var letter = watermelon.GetComponent<FoodLangManager>();
         Assert.Equal("А", letter.OriginalLetter);
         Assert.Equal("A", letter.TranslitLetter);
+        // The sphere spans the food's collider, 1 unit wide.
+        Assert.Equal(0.5f, watermelon.GetComponent<SphereCollider>().radius);
     }
 
     [Fact]

@@ -482,7 +482,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				Object.DestroyImmediate(collider);
 				SphereCollider newCollider = newItem.AddComponent<SphereCollider>();
-				newCollider.radius = x;
+				newCollider.radius = x/2;
 				newCollider.center = new Vector3(offset.x, offset.y, -30);
 				if (currentFsmChild.GetComponent<Collider>() != null)
 				{
