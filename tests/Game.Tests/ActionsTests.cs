@@ -83,8 +83,12 @@ public class ActionsTests
     public void FoodOfTheGameLanguageIsLoadedUnderItsParentWithItsLetterAndCollider()
     {
         Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
+        // The food's collider sits off its pivot; the template doubles its size.
+        Resources.Load<GameObject>("Prefabs/FOOD1/WATERMELON").GetComponent<PolygonCollider2D>().offset = new Vector2(0.5f, 0.25f);
+        var etalon = ThreeLevels("Etalon");
+        etalon.transform.localScale = Vector3.one * 2;
         var foods = new GameObject("Foods").AddComponent<PlayMakerFSM>();
-        foods.Fsm.AddState("Load", new DK_LoadFoodByLang { GameLang = "ru", loadFoodCount = 1, foodParentGO = new FsmOwnerDefault(), FsmEtalon = ThreeLevels("Etalon"), NoRandom = true,
+        foods.Fsm.AddState("Load", new DK_LoadFoodByLang { GameLang = "ru", loadFoodCount = 1, foodParentGO = new FsmOwnerDefault(), FsmEtalon = etalon, NoRandom = true,
             loadCollider = DK_LoadFoodByLang.colliders.SphereCollider });
 
         EngineHost.RunFrame();
@@ -92,8 +96,9 @@ public class ActionsTests
         var letter = watermelon.GetComponent<FoodLangManager>();
         Assert.Equal("А", letter.OriginalLetter);
         Assert.Equal("A", letter.TranslitLetter);
-        // The sphere spans the food's collider, 1 unit wide.
+        // The sphere spans the food's collider, 1 unit wide, and sits where it does.
         Assert.Equal(0.5f, watermelon.GetComponent<SphereCollider>().radius);
+        Assert.Equal(new Vector3(0.5f, 0.25f, -30), watermelon.GetComponent<SphereCollider>().center);
     }
 
     [Fact]

@@ -427,9 +427,9 @@ namespace HutongGames.PlayMaker.Actions
 			float x = xSize/ newItem.transform.lossyScale.x;//Нужный размер Колайдера по Х и по У
 			float ySize = collider.bounds.size.y;
 			float y = ySize/ newItem.transform.lossyScale.y;
-			// World-space offset of the polygon's bounds centre from the object's pivot. It
+			// The polygon's bounds centre in the object's local space, like the size above. It
 			// becomes the new collider's centre.
-			Vector2 offset = collider.bounds.center - collider.gameObject.transform.position;
+			Vector2 offset = collider.gameObject.transform.InverseTransformPoint(collider.bounds.center);
 
 			if (currentFsmChild.GetComponent<Collider>() != null)
 			{
