@@ -80,16 +80,17 @@ public class ActionsTests
     }
 
     [Fact]
-    public void FoodOfTheGameLanguageIsLoadedUnderItsParentWithItsLetterAndCollider()
+    public void FoodOfTheGameLanguageIsLoadedUnderItsParentWithItsLetterColliderAndClips()
     {
         Application.streamingAssetsPath = Path.Combine(Game, "StreamingAssets");
         // The food's collider sits off its pivot; the template doubles its size.
         Resources.Load<GameObject>("Prefabs/FOOD1/WATERMELON").GetComponent<PolygonCollider2D>().offset = new Vector2(0.5f, 0.25f);
         var etalon = ThreeLevels("Etalon");
         etalon.transform.localScale = Vector3.one * 2;
+        etalon.AddComponent<Animation>();
         var foods = new GameObject("Foods").AddComponent<PlayMakerFSM>();
         foods.Fsm.AddState("Load", new DK_LoadFoodByLang { GameLang = "ru", loadFoodCount = 1, foodParentGO = new FsmOwnerDefault(), FsmEtalon = etalon, NoRandom = true,
-            loadCollider = DK_LoadFoodByLang.colliders.SphereCollider });
+            loadCollider = DK_LoadFoodByLang.colliders.SphereCollider, Animations = new FsmArray { Values = new object[] { new AnimationClip { name = "jump", length = 0.5f } } } });
 
         EngineHost.RunFrame();
         var watermelon = foods.transform.Find("WATERMELON");
@@ -99,6 +100,8 @@ public class ActionsTests
         // The sphere spans the food's collider, 1 unit wide, and sits where it does.
         Assert.Equal(0.5f, watermelon.GetComponent<SphereCollider>().radius);
         Assert.Equal(new Vector3(0.5f, 0.25f, -30), watermelon.GetComponent<SphereCollider>().center);
+        // The extra clip plays by its name.
+        Assert.True(watermelon.GetComponent<Animation>().Play("jump"));
     }
 
     [Fact]

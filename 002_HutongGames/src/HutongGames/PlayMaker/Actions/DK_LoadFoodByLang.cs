@@ -506,12 +506,12 @@ namespace HutongGames.PlayMaker.Actions
 				{
 					Copy<Animation>();
 					// Extra clips are added only where the template level has an Animation. Each
-					// clip is named by its ToString.
+					// clip is added under its own name.
 					Animation anim = _to.GetComponent<Animation>();
 					for (int i = 0; i < Animations.Length; i++)
 					{
 						Debug.Log("animations: " + Animations.Length + " " + anim.GetClipCount());
-						anim.AddClip((AnimationClip)Animations.Get(i), Animations.Get(i).ToString());
+						anim.AddClip((AnimationClip)Animations.Get(i), ((AnimationClip)Animations.Get(i)).name);
 					}
 				}
 				// State machines are rebuilt from their templates, not copied field by field.
