@@ -317,6 +317,7 @@ public class ServicesTests : IDisposable
         Tap();
         Assert.Equal("market://details?id=com.example.game", Application.openedUrls.Last());
         Assert.Null(Object.FindObjectOfType<RateUsOpenUrlButton>());
+        Assert.Equal("True", PlayerPrefs.GetString("Total/RENNOVIA/AppRated"));
         Assert.Equal(ReviewRequestController.RequestResult.IsRated, ReviewRequestController.instance.RequestReview());
         Assert.Equal(new object[] { "open", "Showed", "IsRated" }, Events("rennovia_goo_rw_request").Select(e => e.GetValueOrDefault("result") ?? e["action"]));
     }
@@ -450,6 +451,7 @@ public class ServicesTests : IDisposable
         Assert.Equal(new[] { ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.Showed, ReviewRequestController.RequestResult.ToManyCalls }, results);
         Assert.Equal(2, GameObject.Find("UIContainer").transform.childCount);
         Assert.False(ReviewRequestController.instance.IsRated);
+        Assert.Equal("False", PlayerPrefs.GetString("Total/RENNOVIA/AppRated"));
     }
 
     [Fact]

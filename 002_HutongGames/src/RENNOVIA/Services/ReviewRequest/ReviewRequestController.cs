@@ -125,6 +125,7 @@ namespace RENNOVIA.Services.ReviewRequest
             if (IsRated || result == false) return;
             IsRated = true;
             PlayerPrefs.SetInt(_playerPrefsPrefix + "IsRated", IsRated ? 1 : 0);
+            PlayerPrefs.SetString("Total/RENNOVIA/AppRated", IsRated.ToString());
             PlayerPrefs.Save();
         }
 
@@ -159,8 +160,8 @@ namespace RENNOVIA.Services.ReviewRequest
             PlayerPrefs.SetInt(_playerPrefsPrefix + "RequestCount", RequestCount);
             PlayerPrefs.SetInt(_playerPrefsPrefix + "IsRated", IsRated ? 1 : 0);
 
-            // Written on every save, whether or not the player has rated.
-            PlayerPrefs.SetString("Total/RENNOVIA/AppRated", "True");
+            // Mirrors the rated flag in the "True"/"False" form that the game's other flags use.
+            PlayerPrefs.SetString("Total/RENNOVIA/AppRated", IsRated.ToString());
             PlayerPrefs.Save();
         }
 
