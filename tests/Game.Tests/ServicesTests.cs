@@ -541,6 +541,15 @@ public class ServicesTests : IDisposable
         Assert.Null(AndroidInstallReferrerService.instance.ReferrerInfo);
         Assert.False(Sent("rennovia_goo_air_referrer"));
         Assert.Equal("", PlayerPrefs.GetString("AndroidInstallReferrerData", null));
+
+        // Play answers done without a fail reason but with no link: the same empty entry is kept.
+        Reset();
+        InstallReferrerService.ReferrerLink = "";
+        GameTests.Boot();
+        InstallReferrerService.ReferrerLink = null;
+        EngineHost.RunSeconds(6);
+        Assert.Null(AndroidInstallReferrerService.instance.ReferrerInfo);
+        Assert.Equal("", PlayerPrefs.GetString("AndroidInstallReferrerData", null));
     }
 
     [Fact]

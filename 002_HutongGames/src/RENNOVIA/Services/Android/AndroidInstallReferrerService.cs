@@ -187,7 +187,7 @@ namespace RENNOVIA.Services.Android
                 return;
             }
 
-            string[] pairs = link.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] pairs = link?.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
             if (pairs == null || pairs.Length < 1)
             {
                 return;
