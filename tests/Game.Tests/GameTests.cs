@@ -35,7 +35,7 @@ public class GameTests
     }
 
     /// <summary>A copy of the game's Resources with empty files added (a texture or clip each), for the jobs that load art by name.</summary>
-    private static string ResourcesWith(params string[] files)
+    internal static string ResourcesWith(params string[] files)
     {
         var root = Directory.CreateTempSubdirectory().FullName;
         var game = Path.Combine(Game, "Resources");

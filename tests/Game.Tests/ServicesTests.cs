@@ -77,6 +77,10 @@ public class ServicesTests : IDisposable
     public void SoundBundleOfTheLanguageDownloadsWithTheNewerVersionFile()
     {
         if (NewLaunch()) return;
+        // The app's version in its settings has two parts: 1.0 is release 1.0.0 of the version file.
+        Resources.root = GameTests.ResourcesWith();
+        var settings = Path.Combine(Resources.root, "Settings", "AppSettings_android_google.asset.json");
+        File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"1.0.0.0\"", "\"1.0\""));
         Storage();
         I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
         var sounds = FsmVariables.GlobalVariables.GetFsmObject("Total/AssetBandleSound");

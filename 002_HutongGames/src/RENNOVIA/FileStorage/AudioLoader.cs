@@ -306,8 +306,8 @@ namespace RENNOVIA.FileStorage
             if (_audioVersions == null || _audioVersions.VersionsInfo == null) return -1;
             // Throws if the app's bundleVersion string does not parse.
             System.Version curVer = new System.Version(AppSettings.instance.appInfo.bundleVersion);
-            // Throws if the app version has fewer than three parts, because Build is then -1.
-            curVer = new System.Version(curVer.Major, curVer.Minor, curVer.Build);
+            // A two-part app version has Build -1 and counts as build 0, so "1.2" matches "1.2.0".
+            curVer = new System.Version(curVer.Major, curVer.Minor, Mathf.Max(curVer.Build, 0));
             foreach (var appVerInfo in _audioVersions.VersionsInfo)
             {
                 if (appVerInfo.GetAppVersion == curVer)
