@@ -204,10 +204,10 @@ public static class MeshUnParser {
         if (containsBoneWeights) {
             skinLength = ReadBindPoses(bytes,m );
         }
-        // With no bone weights skinLength is 0 and Log(-1) is NaN; the result is only used when
-        // bone weights are read, where skinLength of 1 gives Log(0) = -infinity and 2 gives 1 bit,
-        // 5 bones give (int)Log2(4)+1 = 3 bits.
-        int boneCountBits = (int) Mathf.Log(skinLength - 1, 2) + 1;
+        // The result is only used when bone weights are read: 2 bones give 1 bit and 5 bones give
+        // (int)Log2(4)+1 = 3 bits; a single bone (or none) still takes 1 bit, as TriSerializer's
+        // RangeBits gives for one value, since Log(0) would be -infinity.
+        int boneCountBits = skinLength > 1 ? (int) Mathf.Log(skinLength - 1, 2) + 1 : 1;
 
         // create mesh - vertex count and then colldown count
         int totalVertexCount = (ushort)(bytes[bIndex + 1] << 8 | bytes[bIndex]);

@@ -103,23 +103,32 @@ public class GraphicsTests
         var grid = Enumerable.Range(0, 9).Select(i => new Vector3(i / 3 * 3, i % 3 * 3, 0)).ToArray();
         var tris = new[] { 0, 1, 4, 0, 4, 3, 1, 2, 5, 1, 5, 4, 3, 4, 7, 3, 7, 6, 4, 5, 8, 4, 8, 7 };
         TriSerializer.TrisToBytes(grid, tris, out var vertices, out var walk);
-        var packed = new MemoryStream();
-        var bits = new BitWriter(packed);
-        // The header (no uv, no bones, 9 vertices, 1 part), then the part's depth, vertices, x and y minimum in eighths, and bits per x and y.
-        foreach (var (value, width) in new[] { (0, 8), (9, 16), (1, 16), (0, 8), (9, 16), (0, 16), (0, 16), (3, 8), (3, 8) }) bits.Write(value, width);
-        foreach (var v in vertices) bits.Write((int)v.x, 3);
-        bits.Flush();
-        foreach (var v in vertices) bits.Write((int)v.y, 3);
-        bits.Flush();
-        packed.Write(walk);
-        var link = new TextAsset(packed.ToArray()) { name = "Leaf" };
-        BytesLinkContainer Leaf(bool mirror, bool render)
+        TextAsset Pack(bool oneBone)
+        {
+            var packed = new MemoryStream();
+            var bits = new BitWriter(packed);
+            // The header (no uv, 9 vertices, 1 part; with one bone its flag, the bone count and a bind pose of 6 floats), then the part's depth,
+            // vertices, x and y minimum in eighths, and bits per x and y.
+            bits.Write(oneBone ? 64 : 0, 8);
+            if (oneBone) { bits.Write(1, 8); for (int f = 0; f < 6; f++) bits.Write(0, 32); }
+            foreach (var (value, width) in new[] { (9, 16), (1, 16), (0, 8), (9, 16), (0, 16), (0, 16), (3, 8), (3, 8) }) bits.Write(value, width);
+            foreach (var v in vertices) bits.Write((int)v.x, 3);
+            bits.Flush();
+            foreach (var v in vertices) bits.Write((int)v.y, 3);
+            bits.Flush();
+            // One bone: no extra bone on any vertex (2 bits each, 3 bytes), then each vertex's bone index in 1 bit (2 bytes).
+            if (oneBone) { bits.Write(0, 24); bits.Write(0, 16); }
+            packed.Write(walk);
+            return new TextAsset(packed.ToArray()) { name = oneBone ? "Bone" : "Leaf" };
+        }
+        var link = Pack(false);
+        BytesLinkContainer Leaf(bool mirror, bool render, TextAsset asset = null)
         {
             var go = new GameObject("Leaf");
             go.SetActive(false);
             go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("BelderoUber/RGBA/Color"));
             var leaf = go.AddComponent<BytesLinkContainer>();
-            (leaf.link, leaf.mirror, leaf.render) = (link, mirror, render);
+            (leaf.link, leaf.mirror, leaf.render) = (asset ?? link, mirror, render);
             go.SetActive(true);
             return leaf;
         }
@@ -132,6 +141,10 @@ public class GraphicsTests
         var flipped = MeshOf(mirrored);
         Assert.Equal(Faces(grid.Select(v => new Vector3(-v.x, v.y)).ToArray(), tris.Select((t, i) => tris[i - i % 3 + (3 - i % 3) % 3]).ToArray()),
             Faces(flipped.vertices, flipped.triangles));
+
+        var boned = MeshOf(Leaf(false, false, Pack(true)));
+        Assert.Equal(Faces(grid, tris), Faces(boned.vertices, boned.triangles));
+        Assert.Equal(Enumerable.Repeat((0, 1f), 9), boned.boneWeights.Select(w => (w.boneIndex0, w.weight0)));
 
         BytesLinkContainer baked = Leaf(false, true), bakedMirror = Leaf(true, true);
         Assert.Equal(new[] { new Vector3(0, 0), new Vector3(0, 6), new Vector3(6, 6), new Vector3(6, 0) }, MeshOf(baked).vertices);
