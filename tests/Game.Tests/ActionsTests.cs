@@ -676,6 +676,27 @@ public class ActionsTests
     }
 
     [Fact]
+    public void AHeadWithHairOnAScaledParentIsMeasuredInTheHeadMeshsUnits()
+    {
+        // Head and hair are 2x2 with the hair 1 above the head, on a parent scaled 2: together 3 of the head's units high, ratio 1.5.
+        var character = new GameObject("Character");
+        character.transform.localScale = new Vector3(2, 2, 2);
+        var head = GraphicsTests.Quad("Head", 2, 2, character.transform);
+        var hairControl = new GameObject("HAIR_CONTROL");
+        hairControl.transform.SetParent(character.transform, false);
+        GraphicsTests.Quad("Hair", 2, 2, hairControl.transform).transform.localPosition = new Vector3(0, 1, 0);
+        var delta = new FsmFloat();
+        var pm = head.AddComponent<PlayMakerFSM>();
+        pm.Fsm.AddState("Measure", new AN_COO_GetTExtureAspect { owner = new FsmOwnerDefault(), aspect = 2f, headDeltaSize = delta, reverse = false, isHead = true,
+            height = FsmEvent.GetFsmEvent("height"), width = FsmEvent.GetFsmEvent("width") }).AddTransition("height", "Tall").AddTransition("width", "Wide");
+        pm.Fsm.AddState("Tall");
+        pm.Fsm.AddState("Wide");
+
+        EngineHost.RunFrame();
+        Assert.Equal(("Wide", 0.5f), (pm.Fsm.ActiveStateName, delta.Value));
+    }
+
+    [Fact]
     public void FoodLoadedByNameIsCopiedUnderTheTableThenThinnedAndCleared()
     {
         var table = new GameObject("Table").AddComponent<PlayMakerFSM>();

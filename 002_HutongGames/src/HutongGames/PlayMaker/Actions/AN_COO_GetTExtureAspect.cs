@@ -61,9 +61,10 @@ namespace HutongGames.PlayMaker.Actions
 
 
                             // Height becomes the span from the bottom of the head renderer to the
-                            // top of the hair in world space. For example, a head of 2 and a span
+                            // top of the hair, taken in world space and divided by the head's world
+                            // scale into the head mesh's units. For example, a head of 2 and a span
                             // of 3 give a delta of 0.5.
-                            boxHeight = hair.GetComponent<Renderer>().bounds.max.y - _go.GetComponent<Renderer>().bounds.min.y;
+                            boxHeight = (hair.GetComponent<Renderer>().bounds.max.y - _go.GetComponent<Renderer>().bounds.min.y) / _go.transform.lossyScale.y;
                             headDeltaSize.Value = (boxHeight - _go.GetComponent<MeshFilter>().sharedMesh.bounds.size.y) / 2;
 
                             // Width is the larger of the hair and head mesh widths.
