@@ -124,9 +124,7 @@ namespace RENNOVIA.Services.ReviewRequest
         {
             if (IsRated || result == false) return;
             IsRated = true;
-            PlayerPrefs.SetInt(_playerPrefsPrefix + "IsRated", IsRated ? 1 : 0);
-            PlayerPrefs.SetString("Total/RENNOVIA/AppRated", IsRated.ToString());
-            PlayerPrefs.Save();
+            SaveData();
         }
 
         #region Initialization
